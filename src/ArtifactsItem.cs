@@ -2,17 +2,6 @@ using UnityEngine;
 using UnityEngine.UI;
 
 /// <summary>
-/// Initial look of an artifact cell. enable marks an item already equipped on the character,
-/// disable greys it out, and normal leaves it clickable.
-/// </summary>
-public enum ArtifactCellStates
-{
-    normal,
-    enable,
-    disable
-}
-
-/// <summary>
 /// One artifact or trick cell. It serves both as an inventory entry (isSelectedCell false) and as
 /// an equipped slot (isSelectedCell true).
 /// </summary>

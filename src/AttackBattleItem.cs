@@ -4,12 +4,6 @@ using UnityEngine.UI;
 using System.Collections.Generic;
 
 
-public enum DiceState
-{
-	Claim_State,
-	Timer_State}
-
-;
 public class AttackBattleItem : MonoBehaviour {
 	public Text opponentText;
 	public Text nameText;

@@ -5,12 +5,6 @@ using System.Collections.Generic;
 using System.Linq;
 using DG.Tweening;
 
-public enum DiceState
-{
-	Unknown_State,
-	Claim_State,
-	Timer_State}
-;
 
 /// <summary>
 /// One-time free hero die: counts down to claim, or can be opened early for gems. Once claimed the

@@ -5,7 +5,6 @@ using Spine;
 using System.Collections.Generic;
 using System.Linq;
 
-public enum AttackType { Single, Multi}
 public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 {
 	[SerializeField]

@@ -1,0 +1,179 @@
+// Stand-in for the Unity player's frame loop. The start (player/) and the tests drive it: each Step is one frame of
+// 1/30 s (scaled by Time.timeScale): scene loads, Start, Update, Invoke, coroutines, LateUpdate, end of frame,
+// destroys, then web requests that have finished are marked done for the next frame.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class FrameLoop
+	{
+		public const float FrameTime = 1f / 30f;
+
+		internal sealed class Invocation
+		{
+			public string method;
+			public float due, repeat;
+		}
+
+		struct PendingDestroy { public Object target; public float due; }
+		static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
+		internal static readonly List<Func<bool>> pumps = new List<Func<bool>>();
+		static int assetDepth;
+
+		/// <summary>Errors and exceptions logged since the world was last reset.</summary>
+		public static readonly List<string> Errors = new List<string>();
+		/// <summary>True while a prefab or other asset is being built: its objects are not live.</summary>
+		public static bool BuildingAsset { get { return assetDepth > 0; } }
+
+		/// <summary>Builds an asset (a prefab): objects made inside are not live and get no messages.</summary>
+		public static T BuildAsset<T>(Func<T> build)
+		{
+			assetDepth++;
+			try { return build(); }
+			finally { assetDepth--; }
+		}
+
+		/// <summary>Destroys every live object and sets the clock back to zero.</summary>
+		public static void Reset()
+		{
+			foreach (GameObject go in GameObject.Live.ToArray()) if (go.transform.parent == null) DestroyNow(go);
+			GameObject.Live.Clear();
+			destroys.Clear();
+			pumps.Clear();
+			Errors.Clear();
+			Time.Reset();
+			SceneManagement.SceneManager.Reset();
+		}
+
+		public static void RunFrames(int frames) { for (int i = 0; i < frames; i++) Step(); }
+		public static void RunSeconds(float seconds) { RunFrames(Mathf.CeilToInt(seconds / FrameTime - 0.001f)); }
+		/// <summary>Runs frames until the condition holds or the (game) seconds run out; says whether it held.</summary>
+		public static bool RunUntil(Func<bool> condition, float maxSeconds)
+		{
+			int frames = Mathf.CeilToInt(maxSeconds / FrameTime);
+			for (int i = 0; i < frames; i++)
+			{
+				if (condition()) return true;
+				Step();
+			}
+			return condition();
+		}
+
+		public static void Step()
+		{
+			Time.Advance(FrameTime);
+			SceneManagement.SceneManager.ProcessPending();
+			MonoBehaviour[] all = Behaviours();
+			foreach (MonoBehaviour mb in all)
+			{
+				if (mb.started || !mb.onEnableCalled || !mb.isActiveAndEnabled) continue;
+				mb.started = true;
+				Lifecycle.Message(mb, "Start");
+			}
+			all = Behaviours();
+			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
+			RunInvokes(all);
+			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
+			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");
+			foreach (MonoBehaviour mb in Behaviours()) RunCoroutines(mb, true);
+			RunDestroys();
+			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
+		}
+
+		static MonoBehaviour[] Behaviours()
+		{
+			List<MonoBehaviour> list = new List<MonoBehaviour>();
+			foreach (GameObject go in GameObject.Live.ToArray())
+				if (!go.IsDead() && go.activeInHierarchy)
+					foreach (Component c in go.components) if (c is MonoBehaviour mb && !mb.IsDead()) list.Add(mb);
+			return list.ToArray();
+		}
+
+		static void RunCoroutines(MonoBehaviour mb, bool endOfFrame)
+		{
+			foreach (Coroutine c in mb.coroutines.ToArray())
+				if (!mb.IsDead() && c.Ready(endOfFrame)) c.Advance();
+		}
+
+		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
+		{
+			mb.invokes.Add(new Invocation { method = method, due = Time.time + time, repeat = repeat });
+		}
+
+		static void RunInvokes(MonoBehaviour[] all)
+		{
+			foreach (MonoBehaviour mb in all)
+				foreach (Invocation inv in mb.invokes.ToArray())
+				{
+					if (mb.IsDead() || !mb.gameObject.activeInHierarchy || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
+					if (inv.repeat > 0) inv.due += inv.repeat;
+					else mb.invokes.Remove(inv);
+					if (!Lifecycle.Methods(mb.GetType(), inv.method).Any(m => m.GetParameters().Length == 0))
+					{
+						Debug.LogError("Trying to Invoke method: " + mb.GetType().Name + "." + inv.method + " couldn't be called.");
+						continue;
+					}
+					Lifecycle.CallByName(mb, inv.method, null, false);
+				}
+		}
+
+		internal static void ScheduleDestroy(Object target, float t)
+		{
+			destroys.Add(new PendingDestroy { target = target, due = Time.time + t });
+		}
+
+		static void RunDestroys()
+		{
+			foreach (PendingDestroy d in destroys.ToArray())
+			{
+				if (d.due > Time.time + 1e-4f) continue;
+				destroys.Remove(d);
+				DestroyNow(d.target);
+			}
+		}
+
+		internal static void DestroyNow(Object target)
+		{
+			if (target.IsDead()) return;
+			if (target is GameObject go)
+			{
+				foreach (Transform child in go.transform.children.ToArray()) DestroyNow(child.gameObject);
+				foreach (Component c in go.components.ToArray()) if (!(c is Transform)) DestroyComponent(c);
+				if (go.transform.parent != null) go.transform.parent.children.Remove(go.transform);
+				go.destroyed = true;
+				go.transform.destroyed = true;
+				GameObject.Live.Remove(go);
+			}
+			else if (target is Transform t) DestroyNow(t.gameObject);
+			else if (target is Component c)
+			{
+				DestroyComponent(c);
+				c.gameObject.components.Remove(c);
+			}
+			else target.destroyed = true;
+		}
+
+		static void DestroyComponent(Component c)
+		{
+			if (c is MonoBehaviour mb)
+			{
+				if (!mb.gameObject.isAsset)
+				{
+					Lifecycle.Disable(mb);
+					if (mb.awoken) Lifecycle.Message(mb, "OnDestroy");
+				}
+				mb.coroutines.Clear();
+				mb.invokes.Clear();
+			}
+			c.destroyed = true;
+		}
+
+		/// <summary>Sends a message to every live behaviour (OnApplicationPause, OnApplicationQuit, ...).</summary>
+		public static void Broadcast(string message, object value = null)
+		{
+			foreach (MonoBehaviour mb in Behaviours()) Lifecycle.Message(mb, message, value);
+		}
+	}
+}
