@@ -19,9 +19,14 @@ namespace UnityEngine
 
 		struct PendingDestroy { public Object target; public float due; }
 		static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
-		internal static readonly List<Func<bool>> pumps = new List<Func<bool>>();
+		/// <summary>Work polled at the end of each frame until it returns true (web requests finishing).</summary>
+		public static readonly List<Func<bool>> pumps = new List<Func<bool>>();
 		static int assetDepth;
 
+		/// <summary>Called each frame after the Update pass (tweens and other plug-in clocks hook in here).</summary>
+		public static event Action OnFrame;
+		/// <summary>Called when the world is reset (plug-ins drop their running state).</summary>
+		public static event Action OnReset;
 		/// <summary>Errors and exceptions logged since the world was last reset.</summary>
 		public static readonly List<string> Errors = new List<string>();
 		/// <summary>True while a prefab or other asset is being built: its objects are not live.</summary>
@@ -45,6 +50,7 @@ namespace UnityEngine
 			Errors.Clear();
 			Time.Reset();
 			SceneManagement.SceneManager.Reset();
+			OnReset?.Invoke();
 		}
 
 		public static void RunFrames(int frames) { for (int i = 0; i < frames; i++) Step(); }
@@ -74,6 +80,7 @@ namespace UnityEngine
 			}
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
+			OnFrame?.Invoke();
 			RunInvokes(all);
 			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");
