@@ -6,7 +6,6 @@ using UnityEngine.UI;
 using UnityEngine.Advertisements;
 using UnityEngine.Events;
 
-using ElviZo;
 
 public class BattleRewards : MonoBehaviour{
 

@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using RalvoLin.Wizard.Dice;
-using RalvoLin.Enums;
 using System.Linq;
 
 [Serializable]
@@ -17,6 +15,8 @@ public class CombatInfo : ATBaseModel
     public DialogueData[] dialogueInfo;
     public string storyDialogues;
     public CombatReward[] rewards;
+    public WaveInfo heroes;
+    public WaveInfo[] enemies;
     public InGameReward[] inGameRewards;
 
     //Dice Timer In Seconds

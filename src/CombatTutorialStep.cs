@@ -1,5 +1,4 @@
 using System;
-using RalvoLin.Wizard.Dice;
 
 /// <summary>
 /// Json Response Format for Combat Tutorial Step

@@ -1,4 +1,3 @@
-using SaveHandling;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using RalvoLin.Wizard.Dice;
 
 [Serializable]
 public class InGameReward

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using CollectionExtend;
 
 /// <summary>
 /// This class is act as a controller for Main Menu 

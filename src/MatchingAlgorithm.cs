@@ -1,7 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
-using RalvoLin.Enums;
 
 /// <summary>
 /// Holds three string lists named low, medium and hard under a key; their contents are not

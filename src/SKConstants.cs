@@ -23,6 +23,7 @@ public static class SKConstants
 	public static string GAME_CODE = "/v-1-3-3";
 	public static string FILE_FORMAT = "json";
 	public static string FILE_FORMAT_YESGNO_ME = ".yesgno.me";
+	public static string FILE_FORMAT_TALSAREL_ME = FILE_FORMAT_YESGNO_ME;
 	/// <summary>
 	/// Evaluated once when the class is first used.
 	/// </summary>

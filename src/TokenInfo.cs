@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using RalvoLin.Enums;
-using RalvoLin.Wizard.Dice;
 
 [Serializable]
 public class TokenInfo : ATBaseModel

@@ -1,0 +1,24 @@
+using System;
+
+/// <summary>
+/// Base of the abilities a character carries in a slot: attacks, artifacts and tricks.
+/// </summary>
+[Serializable]
+public class AbilitiesModel : ATBaseModel
+{
+	public float cooldownTime;
+	public float baseRange;
+	public string reactTrigger;
+	public LevelDamages[] levelDamages = new LevelDamages[0];
+	public CharacterInfo.AbilityType slotType;
+	public Constants.Shake shakeType;
+	public int count;
+	public int remainingUsage;
+	public int usageCount;
+	public WizardController.CharacterType characterType;
+	public AttackTrigger.TriggerType triggerType;
+	public WizardController.Team team;
+	public ArtifactInfo.ArtifactTriggerType artifactTriggerType;
+	public float stunAttackAnimationDuration;
+	public int manaNeededToPerform;
+}
