@@ -1,0 +1,98 @@
+// Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is played (a blank
+// clip ends at once, so the current state has ended and no clip is playing); AnimationCurve evaluates its keys.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class RuntimeAnimatorController : Object { }
+
+	public class AnimationClip : Object
+	{
+		public float length { get; }
+	}
+
+	public struct AnimatorClipInfo
+	{
+		public AnimationClip clip { get; }
+	}
+
+	public struct AnimatorStateInfo
+	{
+		internal string name;
+		/// <summary>True for the state last played, by its name or its "Base Layer." path.</summary>
+		public bool IsName(string stateName) { return name != null && (stateName == name || stateName == "Base Layer." + name); }
+	}
+
+	public class Animator : Behaviour
+	{
+		// Triggers are bools that stay set until reset, as no transition consumes them here.
+		readonly Dictionary<int, bool> bools = new Dictionary<int, bool>();
+		readonly Dictionary<int, float> floats = new Dictionary<int, float>();
+		string state;
+
+		public RuntimeAnimatorController runtimeAnimatorController { get; set; }
+
+		/// <summary>The CRC-32 of the name, as Unity hashes parameter and state names.</summary>
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name ?? ""))
+			{
+				crc ^= b;
+				for (int k = 0; k < 8; k++) crc = (crc & 1) != 0 ? (crc >> 1) ^ 0xEDB88320 : crc >> 1;
+			}
+			return (int)~crc;
+		}
+
+		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
+		public void SetTrigger(int id) { bools[id] = true; }
+		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
+		public void ResetTrigger(int id) { bools[id] = false; }
+		public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
+		public bool GetBool(string name) { return bools.TryGetValue(StringToHash(name), out bool v) && v; }
+		public void SetFloat(string name, float value) { floats[StringToHash(name)] = value; }
+		public float GetFloat(string name) { return floats.TryGetValue(StringToHash(name), out float v) ? v : 0f; }
+
+		public void Play(string stateName) { Play(stateName, -1); }
+		public void Play(string stateName, int layer) { state = stateName; }
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { name = state }; }
+		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+	}
+
+	/// <summary>The event an animation clip sends; here the start's animation-event table makes them.</summary>
+	public class AnimationEvent
+	{
+		public string stringParameter { get; set; } = "";
+		public int intParameter { get; set; }
+	}
+
+	[Serializable]
+	public struct Keyframe
+	{
+		public float time, value, inTangent, outTangent;
+		public Keyframe(float time, float value) : this(time, value, 0f, 0f) { }
+		public Keyframe(float time, float value, float inTangent, float outTangent) { this.time = time; this.value = value; this.inTangent = inTangent; this.outTangent = outTangent; }
+	}
+
+	/// <summary>Evaluates linearly between its keys and holds the end values outside them.</summary>
+	[Serializable]
+	public class AnimationCurve
+	{
+		readonly Keyframe[] keys;
+		public AnimationCurve() : this(new Keyframe[0]) { }
+		public AnimationCurve(params Keyframe[] keys) { this.keys = keys ?? new Keyframe[0]; Array.Sort(this.keys, (a, b) => a.time.CompareTo(b.time)); }
+		public float Evaluate(float time)
+		{
+			if (keys == null || keys.Length == 0) return 0f;
+			if (time <= keys[0].time) return keys[0].value;
+			for (int i = 1; i < keys.Length; i++)
+				if (time <= keys[i].time)
+				{
+					Keyframe a = keys[i - 1], b = keys[i];
+					return b.time > a.time ? Mathf.LerpUnclamped(a.value, b.value, (time - a.time) / (b.time - a.time)) : b.value;
+				}
+			return keys[keys.Length - 1].value;
+		}
+	}
+}
