@@ -65,7 +65,7 @@ public class SceneController
     IEnumerator Load()
     {
         yield return new WaitForSeconds(1.0f);
-        SceneManager.LoadScene(3);
+        SceneManager.LoadScene((int)currentScene);
     }
 
     public void DispatchSceneLoadingFinished(Scenes scn)

@@ -63,6 +63,8 @@ namespace UnityEngine
 		public Shader shader { get; set; }
 		public Color color { get; set; } = Color.white;
 		public Texture mainTexture { get; set; }
+		public Vector2 mainTextureScale { get; set; } = Vector2.one;
+		public void CopyPropertiesFromMaterial(Material mat) { color = mat.color; mainTexture = mat.mainTexture; mainTextureScale = mat.mainTextureScale; }
 		public void SetFloat(string name, float value) { }
 		public void SetColor(string name, Color value) { }
 		public void SetTexture(string name, Texture value) { }

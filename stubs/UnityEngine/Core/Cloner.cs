@@ -143,6 +143,7 @@ namespace UnityEngine
 		{
 			if (type.IsArray) return Array.CreateInstance(type.GetElementType(), 0);
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>)) return Activator.CreateInstance(type);
+			if (!typeof(Object).IsAssignableFrom(type) && IsEngineType(type) && type.IsClass && type.GetConstructor(Type.EmptyTypes) != null) return Activator.CreateInstance(type);
 			if (!typeof(Object).IsAssignableFrom(type) || !IsEngineType(type) || type.IsAbstract) return null;
 			if (type == typeof(GameObject) || typeof(Component).IsAssignableFrom(type))
 			{

@@ -91,6 +91,7 @@ namespace UnityEngine
 		public float m00, m11, m22, m33;
 		public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
 		public Vector3 MultiplyPoint(Vector3 p) { return new Vector3(p.x * m00, p.y * m11, p.z * m22); }
+		public Vector3 MultiplyPoint3x4(Vector3 p) { return MultiplyPoint(p); }
 		public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s) { return new Matrix4x4 { m00 = s.x, m11 = s.y, m22 = s.z, m33 = 1 }; }
 	}
 }
