@@ -1,0 +1,45 @@
+// The start of the stand-in player: what Unity's player does from the content that is not here (the scenes, the
+// prefabs, the build settings), and no more. Main and the tests start the game through Boot.Start.
+using System;
+using System.IO;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+namespace Player
+{
+	public sealed class Boot : IDisposable
+	{
+		GameServer.StandInServer server;
+		bool setServerUrl;
+
+		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set), registers the tables and loads the
+		/// first scene. dataDir, when given, becomes GAME_DATA_DIR (the player's saved data).</summary>
+		public static Boot Start(string dataDir = null)
+		{
+			Boot boot = new Boot();
+			if (dataDir != null) Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
+			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			{
+				boot.server = new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
+				boot.server.Start();
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", boot.server.Url);
+				boot.setServerUrl = true;
+			}
+			FrameLoop.Reset();
+			PlayerPrefs.Reload();
+			SceneTable.Register();
+			PrefabTable.Register();
+			SceneManager.LoadNow(0);
+			return boot;
+		}
+
+		public GameServer.StandInServer Server { get { return server; } }
+
+		public void Dispose()
+		{
+			FrameLoop.Reset();
+			if (setServerUrl) Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+			server?.Dispose();
+		}
+	}
+}
