@@ -21,4 +21,16 @@ public class AbilitiesModel : ATBaseModel
 	public ArtifactInfo.ArtifactTriggerType artifactTriggerType;
 	public float stunAttackAnimationDuration;
 	public int manaNeededToPerform;
+
+	/// <summary>
+	/// The damages at the ability's level: the entry of levelDamages for that level, or the last one past the end.
+	/// </summary>
+	public AttackDamage[] Damages
+	{
+		get
+		{
+			if (levelDamages.Length == 0) return new AttackDamage[0];
+			return levelDamages[Math.Max(0, Math.Min(level, levelDamages.Length) - 1)].damages;
+		}
+	}
 }

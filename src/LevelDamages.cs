@@ -1,11 +1,10 @@
 using System;
 
 /// <summary>
-/// The value an ability gives at one level.
+/// What an ability does at one level: its damages (damage, heal, shield, stun, ...) in order.
 /// </summary>
 [Serializable]
 public class LevelDamages
 {
-	public int level;
-	public float damage;
+	public AttackDamage[] damages = new AttackDamage[0];
 }

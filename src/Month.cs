@@ -20,4 +20,5 @@ public enum Month
     October  = 10,
     November = 11,
     December = 12,
+    Test     = 13,
 }
