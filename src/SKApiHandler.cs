@@ -1337,7 +1337,7 @@ public class SKApiHandler : MonoBehaviour
         {
             if (file.Name.Contains(".json"))
             {
-                FileEncryptor.Write(outputUnzipPath + file.Name.Split('.')[0], File.ReadAllText(outputUnzipPath + file.Name));
+                FileEncryptor.Write(outputUnzipPath + file.Name.Split('.')[0] + SKConstants.FILE_FORMAT_TALSAREL_ME, File.ReadAllText(outputUnzipPath + file.Name));
                 File.Delete(outputUnzipPath + file.Name);
             }
         }
