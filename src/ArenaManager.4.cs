@@ -10,7 +10,6 @@ using DG.Tweening;
 
 using Spine.Unity;
 
-using WizardUtils;
 
 public partial class ArenaManager : MonoBehaviour
 {

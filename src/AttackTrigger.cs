@@ -5,9 +5,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using TinyT;
 using UnityEngine;
-using UnityTest;
 using static GestureRecognizer;
 /// <summary>
 /// Turns gesture events into attack calls for the WizardController on the same object. It owns the

@@ -1,5 +1,4 @@
 using DG.Tweening;
-using HyperCasual.Runner;
 using UnityEngine;
 using UnityEngine.UI;
 

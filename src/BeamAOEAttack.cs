@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Collections;
 using Random = UnityEngine.Random;
+using Spine;
 using Spine.Unity;
 using UnityEngine;
 using System;

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using sys;
 
 /// <summary>
 /// Draws one beam from StartPos to EndPos as a noisy line plus a glow particle per sample, spawning

@@ -2,7 +2,6 @@ using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using KingdomWizard;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

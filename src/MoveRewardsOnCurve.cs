@@ -1,7 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
 using DG.Tweening;
-using MovableUI;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -28,7 +27,7 @@ public class MoveRewardsOnCurve : MonoBehaviour
 	/// Call once per instance. When dest is passed in, it is always overwritten by the destination
 	/// switch, so only the value it gets there decides the target.
 	/// </summary>
-	public void Init(Sprite imgSprite, GameObject source, MovableUI.Destination destination, int count,GameObject dest=null,bool isDown=false)
+	public void Init(Sprite imgSprite, GameObject source, Destination destination, int count,GameObject dest=null,bool isDown=false)
 	{
 		_isDown = isDown;
 		sourceObject = source;

@@ -4,7 +4,6 @@ using System.Collections.Generic;
 using UnityEngine.UI;
 using Spine.Unity;
 using UnityEngine;
-using GameDb = DrateLix.DrateLixLibrary.DataTypes.GameDb;
 using DG.Tweening;
 
 public partial class TutorialManager : MonoBehaviour
