@@ -6,7 +6,6 @@ using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using static SessionInfo;
 using static WizardController;
 
 public partial class CharacterSelectionNewV2 : MonoBehaviour
