@@ -27,9 +27,9 @@ public partial class ArenaManager : MonoBehaviour
             StartCoroutine(gameUI.GameStartTimer());
             StartCoroutine(StopResumeWizardTimers(false));
 
-            if (bin != null)
+            if (OnGameStart != null)
             {
-                bin();
+                OnGameStart();
             }
             
             StopWatchManager.Instance.CreateStopWatch("BattleTime");

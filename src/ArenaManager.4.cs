@@ -188,9 +188,9 @@ public partial class ArenaManager : MonoBehaviour
                     }
 
                     // Passes the one-based number of the wave just cleared.
-                    if (waveCompletedAction != null)
+                    if (OnWaveCompleted != null)
                     {
-                        waveCompletedAction(currentWaveID + 1);
+                        OnWaveCompleted(currentWaveID + 1);
                     }
 
                     blocker.SetActive(true);
@@ -390,239 +390,126 @@ public partial class ArenaManager : MonoBehaviour
 		}
 		
 		/// <summary>
-		/// Shows the end screen for the winning team, then reports the result to the server. Team
-		/// Left means the player won and Right means the player lost.
+		/// Ends the battle: hides the combat UI and the winners' bars and pauses the sound, then the
+		/// living winners play their win reaction, the average hero health (read by the stars) and the
+		/// battle analytics are recorded, and after 2 s the winner is reported once through OnGameOver.
+		/// Team Left means the player won and Right means the player lost.
 		/// </summary>
 		IEnumerator GameOver(WizardController.Team team)
 		{
-			GameOverScreen gameOverScreenInstance = null;
-            gestureRecognizer.IsGestureSystemEnabled = false;
-
-            gameUI.DisableClickArea();
-            
-            if(Application.platform == RuntimePlatform.WebGLPlayer && team == WizardController.Team.Right)
-             {
-                 gameOverScreenInstance = ArenaGameUI.webGLGameOverScreen;
-                //Show WebGl end game screen
-                WebGLEndGameUi webGLEndGameUi = FindObjectOfType<WebGLEndGameUi>();
-                if(webGLEndGameUi != null)
-                {
-                     webGLEndGameUi.DisplayGameEndScreen();
-                }
-             }
-             else  if (team == WizardController.Team.Right)
-             {   // defeat
-                 // Which screen to show is chosen inside the callback, and it is shown again at
-                 // the end if that assignment has already happened by then.
-                 ArenaGameUI.defeatScreen.Show(() =>
-                 {
-                     
-                     gameOverScreenInstance = ArenaGameUI.gameOverScreen;
-                     
-                     //not a tournament -> show trophy change only
-                     if(GameManager.Instance.IsTournamentInProgress == false) 
-                     {
-                         ArenaGameUI.gameOverScreen.Show();
-                     }
-
-                     ArenaGameUI.defeatScreen.Hide();   
-                     
-                     // end of tournament
-                     // hide the oponent's trophy counter - it will count up
-                     if(GameManager.Instance.IsOnLastOpponent() == true)
-                     {
-                         ArenaGameUI.gameOverScreen.HideOponentTrophyCounter();
-                     }
-                 });        
-             }
-             else  if (team == WizardController.Team.Left)
-             {     // victory
-                 ArenaGameUI.victoryScreen.Show(() =>
-                 {
-                     gameOverScreenInstance = ArenaGameUI.gameOverScreen;
-
-                     //not a tournament -> show trophy change only
-                     if(GameManager.Instance.IsTournamentInProgress == false)
-                     {
-                         ArenaGameUI.gameOverScreen.Show();
-                     }
-
-                     ArenaGameUI.victoryScreen.Hide();                 
-                 });         
-             }      
-			
-			// The short wait lets the victory or defeat screen start before the server messages
-			// are sent.
-			yield return new WaitForSeconds(0.2f);
-			
-			// When arena is completed
-			if (team == WizardController.Team.Left)
-			{		
-				if (turnbasedSystem)
-				{
-					TurnHadler.IsPaused = true;
-				}
-				// Award rewards if any
-				if (combatInfo.completionRewards != null)
-				{
-					for (int i = 0; i < combatInfo.completionRewards.Length; i++)
-					{
-				        FinishLevelRewardMessage rewardMessage = new FinishLevelRewardMessage(combatInfo.completionRewards[i].objectCode, combatInfo.completionRewards[i].amount);
-				        LiveHub.Instance.LiveClient.SendMessage(rewardMessage);
-					}
-				}
-
-				HealthBarsUI.HideAll();
-			}
-         // need to undo here using the undo manager
-         if(GameManager.Instance.IsTournamentInProgress == false) SessionDb.DB.UndoManager.UnInit();
-        
-		// Update arena result in server
-        if (GameManager.Instance.IsObserving == false && GameManager.Instance.IsRePlaying == false && GamePlayController.Instance.IsMultiplayerArena == false)
-        {
-			// Send Level Finish only in normal arena
-			if (GameManager.Instance.isReplayMode == false)
+			gameUI.ShowWaveUI(currentWaveID + 1);
+			if (tricksManager != null)
 			{
-                var liveClient = LiveHub.Instance.LiveClient;
-                if (liveClient != null)
+				tricksManager.DisableGameplayUi();
+			}
+			// Only living members of the winning team have their health bars hidden.
+			WizardController[] teamWizards = Array.FindAll(WizardController.FindAll(team), obj => obj != null && !obj.IsDead);
+			for (int i = 0; i < teamWizards.Length; i++)
+			{
+				teamWizards[i].gui.wizardBarsUI.gameObject.SetActive(false);
+			}
+			DisableHighlightedObject();
+			if (autoPlayAnimator != null)
+			{
+				autoPlayAnimator.SetTrigger("Stop");
+			}
+			ATSoundManager.Instance.PauseAllSound();
+			yield return new WaitForSeconds(0.5f);
+
+			allWizards = WizardController.FindAll(WizardController.Team.Both);
+			// Only living members of the winning team stop their timers and play the win reaction.
+			Array.ForEach(allWizards, wiz =>
+			{
+				if (wiz.team == team && !wiz.IsDead)
 				{
-					// 1 means the player won and -1 means the player lost.
-					int result = (team == WizardController.Team.Left) ? 1 : -1;
-
-                    // On a win the zero-based ID is sent as it is. On a loss it becomes one-based.
-                    // Example: losing in wave ID 1 reports 2.
-                    int currentWaveCount = currentWaveID; //currentWaveID starting at 0 but finish wave index start from 1
-
-                    if (team != WizardController.Team.Left)
-                    {
-                        currentWaveCount = currentWaveID+1;
-                    }
-
-                    // Outside a tournament, the finish message is always sent. In a tournament, it
-                    // is sent only on a loss or on a win against the last opponent.
-                    if(GameManager.Instance.IsTournamentInProgress == false ||  
-                    (GameManager.Instance.IsTournamentInProgress == true &&  result == -1) ||
-                    (GameManager.Instance.IsTournamentInProgress == true &&  result == 1 &&  GameManager.Instance.GetIndexOfCurrentOpponent() == GameManager.Instance.GetActiveTournamentOpponents().Count-1))
-                    {
-                        //send finish level message
-                        string secondsSpent = StopWatchManager.Instance.GetElapsedTime("WaveTime");
-
-                        var appInfo = FindObjectOfType<AppInfo>();
-                        string version = (appInfo != null) ? appInfo.bundleVersion.ToString() : "";
-
-                        float hpPercentage = 0;
-                        if (GameManager.Instance.selectedWizard != null && !float.IsNaN(GameManager.Instance.selectedWizard.currentHealth))
-                        {
-                            // Health percentage rounded to a whole number with midpoints rounded
-                            // away from zero. Example: 45 of 60 gives 75; 12.5% gives 13.
-                            hpPercentage = ((float)Math.Round(((GameManager.Instance.selectedWizard.currentHealth * 100) / GameManager.Instance.selectedWizard.totalHealth), MidpointRounding.AwayFromZero));
-                        }
-
-                        FinishLevelMessage finishMessage = new FinishLevelMessage(PlayerDb.DB.GetActiveAvatar().avatarId, SessionDb.DB.GetCurrentEpisodeIndex(), SessionDb.DB.GetFinishedLevelsInEpisode(SessionDb.DB.GetCurrentEpisodeIndex()) + 1, TurnHadler.turnsList.Count, GameManager.Instance.isTutorialSession, secondsSpent, version, hpPercentage, currentWaveCount, result);
-                        liveClient.SendMessage(finishMessage);
-
-                        //Send trophy level finish
-                        DateTime currentTime = DateTime.UtcNow;
-                        // Whole hours since the fixed epoch given here, rounded to the nearest
-                        // hour.
-                        var compact_time = System.Math.Round((currentTime - new DateTime(2017, 1, 1)).TotalSeconds / 3600);
-
-                        int oldTrophyChangeAmount = (team == WizardController.Team.Left) ? 1 : -1;
-                        // Trophies do not change while the trophy season is closed.
-                        if (TrophySeason.CurrentState == TrophySeason.State.Closed)
-                        {
-                            oldTrophyChangeAmount = 0;
-                        }
-
-                        var hashChar = publiclyExposedInfo.DetermineStateHash();
-
-                        TrophyLevelMessage trophyMessage = new TrophyLevelMessage(oldTrophyChangeAmount, compact_time, hashChar, sessionStatMultiplier, false);
-                        
-                        // The trophy message is not sent in tutorial sessions.
-                        if(GameManager.Instance.isTutorialSession == false)
-                        {
-                        liveClient.SendMessage(trophyMessage);
-                        }
-                     }
+					wiz.StopTurnTimer();
+					wiz.React("Win", true, true);
+				}
+			});
+			if (team == WizardController.Team.Left)
+			{
+				float totalHealth = 0f;
+				heroWizards.ForEach(wizard => totalHealth += wizard.HealthPercentage);
+				// Gives the average hero health as a fraction: 80 and 60 percent give 140 / 2 / 100 = 0.7.
+				averageHealthPercentage = totalHealth / heroWizards.Count / 100f;
+			}
+			// Direct combat sends no battle analytics.
+			if (GameManager.Instance.CombatType != CombatGamePlayType.DirectCombat)
+			{
+				float battleDuration = StopWatchManager.Instance.StopAndGetTime("BattleTime");
+				object currentNode = string.IsNullOrEmpty(RewardsHandler.Instance.battleCode) ? (object)(-1) : RewardsHandler.Instance.battleCode;
+				Dictionary<string, object> battleData = new Dictionary<string, object>();
+				battleData.Add("battleMode", GameManager.Instance.CombatType.ToString());
+				battleData.Add("currentEpisode", RewardsHandler.Instance.episodeCode);
+				// Battles with no battle code report a node of -1.
+				battleData.Add("currentNode", currentNode);
+				battleData.Add("battleDuration", battleDuration);
+				battleData.Add("battleStatus", team == WizardController.Team.Left ? "Win" : "Lost");
+				battleData.Add("playerLevel", Utility.GetCharacterLevel("o615", true));
+				if (SessionDb.DB != null)
+				{
+					battleData.Add("bucketName", SessionDb.DB.userInfo.bucketName);
+					battleData.Add("bucketCode", SessionDb.DB.userInfo.bucketCode);
+				}
+				AnalyticsManager.FireAnalyticsEvent("GamePlay_Battle_Time_Spent", battleData);
+				Dictionary<string, object> battleSpecificData = new Dictionary<string, object>();
+				battleSpecificData.Add("currentEpisode", RewardsHandler.Instance.episodeCode);
+				battleSpecificData.Add("currentNode", currentNode);
+				string eventName;
+				string customEvent = string.Empty;
+				if (team == WizardController.Team.Left)
+				{
+					eventName = "Story_Battle_Victory";
+					// Heroes still alive equal the heroes who started minus those who died.
+					battleSpecificData.Add("numberOfHeros", combatInfo.heroes.characters.Length - heroDeadCount);
+					battleSpecificData.Add("heroAvgHealth", averageHealthPercentage);
+					int currentEpisodeIndex = SessionDb.DB.GetCurrentEpisodeIndex();
+					// Finished levels plus one is the stage just cleared: with 3 finished levels, the stage is 4.
+					int completedStageIndex = SessionDb.DB.GetFinishedLevelsInEpisode(currentEpisodeIndex - 1) + 1;
+					// Clearing stage 4 or stage 8 of the first episode also sends a tutorial milestone event.
+					if (currentEpisodeIndex == 1 && completedStageIndex == 4)
+					{
+						customEvent = "Tutorial_mid";
+					}
+					else if (currentEpisodeIndex == 1 && completedStageIndex == 8)
+					{
+						customEvent = "Tutorial_finished";
+					}
 				}
 				else
 				{
-                     Log.Error("No LIVE CLIENT WHILE TRYING TO END THE SESSION");
+					eventName = "Story_Battle_Defeat";
+					battleSpecificData.Add("failedWave", currentWaveID);
+					battleSpecificData.Add("numberOfEnemies", combatInfo.enemies[currentWaveID].characters.Length - enemyDeadCountForWaveCompletion);
+					float totalHealthofEnemies = 0f;
+					enemyWizards[currentWaveID].Value.ForEach(wizard => totalHealthofEnemies += wizard.HealthPercentage);
+					// The enemy average works like the hero average: the sum of percentages divided by the count, then by 100.
+					battleSpecificData.Add("enemiesAvgHealth", totalHealthofEnemies / enemyWizards[currentWaveID].Value.Count / 100f);
+				}
+				bool isReplay = Utility.IsStoryModeBattleCompleted(RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode);
+				// A star value below 0 marks a first clear by this user and is sent as 1.
+				battleSpecificData.Add("UniqueUser", (Utility.GetStoryModeBattleStar(RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode) < 0) ? 1 : 0);
+				battleSpecificData.Add("isReplayMode", isReplay ? 1 : 0);
+				battleSpecificData.Add("bucketName", SessionDb.DB.userInfo.bucketName);
+				battleSpecificData.Add("bucketCode", SessionDb.DB.userInfo.bucketCode);
+				AnalyticsManager.FireAnalyticsEvent(eventName, battleSpecificData);
+				if (customEvent.Length > 0)
+				{
+					AnalyticsManager.FireAnalyticsEvent(customEvent, battleSpecificData);
 				}
 			}
-            
-            //tournament match finished
-            if(GameManager.Instance.IsTournamentInProgress == true )
-            {  
-                int result = (team == WizardController.Team.Left) ? 1 : -1;
+			// The hint popup is destroyed here, so nothing may use hintPopUp after the game ends.
+			Destroy(hintPopUp.gameObject);
+			yield return new WaitForSeconds(2f);
 
-                if(result == -1)
-                {
-                    // A loss ends the tournament.
-                    GameManager.Instance.IsTournamentInProgress = false;  
-                }
-                else //player won
-                {
-                    //last opponent won -> hard reset tournament to time it out, so that player can't use it as an umlimited arena
-                    if (GameManager.Instance.IsOnLastOpponent() == true)
-                    {
-                        GameManager.Instance.IsTournamentInProgress = false;
-                    }
-                    else
-                    {
-                        GameManager.Instance.IncreaseTournamentOpponentIndex();// player won, set us up for the next fight   
-                    }
-                }
-
-                //update trophies for items obtained during tournament battle
-                GameManager.Instance.StoreObtainedItemsAsTrophyAdditions();
-
-                //should reset state in it's entirety - in case player leaves before finishing tournament 
-                GameManager.Instance.StoreActiveTournamentState();
-
-                //send trophy level finish message for tournament battle
-                DateTime currentTimeTournament = DateTime.UtcNow;
-                var compact_time_tournament = System.Math.Round((currentTimeTournament - new DateTime(2017, 1, 1)).TotalSeconds / 3600);
-
-                int oldTrophyChangeAmountTournament = (team == WizardController.Team.Left) ? 1 : -1;
-                // Tournament trophy change is scaled by the arena multiplier. Example: a
-                // multiplier of 3 turns a win into +3.
-                oldTrophyChangeAmountTournament *= GameManager.Instance.GetArenaTrophyMultiplayer(SessionDb.DB.GetCurrentEpisodeIndex());
-
-                if (TrophySeason.CurrentState == TrophySeason.State.Closed)
-                {
-                    oldTrophyChangeAmountTournament = 0;
-                }
-
-                var hashCharTournament = publiclyExposedInfo.DetermineStateHash();
-
-                int oppIndex = GameManager.Instance.GetIndexOfCurrentOpponent();
-                List<int> oppList = new List<int>();
-                // Reads the opponent index before any reset would matter; the index was already
-                // advanced above after a non-final win.
-                oppList.Add(GameManager.Instance.GetActiveTournamentOpponents()[oppIndex].id);
-
-                TrophyLevelMessage trophyMessageTournament = new TrophyLevelMessage(oldTrophyChangeAmountTournament, compact_time_tournament, hashCharTournament, sessionStatMultiplier, true, oppList);
-                LiveHub.Instance.LiveClient.SendMessage(trophyMessageTournament); 
-
-            }
-        } 
-			
-			// Saved on every outcome, even when no server message was sent.
-			SessionDb.DB.Save();
-			
-			// Send Sync message
-            if(GameManager.Instance.IsObserving == false && GameManager.Instance.isReplayMode == false && GameManager.Instance.IsRePlaying == false && GamePlayController.Instance.IsMultiplayerArena == false && GameManager.Instance.IsCurrentGameTutorial == false)
-            {
-			PlayerSyncMessage syncPlayerMessage = new PlayerSyncMessage();
-			syncPlayerMessage.SetupAll();
-			LiveHub.Instance.LiveClient.SendMessage(syncPlayerMessage);
-            }
-
-
-            if (gameOverScreenInstance != null)
-				gameOverScreenInstance.Show();
-	}
+			// The winner is recorded every time, but the end is reported at most once.
+			winningTeam = team;
+			if (OnGameOver != null && !isGameOver)
+			{
+				isGameOver = true;
+				OnGameOver(team);
+			}
+		}
 	
 	/// <summary>
 	/// Moves the game to the next wave, either by scrolling with parallax or by having enemies jump
@@ -631,8 +518,8 @@ public partial class ArenaManager : MonoBehaviour
 	void StartNextWave()
 	{
 		allWizards = WizardController.FindAll(WizardController.Team.Both);
-        if (getAlliesVO != null)
-            getAlliesVO();
+        if (OnWizardStartMoving != null)
+            OnWizardStartMoving();
 
 		// Ends every running attack except Shield so nothing carries into the new wave.
 		Array.ForEach(FindObjectsOfType<MonoBehaviour>(), att =>
@@ -657,8 +544,8 @@ public partial class ArenaManager : MonoBehaviour
 			Camera.main.GetComponent<TestParallax>().OnMoveEnd += () =>
 			{
 				CallMoveToBase(enemyWizards.Find(data => data.Key == currentWaveID).Value);
-                 if (tutorialStep != null)
-                     tutorialStep();
+                 if (OnWizardEndsMoving != null)
+                     OnWizardEndsMoving();
 			};
 			
 			Camera.main.GetComponent<TestParallax>().MoveToBase(new Vector2(Camera.main.transform.position.x + 8, Camera.main.transform.position.y));
@@ -755,8 +642,8 @@ public partial class ArenaManager : MonoBehaviour
 	/// </summary>
 	public void WaveTextFadeOut()
 	{
-        if (tutorialStep != null)
-            tutorialStep();
+        if (OnWizardEndsMoving != null)
+            OnWizardEndsMoving();
 
         isWaveAnimationShowing = false;
 		ShowHideCharacters(true);
@@ -879,12 +766,12 @@ public partial class ArenaManager : MonoBehaviour
 	
 	public void NewWaveCreated()
 	{	
-        if (threeCountAction != null)
+        if (OnNewWaveCreated != null)
         {
-            threeCountAction(currentWaveID);
+            OnNewWaveCreated(currentWaveID);
        
         
-        // Wave setup runs only when threeCountAction is set, 3 seconds after the count starts.
+        // Wave setup runs only when OnNewWaveCreated is set, 3 seconds after the count starts.
         Invoke("WaveTextFadeOut", 3);
         }
 

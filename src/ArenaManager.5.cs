@@ -119,8 +119,8 @@ public partial class ArenaManager : MonoBehaviour
         }
         GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Button_Tap_Effect);
 
-        if (bio != null)
-            bio(isPaused);
+        if (OnGamePaused != null)
+            OnGamePaused(isPaused);
 
         // Records whether this toggle came from backgrounding. The next resume reads it to decide
         // whether to restart the tutorial.
@@ -273,7 +273,7 @@ public partial class ArenaManager : MonoBehaviour
 
     /// <summary>
     /// Leaves the battle. It stops the wave and battle stopwatches and reports them as quit outside
-    /// DirectCombat. It restores time to normal before raising bis, so the next scene does not
+    /// DirectCombat. It restores time to normal before raising OnGameQuit, so the next scene does not
     /// start frozen.
     /// </summary>
     public void Quit()
@@ -334,9 +334,9 @@ public partial class ArenaManager : MonoBehaviour
             AnalyticsManager.FireAnalyticsEvent("GamePlay_Battle_Time_Spent", dictParameters);
         }
         Time.timeScale = 1;
-        if (bis != null)
+        if (OnGameQuit != null)
         {
-            bis();
+            OnGameQuit();
         }
     }
 

@@ -326,6 +326,10 @@ public partial class ArenaManager : MonoBehaviour
 
 	public event Action OnGameQuit;
 
+	public List<Vector2>[] heroSpawnPoints;
+
+	public Action<GestureRecognizer.GestureType> OnActivateRing;
+
 	public GameUI ArenaGameUI => gameUI;
 
 	/// <summary>

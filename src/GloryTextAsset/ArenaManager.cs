@@ -1,6 +1,3 @@
-using Common;
-using Facebook.Unity;
-using Glory.UI.Screens;
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -8,8 +5,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 using Random = UnityEngine.Random;
-namespace GloryTextAsset
-{
     public partial class ArenaManager : MonoBehaviour
     {
         public static WizardController[] GetTauntWizards(WizardController[] opponents, WizardController wizard)
@@ -435,7 +430,6 @@ namespace GloryTextAsset
             }
         }
 
-        bool isBlockSucessFul;
 
         void EnableCombo(WizardController wizard)
         {
@@ -933,5 +927,3 @@ namespace GloryTextAsset
 
         #endregion
     }
-
-}
