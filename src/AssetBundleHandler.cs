@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using AssetBundles;
 
 /// <summary>
 /// Startup component that merges the server's bundle list into the saved list, downloads forced

@@ -384,12 +384,6 @@ public class AttackTrigger : MonoBehaviour
 			return;
 		}
 		IAttack iAttack = attack as IAttack;
-		// In PvP the attack is wrapped in an AttackProxy, and only the wrapper is used from here
-		// on. The TouchAndHold-drag release also goes through it.
-		if (GameManager.Instance.CombatType == CombatGamePlayType.PVPCombat)
-		{
-			iAttack = new AttackProxy(attack as IAttack);
-		}
 		// Right-team triggers and autoplay never react to player gestures.
 		if (team == WizardController.Team.Right || arenaManager.IsAutoPlayEnabled)
 		{

@@ -257,5 +257,45 @@ public class BuffAttack : MonoBehaviour, IAttack {
 		}
 	}
 
+	
+
+	private AttackTrigger.TriggerType triggerType;
+	private Constants.Shake shakeType;
+	private Constants.CriticalFxType criticalFxType;
+
+	public AttackTrigger.TriggerType TriggerType
+	{
+		get { return triggerType; }
+		set { triggerType = value; }
+	}
+
+	public Constants.Shake ShakeType
+	{
+		get { return shakeType; }
+		set { shakeType = value; }
+	}
+
+	public Constants.CriticalFxType CriticalFxType
+	{
+		get { return criticalFxType; }
+		set { criticalFxType = value; }
+	}
+
+	public void PlayImpactEffect(int showDamageAtEnd = 0)
+	{
+	}
+
+	public void DefaultSpeedUpAnimation()
+	{
+	}
+
+	public void DoubleSpeedUpAnimation()
+	{
+	}
+
+	public void TrippleSpeedUpAnimation()
+	{
+	}
+
 	#endregion
 }

@@ -165,4 +165,45 @@ public class GafEffect : MonoBehaviour, IEffect
             tempEffectScaleY = effectScale;
         transform.localScale = new Vector3(flip * effectScale, tempEffectScaleY, 1);
     }
+
+	WizardController opponent;
+	float startAngle;
+
+	public WizardController Opponent
+	{
+		get
+		{
+			return opponent;
+		}
+
+		set
+		{
+			opponent = value;
+		}
+	}
+
+	public float StartAngle
+	{
+		get
+		{
+			return startAngle;
+		}
+
+		set
+		{
+			startAngle = value;
+		}
+	}
+
+	public void DefaultSpeedUpAnimation()
+	{
+	}
+
+	public void DoubleSpeedUpAnimation()
+	{
+	}
+
+	public void TrippleSpeedUpAnimation()
+	{
+	}
 }

@@ -26,6 +26,7 @@ public interface IAttack{
 	Constants.Shake ShakeType{get;set;}
 	Constants.CriticalFxType CriticalFxType{get;set;}
 	void StartAttack(WizardController[] opponents);
+	void AttackAtPosition(Vector2 position);
 	/// <summary>
 	/// showDamageAtEnd is an int defaulting to 0, so callers that omit it pass zero.
 	/// </summary>

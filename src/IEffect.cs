@@ -19,6 +19,8 @@ public interface IEffect
 
 	float Duration{ get; set;}
 	float StartAngle{ get; set;}
+	Vector2 StartPos{ get; set;}
+	Vector2 EndPos{ get; set;}
 
 	WizardController Wizard{ get; set;}
 	WizardController Opponent{ get; set;}

@@ -253,4 +253,42 @@ public class ReplaceWizardAttack : MonoBehaviour, IAttack {
 		attackTarget = wizard.CurrentBasePosition + new Vector2(localPosition.x, localPosition.y) - new Vector2(wizard.transform.position.x, wizard.transform.position.y);
 
 	}
+
+	private AttackTrigger.TriggerType triggerType;
+	private Constants.Shake shakeType;
+	private Constants.CriticalFxType criticalFxType;
+
+	public AttackTrigger.TriggerType TriggerType
+	{
+		get { return triggerType; }
+		set { triggerType = value; }
+	}
+
+	public Constants.Shake ShakeType
+	{
+		get { return shakeType; }
+		set { shakeType = value; }
+	}
+
+	public Constants.CriticalFxType CriticalFxType
+	{
+		get { return criticalFxType; }
+		set { criticalFxType = value; }
+	}
+
+	public void PlayImpactEffect(int showDamageAtEnd = 0)
+	{
+	}
+
+	public void DefaultSpeedUpAnimation()
+	{
+	}
+
+	public void DoubleSpeedUpAnimation()
+	{
+	}
+
+	public void TrippleSpeedUpAnimation()
+	{
+	}
 }
