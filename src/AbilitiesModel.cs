@@ -33,4 +33,25 @@ public class AbilitiesModel : ATBaseModel
 			return levelDamages[Math.Max(0, Math.Min(level, levelDamages.Length) - 1)].damages;
 		}
 	}
+
+	/// <summary>
+	/// The turns the ability's effect lasts at its level: the longest noOfTurns of its damages (0: no lasting effect).
+	/// </summary>
+	public int NoOfTurns
+	{
+		get
+		{
+			int turns = 0;
+			foreach (AttackDamage damage in Damages) turns = Math.Max(turns, damage.noOfTurns);
+			return turns;
+		}
+	}
+
+	/// <summary>
+	/// The ability hits every target of its side at once.
+	/// </summary>
+	public bool AOEEnabled
+	{
+		get { return triggerType == AttackTrigger.TriggerType.AOE; }
+	}
 }

@@ -455,7 +455,7 @@ public class DialogueView : MonoBehaviour
                     CombatReward characterReward = GetCharacterReward(rewardItem);
                     if (characterReward != null)
                     {
-                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(rewardItem.id);
+                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(characterReward.id);
                         if (charInfo == null)
                         {
                             charInfo = SessionDb.DB.GetLockedCharacterById(characterReward.id);

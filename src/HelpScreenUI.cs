@@ -189,7 +189,7 @@ public class HelpScreenUI : MonoBehaviour
         }
         OnTutorialFinished();
     }
-    public void OnShowHintPopUp(WizardController wizard, TutorialSession.TutorialType tutorialType, GestureRecognizer.GestureType gestureType)
+    public void OnShowHintPopUp(WizardController wizard, TutorialSession.TutorialType tutorialType, GestureRecognizer.GestureType gestureType = GestureRecognizer.GestureType.None)
     {
         // No hints at all unless the arena is running a gesture tutorial.
         if (!arenaManager.isGestureTutorial) return;

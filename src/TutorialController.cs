@@ -850,7 +850,7 @@ public sealed class TutorialController{
 		}
 	}
 
-	public HintPopUp ShowTutorialPopUp (HintPopUpType popUpType, string description, bool changeScene, bool needToTriggerNext, bool needToCompleteBefore,bool noStepCompletion,bool dontBringUp, float hideAfterSecs = 0, float showAfterSecs = 0) {
+	public HintPopUp ShowTutorialPopUp (HintPopUpType popUpType, string description, bool changeScene = false, bool needToTriggerNext = false, bool needToCompleteBefore = true,bool noStepCompletion = false,bool dontBringUp = false, float hideAfterSecs = 0, float showAfterSecs = 0) {
 		GameObject hintPopUp = (GameObject)GameObject.Instantiate (Resources.Load ("Prefabs/UI/Tutorial/GamePlayHintPopUp"));
 		Canvas parentCanvas = GameObject.Find ("HudCanvas").GetComponent<Canvas> ();
 		hintPopUp.transform.SetParent(parentCanvas.transform,false);
@@ -872,7 +872,7 @@ public sealed class TutorialController{
 		tutDialogueObj.transform.GetComponent<TutorialDialogueView> ().SetData (stepInfo, false, false,false,true,false);
 	}
 
-	public GameObject ShowTutorialDialogue (TutorialStep stepInfo, bool changeScene, bool needToTriggerNext, bool needToCompleteBefore,bool noStepCompletion,bool dontBringUp) {
+	public GameObject ShowTutorialDialogue (TutorialStep stepInfo, bool changeScene = false, bool needToTriggerNext = false, bool needToCompleteBefore = false,bool noStepCompletion = false,bool dontBringUp = false) {
 		GameObject tutDialogueObj = (GameObject)GameObject.Instantiate (Resources.Load ("Prefabs/UI/Tutorial/TutorialDialogueView1"));
 		Canvas parentCanvas = GameObject.Find ("HudCanvas").GetComponent<Canvas> ();
 		tutDialogueObj.transform.SetParent(parentCanvas.transform,false);
@@ -946,7 +946,7 @@ public sealed class TutorialController{
 	public bool IsDiceTutorialEnabled(string episodeCode, string battleCode, bool isHardMode) {
 
 		int currentBattleIndex = SessionDb.DB.GetCurrentBattleIndex (episodeCode, battleCode);
-		int episodeIndex = SessionDb.sessionDb.GetCurrentEpisodeIndex ();
+		int episodeIndex = SessionDb.DB.GetCurrentEpisodeIndex ();
 
 		if (episodeIndex == 1) {
 			// The dice tutorial appears only for battles 0 and 3 of the episode at index 1, and

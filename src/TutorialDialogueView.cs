@@ -25,7 +25,7 @@ public class TutorialDialogueView : MonoBehaviour
 	/// Shows one tutorial step. dontBringUp plays "Pop" instead of the "Up" slide-in.
 	/// needToCompleteBefore marks the step done right away instead of on tap.
 	/// </summary>
-	public void SetData(TutorialStep step, bool changeScene, bool needToTriggerNext, bool needToCompleteBefore, bool noStepCompletion, bool dontBringUp)
+	public void SetData(TutorialStep step, bool changeScene = false, bool needToTriggerNext = false, bool needToCompleteBefore = false, bool noStepCompletion = false, bool dontBringUp = false)
 	{
 			
 		if (tutorialAnimator != null && !dontBringUp) {

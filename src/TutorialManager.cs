@@ -54,6 +54,10 @@ public partial class TutorialManager : MonoBehaviour
 
     Coroutine gestureCoroutine;
     public ArenaManager arenaManager;
+    Vector3 startPos; //where the hand starts its move
+    Vector2 startPos1, endPos, endPos1; //gesture points set by GetEndPos
+    Vector2 handOffset; //hand drawn above the point it indicates
+    Vector2 beamStartPos; //first point of the beam line
 
     public Action OnAnimationCycleFinished;
     /// <summary>
@@ -689,7 +693,7 @@ public partial class TutorialManager : MonoBehaviour
                 GestureText.text = LocalizationManager.Instance.GetText("swipe");
                 if (enemyWizards.Length > 0)
                 {
-                    var attackInfo = Array.Find(currentSelectedWizard.abilitesInfo, a => a.gestureType == GestureRecognizer.GestureType.Slash || a.gestureType == GestureRecognizer.GestureType.DragStart);
+                    var attackInfo = Array.Find(currentSelectedWizard.abilitesInfo, a => { AttackTrigger.TriggerType t; GestureRecognizer.GestureType g; a.GetGestureTypeBasedOnInfo(out t, out g); return g == GestureRecognizer.GestureType.Slash || g == GestureRecognizer.GestureType.DragStart; });
                     if(tutorialType == TutorialSession.TutorialType.Chest)
                     {
                         enemyWizards = new WizardController[] { Array.Find(enemyWizards, e => e.IsTreasureChest) };

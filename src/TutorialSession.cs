@@ -96,7 +96,8 @@ public class TutorialSession
 		Mojo,
         MojoDescription,
         MojoDrop,
-        AutoGesturedAttack
+        AutoGesturedAttack,
+        Basic
 	};
 
 	public bool IsTutorialCompleted
