@@ -9,6 +9,7 @@ public partial class CSEnemyCell : MonoBehaviour
     public Text rankText, levelText;
     public Image[] starImages;
     CharacterInfo characterData;
+    CombatCharacterInfo enemyInfo;
     int tierValue = 0;
 
     public void Init(CombatCharacterInfo info)
@@ -40,6 +41,7 @@ public partial class CSEnemyCell : MonoBehaviour
                 case "o1013": tierValue = 2; break;
                 case "o1014": tierValue = 3; break;
                 case "o1015": tierValue = 4; break;
+                case "o2321": tierValue = 5; break;
             }
         }
         // set star image

@@ -103,6 +103,8 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
 
     private bool isLevelUpTutorialEnabled = false;
 
+    private Vector2 defaultCanvasResolution;
+
     [Serializable]
     public class Vector2List
     {
