@@ -632,25 +632,25 @@ public class ArenaItemLiveEvent : MonoBehaviour {
 
             switch (arenaInfo.unlockday)
             {
-                case (int)Esystem.DayOfWeek.monday:
+                case (int)DayOfWeek.Monday:
                     dayForLock = "Monday";
                     break;
-                case (int)Esystem.DayOfWeek.tuesday:
+                case (int)DayOfWeek.Tuesday:
                     dayForLock = "Tuesday";
                     break;
-                case (int)Esystem.DayOfWeek.wednesday:
+                case (int)DayOfWeek.Wednesday:
                     dayForLock = "Wednesday";
                     break;
-                case (int)Esystem.DayOfWeek.thursday:
+                case (int)DayOfWeek.Thursday:
                     dayForLock = "Thursday";
                     break;
-                case (int)Esystem.DayOfWeek.friday:
+                case (int)DayOfWeek.Friday:
                     dayForLock = "Friday";
                     break;
-                case (int)Esystem.DayOfWeek.saturday:
+                case (int)DayOfWeek.Saturday:
                     dayForLock = "Saturday";
                     break;
-                case (int)Esystem.DayOfWeek.sunday:
+                case (int)DayOfWeek.Sunday:
                     dayForLock = "Sunday";
                     break;
             }

@@ -259,15 +259,15 @@ public class CharacterGallery : MonoBehaviour
         string int_fire           = ((int)WizardController.CharacterType.Fire).ToString();
         string int_science        = ((int)WizardController.CharacterType.Science).ToString();
         string int_magic          = ((int)WizardController.CharacterType.Magic).ToString();
-        string int_pure           = ((int)WizardController.CharacterType.Pure).ToString();
+        string int_might          = ((int)WizardController.CharacterType.Might).ToString();
 
 
         // Unseen lists are requested per element using the enum's integer value as a string key.
         // Any list may be null, and every reader checks for that.
-        mightNewCharacterCodes = UnseenRewardSession.Instance.GetUnseenCharacters(int_science);
+        mightNewCharacterCodes = UnseenRewardSession.Instance.GetUnseenCharacters(int_might);
         magicNewCharacterCodes = UnseenRewardSession.Instance.GetUnseenCharacters(int_magic);
         darkNewCharacterCodes  = UnseenRewardSession.Instance.GetUnseenCharacters(int_dark);
-        scienceNewCharacterCodes = UnseenRewardSession.Instance.GetUnseenCharacters(int_pure);
+        scienceNewCharacterCodes = UnseenRewardSession.Instance.GetUnseenCharacters(int_science);
         fireNewCharacterCodes  = UnseenRewardSession.Instance.GetUnseenCharacters(int_fire);
 
         bool anyCount = false;

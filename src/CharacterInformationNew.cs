@@ -917,7 +917,7 @@ public class CharacterInformationNew : MonoBehaviour
                         }
                     }
 
-                    GameObject hand = TutorialController.Instance.ShowUIHand(handPosition, HandAnimatorTrigger.Tap, isChildOfCanvas: true, isLocal: false);
+                    GameObject hand = TutorialController.Instance.ShowUIHand(handPosition, HandAnimatorTrigger.Tap);
                     // Moved to the last sibling so the hand draws over this screen.
                     hand.transform.SetAsLastSibling();
                     break;
@@ -972,7 +972,7 @@ public class CharacterInformationNew : MonoBehaviour
                     TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.Left, hintKey, false, false, true, true, false, 0f, 0.5f);
 
                     name = TutorialController.Instance.DynamicTutorialName;
-                    GameObject hand = TutorialController.Instance.ShowUIHand(handPos, HandAnimatorTrigger.Tap, isChildOfCanvas: true, isLocal: false);
+                    GameObject hand = TutorialController.Instance.ShowUIHand(handPos, HandAnimatorTrigger.Tap);
 
                 }
                 break;
@@ -1024,7 +1024,7 @@ public class CharacterInformationNew : MonoBehaviour
                                     }
                                 }
                             }
-                            TutorialController.Instance.ShowUIHand(handPos, HandAnimatorTrigger.Tap, isChildOfCanvas: true, isLocal: false);
+                            TutorialController.Instance.ShowUIHand(handPos, HandAnimatorTrigger.Tap);
                         }
                     }
                 }
@@ -1059,7 +1059,7 @@ public class CharacterInformationNew : MonoBehaviour
         tutStep.position = "530,10";
         tutStep.localizationKey = "unlockedHeroInfo";
         tutStep.expression = DialogueData.CharacterExpression.Normal;
-        (tut.transform).GetComponent<TutorialDialogueView>().SetData(tutStep);
+        (tut.transform).GetComponent<TutorialDialogueView>().SetData(tutStep, false, false, false, true, false);
         // Marks the info intro as seen in the tutorial session data.
         TutorialController.Instance.sessionInfo.isCharacterInfoLaunched = true;
     }

@@ -703,7 +703,7 @@ public class CharacterSelectionLiveEventNew : LiveCharacterSelectionNewV2
         PostData.maxPlayerLevelRange = liveEventInfo.maxPlayerLevelRange;
         PostData.usersList = 1;
         PostData.heroesCount = heroCount;
-        Utility.GetMinAndMaxWizardsCountForBot(heroCount, out PostData.minHeroesCountRange, out PostData.maxHeroesCountRange);
+        Utility.GetMinAndMaxWizardsCountForBot(heroCount, ref PostData.minHeroesCountRange, ref PostData.maxHeroesCountRange);
         PostData.pvpXP = GameManager.Instance.pvpUserDetails.eventScore;
         PostData.playerLevel = wizardLevel;
 

@@ -1761,7 +1761,7 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             TutorialStep step = tutorial.GetStep();
 
-            HintPopUp debugPopUp = tutorial.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(step.localizationKey));
+            HintPopUp debugPopUp = tutorial.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(step.localizationKey), false, false, true, false, false);
             tutorial.SetTutorialStepCompleted();
             debugPopUp.transform.SetAsLastSibling();
         }

@@ -92,7 +92,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 	void setRevengeRewards ()
 	{
 		//Load the Rewards
-		arenaRewards = arenaEventInfo.revengeRewards.ToList().FindAll(it=>it.specialReward == (int)(SpecialRewards.DEFAULT));
+		arenaRewards = arenaEventInfo.revengeRewards.ToList().FindAll(it=>it.specialReward == 0);
 
 		// Each reward gets a clone of the template cell under the same parent. The template itself
 		// is hidden afterwards so it stays available for cloning.
@@ -117,9 +117,9 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 	//This function sets the Rewards
 	void setRewards ()
 	{
-		// Only rewards flagged REWARD are listed as cells. The DEFAULT-flagged entries of the same
-		// array are handled below as the token reward icon.
-		arenaRewards = arenaEventInfo.rewards.ToList().FindAll(it=>it.specialReward == (int)(SpecialRewards.REWARD));
+		// Only special rewards (1) are listed as cells. The default entries (0) of the same array
+		// are handled below as the token reward icon.
+		arenaRewards = arenaEventInfo.rewards.ToList().FindAll(it=>it.specialReward == 1);
 		for (int i = 0; i < arenaRewards.Count; i++) {
 
 			TSRewardCell cell = Instantiate (RewardCellCache).GetComponent<TSRewardCell> ();
@@ -130,7 +130,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 		}
 		RewardCellCache.SetActive (false);
 
-		tokenReward = arenaEventInfo.rewards.ToList().FindAll(it=>it.specialReward == (int)(SpecialRewards.DEFAULT));
+		tokenReward = arenaEventInfo.rewards.ToList().FindAll(it=>it.specialReward == 0);
 
 		//set reward images
 		CombatReward[] cr = tokenReward.ToArray();

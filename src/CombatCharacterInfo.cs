@@ -28,4 +28,7 @@ public class CombatCharacterInfo
 		copy.tricks = tricks == null ? null : (CombatArtifactInfo[])tricks.Clone();
 		return copy;
 	}
+
+	/// <summary>1-based wave the enemy fights in, set by the squad screens for their wave tabs.</summary>
+	public int waveNumber;
 }

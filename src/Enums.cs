@@ -24,7 +24,8 @@ public enum HintPopUpType{
 	BottomCenter,
 	BottomLeft,
 	BottomRight,
-	BottomCentreAboveAbility
+	BottomCentreAboveAbility,
+	Left
 }
 
 /// <summary>

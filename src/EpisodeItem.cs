@@ -36,6 +36,7 @@ public partial class EpisodeItem:MonoBehaviour
     private string _episodeCode;
     private EpisodeInfo _episodeLevels;
     private int _expandPosX;
+    private List<Vector2> levelPointsList;
     private int earnStarsCount;
     private int totalStarsCount;
     private Panel currentPanel;
@@ -429,9 +430,9 @@ public partial class EpisodeItem:MonoBehaviour
     public void ExpandEnd()
     {
         GetComponentInParent<EpisodesContent>().ToggleTouch(false);
-        // The wider-than-4:3 layout needs a larger base offset.
+        // The 4:3 (tablet) layout needs a larger base offset, as in EpisodesContent.
         int x = -1024;
-        if (Utility.AspectRatio == AspectRatio.GT4by3)
+        if (Utility.AspectRatio == EAspectRatio.IPad)
         {
             x = -1180;
         }
@@ -767,7 +768,7 @@ public partial class EpisodeItem:MonoBehaviour
                     GameObject dialogueobj = Instantiate(Resources.Load("Prefabs/UI/Tutorial/TutorialDialogueView4")) as GameObject;
                     dialogueobj.transform.SetParent(canvas.transform, false);
                     dialogueobj.transform.SetAsLastSibling();
-                    dialogueobj.transform.GetComponent<TutorialDialogueView>().SetData(tutorialstep, false, false, true);
+                    dialogueobj.transform.GetComponent<TutorialDialogueView>().SetData(tutorialstep, false, false, true, false, false);
                 }
                 else
                 {

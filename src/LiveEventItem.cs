@@ -303,7 +303,7 @@ public class LiveEventItem : MonoBehaviour
         // The base x offset for the strip that holds the cards, with a different value on 4:3
         // screens.
         int _xpos = -1024;
-        if (Utility.AspectRatio == AspectRatio.Is_4_3)
+        if (Utility.AspectRatio == EAspectRatio.IPad)
         {
             _xpos = -1180;
         }

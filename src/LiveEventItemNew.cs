@@ -459,7 +459,7 @@ public class LiveEventItemNew : MonoBehaviour
     public void ExpandEnd()
     {
         var xPos = -1024;
-        if (Utility.AspectRatio == ScreenOrientation.Unknown)
+        if (Utility.AspectRatio == EAspectRatio.IPad)
             xPos = -1180;
         var childPos = 0;
         foreach (Transform child in transform.parent)

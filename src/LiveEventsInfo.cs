@@ -400,6 +400,7 @@ public class LeaderBoardRewardsDistribution
         Gold,
         Silver,
         Bronze,
+        Bottom,
     }
 }
 

@@ -106,7 +106,7 @@ public class MainScreenScroll : MonoBehaviour
             ShowDiceDynamicTutorial();
         }
 
-        if (Utility.AspectRatio == EAspectRatio.Iphone)
+        if (Utility.AspectRatio == EAspectRatio.IPhone5)
         {
             rightHandPanel.GetComponent<RectTransform>().anchoredPosition = new Vector3(-270, 60, 0);
         }
@@ -336,7 +336,7 @@ public class MainScreenScroll : MonoBehaviour
         {
             if (screeenPath != "MoreReward" && screeenPath != "Store/StoreScreen")
             {
-                UIManager.Instance.CreateScreen(UILocalStatus.GetScreenPath());
+                UIManager.Instance.CreateScreen(UILocalStatus.GetScreenPath(), true);
                 if (screeenPath == "StoryModes/EpisodePanel")
                 {
                     tutorialController.SetTutorialStepCompleted(null);
@@ -353,7 +353,7 @@ public class MainScreenScroll : MonoBehaviour
                     }
                     else
                     {
-                        UIManager.Instance.CreateScreen(UILocalStatus.GetScreenPath());
+                        UIManager.Instance.CreateScreen(UILocalStatus.GetScreenPath(), true);
                         if (screeenPath == "StoryModes/EpisodePanel")
                         {
                             if (mainMenu != null) mainMenu.SetActive(false);
@@ -769,7 +769,7 @@ public class MainScreenScroll : MonoBehaviour
 
     private void CharactersTap()
     {
-        UIManager.Instance.CreateScreen("CharacterGallery/CharacterGalleryNewPanel");
+        UIManager.Instance.CreateScreen("CharacterGallery/CharacterGalleryNewPanel", true);
         if (mainMenu != null) mainMenu.SetActive(false);
         UIManager.Instance.NavigationControllerInstance.CharacterInfoDrivenType = "Heroes";
     }
@@ -1167,7 +1167,7 @@ public class MainScreenScroll : MonoBehaviour
 
         GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 
-        UIManager.Instance.CreateScreen("StoryModes/EpisodePanel");
+        UIManager.Instance.CreateScreen("StoryModes/EpisodePanel", true);
         if (mainMenu != null) mainMenu.SetActive(false);
 
     }
@@ -1224,11 +1224,12 @@ public class MainScreenScroll : MonoBehaviour
             properties.Add("bucketName", SessionDb.DB.userInfo.bucketName);
             properties.Add("bucketCode", SessionDb.DB.userInfo.bucketCode);
 
-            AnalyticsManager.FireAnalyticsEvent("Tap_Inventory", Utility.GetCharacterLevel("o615", true).ToString(), properties);
+            properties.Add("currentPlayerLevel", Utility.GetCharacterLevel("o615", true).ToString());
+            AnalyticsManager.FireAnalyticsEvent("Tap_Inventory", properties);
         }
         else
         {
-            AnalyticsManager.FireAnalyticsEvent("Tap_Inventory", Utility.GetCharacterLevel("o615", true).ToString());
+            AnalyticsManager.FireAnalyticsEvent("Tap_Inventory", new Dictionary<string, object> { { "currentPlayerLevel", Utility.GetCharacterLevel("o615", true).ToString() } });
         }
 
         bgPopUpAnimator.SetTrigger("PopUp");
@@ -1272,7 +1273,7 @@ public class MainScreenScroll : MonoBehaviour
     {
         if (dragging == true)
             return;
-        UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel");
+        UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
         if (mainMenu != null) mainMenu.SetActive(false);
 
         GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Tap_General_Effect);
@@ -1550,7 +1551,7 @@ public class MainScreenScroll : MonoBehaviour
         TutorialController.Instance.sessionInfo.isCharacterUpgradeTutorialCompleted = false;
         TutorialController.Instance.IsDynamicTutorialRunning = true;
         TutorialController.Instance.DynamicTutorialName = "CharacterUpgrade";
-        TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.TopLeft, LocalizationManager.Instance.GetText("heroTrainReady"), false, false, true);
+        TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.TopLeft, LocalizationManager.Instance.GetText("heroTrainReady"), false, false, true, false, false);
 
         GameObject uiHand = TutorialController.Instance.ShowUIHand(Vector2.zero, HandAnimatorTrigger.Tap);
         handRectTransform = uiHand.GetComponent<RectTransform>();
@@ -1686,7 +1687,7 @@ public class MainScreenScroll : MonoBehaviour
         tutorialController.DynamicTutorialName = "PVP";
         tutorialController.IsDynamicTutorialRunning = true;
         TutorialStep tutoObject = tutorialController.GetDynamicStepForName("PVP");
-        tutorialController.ShowTutorialDialogue(tutoObject);
+        tutorialController.ShowTutorialDialogue(tutoObject, false, false, false, false, false);
 
         Dictionary<string, object> properties = new Dictionary<string, object>();
 

@@ -417,7 +417,7 @@ public class NewLevelItem : MonoBehaviour
 			{
 				continue;
 			}
-			CharacterData characterById = GameDb.DB.GetCharacterById(battleInfo.enemies[waveNumber].characters[i].id);
+			CharacterInfo characterById = GameDb.DB.GetCharacterById(battleInfo.enemies[waveNumber].characters[i].id);
 			num += characterById.Power;
 		}
 		int num2 = 0;
