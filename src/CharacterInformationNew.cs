@@ -1059,7 +1059,7 @@ public class CharacterInformationNew : MonoBehaviour
         tutStep.position = "530,10";
         tutStep.localizationKey = "unlockedHeroInfo";
         tutStep.expression = DialogueData.CharacterExpression.Normal;
-        (tut.transform).GetComponent<TutorialDialogueView>().SetData(tutStep, false, false, false, true, false);
+        (tut.transform).GetComponent<TutorialDialogueView>().SetData(tutStep);
         // Marks the info intro as seen in the tutorial session data.
         TutorialController.Instance.sessionInfo.isCharacterInfoLaunched = true;
     }

@@ -641,9 +641,8 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
 
         heroSquadCells = new CSCharacterCell[selectedHeroCount];
 
-        // At most four squad cells are built, whatever the battle's hero count is; heroSquadCells
-        // keeps the full selectedHeroCount length.
-        for (int i = 0, l = 4; i < l; i++)
+        // One squad cell per hero the battle asks for.
+        for (int i = 0, l = selectedHeroCount; i < l; i++)
         {
             if (i < selectedHeroCount)
             {
@@ -655,8 +654,7 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
                     heroSquadCells[i] = cC;
                 }
 
-                // Only reachable when the battle asks for five heroes, but the loop above caps the
-                // number of cells at four.
+                // Five cells are drawn smaller so they fit the squad row.
                 if (selectedHeroCount == 5)
                 {
                     cC.GetComponent<RectTransform>().localScale = new Vector3(0.7f, 0.7f, 1f);
@@ -1761,7 +1759,7 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             TutorialStep step = tutorial.GetStep();
 
-            HintPopUp debugPopUp = tutorial.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(step.localizationKey), false, false, true, false, false);
+            HintPopUp debugPopUp = tutorial.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(step.localizationKey));
             tutorial.SetTutorialStepCompleted();
             debugPopUp.transform.SetAsLastSibling();
         }

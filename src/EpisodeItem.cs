@@ -768,7 +768,7 @@ public partial class EpisodeItem:MonoBehaviour
                     GameObject dialogueobj = Instantiate(Resources.Load("Prefabs/UI/Tutorial/TutorialDialogueView4")) as GameObject;
                     dialogueobj.transform.SetParent(canvas.transform, false);
                     dialogueobj.transform.SetAsLastSibling();
-                    dialogueobj.transform.GetComponent<TutorialDialogueView>().SetData(tutorialstep, false, false, true, false, false);
+                    dialogueobj.transform.GetComponent<TutorialDialogueView>().SetData(tutorialstep, false, false, true);
                 }
                 else
                 {

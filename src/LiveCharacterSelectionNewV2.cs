@@ -1143,7 +1143,7 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 		if (currentGroup == 3 && currentStep == 5)
 		{
 			TutorialStep info = TutorialController.Instance.GetStep();
-			HintPopUp tempPopUp = TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(info.localizationKey), false, false, true, false, false);
+			HintPopUp tempPopUp = TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.BottomLeft, LocalizationManager.Instance.GetText(info.localizationKey));
 			TutorialController.Instance.SetTutorialStepCompleted();
 			tempPopUp.transform.SetAsLastSibling();
 		}

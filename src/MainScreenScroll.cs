@@ -1551,7 +1551,7 @@ public class MainScreenScroll : MonoBehaviour
         TutorialController.Instance.sessionInfo.isCharacterUpgradeTutorialCompleted = false;
         TutorialController.Instance.IsDynamicTutorialRunning = true;
         TutorialController.Instance.DynamicTutorialName = "CharacterUpgrade";
-        TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.TopLeft, LocalizationManager.Instance.GetText("heroTrainReady"), false, false, true, false, false);
+        TutorialController.Instance.ShowTutorialPopUp(HintPopUpType.TopLeft, LocalizationManager.Instance.GetText("heroTrainReady"), false, false, true);
 
         GameObject uiHand = TutorialController.Instance.ShowUIHand(Vector2.zero, HandAnimatorTrigger.Tap);
         handRectTransform = uiHand.GetComponent<RectTransform>();
@@ -1687,7 +1687,7 @@ public class MainScreenScroll : MonoBehaviour
         tutorialController.DynamicTutorialName = "PVP";
         tutorialController.IsDynamicTutorialRunning = true;
         TutorialStep tutoObject = tutorialController.GetDynamicStepForName("PVP");
-        tutorialController.ShowTutorialDialogue(tutoObject, false, false, false, false, false);
+        tutorialController.ShowTutorialDialogue(tutoObject);
 
         Dictionary<string, object> properties = new Dictionary<string, object>();
 
