@@ -103,7 +103,7 @@ public class AsyncPVPController : MonoBehaviour
                 backButton.SetActive(false);
 
                 responseObj.SetActive(true);
-                responseText.text = "udid: " + user.udid + "\name: "
+                responseText.text = "udid: " + user.udid + "\nname: "
                     + user.name + "\nTeam: " + user.team + "\nWinBattles: " + user.winBattles + "\nLossBattle: " + user.lossBattle
                     + "\nRank: " + user.pvpRank;
             }
@@ -162,7 +162,7 @@ public class AsyncPVPController : MonoBehaviour
                     // Each copy is placed beside the template under the same parent, so it shows
                     // up in the same list layout.
                     obj.transform.parent = cell.transform.parent;
-                    obj.transform.Find("Text").GetComponent<Text>().text = "udid: " + battle.opponent.udid + "\name: "
+                    obj.transform.Find("Text").GetComponent<Text>().text = "udid: " + battle.opponent.udid + "\nname: "
                     + battle.opponent.name + "\nTeam: " + battle.opponent.team + "\nWinBattles: " + battle.opponent.winBattles + "\nLossBattle: " + battle.opponent.lossBattle
                     + "\nRank: " + battle.opponent.pvpRank;
                 });
@@ -191,7 +191,8 @@ public class AsyncPVPController : MonoBehaviour
                 {
                     GameObject obj = GameObject.Instantiate(cell);
                     obj.SetActive(true);
-                    obj.transform.Find("Text").GetComponent<Text>().text = "udid: " + user.udid + "\name: "
+                    obj.transform.parent = cell.transform.parent;
+                    obj.transform.Find("Text").GetComponent<Text>().text = "udid: " + user.udid + "\nname: "
                     + user.name + "\nTeam: " + user.team + "\nWinBattles: " + user.winBattles + "\nLossBattle: " + user.lossBattle
                     + "\nRank: " + user.pvpRank;
                 });
