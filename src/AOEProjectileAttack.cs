@@ -97,6 +97,11 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
     private WizardController wizard;
 
     /// <summary>
+    /// The point the attack aims at: the tapped position
+    /// </summary>
+    private Vector2 attackTarget;
+
+    /// <summary>
     /// Flag to set if this attack has SAP HEALTH component.
     /// </summary>
     private bool isSapHealth = false;
@@ -518,7 +523,7 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
 /// <param name="type"></param>
     private void OnActivateTapToBlock(TapToBlockType type)
     {
-        if (type == TapToBlockType.Staff)
+        if (type == TapToBlockType.ShieldAndTapToBlock)
         {
             // Dead or null wizards are filtered out so a block is never asked of them.
             var opponents = WizardController.OpponentsInRadius(effectRadius,

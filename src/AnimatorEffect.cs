@@ -71,6 +71,11 @@ public partial class AnimatorEffect : MonoBehaviour, IEffect
     string effectId;
 
     float startAngle;
+    Vector2 startPos;
+    Vector2 endPos;
+
+    [SerializeField]
+    Vector2 effectOffset;
 
     [SerializeField]
     float effectScale;
@@ -84,7 +89,7 @@ public partial class AnimatorEffect : MonoBehaviour, IEffect
 
     void Start()
     {
-        // startPos and effectOffset are set elsewhere in this partial class; the effect is placed
+        // startPos comes from StartPos and effectOffset from the inspector; the effect is placed
         // in the z = 0 plane.
         transform.position = new Vector3(startPos.x + effectOffset.x, startPos.y + effectOffset.y, 0);
 
@@ -93,11 +98,11 @@ public partial class AnimatorEffect : MonoBehaviour, IEffect
             transform.localScale = Vector3.one * effectScale;
         }
 
-        // Mirroring on x makes the effect face away from the caster; P1 keeps its scale, any other
+        // Mirroring on x makes the effect face away from the caster; Left keeps its scale, any other
         // team is flipped.
         if (wizard != null) {
             Vector3 localScale = transform.localScale;
-            localScale.x *= wizard.team == Team.P1 ? 1f : -1f;
+            localScale.x *= wizard.team == WizardController.Team.Left ? 1f : -1f;
             transform.localScale = localScale;
         }
 

@@ -69,6 +69,8 @@ public partial class BeamAOEAttack : MonoBehaviour, IAttack
     bool attackActive;
     WizardController wizard, opponent;
     WizardController[] opponents;
+    Vector2 attackTarget;
+    public Vector2 startOffset;
     SoundEffect soundEffect;
     public AudioClip effectStart, effectLoop, effectEnd;
     public AudioClip[] voEffects;
@@ -341,7 +343,7 @@ public partial class BeamAOEAttack : MonoBehaviour, IAttack
 
     void OnActivateTapToBlock(TapToBlockType type)
     {
-        if (type == TapToBlockType.AllButtons)
+        if (type == TapToBlockType.ShieldAndTapToBlock)
         {
             // On a full tap-to-block the dead opponents are dropped, and the current target
             // blocks.

@@ -137,6 +137,8 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 	private WizardController wizard;
 	private WizardController opponent;
 	private WizardController[] opponents;
+	private Vector2 attackTarget;
+	public Vector2 startOffset;
 	private static AudioSource audioSource;
 	private SoundEffect soundEffect;
 	public AudioClip effectStart;

@@ -8,6 +8,7 @@ public partial class BeamEffect : MonoBehaviour, IEffect
 {
     #region Public Variables
     public float width;
+    public Vector2 offset;
     public Texture[] beamStartSpriteList;
     public Texture[] beamRunSpriteList;
     public Texture[] beamEndSpriteList;
@@ -81,6 +82,8 @@ public partial class BeamEffect : MonoBehaviour, IEffect
 
     #region IEffect not driven
     float startAngle;
+    Vector2 startPos;
+    Vector2 endPos;
     #endregion
 
     private LineRenderer line;
@@ -95,6 +98,7 @@ public partial class BeamEffect : MonoBehaviour, IEffect
     bool effectActive;
     bool effectLooping;
     float lineLengthFactor;
+    public Vector2 actualEndPos;
 
     int currentSpriteId;
     Texture[] currentBeamSpriteList;
@@ -130,7 +134,7 @@ public partial class BeamEffect : MonoBehaviour, IEffect
 
         int flip = 1;
         if(Wizard != null) {
-            flip = (Wizard.team == Team.P1 ? 1 : -1);
+            flip = (Wizard.team == WizardController.Team.Left ? 1 : -1);
         }
         actualEndPos = startPos + dir * dirLength * lineLengthFactor;
         // Only the start offset is mirrored for the team; the end point is not.

@@ -23,7 +23,7 @@ public class Bezier
         // The cross product with back or forward picks which side the arc bulges to, so the two
         // teams curve in mirrored directions. Equal start and end gives a zero vector, and
         // normalizing it yields no bulge.
-        var normalVec = Vector3.Normalize(Vector3.Cross(p3 - p0, team == WizardController.Team.TEAM1? Vector3.back :  Vector3.forward));
+        var normalVec = Vector3.Normalize(Vector3.Cross(p3 - p0, team == WizardController.Team.Left? Vector3.back :  Vector3.forward));
         // The height argument is always overwritten here: for a distance of 8 the control points
         // sit 2 units off the line.
         height = Vector3.Distance(p0, p3) * 0.25f;

@@ -22,6 +22,8 @@ public partial class BezierMovement
     private bool isRotationEnabled;
     private Quaternion _lookRotation;
     private Vector3 _direction;
+    private Vector2 controlPoint1, controlPoint2, controlPoint3, controlPoint4;
+    private Vector2 destPosition;
     private float deltaTime;
     public void Update()
     {

@@ -162,8 +162,8 @@ public class BuffAttack : MonoBehaviour, IAttack {
 	private void ActuallyEndAttack(bool breakShield) {
 		if(!attackActive)
 			return;
-		// Falls back to IDLE_1 when the wizard's attack is not ready yet.
-		WizardController.IdleState.State idleState = wizard.AttackReady ? WizardController.IdleState.State.IDLE_2 : WizardController.IdleState.State.IDLE_1;
+		// Falls back to Waiting when the wizard's attack is not ready yet.
+		WizardController.IdleState.State idleState = wizard.AttackReady ? WizardController.IdleState.State.AttackReady : WizardController.IdleState.State.Waiting;
 		wizard.SetIdleState(idleState, true, 0.005f);
 		attackActive = false;
 		// isExecuted stops AttackEnd and the cooldown from firing twice when LateExecuteAttack
@@ -173,7 +173,7 @@ public class BuffAttack : MonoBehaviour, IAttack {
 				animator.SetTrigger("AttackEnd");
 			}
 			if(attackId != "GenericShield")
-				wizard.StartTurnTimer(cooldownTime, this, true, false);
+				wizard.StartTurnTimer(cooldownTime, this, true, WizardController.IdleState.State.Waiting);
 			isExecuted = true;
 		}
 		soundEffect.PlaySound(effectEnd);
@@ -216,8 +216,8 @@ public class BuffAttack : MonoBehaviour, IAttack {
 			if(!string.IsNullOrEmpty(attackTrigger)) {
 				animator.SetTrigger("AttackEnd");
 			}
-			wizard.StartTurnTimer(cooldownTime, this, true, true);
-			wizard.damageHandler.StartDamage(AttackDamage.DamageType.Cooldown, attackDuration, wizard, false);
+			wizard.StartTurnTimer(cooldownTime, this, true, WizardController.IdleState.State.ShieldIdle);
+			wizard.damageHandler.StartDamage(AttackDamage.DamageType.Cooldown, attackDuration, wizard, this, false);
 			wizard.AddTurn(wizard, AttackDamage.DamageType.Cooldown, attackDuration, noOfTurns);
 		}
 	}

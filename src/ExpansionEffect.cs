@@ -74,6 +74,8 @@ public partial class ExpansionEffect : MonoBehaviour, IEffect
     string effectId;
 
     float startAngle;
+    Vector2 startPos;
+    Vector2 endPos;
 
 	public float effectScale;
 
@@ -93,7 +95,7 @@ public partial class ExpansionEffect : MonoBehaviour, IEffect
 
 		if(wizard != null) {
 			Vector3 localScale = transform.localScale;
-			localScale.x *= wizard.team == Team.P1 ? 1f : -1f;
+			localScale.x *= wizard.team == WizardController.Team.Left ? 1f : -1f;
 			transform.localScale = localScale;
 		}
 

@@ -41,6 +41,7 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
 	public AudioClip[] voEffects;
 
     private WizardController[] opponents;
+    private Vector2 attackTarget;
     private int teamsign;
     #endregion
 
@@ -198,7 +199,7 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
             #endregion
             // Sap health, attack buffs and resistance are not applied per hit; they only set flags
             // here and are applied once in ComboAttacksOnDamageEnd when the attack ends.
-            if (damage.damageType == AttackDamage.DamageType.SapHealth)
+            if (damage.damageType == AttackDamage.DamageType.Heal)
             {
                 isSapHealth = true;
             }
@@ -327,7 +328,7 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
 
 	void OnActivateTapToBlock(TapToBlockType type)
 	{
-		if(type == TapToBlockType.Block)
+		if(type == TapToBlockType.ShieldAndTapToBlock)
 		{
             // Dead or destroyed opponents are dropped before blocking, so only a living opponent
             // blocks.
@@ -466,7 +467,7 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
 			// calculation.
 			var divide = damage.damage;
 			#endregion
-			if (damage.damageType == AttackDamage.DamageType.SapHealth)
+			if (damage.damageType == AttackDamage.DamageType.Heal)
 			{
 				#region Critical System
 				attackerDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, this);

@@ -103,8 +103,8 @@ public class LightningImpactEffect : MonoBehaviour, IEffect {
                     int s = 1;
                     if(wizard != null)
                     {
-                        // Non-player wizards mirror the burst by flipping both offsets.
-                        s = wizard.team != Team.Player ? -1 : 1;
+                        // Wizards not on the Left team mirror the burst by flipping both offsets.
+                        s = wizard.team != WizardController.Team.Left ? -1 : 1;
                     }
 					lightning.EndPos = new Vector2(startPos.x + s*x, startPos.y + s*y);
 				}

@@ -36,6 +36,7 @@ public partial class MeleeAOEAttack : MonoBehaviour, IAttack {
     private bool attackActive;
     private WizardController wizard;
     private WizardController opponent;
+    private Vector2 attackTarget;
     [SerializeField]
     private AttackType attackType;
     private WizardController.Team triggerTeam;
@@ -241,7 +242,7 @@ public partial class MeleeAOEAttack : MonoBehaviour, IAttack {
     }
 
     void OnActivateTapToBlock(TapToBlockType type) {
-        if (type == TapToBlockType.Block) {
+        if (type == TapToBlockType.ShieldAndTapToBlock) {
             WizardController[] opponents =
             WizardController.OpponentsInRadius(effectRadius, wizard.team, attackTarget, wizard);
 

@@ -85,6 +85,7 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 	private WizardController opponent = null;
 	private WizardController[] opponents = new WizardController[0];
 	private WizardController[] wizardsBehaviour = new WizardController[0];
+	private Vector2 attackTarget;
 	[SerializeField] private AttackType attackType;
 	[SerializeField] private bool isTeleportEnabled;
 	[SerializeField] private bool isBackAttackEnabled;
@@ -895,7 +896,7 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 					opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
 					opponentDamageHandler.EndDamage(turnId);
 				}
-	            else if (damage.damageType == (AttackDamage.DamageType.SapHealth))
+	            else if (damage.damageType == (AttackDamage.DamageType.Heal))
 	            {
 	                isSapHealth = true;
 	            }
@@ -971,7 +972,7 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 		Array.ForEach<AttackDamage>(damages, damage => 
 			{
 				float damageValue = damage.damage;
-				if (damage.damageType == (AttackDamage.DamageType.SapHealth)) 
+				if (damage.damageType == (AttackDamage.DamageType.Heal)) 
 				{		
 					attackerDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this);
 				} 
@@ -1172,7 +1173,7 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
     /// </summary>
     private void OnActivateTapToBlock(TapToBlockType type)
     {
-        if (type == TapToBlockType.Tapped)
+        if (type == TapToBlockType.ShieldAndTapToBlock)
         {
             int count = opponents.Length;
             if (opponent != null)

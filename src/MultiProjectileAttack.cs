@@ -44,6 +44,8 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
 
     private WizardController wizard;
     private WizardController opponent;
+    private Vector2 attackTarget;
+    public Vector2 startOffset;
     private SoundEffect soundEffect;
     public AudioClip effectStart;
     public AudioClip effectLoop;
@@ -157,7 +159,7 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
                 float value = damage.damage;
                 // SapHealth, buff, booster and resistance entries only raise flags here. They take
                 // effect once, in ComboAttacksOnDamageEnd, rather than once per target hit.
-                if (damage.damageType == AttackDamage.DamageType.SapHealth)
+                if (damage.damageType == AttackDamage.DamageType.Heal)
                 {
                     isSapHealth = true;
                 }
@@ -247,7 +249,7 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
     private void OnActivateTapToBlock(TapToBlockType type)
     {
         
-        if (type == TapToBlockType.Activate)
+        if (type == TapToBlockType.ShieldAndTapToBlock)
         {
             // When block is activated, dead or destroyed opponents are dropped so they are never
             // picked as later targets.
@@ -390,7 +392,7 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
 
         Array.ForEach(damages, (AttackDamage damage) => {
             float value = damage.damage;
-            if (damage.damageType == AttackDamage.DamageType.SapHealth)
+            if (damage.damageType == AttackDamage.DamageType.Heal)
             {
                 attackerDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, true);
             }

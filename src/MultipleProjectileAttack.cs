@@ -34,6 +34,8 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
     WizardController wizard;
     WizardController[] opponents = new WizardController[0];
     WizardController opponent;
+    Vector2 attackTarget;
+    public Vector2 startOffset;
     private WizardController[] wizardsBehaviour = new WizardController[0];
     SoundEffect soundEffect;
     public AudioClip effectStart;
@@ -301,7 +303,7 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
                 // Sap health, attack buffs, damage boosters and resistance are only flagged here;
                 // they are applied once per attack in ComboAttacksOnDamageEnd when EndAttack runs,
                 // not once per projectile.
-                if (damage.damageType == AttackDamage.DamageType.Sap_Health)
+                if (damage.damageType == AttackDamage.DamageType.Heal)
                 {
                     isSapHealth = true;
                 }
@@ -410,10 +412,10 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
 
     private void OnActivateTapToBlock(TapToBlockType type)
     {
-        if (type == TapToBlockType.ACTIVE_POWER)
+        if (type == TapToBlockType.ShieldAndTapToBlock)
         {
-            // Drops dead or destroyed opponents from the remaining queue when an active-power
-            // block starts, so later shots are not aimed at them.
+            // Drops dead or destroyed opponents from the remaining queue when tap-to-block
+            // starts, so later shots are not aimed at them.
             opponents = Array.FindAll(opponents, opp => opp != null && !opp.IsDead);
             if (opponent != null)
             {
@@ -594,7 +596,7 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
         {
             float value = damage.damage;
 
-            if (damage.damageType == AttackDamage.DamageType.Sap_Health)
+            if (damage.damageType == AttackDamage.DamageType.Heal)
             {
                 attackerDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this);
             }

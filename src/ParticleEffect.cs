@@ -9,6 +9,7 @@ public partial class ParticleEffect : MonoBehaviour, IEffect
     [SerializeField] private float lifeTime = 2;
     [SerializeField] private float effectScale;
     [SerializeField] private string effectId;
+    [SerializeField] private Vector2 effectOffset;
     public FlippingPolicy flippingPolicy;
     public GameObject nextEffect;
     public bool killEffect = true;
@@ -16,6 +17,8 @@ public partial class ParticleEffect : MonoBehaviour, IEffect
 
     private float duration;
     private float startAngle;
+    private Vector2 startPos;
+    private Vector2 endPos;
     private WizardController wizard;
     private WizardController opponent;
     private List<ParticleSystem> particleSystems;
@@ -66,9 +69,9 @@ public partial class ParticleEffect : MonoBehaviour, IEffect
                         if (particleSystem != null)
                         {
                             Vector3 scale = particleSystem.transform.localScale;
-                            // Mirroring is done with a negative x scale: Human keeps the authored
+                            // Mirroring is done with a negative x scale: Left keeps the authored
                             // direction and any other team is flipped.
-                            scale.x *= (wizard.team == Team.Human) ? 1 : -1;
+                            scale.x *= (wizard.team == WizardController.Team.Left) ? 1 : -1;
                             particleSystem.transform.localScale = scale;
                         }
                     }
@@ -76,12 +79,12 @@ public partial class ParticleEffect : MonoBehaviour, IEffect
 
                 // The angle is negated as well so a mirrored effect tilts toward the opposing
                 // side; under Parent policy the angle is left as is.
-                startAngle *= (wizard.team == Team.Human) ? 1 : -1;
+                startAngle *= (wizard.team == WizardController.Team.Left) ? 1 : -1;
             }
             else if(flippingPolicy == FlippingPolicy.Parent)
             {
                 Vector3 scale = transform.localScale;
-                scale.x *= (wizard.team == Team.Human) ? 1 : -1;
+                scale.x *= (wizard.team == WizardController.Team.Left) ? 1 : -1;
                 transform.localScale = scale;
             }
         }

@@ -136,6 +136,8 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
     private bool attackActive;
     private WizardController wizard;
     private WizardController opponent;
+    private Vector2 attackTarget;
+    public Vector2 startOffset;
     private SoundEffect soundEffect;
 
     public AudioClip effectStart;
@@ -342,7 +344,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
             Array.ForEach(damages, (AttackDamage damage) => {
                 float value = damage.damage;
 
-                if (damage.damageType == AttackDamage.DamageType.LostHealth)
+                if (damage.damageType == AttackDamage.DamageType.Heal)
                 {
                     isSapHealth = true;
                 }
@@ -434,7 +436,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
     private void OnActivateTapToBlock(TapToBlockType type)
     {
-        if(type == TapToBlockType.Cast)
+        if(type == TapToBlockType.ShieldAndTapToBlock)
         {
             // While blocking is active, dead opponents are dropped and the current target is told
             // to block.
@@ -483,7 +485,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
             {
                 wizard.StartTurnTimer(cooldownTime, this);
 
-                wizard.SetIdleState(WizardController.IdleState.State.Waiting, triggerIdleAfter: cooldownTime);
+                wizard.SetIdleState(WizardController.IdleState.State.Waiting, time: cooldownTime);
             }
 
             wizard.GetComponent<DamageHandler>().EndFavoriteAttack(cooldownTime);
@@ -556,7 +558,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
         // Marks the attacker as waiting a quarter second after the shot begins, without changing
         // state immediately.
-        wizard.SetIdleState(WizardController.IdleState.State.Waiting, skipState: true, triggerIdleAfter: .25f);
+        wizard.SetIdleState(WizardController.IdleState.State.Waiting, interpolateAnimation: true, time: .25f);
     }
 
     public void AttackAtPosition(Vector2 position)
@@ -623,7 +625,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
         Array.ForEach(damages, (AttackDamage damage) => {
             float value = damage.damage;
 
-            if (damage.damageType == AttackDamage.DamageType.LostHealth)
+            if (damage.damageType == AttackDamage.DamageType.Heal)
             {
                 attackerDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this ? true : false);
             }

@@ -24,6 +24,8 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 
 	public float startScale;
 
+	public Vector2 offsetPosition;
+
 	[Tooltip("duration to scale from start to effect scale, \nif duration is -1, duration will be taime taken from source to target")]
 	public float scaleDuration;
 
@@ -94,6 +96,10 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 	private float duration;
 
 	private float startAngle;
+
+	private Vector2 startPos;
+
+	private Vector2 endPos;
 
 	private WizardController opponent;
 

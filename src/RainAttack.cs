@@ -22,6 +22,8 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 	bool attackActive;
 	WizardController wizard;
 	WizardController[] opponents;
+	Vector2 attackTarget;
+	public Vector2 ballDelayRange;
 
     bool isSapHealth = false;
     bool isAttackBuff = false;
@@ -108,7 +110,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 				float damageValue = damage.damageType == AttackDamage.DamageType.Damage ? attackerDamageHandler.GetTotalDamage(damage.damage, opponent) : damage.damage;
 				// These flags defer the sap, buff and resistance effects to
 				// ComboAttacksOnDamageEnd, which runs once when the attack ends.
-				if(damage.damageType == AttackDamage.DamageType.SapHealth) {
+				if(damage.damageType == AttackDamage.DamageType.Heal) {
                     isSapHealth = true;
 				} 
 				else if(damage.damageType == AttackDamage.DamageType.AttackBuffs || damage.damageType == AttackDamage.DamageType.DamageBooster) {
@@ -169,7 +171,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 		Debug.Log("Rain Attack");
 		// Only single and self attacks store targets and aim at the first one. Area attacks pick
 		// their targets by radius when the rain starts.
-		if (attackType == AttackType.SingleAttack || attackType == AttackType.Self) {
+		if (attackType == AttackType.Single || attackType == AttackType.Self) {
 			if (opponents.Length > 0) {
 				this.opponents = opponents;
 				AttackAtPosition(opponents[0].CurrentBasePosition + new Vector2(0, 0.5f));
@@ -184,7 +186,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 
 	void OnActivateTapToBlock(TapToBlockType type)
 	{
-		if (type == TapToBlockType.BlockEnemyAttack) {
+		if (type == TapToBlockType.ShieldAndTapToBlock) {
 			// Null and dead targets are dropped first. Only the first living target blocks.
 			opponents = Array.FindAll(opponents, opp => { return (opp != null && !opp.IsDead); });
 			int l = opponents.Length;
@@ -207,7 +209,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 		if (vo < 0.4f && voEffects.Length > 0) {
 			soundEffect.PlaySound(voEffects[UnityEngine.Random.Range(0, voEffects.Length)]);
 		}
-		if (attackType == AttackType.SingleAttack || attackType == AttackType.Self) {
+		if (attackType == AttackType.Single || attackType == AttackType.Self) {
 			StartDamage(opponents);
 		} else {
 			StartDamage(WizardController.OpponentsInRadius(effectRadius, wizard.team, attackTarget, wizard));	
@@ -295,7 +297,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
         Array.ForEach(damages, damage =>
         {
             float damageValue = damage.damage;
-            if(damage.damageType == AttackDamage.DamageType.SapHealth) {
+            if(damage.damageType == AttackDamage.DamageType.Heal) {
                 attackerDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, true);
             }
             else if (damage.damageType == AttackDamage.DamageType.AttackBuffs || damage.damageType == AttackDamage.DamageType.DamageBooster || damage.damageType == AttackDamage.DamageType.Resistance)

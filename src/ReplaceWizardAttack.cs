@@ -139,7 +139,7 @@ public class ReplaceWizardAttack : MonoBehaviour, IAttack {
 	public void EndAttack() {
 		parentWizard.React("Death", false, false);
 		attackActive = false;
-		parentWizard.StartTurnTimer(cooldownTime, this, true, false);
+		parentWizard.StartTurnTimer(cooldownTime, this, true, WizardController.IdleState.State.Waiting);
 		replaceWizard.OnDeath -= SummonWizard_OnDeath;
 		SelectionTrigger st = replaceWizard.GetComponent<SelectionTrigger>();
 		st.enabled = parentWizard.GetComponent<SelectionTrigger>().enabled;
@@ -213,7 +213,7 @@ public class ReplaceWizardAttack : MonoBehaviour, IAttack {
 	/// Death ends the attack at once, but the caster is only shown again after the death animation
 	/// finishes.
 	/// </summary>
-	void SummonWizard_OnDeath() {
+	void SummonWizard_OnDeath(WizardController obj) {
 		replaceWizard.SetUIActive(false);
 		EndAttack();
 	}

@@ -210,7 +210,7 @@ public class Shield : MonoBehaviour, IAttack {
 				break;
 		}
 		if (attackId != "GenericShield") {
-			wizard.SetIdleState(wizard.AttackReady ? WizardController.IdleState.State.AggressiveIdle : WizardController.IdleState.State.DefensiveIdle, true, 0.005f);
+			wizard.SetIdleState(wizard.AttackReady ? WizardController.IdleState.State.AttackReady : WizardController.IdleState.State.Waiting, true, 0.005f);
 		}
 		attackActive = false;
 		// isExecuted prevents a second AttackEnd and EndAttack if LateExecuteAttack already ran.
@@ -304,8 +304,8 @@ public class Shield : MonoBehaviour, IAttack {
 					return;
 				}
 				wizard.AddTurn(wizard, damages[0].damageType, damages[0].damage, noOfTurns, AttackCode);
-				if (wizard.team == WizardController.Team.Friend && QuestController.Instance.CheckQuestActivity(QuestActivity.Shield, "oc24")) {
-					QuestController.Instance.AddCountForType(QuestActivity.Shield, 1, "oc24");
+				if (wizard.team == WizardController.Team.Left && QuestController.Instance.CheckQuestActivity(QuestActivity.Shield, "oc24", string.Empty)) {
+					QuestController.Instance.AddCountForType(QuestActivity.Shield, 1, "oc24", string.Empty);
 				}
 			});
 		}

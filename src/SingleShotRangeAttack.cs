@@ -60,6 +60,9 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 	private WizardController opponent;
 	private WizardController[] opponents = new WizardController[0];
 	private WizardController[] noOfOpponents = new WizardController[0];
+	private Vector2 attackTarget;
+	private List<Vector2> attackEffectList = new List<Vector2>();
+	public Vector2 startOffset;
 	[SerializeField]
 	private AttackType attackType;
 
@@ -241,7 +244,7 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 			float damageValue = damage.damage;
 			// SapHealth, attack buff, damage booster and resistance entries only set flags here;
 			// ComboAttacksOnDamageEnd applies them when the attack ends.
-			if(damage.damageType == AttackDamage.DamageType.SapHealth)
+			if(damage.damageType == AttackDamage.DamageType.Heal)
 			{
 				this.isSapHealth = true;
 			} else if (damage.damageType == AttackDamage.DamageType.AttackBuffs || damage.damageType == AttackDamage.DamageType.DamageBooster ) {
@@ -283,7 +286,7 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 			{
 				additionalDamage /= this.opponents.Length;
 			}
-			string attackSkillDamageId = opponentDamageHandler.StartArtifactDamage(AttackDamage.DamageType.Damage,additionalDamage,this.wizard,isArenaStart: false);
+			string attackSkillDamageId = opponentDamageHandler.StartArtifactDamage(AttackDamage.DamageType.Damage,additionalDamage,this.wizard,damageOverTime: false);
 			opponentDamageHandler.EndDamage(attackSkillDamageId);
 		}
 
@@ -363,7 +366,7 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
     }
 
     private void OnActivateTapToBlock(TapToBlockType type) {
-		if (type == TapToBlockType.Attacker) {
+		if (type == TapToBlockType.ShieldAndTapToBlock) {
             // Dead or missing opponents are dropped first, and the loop stops after the first
             // survivor so exactly one opponent blocks.
             this.opponents = Array.FindAll(this.opponents, opp => opp != null && !opp.IsDead);
@@ -585,7 +588,7 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 
         Array.ForEach(this.damages, delegate (AttackDamage damage) {
             float damageValue = damage.damage;
-            if (damage.damageType == AttackDamage.DamageType.SapHealth) {
+            if (damage.damageType == AttackDamage.DamageType.Heal) {
                 attackerDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this != false);
             } else if (damage.damageType == AttackDamage.DamageType.AttackBuffs || damage.damageType == AttackDamage.DamageType.DamageBooster || damage.damageType == AttackDamage.DamageType.Resistance) {
                 if (damage.noOfTurns > 0) {

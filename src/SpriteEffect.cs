@@ -21,7 +21,9 @@ public partial class SpriteEffect : MonoBehaviour, IEffect
 
     public int sortingOrder;
     public float angle;
+    public Vector2 effectOffset;
     private float flip = 1.0f;
+    private Vector2 startPos;
 
     [HideInInspector]
     public WizardController wizard;

@@ -195,6 +195,7 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
     public int attackCount;
     private int currentattackCount;
     private bool attackActive;
+    private Vector2 attackTarget;
     public bool canPreload;
 
     Animator animator;

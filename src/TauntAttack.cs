@@ -426,7 +426,7 @@ public class TauntAttack : MonoBehaviour, IAttack
 
         if (attackId != "GenericShield")
         {
-            WizardController.IdleState.State idleState = wizard.AttackReady ? WizardController.IdleState.State.Idle : WizardController.IdleState.State.IdleNoAttack;
+            WizardController.IdleState.State idleState = wizard.AttackReady ? WizardController.IdleState.State.AttackReady : WizardController.IdleState.State.Waiting;
             wizard.SetIdleState(idleState);
         }
 

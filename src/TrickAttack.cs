@@ -365,7 +365,7 @@ public class TrickAttack : MonoBehaviour
                         {
                             int noOfTurns = damage.noOfTurns;
                             // A negative value lands on the target. A positive value lands on the
-                            // target only if the trick also carries Generic or Shield damage;
+                            // target only if the trick also carries Heal or Shield damage;
                             // otherwise it goes to the casting wizard as a self buff.
                             if (damage.damage < 0.0f)
                             {
@@ -375,7 +375,7 @@ public class TrickAttack : MonoBehaviour
                             }
                             else if (damage.damage > 0.0f)
                             {
-                                AttackDamage damkageInfo = Array.Find(trickModel.Damages, t => t.damageType == AttackDamage.DamageType.Generic || t.damageType == AttackDamage.DamageType.Shield);
+                                AttackDamage damkageInfo = Array.Find(trickModel.Damages, t => t.damageType == AttackDamage.DamageType.Heal || t.damageType == AttackDamage.DamageType.Shield);
                                 if (damkageInfo != null)
                                 {
                                     target.AddTurn(target, damage.damageType, damageValue, noOfTurns, trickModel.id, trickModel);
@@ -412,7 +412,7 @@ public class TrickAttack : MonoBehaviour
                         if (Array.FindAll(shields, s => s.IsActive == true).Length == 0)
                         {
                             // Checks for damage type is not 0
-                            if (damage.damageType != AttackDamage.DamageType.Generic)
+                            if (damage.damageType != AttackDamage.DamageType.Heal)
                             {
                                 WizardController[] heroList = WizardController.FindAll(WizardController.Team.Both);
                                 heroList = Array.FindAll(heroList, w => w.team == WizardController.Team.Left);
@@ -438,7 +438,7 @@ public class TrickAttack : MonoBehaviour
                                         {
                                             time = trickModel.cooldownTime;
                                         }
-                                        target.StartTurnTimer(time);
+                                        target.StartTurnTimer(time, null);
                                         target.setAttackReady(target);
                                     }
                                     else if(arenaManager != null && arenaManager.turnbasedSystem && trickModel.slotType == CharacterInfo.AbilityType.Tricks && target.TurnTimerProgress == 1.0f)
@@ -502,7 +502,7 @@ public class TrickAttack : MonoBehaviour
                             }
                         }
                         // For normal damage if shield is present on the target
-                        else if (damage.damageType == AttackDamage.DamageType.Generic)
+                        else if (damage.damageType == AttackDamage.DamageType.Heal)
                         {
                             arenaManager.DisableTargetSelectedObject();
                             // Damage

@@ -1,4 +1,4 @@
-// Stand-in for the GoKit tween library: float properties tweened by name over the frame loop.
+// Stand-in for the GoKit tween library: float and Vector3 properties tweened by name over the frame loop.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -6,16 +6,28 @@ using UnityEngine;
 
 public sealed class GoTweenConfig
 {
-	internal readonly List<KeyValuePair<string, float>> floats = new List<KeyValuePair<string, float>>();
-	public GoTweenConfig floatProp(string propertyName, float endValue) { floats.Add(new KeyValuePair<string, float>(propertyName, endValue)); return this; }
+	internal readonly List<GoTweenProperty> props = new List<GoTweenProperty>();
+	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false) { props.Add(new GoTweenProperty(propertyName, endValue, isRelative)); return this; }
+	/// <summary>Tweens localScale to a uniform scale of endValue.</summary>
+	public GoTweenConfig scale(float endValue, bool isRelative = false) { props.Add(new GoTweenProperty("localScale", new Vector3(endValue, endValue, endValue), isRelative)); return this; }
+}
+
+/// <summary>One tweened property: its name, its end value (float or Vector3) and whether the end is relative to the start.</summary>
+internal sealed class GoTweenProperty
+{
+	internal readonly string name;
+	internal readonly object end;
+	internal readonly bool relative;
+	internal GoTweenProperty(string name, object end, bool relative) { this.name = name; this.end = end; this.relative = relative; }
 }
 
 public sealed class GoTween
 {
 	readonly object target;
 	readonly float duration;
-	readonly List<KeyValuePair<string, float>> ends;
-	readonly List<float> starts = new List<float>();
+	readonly List<GoTweenProperty> props;
+	readonly List<object> starts = new List<object>();
+	readonly List<object> ends = new List<object>();
 	float elapsed;
 	internal bool done;
 
@@ -23,8 +35,15 @@ public sealed class GoTween
 	{
 		this.target = target;
 		this.duration = duration;
-		ends = config.floats;
-		foreach (KeyValuePair<string, float> e in ends) starts.Add((float)Property(e.Key).GetValue(target));
+		props = config.props;
+		foreach (GoTweenProperty p in props)
+		{
+			object start = Property(p.name).GetValue(target);
+			starts.Add(start);
+			if (!p.relative) ends.Add(p.end);
+			else if (start is Vector3) ends.Add((Vector3)start + (Vector3)p.end);
+			else ends.Add((float)start + (float)p.end);
+		}
 	}
 
 	PropertyInfo Property(string name) { return target.GetType().GetProperty(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic); }
@@ -33,7 +52,11 @@ public sealed class GoTween
 	{
 		elapsed += dt;
 		float t = duration <= 0f ? 1f : Mathf.Clamp01(elapsed / duration);
-		for (int i = 0; i < ends.Count; i++) Property(ends[i].Key).SetValue(target, Mathf.Lerp(starts[i], ends[i].Value, t));
+		for (int i = 0; i < props.Count; i++)
+		{
+			object value = starts[i] is Vector3 ? (object)Vector3.Lerp((Vector3)starts[i], (Vector3)ends[i], t) : Mathf.Lerp((float)starts[i], (float)ends[i], t);
+			Property(props[i].name).SetValue(target, value);
+		}
 		if (t >= 1f) done = true;
 	}
 
