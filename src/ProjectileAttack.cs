@@ -669,7 +669,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
         // The start offset's x is flipped by team, so it points the same way relative to the
         // facing for both sides.
-        int orientation = wizard.team == WizardController.Team.Right ? 1 : -1;
+        int orientation = wizard.team == WizardController.Team.Right ? -1 : 1;
         Vector2 startPos = new Vector2(effectPlayPos.x + orientation * startOffset.x, effectPlayPos.y + startOffset.y);
 
         // Only one of PlayStartEffect and ExecuteAttack plays the start effect and sounds, chosen
@@ -714,7 +714,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
         Vector3 effectPlayPos = startBone == null ? transform.position : transform.TransformPoint(new Vector3(startBone.WorldX, startBone.WorldY, 0));
 
-        int orientation = wizard.team == WizardController.Team.Right ? 1 : -1;
+        int orientation = wizard.team == WizardController.Team.Right ? -1 : 1;
         Vector2 startPos = new Vector2(effectPlayPos.x + orientation * startOffset.x, effectPlayPos.y + startOffset.y);
 
         if (!playStartEffectFromAnimationEvent)
