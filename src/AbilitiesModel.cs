@@ -54,4 +54,30 @@ public class AbilitiesModel : ATBaseModel
 	{
 		get { return triggerType == AttackTrigger.TriggerType.AOE; }
 	}
+
+	/// <summary>
+	/// Seconds the ability's attack or effect lasts; the attack components take it over (ArenaManager.LoadIAttack).
+	/// </summary>
+	public float AttackDuration;
+
+	/// <summary>
+	/// Set while a non-gesture ability waits out its turns after use in a battle.
+	/// </summary>
+	public bool isUsed;
+
+	/// <summary>
+	/// The uses the ability gives when equipped: its usageCount.
+	/// </summary>
+	public int MaxUsage
+	{
+		get { return usageCount; }
+	}
+
+	/// <summary>
+	/// A positive range reaches the whole side instead of one target: the ability's baseRange.
+	/// </summary>
+	public float Range
+	{
+		get { return baseRange; }
+	}
 }

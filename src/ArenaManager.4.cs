@@ -181,7 +181,7 @@ public partial class ArenaManager : MonoBehaviour
 
                         if (gameUI != null && gameUI.attackCounter != null && gestureTargets != null && gestureTargets.copyOfWizards != null && !IsAutoPlayEnabled && !turnbasedSystem)
                         {
-                            gameUI.attackCounter.changeCounterValue(0, true);
+                            gameUI.attackCounter.changeCounterValue(0, true, false, false, false, false, false);
                             gestureTargets.copyOfWizards.Clear();
                         }
 

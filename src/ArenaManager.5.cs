@@ -12,7 +12,7 @@ public partial class ArenaManager : MonoBehaviour
     /// Shows or hides each wizard's mesh, UI and turn timer; null entries are skipped. Despite the
     /// name, show true makes them visible.
     /// </summary>
-    public void HideWizards(List<WizardController> wizards, bool show)
+    public void HideWizards(List<WizardController> wizards, bool show = false)
     {
         wizards.ForEach(h =>
         {

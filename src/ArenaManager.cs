@@ -383,7 +383,7 @@ public partial class ArenaManager : MonoBehaviour
 		// The spawn root depends on the screen shape. iPhone, Android and any unlisted ratio all
 		// use EnemySpawnPoints; the tall-screen group uses IphoneXSpawnPoints; IPad uses
 		// HeroSpawnPoints.
-		if (Utility.AspectRatio == EAspectRatio.iPhone)
+		if (Utility.AspectRatio == EAspectRatio.IPhone5)
 		{
 			transform = base.transform.Find("EnemySpawnPoints");
 		}

@@ -60,6 +60,7 @@ public class AttackInfo : AbilitiesModel
         result.shakeType = this.shakeType;
         result.attackType = this.attackType;
         result.attackDuration = this.attackDuration;
+        result.AttackDuration = this.AttackDuration;
         return result;
     }
 

@@ -27,7 +27,7 @@ public class BGCamTest : MonoBehaviour
         // state plays first.
         bgAnimator.enabled = false;
 
-        if(Utility.AspectRatio == EAspectRatio.Normal)
+        if(Utility.AspectRatio == EAspectRatio.IPhone5)
         {
             mainCamera.orthographicSize = 12.77f;
             mainCamera.transform.localPosition = new Vector3(0, 11, -10);
@@ -117,7 +117,7 @@ public class BGCamTest : MonoBehaviour
 
         if (sceneId == Scenes.Combat)
         {
-            if (Utility.AspectRatio == EAspectRatio.Normal)
+            if (Utility.AspectRatio == EAspectRatio.IPhone5)
             {
                 bgAnimator.SetTrigger("iPhone");
             }

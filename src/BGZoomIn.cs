@@ -34,7 +34,7 @@ public class BGZoomIn : MonoBehaviour {
 		bgAnimator.enabled = false;
 		// Phone shapes get a smaller orthographic size and a higher camera than the fallback
 		// branch (12.77 and y 11 against 16 and y 9).
-		if (Utility.AspectRatio == EAspectRatio.IPhone || Utility.AspectRatio == EAspectRatio.IPhone4) {
+		if (Utility.AspectRatio == EAspectRatio.IPhone5 || Utility.AspectRatio == EAspectRatio.IPhone4) {
 			mainCamera.orthographicSize = 12.77f;
 			mainCamera.transform.localPosition = new Vector3 (0.0f, 11.0f, -10.0f);
 			bgCamera.orthographicSize = 5.15f;
@@ -228,7 +228,7 @@ public class BGZoomIn : MonoBehaviour {
 		AudioSource source = GetComponent<AudioSource> ();
 		ATSoundManager.Instance.PlaySound (source, source.clip);
 		if (sceneId == Scenes.Combat) {
-			if (Utility.AspectRatio == EAspectRatio.IPhone || Utility.AspectRatio == EAspectRatio.IPhone4) {
+			if (Utility.AspectRatio == EAspectRatio.IPhone5 || Utility.AspectRatio == EAspectRatio.IPhone4) {
 				bgAnimator.SetTrigger ("iPhone");
 			} else if (Utility.AspectRatio == EAspectRatio.Android) {
 				bgAnimator.SetTrigger ("iPhone");

@@ -60,8 +60,8 @@ public class BattleRewards : MonoBehaviour{
             // Rewards are copied so that changing ids or counts below leaves the shared
             // RewardsHandler list untouched.
             CombatReward reward = RewardsHandler.Instance.BattleReward[i].Duplicate();
-            // Rewards marked as hard-mode only are dropped on Easy difficulty.
-            if (GameManager.Instance.combatDifficulty == CombatDifficulty.Easy && reward.hardModeReward == 1)
+            // Rewards marked as hard-mode only are dropped on Normal difficulty.
+            if (GameManager.Instance.combatDifficulty == CombatDifficulty.Normal && reward.hardModeReward == 1)
             {
                 continue;
             }
@@ -455,9 +455,9 @@ public class BattleRewards : MonoBehaviour{
     void ShowCharacterRankAnimation(CharacterInfo info)
     {
         isCardRankAnimation = true;
-        if (QuestController.Instance.CheckQuestActivity(QuestActivity.unlockrankupcard, "oc24"))
+        if (QuestController.Instance.CheckQuestActivity(QuestActivity.unlockrankupcard, "oc24", string.Empty))
         {
-            QuestController.Instance.AddCountForType(QuestActivity.unlockrankupcard, 1, "oc24");
+            QuestController.Instance.AddCountForType(QuestActivity.unlockrankupcard, 1, "oc24", string.Empty);
         }
         cardRankAnimationObject = Instantiate(cardRankAnimationItem);
         // When the main canvas has children, overlays go under its "Level" child and that child is
@@ -615,7 +615,7 @@ public class BattleRewards : MonoBehaviour{
 			obj.GetComponent<BattleRewardSplitAnimation>().SetAnimation(dest, _rewardCategory, _rewardCode, _rewardCount);
 
 
-			if(Utility.AspectRatio == EAspectRatio.Iphone)
+			if(Utility.AspectRatio == EAspectRatio.IPhone5)
 			{
 				obj.GetComponent<Animator>().SetTrigger("Iphone");
 			}
@@ -1656,7 +1656,7 @@ public class BattleRewards : MonoBehaviour{
             {
                 TSRewardCell rewardcell = Instantiate(rewardcellcache).GetComponent<TSRewardCell>();
                 rewardcell.transform.SetParent(rewardcellcache.transform.parent, false);
-                rewardcell.Init(skipInstantRewards[i]);
+                rewardcell.Init(skipInstantRewards[i], false);
             }
             rewardcellcache.SetActive(false);
         }

@@ -4,6 +4,7 @@ using System;
 public partial class CombatAI: MonoBehaviour {
   private WizardController wizard;
   private Timer attackDelay;
+  public Vector2 attackDelayRange;
   
   public CombatAI() {
     this.attackDelayRange = new Vector2(0.08f, 0.1f);

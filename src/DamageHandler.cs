@@ -291,7 +291,7 @@ public class DamageHandler : MonoBehaviour
     public float Damage(AttackDamage.DamageType damageType, float totalDamage, WizardController attacker, Shield[] shields, float attackDuration, bool allowMultiHirForMana = false, bool takeDamage = true)
     {
         //Compare with resistance
-        if (damageType != AttackDamage.DamageType.Health)
+        if (damageType != AttackDamage.DamageType.Heal)
         {
             float resistanceTo = 0;
             for (int i = 0; i < shields.Length; i++)
@@ -326,10 +326,10 @@ public class DamageHandler : MonoBehaviour
         else if (damageType == AttackDamage.DamageType.AttackBuffs)
         {
         }
-        else if (damageType == AttackDamage.DamageType.Health)
+        else if (damageType == AttackDamage.DamageType.Heal)
         {
-            if (QuestController.Instance.CheckQuestActivity(QuestActivity.Heal, "oc24")) {
-                QuestController.Instance.AddCountForType (QuestActivity.Heal, 1, "oc24");
+            if (QuestController.Instance.CheckQuestActivity(QuestActivity.Heal, "oc24", string.Empty)) {
+                QuestController.Instance.AddCountForType (QuestActivity.Heal, 1, "oc24", string.Empty);
             }
             if (takeDamage)
                 wizardController.health += wizardController.initialHealth * (totalDamage / 100);
@@ -339,14 +339,14 @@ public class DamageHandler : MonoBehaviour
         else if (damageType == AttackDamage.DamageType.Stun)
         {
             if (!wizardController.attacking) {
-                if (wizardController.team == WizardController.Team.Right && QuestController.Instance.CheckQuestActivity(QuestActivity.Stun, "oc24")) {
-                    QuestController.Instance.AddCountForType (QuestActivity.Stun, 1, "oc24");
+                if (wizardController.team == WizardController.Team.Right && QuestController.Instance.CheckQuestActivity(QuestActivity.Stun, "oc24", string.Empty)) {
+                    QuestController.Instance.AddCountForType (QuestActivity.Stun, 1, "oc24", string.Empty);
                 }
                 wizardController.PauseTurnTimer(totalDamage);
             }
         } else if (damageType == AttackDamage.DamageType.Taunt) {
-            if (takeDamage && wizardController.team == WizardController.Team.Left && !wizardController.attacking && QuestController.Instance.CheckQuestActivity(QuestActivity.Taunt, "oc24")) {
-                QuestController.Instance.AddCountForType (QuestActivity.Taunt, 1, "oc24");
+            if (takeDamage && wizardController.team == WizardController.Team.Left && !wizardController.attacking && QuestController.Instance.CheckQuestActivity(QuestActivity.Taunt, "oc24", string.Empty)) {
+                QuestController.Instance.AddCountForType (QuestActivity.Taunt, 1, "oc24", string.Empty);
             }
         }
 

@@ -19,8 +19,8 @@ public class EnemyAbilityCell : MonoBehaviour
 			attackIcon.sprite = Utility.GetImageFromPath("Images/UI/Ability/"+imageName+"_3");
 		}
 		string resPath=string.Empty;
-		// Basic and AOE triggers get the red background; every other trigger type gets blue.
-		if(attackInfo.triggerType != AttackTrigger.TriggerType.Basic && attackInfo.triggerType != AttackTrigger.TriggerType.AOE)
+		// None and AOE triggers get the red background; every other trigger type gets blue.
+		if(attackInfo.triggerType != AttackTrigger.TriggerType.None && attackInfo.triggerType != AttackTrigger.TriggerType.AOE)
 		{
 			resPath = "UI/AbilityPanelIcons/action/blue";
 		}

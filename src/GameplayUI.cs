@@ -69,13 +69,13 @@ public class GameplayUI : MonoBehaviour
 
     void loadBattleOverUI(WizardController.Team winningTeam)
     {
-        if (winningTeam == WizardController.Team.PlayerWizards)
+        if (winningTeam == WizardController.Team.Left)
         {
-            UIManager.Instance.CreateScreen("StoryModes/BattleVictory");
+            UIManager.Instance.CreateScreen("StoryModes/BattleVictory", false);
         }
         else
         {
-            UIManager.Instance.CreateScreen("StoryModes/BattleDefeat");
+            UIManager.Instance.CreateScreen("StoryModes/BattleDefeat", false);
         }
 
     }
@@ -102,7 +102,7 @@ public class GameplayUI : MonoBehaviour
 
         else
         {
-            if(winningTeam == WizardController.Team.PlayerWizards)
+            if(winningTeam == WizardController.Team.Left)
             {
                 gameOverText.text = "You Win!!! \nPlay Again.";
             }

@@ -80,6 +80,8 @@ public partial class GestureRecognizer : MonoBehaviour
 
   private HashSet<GestureRecognizer.GestureType> firedGestures;
 
+  private List<Vector2> gesturePositionList;
+
   [SerializeField]
   private Material trailMaterial;
 
@@ -250,7 +252,7 @@ public partial class GestureRecognizer : MonoBehaviour
         {
           if (arenaMananger.isGestureTutorial)
           {
-            if (arenaMananger.currentTutorialType == TutorialSession.TutorialType.Basic || arenaMananger.currentTutorialType == TutorialSession.TutorialType.Chest)
+            if (arenaMananger.currentTutorialType == TutorialSession.TutorialType.Characters || arenaMananger.currentTutorialType == TutorialSession.TutorialType.Chest)
             {
               arenaMananger.StartCoroutine(arenaMananger.GenerateGameText(LocalizationManager.Instance.GetText("good"), Camera.main.ScreenToWorldPoint(Input.mousePosition), Color.green, 0.05f, false, WizardController.CharacterType.None, true));
             }
@@ -484,7 +486,7 @@ public partial class GestureRecognizer : MonoBehaviour
         {
           AttackTrigger[] selectedCharAttackTriggers = Array.FindAll(selectionTrigger.GetComponents<AttackTrigger>(), delegate (AttackTrigger t)
           {
-            return t.gestureType == GestureRecognizer.GestureType.TouchAndHold && t.triggerType == AttackTrigger.TriggerType.SingleTarget && t.wizard.AttackReady;
+            return t.gestureType == GestureRecognizer.GestureType.TouchAndHold && t.triggerType == AttackTrigger.TriggerType.Enemy && t.wizard.AttackReady;
           });
           if (selectedCharAttackTriggers.Length > 0)
           {

@@ -57,6 +57,7 @@ public class TrickInfo:AbilitiesModel
 		trick.slotType = slotType;
         trick.shakeType = shakeType;
         trick.remainingUsage = remainingUsage;
+        trick.AttackDuration = AttackDuration;
 		// Clone copies the array itself, so the copy gets its own array, but the elements are
 		// shared.
 		trick.levelDamages = (LevelDamages[])levelDamages.Clone();

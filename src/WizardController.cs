@@ -238,6 +238,8 @@ public partial class WizardController : MonoBehaviour
     int chestIndex;
     Timer turnTimer;
     bool attackReady;
+    Vector2 currentBasePosition;
+    public Vector2 nextBasePosition;
 
     public string id;
     TutorialController tutorialCOntroller;
@@ -983,7 +985,7 @@ public partial class WizardController : MonoBehaviour
     IEnumerator changeAttackCounterUI(float time , Team team){
         yield return new WaitForSeconds(time);
         if(team == Team.Left && Globals.Instance.attackCount == 0 && arenaManager.ArenaGameUI.attackCounter != null && !arenaManager.ArenaGameUI.attackCounter.isOnlyOne && arenaManager.ArenaGameUI.attackCounter.attackCounterObj != null){
-            arenaManager.ArenaGameUI.attackCounter.changeCounterValue(0);
+            arenaManager.ArenaGameUI.attackCounter.changeCounterValue(0, false, false, false, false, false, false);
         }
         yield return null;
     }
@@ -2376,7 +2378,7 @@ public partial class WizardController : MonoBehaviour
         }
         else if (team == Team.Right && arenaManager != null && arenaManager.ArenaGameUI != null && arenaManager.ArenaGameUI.attackCounter != null && arenaManager.ArenaGameUI.attackCounter.isOnlyOne && !arenaManager.IsAutoPlayEnabled && !arenaManager.turnbasedSystem)
         {
-            arenaManager.ArenaGameUI.attackCounter.changeCounterValue(0, true, false, false, true, true);
+            arenaManager.ArenaGameUI.attackCounter.changeCounterValue(0, true, false, false, true, true, false);
             arenaManager.ArenaGameUI.attackCounter.TriggerAnimation("AttackCounterLoop", arenaManager.ArenaGameUI.attackCounter.counterAnimator);
             arenaManager.gestureTargets.copyOfWizards.Clear();
         }

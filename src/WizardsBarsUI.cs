@@ -66,7 +66,7 @@ public class WizardsBarsUI : MonoBehaviour
 		}
 	}
 
-	public void SetPosition(WizardController wizardController,float point)
+	public void SetPosition(WizardController wizardController,float point = 1.5f)
 	{
 		transform.position = new Vector3(wizardController.CurrentBasePosition.x, wizardController.CurrentBasePosition.y+point, transform.position.z);
 	}

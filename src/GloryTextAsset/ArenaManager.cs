@@ -694,7 +694,7 @@ using Random = UnityEngine.Random;
 
             // Only left-team wizards within a radius of 10 take the 30 damage. The react animation
             // plays only for wizards in base and not attacking.
-            WizardController[] wizards = WizardController.OpponentsInRadius(10f, WizardController.Team.Left);
+            WizardController[] wizards = WizardController.OpponentsInRadius(10f, WizardController.Team.Left, Vector2.zero);
 
             int count = wizards.Length;
 

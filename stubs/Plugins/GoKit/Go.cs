@@ -10,6 +10,8 @@ public sealed class GoTweenConfig
 	public GoTweenConfig floatProp(string propertyName, float endValue, bool isRelative = false) { props.Add(new GoTweenProperty(propertyName, endValue, isRelative)); return this; }
 	/// <summary>Tweens localScale to a uniform scale of endValue.</summary>
 	public GoTweenConfig scale(float endValue, bool isRelative = false) { props.Add(new GoTweenProperty("localScale", new Vector3(endValue, endValue, endValue), isRelative)); return this; }
+	/// <summary>Tweens position to endValue.</summary>
+	public GoTweenConfig position(Vector3 endValue) { props.Add(new GoTweenProperty("position", endValue, false)); return this; }
 }
 
 /// <summary>One tweened property: its name, its end value (float or Vector3) and whether the end is relative to the start.</summary>
@@ -28,6 +30,7 @@ public sealed class GoTween
 	readonly List<GoTweenProperty> props;
 	readonly List<object> starts = new List<object>();
 	readonly List<object> ends = new List<object>();
+	Action<GoTween> onComplete;
 	float elapsed;
 	internal bool done;
 
@@ -57,8 +60,15 @@ public sealed class GoTween
 			object value = starts[i] is Vector3 ? (object)Vector3.Lerp((Vector3)starts[i], (Vector3)ends[i], t) : Mathf.Lerp((float)starts[i], (float)ends[i], t);
 			Property(props[i].name).SetValue(target, value);
 		}
-		if (t >= 1f) done = true;
+		if (t >= 1f)
+		{
+			done = true;
+			if (onComplete != null) onComplete(this);
+		}
 	}
+
+	/// <summary>Called once when the tween reaches its end (not when it is destroyed).</summary>
+	public void setOnCompleteHandler(Action<GoTween> onComplete) { this.onComplete = onComplete; }
 
 	public void destroy() { done = true; }
 }

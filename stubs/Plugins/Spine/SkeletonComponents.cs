@@ -24,6 +24,8 @@ namespace Spine.Unity
 
 		public Skeleton skeleton { get { return ReferenceEquals(runtime?.owner, this) ? runtime : (runtime = new Skeleton(this, initialSkinName)); } }
 		public Skeleton Skeleton { get { return skeleton; } }
+		/// <summary>Builds the skeleton again from the data and the initial skin (overwrite), or keeps the one built.</summary>
+		public void Initialize(bool overwrite) { if (overwrite || !ReferenceEquals(runtime?.owner, this)) runtime = new Skeleton(this, initialSkinName); }
 	}
 
 	/// <summary>A skeleton drawn in the UI. Its skeleton and animation state belong to the component (a copy makes its own).</summary>
