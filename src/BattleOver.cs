@@ -91,7 +91,7 @@ public class BattleOver : MonoBehaviour
                     CombatInfo cInfo = GameDb.DB.GetCombatById(RewardsHandler.Instance.battleCode);
                     string winStarCondition = cInfo.victoryStarCondition;
                     CalculateWinStars calcStarsForWin = new CalculateWinStars(winStarCondition, arenaManager.heroDeadCount);
-                    g_stars = calcStarsForWin.CalculateStars(arenaManager.heroWizards.Count, arenaManager.averageHealthPercentage);
+                    g_stars = calcStarsForWin.CalculateStars(arenaManager.combatInfo.heroes.characters.Length, arenaManager.averageHealthPercentage);
                     int earlierStars = Utility.GetStoryModeBattleStar(RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode);
                     // Keeps the better result. An earlier 3 stars followed by a 1-star win stays
                     // 3.
@@ -145,7 +145,7 @@ public class BattleOver : MonoBehaviour
 					CombatInfo cInfo = GameDb.DB.GetCombatById (RewardsHandler.Instance.battleCode);
 					string winStarCondition = cInfo.victoryStarCondition;
 					CalculateWinStars calcStarsForWin = new CalculateWinStars (winStarCondition, arenaManager.heroDeadCount);
-					int stars = calcStarsForWin.CalculateStars (arenaManager.heroWizards.Count, arenaManager.averageHealthPercentage);
+					int stars = calcStarsForWin.CalculateStars (arenaManager.combatInfo.heroes.characters.Length, arenaManager.averageHealthPercentage);
                     // In the hard-mode tutorial battle the win is always stored and shown as 3
                     // stars, so hard mode can be entered.
                     if(Utility.IsHardModeTutorialEnabled(RewardsHandler.Instance.episodeCode,RewardsHandler.Instance.battleCode))
@@ -218,7 +218,7 @@ public class BattleOver : MonoBehaviour
 					CombatInfo cInfo = GameDb.DB.GetCombatById (RewardsHandler.Instance.battleCode);
 					string winStarCondition = cInfo.victoryStarCondition;
 					CalculateWinStars calcStarsForWin = new CalculateWinStars (winStarCondition, arenaManager.heroDeadCount);
-					int stars = calcStarsForWin.CalculateStars (arenaManager.heroWizards.Count, arenaManager.averageHealthPercentage);
+					int stars = calcStarsForWin.CalculateStars (arenaManager.combatInfo.heroes.characters.Length, arenaManager.averageHealthPercentage);
 					SetStars (stars);
 				} else {
 					SetStars (3);

@@ -22,15 +22,16 @@ public class SKGameStarter : MonoBehaviour
 
     /// <summary>
     /// A copy of the battle RewardsHandler names (a story or live event battle of GameDb), with the selected squad as
-    /// heroes at their session level and rank. In an asynchronous PvP battle, or when the code names no battle, the
-    /// enemies are the opponent's team (SessionDb.DB.enemies) as one wave, in the combat mode GameManager holds.
-    /// Hard mode needs nothing here: the arena reads GameManager.Instance.combatDifficulty itself.
+    /// heroes at their level and rank (the session's record, else GameDb's, as the arena reads them). In an
+    /// asynchronous PvP battle, or when the code names no battle, the enemies are the opponent's team
+    /// (SessionDb.DB.enemies) as one wave, in the combat mode GameManager holds. Hard mode needs nothing here: the
+    /// arena reads GameManager.Instance.combatDifficulty itself.
     /// </summary>
     CombatInfo GetCombatInfo()
     {
         CombatInfo battle = GameDb.DB.GetCombatById(RewardsHandler.Instance.battleCode);
         CombatInfo combat = battle != null ? (CombatInfo)battle.Duplicate() : new CombatInfo();
-        combat.heroes = Wave(Array.ConvertAll(SessionDb.DB.SelectedHeroesCodes, code => SessionDb.DB.GetCharacterById(code)), WizardController.Team.Left);
+        combat.heroes = Wave(Array.ConvertAll(SessionDb.DB.SelectedHeroesCodes, code => SessionDb.DB.GetCharacterById(code) ?? GameDb.DB.GetCharacterById(code)), WizardController.Team.Left);
         if (battle == null || GameManager.Instance.CombatType == CombatGamePlayType.AsynchronousPVP)
         {
             combat.enemies = new WaveInfo[] { Wave(SessionDb.DB.enemies, WizardController.Team.Right) };
@@ -40,7 +41,7 @@ public class SKGameStarter : MonoBehaviour
     }
 
     /// <summary>
-    /// A wave of the given characters at their level and rank. The heroes keep the gear of their session record; the
+    /// A wave of the given characters at their level and rank. The heroes keep the gear of their own record; the
     /// opponent's characters bring their own artifacts and tricks.
     /// </summary>
     static WaveInfo Wave(CharacterInfo[] characters, WizardController.Team team)
@@ -50,7 +51,6 @@ public class SKGameStarter : MonoBehaviour
         {
             CombatCharacterInfo character = wave.characters[i];
             character.level = characters[i].level;
-            character.characterLevel = characters[i].level;
             character.rank = characters[i].rank;
             if (team == WizardController.Team.Right)
             {
