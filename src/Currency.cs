@@ -87,7 +87,7 @@ public class Currency
             {
                 case CurrencyType.Coins:
                     dictEvent.Add("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode());
-                    dictEvent.Add("currentPlayerLevel", Utility.GetCharacterLevel(SpineType.PLAYER, true));
+                    dictEvent.Add("currentPlayerLevel", Utility.GetCharacterLevel("o615", true));
                     // This is the requested amount, not the amount actually removed. With 30
                     // coins, deducting 50 reports 50 used and 0 current.
                     dictEvent.Add("usedCoins", value);
@@ -102,7 +102,7 @@ public class Currency
                     break;
                 case CurrencyType.Gems:
                     dictEvent.Add("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode());
-                    dictEvent.Add("currentPlayerLevel", Utility.GetCharacterLevel(SpineType.PLAYER, true));
+                    dictEvent.Add("currentPlayerLevel", Utility.GetCharacterLevel("o615", true));
                     dictEvent.Add("usedGems", value);
                     dictEvent.Add("currentGems", data[type]);
                     dictEvent.Add("drivenType", drivenType);
@@ -275,20 +275,20 @@ public class Currency
     }
 
     /// <summary>
-    /// Strings matching none of the k.CURRENCY constants give Coins.
+    /// Codes matching none of the currency codes give Coins.
     /// </summary>
     public static CurrencyType GetCurrencyType(string currencyType)
     {
         CurrencyType type = CurrencyType.Coins;
         switch (currencyType)
         {
-            case k.CURRENCY.COINS:
+            case Constants.CoinsCode:
                 type = CurrencyType.Coins;
                 break;
-            case k.CURRENCY.GEMS:
+            case Constants.GemsCode:
                 type = CurrencyType.Gems;
                 break;
-            case k.CURRENCY.LIVES:
+            case Constants.LivesCode:
                 type = CurrencyType.Lives;
                 break;
             default:

@@ -109,11 +109,11 @@ public class DailyRewardCalculation
                     if (previousDayIndex >= 0)
                     {
                         var previousDayRewardStatus = (DailyRewardItem.DailyRewardStatus)dailyRewardSession.dayStatusList[previousDayIndex].status;
-                        // Any earlier day left unclaimed is marked Skipped once the next day
+                        // Any earlier day left unclaimed is marked Missed once the next day
                         // begins.
                         if (previousDayRewardStatus != DailyRewardItem.DailyRewardStatus.Claimed)
                         {
-                            dailyRewardSession.dayStatusList[previousDayIndex].status = (int)(DailyRewardItem.DailyRewardStatus.Skipped);
+                            dailyRewardSession.dayStatusList[previousDayIndex].status = (int)(DailyRewardItem.DailyRewardStatus.Missed);
                         }
 
                     }

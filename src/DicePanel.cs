@@ -554,7 +554,7 @@ public class DicePanel : MonoBehaviour
             obj.transform.SetAsLastSibling();
 
             Vector2 pos = new Vector2(884, 575);
-            if (Utility.AspectRatio == AspectRatio.Narrow)
+            if (Utility.AspectRatio == EAspectRatio.IPad)
             {
                 pos = new Vector2(884, 510);
             }

@@ -2915,7 +2915,7 @@ public class DiceRewardsPanel : MonoBehaviour
 			}
 
 			cardUnlockAnimationObject.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
-			cardUnlockAnimationObject.GetComponent<CharacterUnlockAnimation>().SetData(_rewardCharacterInfo, this);
+			cardUnlockAnimationObject.GetComponent<CharacterUnlockAnimation>().SetData(_rewardCharacterInfo, this, null);
 			
 			consolidatedReward.id = _rewardCharacterInfo.id;
 			if (cardUnlockAnimationObject.GetComponentInChildren<Button>() != null)

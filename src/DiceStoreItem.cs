@@ -124,7 +124,7 @@ public class DiceStoreItem : MonoBehaviour
 					}
 
 					// A timed offer refreshes the store. An offer-only product with no timer is
-					// first recorded in the offer session, presumably so it is not listed again,
+					// first recorded in the offer session as purchased, so it is not listed again,
 					// then the store refreshes.
 					if (!string.IsNullOrEmpty (storeInfo.timeForOffer) && storeInfo.timeForOffer != "0") {
 						
@@ -137,7 +137,7 @@ public class DiceStoreItem : MonoBehaviour
 						}
 					
 					} else if (storeInfo.showOnlyInOffer == 1 && string.IsNullOrEmpty (storeInfo.timeForOffer)) {
-						SessionDb.DB.GetOfferSessionInfo ().AddOffer (storeInfo.id);
+						SessionDb.DB.GetOfferSessionInfo ().AddOffer (storeInfo.id, 0, true, 0, null, null);
 						if (transform.parent.parent.parent.parent.GetComponent<StoreScreen> () != null) {
 							transform.parent.parent.parent.parent.GetComponent<StoreScreen> ().RefreshDiceStore ();
 						} else {

@@ -302,4 +302,12 @@ public class GameDb : MonoBehaviour
 		return achievements;
 	}
 	#endregion
+
+	/// <summary>
+	/// The daily quests of the game info; SessionDb picks the day's quest among them.
+	/// </summary>
+	public List<DailyQuestInfo> GetAllDailyQuests()
+	{
+		return dailyQuests;
+	}
 }

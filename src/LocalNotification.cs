@@ -90,7 +90,7 @@ public class LocalNotification : MonoBehaviour
 		// Character push notifications
 		fDailySpinRemainingTime = 0;
 
-		List<CharacterInfo> characters = SessionDb.DB.GetAllCharacters();
+		CharacterInfo[] characters = SessionDb.DB.GetAllCharacters();
 
 		foreach (var character in characters)
 		{

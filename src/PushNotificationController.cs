@@ -69,7 +69,7 @@ public class PushNotificationController : MonoBehaviour
 			if(_info.id == "o615")
 				continue;
 
-			if(_info.collectedCardCount >= _info.CardMaxCount)
+			if(_info.collectedCardCount >= _info.RankCardMaxCount)
 			{
 				// A full card stack always gets a reminder fifteen minutes out.
 				mObj.SetNotification(_info.name + " Character upgrade boost available", 15);

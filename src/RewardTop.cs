@@ -30,7 +30,7 @@ public class RewardTop : MonoBehaviour
                 break;
             case Destination.LivesCenter:
                 rewardTopIcon.sprite = Utility.GetIconsImage("o1071_1");
-                int db = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
+                int db = Utility.GetCharacterLevel("o615", true);
                 // Lives are shown as current/max, and the max depends on the ATO character's
                 // level.
                 rewardTopText.text = (SessionDb.DB.currency.Get(CurrencyType.Lives) + "/" + GameDb.DB.livesValues.GetLevelLivesData(db).maxLives.ToString());

@@ -13,8 +13,8 @@ public class RewardTopXp : MonoBehaviour
     /// </summary>
     public void EnableRewardTopXpHUD()
     {
-        int level = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
-        int currentXp = Utility.GetCharacterXp(CharacterType.ATO.ToString(), true);
+        int level = Utility.GetCharacterLevel("o615", true);
+        int currentXp = Utility.GetCharacterXp("o615", true);
         int totalXpForLevel = Utility.GetCharacterLevelXp(level + 1);
         // A zero XP requirement is treated as an empty bar, which avoids dividing by zero.
         float fillAmount = totalXpForLevel == 0 ? 0 : ((float)currentXp / (float)totalXpForLevel);

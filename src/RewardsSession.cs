@@ -78,7 +78,7 @@ public class RewardsSession
     {
         _freeSpinCount = SessionDb.DB.GetDailySpinInfo().freeSpinCount;
         int unlockDicesDailylevel = 0;
-        int characterLevel = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
+        int characterLevel = Utility.GetCharacterLevel("o615", true);
         if (characterLevel < GameDb.DB.masterValues.dailySpinUnlockLevel)
         {
             unlockDicesDailylevel = 0;
@@ -96,7 +96,7 @@ public class RewardsSession
     /// </summary>
     public int GetFreeDiceCount()
     {
-        int character_level = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
+        int character_level = Utility.GetCharacterLevel("o615", true);
         if (character_level < GameDb.DB.masterValues.dailySpinUnlockLevel)
         {
             _freeDiceCount = 0;
@@ -116,7 +116,7 @@ public class RewardsSession
     public int GetDailyRewardsCount()
     {
         _dailyRewardCount = 0;
-        int characterLevel = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
+        int characterLevel = Utility.GetCharacterLevel("o615", true);
         if (characterLevel < GameDb.DB.masterValues.dailyRewardUnlockLevel)
         {
             return 0;
@@ -191,7 +191,7 @@ public class RewardsSession
     /// The count only decides whether analytics fire. The dice tally is always recounted from
     /// SessionDb, and every visible dice label is updated.
     /// </summary>
-    public void AddTreasureDiceCount(int count, string drivenType)
+    public void AddTreasureDiceCount(int count, string drivenType = "")
     {
         CalculateTreasureDiceCount();
         RefershTotalCount();
@@ -211,7 +211,7 @@ public class RewardsSession
         {
             Dictionary<string, object> data1 = new Dictionary<string, object>();
             data1.Add("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode());
-            data1.Add("currentPlayerLevel", Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true));
+            data1.Add("currentPlayerLevel", Utility.GetCharacterLevel("o615", true));
             data1.Add("drivenType", drivenType);
             // This logs the recounted tally after the new dice, not the count passed in.
             data1.Add("currentDiceCount", _treasureDiceCount);
@@ -324,7 +324,7 @@ public class RewardsSession
     private void RefershTotalCount()
     {
         int unlockDicesDailylevel = 0;
-        int characterLevel = Utility.GetCharacterLevel(CharacterType.ATO.ToString(), true);
+        int characterLevel = Utility.GetCharacterLevel("o615", true);
         if (characterLevel < GameDb.DB.masterValues.dailySpinUnlockLevel)
         {
             unlockDicesDailylevel = 0;

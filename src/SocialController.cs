@@ -154,8 +154,8 @@ public class SocialController : MonoBehaviour
 	public void AppInvitation()
 	{
 		// The reward alert, the locked icon and the cooldown only apply when the request call
-		// returns true.
-		if(FacebookManager.Instance.isAppRequestSend(this)){
+		// returns true and no cooldown is running; CheckTimer then starts the 60-second cooldown.
+		if(FacebookManager.Instance.isAppRequestSend(this) && CheckTimer()){
 			GameObject normalAlert		= (GameObject)Resources.Load ("Prefabs/UI/Alerts/NormalAlertPanel");
 			normalAlert					= (GameObject)Instantiate (normalAlert);
 			normalAlert.transform.SetParent (UIManager.Instance.HudControllerInstance.transform,false);

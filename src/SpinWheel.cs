@@ -276,7 +276,7 @@ public class SpinWheel : MonoBehaviour
 				UnityEngine.Object.Destroy(GameObject.FindWithTag("TutorialHand"));
 				TutorialController.Instance.SetTutorialStepCompleted();
 			}
-			sectorParent.GetComponent<WheelBase>().DoSpinClockWise(itemAngle);
+			sectorParent.GetComponent<WheelBase>().DoSpinClockWise(itemAngle, 3f);
 		}
 	}
 

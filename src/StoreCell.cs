@@ -792,7 +792,7 @@ public class StoreCell : MonoBehaviour {
 					Dictionary<string , object> _parm = new Dictionary<string, object>();
 					_parm.Add ("currentEpisode",SessionDb.DB.GetCurrentEpisodeCode ());
 					_parm.Add ("currentNode",_nodeId);
-					_parm.Add ("currentPlayerLevel",Utility.GetCharacterLevel ());
+					_parm.Add ("currentPlayerLevel",Utility.GetCharacterLevel ("o615", true));
 					_parm.Add ("expectedGems",storeInfo.productCostAmount);
 					_parm.Add ("currentGems",SessionDb.DB.currency.Get(CurrencyType.Gems));
 					_parm.Add ("drivenType","Store");
@@ -967,7 +967,7 @@ public class StoreCell : MonoBehaviour {
 
 			string _purchaseEventName = string.Empty;
 			Dictionary<string,object> _parameters = new Dictionary<string, object> ();
-			_parameters.Add ("currentPlayerLevel",Utility.GetCharacterLevel ());
+			_parameters.Add ("currentPlayerLevel",Utility.GetCharacterLevel ("o615", true));
 			_parameters.Add ("currentEpisode",SessionDb.DB.GetCurrentEpisodeCode ());
 			switch(storeType){
 			case Constants.Store_Type.Gems:
@@ -1086,7 +1086,7 @@ public class StoreCell : MonoBehaviour {
 					Dictionary<string, object> _parameters = new Dictionary<string, object> ();
 					_parameters.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_parameters.Add ("episodeNode", RewardsHandler.Instance.battleCode);
-					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 
 
 					_parameters.Add ("energyCost", storeInfo.productCostAmount);
@@ -1139,7 +1139,7 @@ public class StoreCell : MonoBehaviour {
 					SessionDb.DB.currency.Add (CurrencyType.Gems, storeInfo.productAmount);
 					int _count = 1;
 					Dictionary<string, object> _parameters = new Dictionary<string, object> ();
-					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 					_parameters.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_parameters.Add ("currentGems", SessionDb.DB.currency.Get (CurrencyType.Gems));
 					_parameters.Add ("IAPAmount", storeInfo.costUsd);
@@ -1208,7 +1208,7 @@ public class StoreCell : MonoBehaviour {
 
 					int _counting = 1;
 					Dictionary<string, object> _xpParameters = new Dictionary<string, object> ();
-					_xpParameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_xpParameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 					_xpParameters.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_xpParameters.Add ("currentGems", SessionDb.DB.currency.Get (CurrencyType.Gems));
 					_xpParameters.Add ("IAPAmount", storeInfo.costUsd);
@@ -1273,7 +1273,7 @@ public class StoreCell : MonoBehaviour {
 					
 					int _count1 = 1;
 					Dictionary<string, object> _parameters1 = new Dictionary<string, object> ();
-					_parameters1.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_parameters1.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 					_parameters1.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_parameters1.Add ("currentGems", SessionDb.DB.currency.Get (CurrencyType.Gems));
 					_parameters1.Add ("IAPAmount", storeInfo.costUsd);
@@ -1337,7 +1337,7 @@ public class StoreCell : MonoBehaviour {
 					
 					int _count2 = 1;
 					Dictionary<string, object> _parameters2 = new Dictionary<string, object> ();
-					_parameters2.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_parameters2.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 					_parameters2.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_parameters2.Add ("currentGems", SessionDb.DB.currency.Get (CurrencyType.Gems));
 					_parameters2.Add ("IAPAmount", storeInfo.costUsd);
@@ -1447,7 +1447,7 @@ public class StoreCell : MonoBehaviour {
 				case Constants.Store_Type.Gems:
 					int _count = 1;
 					Dictionary<string, object> _parameters = new Dictionary<string, object> ();
-					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ());
+					_parameters.Add ("currentPlayerLevel", Utility.GetCharacterLevel ("o615", true));
 					_parameters.Add ("currentEpisode", SessionDb.DB.GetCurrentEpisodeCode ());
 					_parameters.Add ("currentGems", SessionDb.DB.currency.Get (CurrencyType.Gems));
 					_parameters.Add ("IAPAmount", storeInfo.costUsd);

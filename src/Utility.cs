@@ -280,18 +280,7 @@ public static class Utility
 	/// </summary>
 	public static void UnlockCharacter(CharacterInfo info)
 	{
-		SessionDb db = SessionDb.DB;
-		if (db.GetCharacterById(info.id) != null)
-		{
-			return;
-		}
-		CharacterInfo unlocked = (CharacterInfo)info.Duplicate();
-		unlocked.isUnlocked = true;
-		db.AddCharacter(unlocked);
-		if (db.OnCharacterUnlock != null)
-		{
-			db.OnCharacterUnlock(info.id);
-		}
+		SessionDb.DB.UnlockCharacter(info);
 	}
 
 	/// <summary>

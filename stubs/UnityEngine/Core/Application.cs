@@ -134,9 +134,14 @@ namespace UnityEngine
 	}
 	public static class SleepTimeout { public const int NeverSleep = -1; public const int SystemSetting = -2; }
 
+	public enum FullScreenMovieControlMode { Full, Minimal, CancelOnInput, Hidden }
+
 	public static class Handheld
 	{
 		public static int VibrateCount { get; private set; }
 		public static void Vibrate() { VibrateCount++; }
+		/// <summary>The movies played, for tests to read; a movie here ends at once.</summary>
+		public static readonly List<string> PlayedMovies = new List<string>();
+		public static bool PlayFullScreenMovie(string path, Color bgColor, FullScreenMovieControlMode controlMode) { PlayedMovies.Add(path); return true; }
 	}
 }
