@@ -198,9 +198,7 @@ public class AnnoucementCell: MonoBehaviour
 		if (storeInfo.costUsd > 0)
 		{
 
-			// The check casts costUsd down to int but the deduction rounds up, so 4.99 passes with
-			// 4 credits and leaves -1. That still sets isIAPConversion to false.
-			if (SessionDb.DB != null && SessionDb.DB.isIAPConversion && SessionDb.DB.IapCredits > 0 && (int)storeInfo.costUsd <= SessionDb.DB.IapCredits)
+			if (SessionDb.DB != null && SessionDb.DB.isIAPConversion && SessionDb.DB.IapCredits > 0 && Mathf.CeilToInt(storeInfo.costUsd) <= SessionDb.DB.IapCredits)
 			{
 				SessionDb.DB.IapCredits = SessionDb.DB.IapCredits - Mathf.CeilToInt(storeInfo.costUsd);
 				if (SessionDb.DB.IapCredits <= 0)

@@ -2429,7 +2429,7 @@ public class DiceRewardsPanel : MonoBehaviour
             if (isDiceTutorialRunning)
             {
                
-                if (!s.isSimpleLootDiceTutorial)
+                if (!s.isLootDiceTutorial)
                 {
                     diceTutorialhand.SetActive(true);
 					diceTutorialhand.transform.Find("Parent").GetComponent<Animator>().SetTrigger("Moving");
@@ -2746,7 +2746,7 @@ public class DiceRewardsPanel : MonoBehaviour
 	{
 		if (Utility.IsInternetAvailable())
 		{
-			if ((SessionDb.DB != null && SessionDb.DB.isIAPConversion) && (SessionDb.DB.IapCredits > 0) && ((int)storeInfo.costUsd <= SessionDb.DB.IapCredits))
+			if ((SessionDb.DB != null && SessionDb.DB.isIAPConversion) && (SessionDb.DB.IapCredits > 0) && (Mathf.CeilToInt(storeInfo.costUsd) <= SessionDb.DB.IapCredits))
 			{
 				SessionDb.DB.IapCredits -= Mathf.CeilToInt(storeInfo.costUsd);
 				if(SessionDb.DB.IapCredits<=0)

@@ -44,7 +44,7 @@ public class SKApiHandler : MonoBehaviour
             return m_sharedInstance;
         }
     }
-    private void Destroy()
+    private void OnDestroy()
     {
         callBack = null;
         if (timeOutCoroutine != null)

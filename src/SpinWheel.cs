@@ -645,7 +645,7 @@ public class SpinWheel : MonoBehaviour
 		}
 		int count2 = angleProbList.Count;
 		// Random.Range with int arguments excludes the upper bound.
-		randomValue = UnityEngine.Random.Range(0, count2 - 1);
+		randomValue = UnityEngine.Random.Range(0, count2);
 		// 3240 degrees is nine full turns added before the target angle, giving the spin its
 		// length; the table stores angles as strings, hence the parse.
 		itemAngle = 3240f + float.Parse(angleProbList[randomValue]["SectorAngle"].ToString());
@@ -886,7 +886,7 @@ public class SpinWheel : MonoBehaviour
 		rewardCategoryCode = string.Empty;
 		Invoke("ResetTextPanels", 2f);
 		int count = angleProbList.Count;
-		randomValue = UnityEngine.Random.Range(0, count - 1);
+		randomValue = UnityEngine.Random.Range(0, count);
 		itemAngle = 3240f + float.Parse(angleProbList[randomValue]["SectorAngle"].ToString());
 	}
 
