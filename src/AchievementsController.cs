@@ -20,10 +20,12 @@ public class AchievementsController
 
 	/// <summary>
 	/// Adds count to the session's achievements of that type and subtype. Example: milestones 5, 20, 50 and a count
-	/// going from 4 to 21 give 2 stars.
+	/// going from 4 to 21 give 2 stars. Each star adds one to the rewards badge, as claiming one takes one off.
 	/// </summary>
 	public void AddCountForType(Achievements_Type type, Achievements_SubType subType, int count)
 	{
+		// Taken first: a tally made after the stars change would count the new ones twice.
+		RewardsSession rewardsSession = RewardsSession.Instance;
 		foreach (AchievementInfo achievement in SessionDb.DB.GetAllAchievements())
 		{
 			if (achievement.achievementType != type || achievement.achievementSubType != subType)
@@ -34,6 +36,7 @@ public class AchievementsController
 			while (achievement.starCollected < achievement.achievementRewardsList.Count && achievement.itemCount >= achievement.achievementRewardsList[achievement.starCollected].achievementMilestones)
 			{
 				achievement.starCollected++;
+				rewardsSession.AddAchievementCompleted(1);
 			}
 		}
 	}
