@@ -26,7 +26,9 @@ public class AttackDamage
         /// existing entries mapped.
         /// </summary>
         None,
-        AttackDeBuffs
+        AttackDeBuffs,
+        DefenceBuffs,
+        DefenceDeBuffs
     }
 
     public DamageType damageType;

@@ -20,7 +20,8 @@ public partial class WizardController : MonoBehaviour
     {
         None,Magic,Might,Fire,Dark,Science,
         Count,
-        Any
+        Any,
+        LevelUp
     }
     
     /// <summary>
