@@ -46,7 +46,11 @@ namespace Player
 		{
 			Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
 				typeof(SKApiHandler), typeof(SessionSyncHandler), typeof(AssetBundleHandler), typeof(AsyncPVPController),
-				typeof(GameDb), typeof(SessionDb));
+				typeof(InappController), typeof(GameDb), typeof(SessionDb));
+			Root("Assets", typeof(Assets));
+			Root("NotificationManager", typeof(NotificationManager));
+			Root("LocalNotification", typeof(LocalNotification));
+			Root("UnityAdNetwork", typeof(UnityAdNetwork));
 			GameObject top = Root("TopMostCanvas", typeof(Canvas), typeof(TopMostCanvas));
 			TopMostCanvas topMost = top.GetComponent<TopMostCanvas>();
 			topMost.canvas = top.GetComponent<Canvas>();

@@ -66,6 +66,14 @@ public class GameManager : MonoBehaviour
 	public string APIErrorDescription;
 
 	private bool menuShownBefore;
+
+	/// <summary>
+	/// Analytics sessions read the device's advertising id through the Android bridge, so they run on Android only.
+	/// </summary>
+	private static bool IsAndroid
+	{
+		get { return Application.platform == RuntimePlatform.Android; }
+	}
 	#endregion
 
 	#region Unity
@@ -115,11 +123,11 @@ public class GameManager : MonoBehaviour
 		if (isPaused)
 		{
 			SaveGame(GameSavingStates.PauseGame);
-			SKAnalytics.Instance.onSessionEnd();
+			if (IsAndroid) SKAnalytics.Instance.onSessionEnd();
 		}
 		else if (canDoGamePauseOpertaions)
 		{
-			SKAnalytics.Instance.onSessionStart(Utility.GetCharacterLevel("o615", true));
+			if (IsAndroid) SKAnalytics.Instance.onSessionStart(Utility.GetCharacterLevel("o615", true));
 			StartCoroutine(skAPIHandler.CheckForUpdatesFromSkOnGameActive(null));
 		}
 	}
@@ -129,7 +137,7 @@ public class GameManager : MonoBehaviour
 		if (sessionOperationsCompleted)
 		{
 			SaveGame(GameSavingStates.QuitGame);
-			SKAnalytics.Instance.onSessionEnd();
+			if (IsAndroid) SKAnalytics.Instance.onSessionEnd();
 		}
 	}
 	#endregion
@@ -154,7 +162,7 @@ public class GameManager : MonoBehaviour
 	public void OnExpansionFileSuccessfulDownload()
 	{
 		SessionDb.DB.userInfo = UserInfo.LoadFromFile();
-		SKAnalytics.Instance.onSessionStart(1);
+		if (IsAndroid) SKAnalytics.Instance.onSessionStart(1);
 		skAPIHandler.ProcessSkOperations(OnSkOperationsCompleted);
 	}
 
