@@ -4,7 +4,7 @@ using UnityEngine;
 
 namespace Player
 {
-	public static class PrefabTable
+	public static partial class PrefabTable
 	{
 		public static void Register()
 		{
@@ -15,6 +15,28 @@ namespace Player
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/AlertView", () => new GameObject("AlertView", typeof(AlertView)));
+			RegisterHome();
+			RegisterStore();
+			RegisterPvp();
+			RegisterCombat();
+			RegisterCharacters();
+			RegisterTutorial();
+			RegisterServices();
+		}
+
+		// Each area of the game registers its prefabs in a file of its own (PrefabTable.<Area>.cs).
+		static partial void RegisterHome();
+		static partial void RegisterStore();
+		static partial void RegisterPvp();
+		static partial void RegisterCombat();
+		static partial void RegisterCharacters();
+		static partial void RegisterTutorial();
+		static partial void RegisterServices();
+
+		/// <summary>A prefab of one root object with the given components.</summary>
+		internal static void Simple(string path, params System.Type[] components)
+		{
+			Resources.RegisterPrefab(path, () => new GameObject(System.IO.Path.GetFileName(path), components));
 		}
 	}
 }

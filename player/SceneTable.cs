@@ -9,13 +9,26 @@ using UnityEngine.UI;
 
 namespace Player
 {
-	public static class SceneTable
+	public static partial class SceneTable
 	{
 		public static void Register()
 		{
 			SceneManager.Register(0, "Splash", () => Root("Loader", typeof(AsynchrounousLoader)));
 			SceneManager.Register((int)Scenes.Boot, "Boot", Boot);
 			SceneManager.Register((int)Scenes.MainMenu, "MainMenu", MainMenu);
+			SceneManager.Register((int)Scenes.Combat, "Combat", Combat);
+		}
+
+		// Each area of the game adds what its scenes hold in a file of its own (SceneTable.<Area>.cs).
+		static partial void AddMainMenuHome(GameObject canvas, GameObject hud);
+		static partial void AddMainMenuStore(GameObject canvas, GameObject hud);
+		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud);
+		static partial void AddCombat();
+
+		static void Combat()
+		{
+			Common();
+			AddCombat();
 		}
 
 		/// <summary>A root object with the given components.</summary>
@@ -61,10 +74,17 @@ namespace Player
 		static void MainMenu()
 		{
 			Common();
+			GameObject canvas = GameObject.Find("Canvas");
+			canvas.AddComponent<global::MainMenu>();
+			canvas.tag = "MainMenu";
 			GameObject hud = Root("HudCanvas", typeof(Canvas), typeof(HudController));
 			hud.tag = "HudCanvas";
-			GameObject.Find("Canvas").AddComponent<global::MainMenu>();
-			GameObject.Find("Canvas").tag = "MainMenu";
+			GameObject dice = Child(hud, "Dice");
+			hud.GetComponent<HudController>().DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
+			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
+			AddMainMenuHome(canvas, hud);
+			AddMainMenuStore(canvas, hud);
+			AddMainMenuPvp(canvas, hud);
 		}
 	}
 }

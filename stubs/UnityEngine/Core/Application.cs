@@ -49,7 +49,7 @@ namespace UnityEngine
 		/// <summary>What the game opened with OpenURL, for the start and the tests to read.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();
 		public static void OpenURL(string url) { OpenedUrls.Add(url); Debug.Log("OpenURL " + url); }
-		public static bool QuitRequested { get; private set; }
+		public static bool QuitRequested { get; internal set; }
 		public static void Quit()
 		{
 			if (QuitRequested) return;

@@ -49,6 +49,8 @@ namespace UnityEngine
 			pumps.Clear();
 			Errors.Clear();
 			Time.Reset();
+			Application.QuitRequested = false;
+			Application.OpenedUrls.Clear();
 			SceneManagement.SceneManager.Reset();
 			OnReset?.Invoke();
 		}

@@ -1,0 +1,51 @@
+using System;
+using System.IO;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The game started the way the player starts it (Player.Boot), with a data folder of its own, driven by the frame loop.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+	public readonly string DataDir;
+	public Player.Boot Boot { get; private set; }
+
+	public GameRun(string dataDir = null)
+	{
+		DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(DataDir);
+		Debug.Verbose = false;
+		Boot = Player.Boot.Start(DataDir);
+	}
+
+	/// <summary>Starts the game and runs it until the main menu has loaded and its doors are open.</summary>
+	public static GameRun ToMainMenu(string dataDir = null)
+	{
+		GameRun run = new GameRun(dataDir);
+		run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu
+			&& UIManager.Instance != null && UIManager.Instance.DoorManagerInstance != null && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
+		return run;
+	}
+
+	/// <summary>Runs frames until the condition holds; fails the test when the game seconds run out.</summary>
+	public void Until(Func<bool> condition, float seconds = 20f)
+	{
+		Assert.True(FrameLoop.RunUntil(condition, seconds), "the game did not get there in " + seconds + " s; errors: " + string.Join(" | ", FrameLoop.Errors));
+	}
+
+	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
+
+	/// <summary>Ends this run of the game: quits, then drops the world (the data folder stays for a next start).</summary>
+	public void Restart()
+	{
+		Application.Quit();
+		Boot.Dispose();
+		Boot = Player.Boot.Start(DataDir);
+	}
+
+	public void Dispose()
+	{
+		Boot.Dispose();
+	}
+}
