@@ -35,6 +35,8 @@ public enum TutorialID
 	DiceClaim,
 	DiceDrag,
 	DiceNext,
+	DiceDragSecond,
+	DiceNextSecond,
 	// BattleReward
 	BattleRewardChest,
 	BattleRewardContinue,
@@ -51,6 +53,7 @@ public enum TutorialID
 	SpinWheelSpin,
 	// HardModeEnable
 	HardModeLevelTap,
+	HardModeSquadFull,
 	HardModeBattleTap,
 	HardModeDefeat,
 	// Artifacts
