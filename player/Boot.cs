@@ -26,6 +26,8 @@ namespace Player
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
+			// A new start of the player is a new process: the game's plain singletons begin empty.
+			TutorialController.Instance = null;
 			PlayerPrefs.Reload();
 			SceneTable.Register();
 			PrefabTable.Register();

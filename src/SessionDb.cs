@@ -990,7 +990,8 @@ public class SessionDb : MonoBehaviour
 
 	/// <summary>
 	/// Makes the state a new player's: the heroes GameDb marks unlocked, no currency, every story episode and
-	/// achievement from the start, the arena with the lowest trophy range as default, and the saved fields as declared.
+	/// achievement from the start, the arena with the lowest trophy range as default, the tutorial at the leader pick,
+	/// and the saved fields as declared.
 	/// </summary>
 	public void LoadHUDDefaultValues()
 	{
@@ -1016,7 +1017,8 @@ public class SessionDb : MonoBehaviour
 		offerSession = new OfferSessionInfo();
 		dailySpin = new DailySpinInfo();
 		dailyReward = new DailyRewardSession();
-		tutorialSession = new TutorialSession();
+		// A fresh session starts past the intro group (as SessionSyncHandler.CreateFreshSession marks it).
+		tutorialSession = new TutorialSession { groupCompleted = 1 };
 		unseenRewards = new UnseenRewardsInfo();
 		eventSession = new PvpLiveEventSession();
 		pvpAttackStatus = new PvPRewardStatusInfo();

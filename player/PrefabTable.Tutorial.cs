@@ -1,0 +1,33 @@
+// The tutorial's prefabs: the dialogue boxes, the hint pop-up, the pointing hand and the first-run hero pick.
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class PrefabTable
+	{
+		static partial void RegisterTutorial()
+		{
+			Simple("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
+			Simple("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
+			Simple("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
+			Resources.RegisterPrefab("Prefabs/UI/Tutorial/TutorialHand", () =>
+			{
+				GameObject hand = new GameObject("TutorialHand") { tag = "TutorialHand" };
+				GameObject parent = SceneTable.Child(hand, "Parent", typeof(Animator));
+				SceneTable.Child(SceneTable.Child(parent, "Tap"), "Text", typeof(UnityEngine.UI.Text));
+				SceneTable.Child(SceneTable.Child(parent, "Drag"), "Text", typeof(UnityEngine.UI.Text));
+				return hand;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/HeroSelectionPanel", () =>
+			{
+				GameObject panel = new GameObject("HeroSelectionPanel", typeof(HeroSelectionController), typeof(Animator));
+				HeroSelectionController controller = panel.GetComponent<HeroSelectionController>();
+				controller.animator = panel.GetComponent<Animator>();
+				controller.content = SceneTable.Child(panel, "Content");
+				for (int i = 0; i < 2; i++)
+					SceneTable.Child(controller.content, "Hero" + i, typeof(HeroSelectionUINew)).GetComponent<HeroSelectionUINew>().controller = controller;
+				return panel;
+			});
+		}
+	}
+}
