@@ -1,4 +1,5 @@
-// The tutorial's prefabs: the dialogue boxes, the hint pop-up, the pointing hand and the first-run hero pick.
+// The tutorial's prefabs: the tutorial and story dialogue boxes, the hint pop-up, the pointing hand, the in-battle
+// gesture demonstration and the first-run hero pick.
 using UnityEngine;
 
 namespace Player
@@ -10,6 +11,14 @@ namespace Player
 			Simple("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
 			Simple("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
 			Simple("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
+			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
+			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
+			{
+				GameObject tutorial = new GameObject("Tutorial", typeof(TutorialManager));
+				SceneTable.Child(tutorial, "handgestures1", typeof(Animator));
+				return tutorial;
+			});
+			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/TutorialHand", () =>
 			{
 				GameObject hand = new GameObject("TutorialHand") { tag = "TutorialHand" };

@@ -23,6 +23,8 @@ public class TutorialTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			Assert.Equal(2, Tc.GetTutorialCurrentGroup());
+			run.Until(() => Object.FindObjectOfType<TutorialDialogueView>() != null);
+			Assert.Equal(LocalizationManager.Instance.GetText("tutorialLeaderWelcome"), Object.FindObjectOfType<TutorialDialogueView>().descriptionText.text);
 			TapDialogue(run);
 			Assert.Equal(2, Tc.GetTutorialCurrentStep());
 			TapDialogue(run);
@@ -31,7 +33,6 @@ public class TutorialTests
 			Assert.Equal("o1276", pick.id);
 			pick.OnClickOk();
 			run.Wait(0.5f);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 			Assert.Equal(3, Tc.GetTutorialCurrentGroup());
 			Assert.Equal(2, SessionDb.DB.GetTutorialSession().groupCompleted);
 			Assert.NotNull(SessionDb.DB.GetCharacterById("o1276"));
