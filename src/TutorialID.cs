@@ -43,11 +43,8 @@ public enum TutorialID
 	// LevelUp
 	LevelUpTap,
 	// CharacterUpgrade
-	UpgradeHeroesTap,
-	UpgradeHeroTap,
 	UpgradeLevelUp,
 	// CharacterRankUp
-	RankUpHeroTap,
 	RankUpTap,
 	// SpinWheel
 	SpinWheelSpin,
