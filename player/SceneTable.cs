@@ -24,6 +24,7 @@ namespace Player
 		static partial void AddMainMenuStore(GameObject canvas, GameObject hud);
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud);
 		static partial void AddCombat();
+		static partial void AddBootServices();
 
 		static void Combat()
 		{
@@ -68,6 +69,7 @@ namespace Player
 			TopMostCanvas topMost = top.GetComponent<TopMostCanvas>();
 			topMost.canvas = top.GetComponent<Canvas>();
 			topMost.levelTransforms = new[] { Level(top, "Confirm"), Level(top, "Level1"), Level(top, "Level2"), Level(top, "AlertLayer") };
+			AddBootServices();
 			Common();
 		}
 

@@ -110,4 +110,22 @@ namespace AssetBundles
                 return true;
         }
     }
+
+    // Holds the loaded bundles by name and the manifest that the manifest operation hands over.
+    public static class AssetBundleManager
+    {
+        public static AssetBundleManifest AssetBundleManifestObject { get; set; }
+
+        public static readonly Dictionary<string, LoadedAssetBundle> m_LoadedAssetBundles = new Dictionary<string, LoadedAssetBundle>();
+
+        /// <summary>
+        /// The loaded bundle of that name, or null while it is not loaded.
+        /// </summary>
+        public static LoadedAssetBundle GetLoadedAssetBundle(string assetBundleName)
+        {
+            LoadedAssetBundle bundle;
+            m_LoadedAssetBundles.TryGetValue(assetBundleName, out bundle);
+            return bundle;
+        }
+    }
 }

@@ -97,6 +97,8 @@ namespace GameServer
 		public IList<string[]> AnalyticsBatches { get { lock (gate) return analytics.ToList(); } }
 		/// <summary>The support mails received, as their query fields.</summary>
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
+		/// <summary>The push device tokens sent with start-session, by uid.</summary>
+		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
 

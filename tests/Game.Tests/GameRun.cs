@@ -36,12 +36,12 @@ public sealed class GameRun : IDisposable
 
 	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
 
-	/// <summary>Ends this run of the game: quits, then drops the world (the data folder stays for a next start).</summary>
+	/// <summary>Ends this run of the game and starts the next: quits, then drops the world; the data folder and the
+	/// server (with its users) stay.</summary>
 	public void Restart()
 	{
 		Application.Quit();
-		Boot.Dispose();
-		Boot = Player.Boot.Start(DataDir);
+		Boot = Player.Boot.Start(DataDir, Boot.Stop());
 	}
 
 	public void Dispose()

@@ -9,6 +9,7 @@ namespace UnityEngine
 	{
 		/// <summary>Every call made through the bridge, as "class.method(args)".</summary>
 		public static readonly List<string> Calls = new List<string>();
+		static AndroidJavaObject() { FrameLoop.OnReset += Calls.Clear; }
 		protected readonly string className;
 
 		public AndroidJavaObject(string className, params object[] args) { this.className = className; Record("<init>", args); }

@@ -13,9 +13,15 @@ namespace UnityEngine
 	{
 		AssetBundle() { }
 		public Object LoadAsset(string name) { return null; }
+		public AssetBundleRequest LoadAssetAsync(string name, System.Type type) { AssetBundleRequest r = new AssetBundleRequest(); r.Finish(); return r; }
 		public bool Contains(string name) { return false; }
 		public void Unload(bool unloadAllLoadedObjects) { }
 	}
 
 	public sealed class AssetBundleManifest : Object { }
+
+	public sealed class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
 }

@@ -1,0 +1,277 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Facebook.Unity;
+using Firebase.Messaging;
+using Prime31;
+using UnityEngine;
+using Xunit;
+
+public class ServicesTests
+{
+	const string Bridge = "com.valmera.notification.UnityNotificationManager.";
+
+	static bool MenuOpen()
+	{
+		return UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu
+			&& UIManager.Instance != null && UIManager.Instance.DoorManagerInstance != null && UIManager.Instance.DoorManagerInstance.IsDoorOpened;
+	}
+
+	static int Coins { get { return SessionDb.DB.currency.Get(CurrencyType.Coins); } }
+
+	/// <summary>The main screen asks for the opt-in once its doors open; where it is not in the scene, the test asks.</summary>
+	static PushNotificationAlert OptInAlert()
+	{
+		if (UnityEngine.Object.FindObjectOfType<MainScreenScroll>() == null) NotificationManager.Instance.CheckAndShowNotificationAlert();
+		return UnityEngine.Object.FindObjectOfType<PushNotificationAlert>();
+	}
+
+	/// <summary>The player wins the first episode's battles, then starts the game again.</summary>
+	static void WinFirstEpisode(GameRun run)
+	{
+		foreach (CombatStat battle in SessionDb.DB.GetAllEpisodes()[0].battles) battle.stars = 3;
+		run.Restart();
+		run.Until(MenuOpen, 30f);
+	}
+
+	/// <summary>The settings' social panel, opened as the rewards panel's social button does.</summary>
+	static SocialController OpenSocial()
+	{
+		GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Settings/SocialPanel")) as GameObject;
+		panel.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+		FrameLoop.Step();
+		return panel.GetComponent<SocialController>();
+	}
+
+	static string[] Records(GameRun run) { return run.Boot.Server.AnalyticsBatches.SelectMany(b => b).ToArray(); }
+
+	[Fact]
+	public void Opting_in_sends_the_first_push_token_to_the_server()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			WinFirstEpisode(run);
+			OptInAlert().OnOkayButtonClicked();
+			FirebaseMessaging.TestSendToken("token-1");
+			run.Until(() => run.Boot.Server.DeviceTokens.ContainsKey(SKApiHandler.Instance.Username), 5f);
+			FirebaseMessaging.TestSendToken("token-2");
+			run.Wait(1f);
+			Assert.Equal("token-1", run.Boot.Server.DeviceTokens[SKApiHandler.Instance.Username]);
+			Assert.True(SessionDb.DB.isNotificationEnabled);
+		}
+	}
+
+	[Fact]
+	public void A_player_below_the_trigger_level_is_not_asked_to_opt_in()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			Assert.Null(OptInAlert());
+			Assert.Equal(3, SessionDb.DB.notificationBarrier);
+		}
+	}
+
+	[Fact]
+	public void Asking_later_puts_the_alert_off_by_the_trigger_level_and_sends_no_token()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			WinFirstEpisode(run);
+			OptInAlert().OnAskMeLaterButtonClicked();
+			run.Wait(0.1f);
+			Assert.Equal(6, SessionDb.DB.notificationBarrier);
+			NotificationManager.Instance.CheckAndShowNotificationAlert();
+			FirebaseMessaging.TestSendToken("token-1");
+			run.Wait(1f);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<PushNotificationAlert>());
+			Assert.Empty(run.Boot.Server.DeviceTokens);
+		}
+	}
+
+	[Fact]
+	public void Reminders_are_scheduled_on_quit_and_cancelled_when_the_game_comes_back()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SessionDb.DB.isNotificationEnabled = true;
+			SessionDb.DB.GetDailySpinInfo().freeSpinCount = 0;
+			SessionDb.DB.GetDailySpinInfo().freeDiceCount = 0;
+			run.Wait(0.1f);
+			Application.Quit();
+			LocalizationManager texts = LocalizationManager.Instance;
+			Assert.Equal(new[] { "86400 " + texts.GetText("notificationFreeSpin"), "86400 " + texts.GetText("notification24"), "172800 " + texts.GetText("notification48") },
+				EtceteraAndroid.Scheduled.Values.Select(n => n.secondsFromNow + " " + n.subtitle));
+			Assert.Contains(AndroidJavaObject.Calls, c => c.StartsWith(Bridge + "addNotification(86400000, Champions, Free Spin Wheel spins available,"));
+			int[] ids = EtceteraAndroid.Scheduled.Keys.ToArray();
+
+			run.Restart();
+			run.Until(MenuOpen, 30f);
+			Assert.Equal(ids, EtceteraAndroid.Cancelled);
+			Assert.Equal(0, PlayerPrefs.GetInt("NotificationCount"));
+			Assert.Contains(Bridge + "clearAll()", AndroidJavaObject.Calls);
+			Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Contains("addNotification"));
+		}
+	}
+
+	[Theory]
+	[InlineData(false, true)]
+	[InlineData(true, false)]
+	public void No_reminder_is_scheduled_without_the_opt_in_or_before_the_launch_completes(bool optedIn, bool launched)
+	{
+		using (GameRun run = launched ? GameRun.ToMainMenu() : new GameRun())
+		{
+			run.Until(() => GameManager.Instance != null && SessionDb.DB != null);
+			SessionDb.DB.isNotificationEnabled = optedIn;
+			Application.Quit();
+			Assert.Equal(launched, GameManager.Instance.sessionOperationsCompleted);
+			Assert.Empty(EtceteraAndroid.Scheduled);
+			Assert.DoesNotContain(AndroidJavaObject.Calls, c => c.Contains("addNotification"));
+		}
+	}
+
+	[Fact]
+	public void Facebook_login_is_cancelled_so_connecting_and_inviting_pay_nothing()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			int coins = Coins;
+			SocialController social = OpenSocial();
+			social.FBButtonClick();
+			social.AppInvitation();
+			run.Wait(0.5f);
+			Assert.False(FB.IsLoggedIn);
+			Assert.Equal(LocalizationManager.Instance.GetText("connect"), social.facebookConnectText.text);
+			Assert.Equal(coins, Coins);
+			Assert.False(SessionDb.DB.isFBConnectedReward);
+		}
+	}
+
+	[Fact]
+	public void A_logged_in_player_gets_the_connect_reward_once()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			int coins = Coins;
+			FB.TestLogIn("fb-1");
+			SocialController social = OpenSocial();
+			Assert.Equal(LocalizationManager.Instance.GetText("connected"), social.facebookConnectText.text);
+			social.Close();
+			run.Wait(1f);
+			OpenSocial();
+			Assert.Equal(coins + 500, Coins);
+			Assert.True(SessionDb.DB.isFBConnectedReward);
+		}
+	}
+
+	[Fact]
+	public void An_invite_pays_50_coins_then_waits_out_its_minute_of_cooldown()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			FB.TestLogIn("fb-1");
+			SocialController social = OpenSocial();
+			int coins = Coins;
+			social.AppInvitation();
+			run.Wait(0.1f);
+			Assert.Equal(coins + 50, Coins);
+			Assert.Equal("01:00", social.timerText.text);
+			social.AppInvitation();
+			run.Wait(30f);
+			Assert.Equal(coins + 50, Coins);
+			run.Wait(31f);
+			Assert.Equal("50", social.timerText.text);
+			social.AppInvitation();
+			Assert.Equal(coins + 100, Coins);
+		}
+	}
+
+	[Fact]
+	public void A_share_the_person_cancels_is_logged_as_not_shared()
+	{
+		List<string> logged = new List<string>();
+		Application.LogCallback log = (text, trace, type) => logged.Add(text);
+		Application.logMessageReceived += log;
+		try
+		{
+			using (GameRun run = GameRun.ToMainMenu())
+			{
+				FB.TestLogIn("fb-1");
+				OpenSocial().OnShareButtonClicked();
+				run.Wait(0.5f);
+				Assert.Contains(logged, l => l.StartsWith("Analytics Facebook_Share") && l.Contains("Status=0"));
+			}
+		}
+		finally { Application.logMessageReceived -= log; }
+	}
+
+	[Fact]
+	public void The_like_button_opens_the_games_page()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			OpenSocial().FBLikeAction();
+			Assert.Equal(new[] { "https://facebook.example/champions" }, Application.OpenedUrls);
+		}
+	}
+
+	[Fact]
+	public void Analytics_records_are_posted_to_the_server_in_batches_of_20()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SocialController social = OpenSocial();
+			for (int i = 0; i < 20; i++) social.FBLikeAction();
+			run.Until(() => run.Boot.Server.AnalyticsBatches.Count == 1, 5f);
+			string[] batch = run.Boot.Server.AnalyticsBatches[0];
+			Assert.Equal(20, batch.Length);
+			Assert.All(batch, r => Assert.StartsWith("events/add?name=Facebook_Like&", r));
+			Assert.Contains("&userName=" + SKApiHandler.Instance.Username + "&", batch[0]);
+		}
+	}
+
+	[Fact]
+	public void A_batch_the_server_did_not_take_goes_again_with_the_next_record()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SocialController social = OpenSocial();
+			run.Boot.Server.Dispose();
+			for (int i = 0; i < 20; i++) social.FBLikeAction();
+			run.Wait(2f);
+			run.Boot.Server.Start();
+			Environment.SetEnvironmentVariable("GAME_SERVER_URL", run.Boot.Server.Url);
+			social.FBLikeAction();
+			run.Until(() => run.Boot.Server.AnalyticsBatches.Count == 1, 5f);
+			Assert.Equal(21, run.Boot.Server.AnalyticsBatches[0].Length);
+		}
+	}
+
+	[Fact]
+	public void The_asset_list_is_fetched_and_saved_with_its_version()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			Assert.Equal("1", PlayerPrefs.GetString("BundlesVersion"));
+			Assert.True(System.IO.File.Exists(Utility.DataPathWithDirectory("LocalDB") + "/AssetBundlesInfo" + SKConstants.FILE_FORMAT_YESGNO_ME));
+			Assert.Empty(AssetBundlesList.LoadFromFile().list);
+		}
+	}
+
+	[Theory]
+	[InlineData("1", 1)]
+	[InlineData("0", 0)]
+	public void A_saved_bundle_the_server_no_longer_lists_is_dropped_when_the_list_version_changes(string savedVersion, int kept)
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			AssetBundlesList saved = new AssetBundlesList();
+			saved.list.Add(new AssetBundleModel { ID = "7", bundleName = "o962", timeStamp = "5", path = "https://cdn.example/o962" });
+			AssetBundlesList.SaveToFile(saved);
+			PlayerPrefs.SetString("BundlesVersion", savedVersion);
+			run.Restart();
+			run.Until(MenuOpen, 30f);
+			Assert.Equal(kept, AssetBundlesList.LoadFromFile().list.Count);
+			Assert.Equal("1", PlayerPrefs.GetString("BundlesVersion"));
+		}
+	}
+}
