@@ -8,9 +8,9 @@ namespace Player
 	{
 		static partial void RegisterTutorial()
 		{
-			Simple("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
-			Simple("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
-			Simple("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
+			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
+			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
+			Tagged("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
 			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
@@ -37,6 +37,12 @@ namespace Player
 					SceneTable.Child(controller.content, "Hero" + i, typeof(HeroSelectionUINew)).GetComponent<HeroSelectionUINew>().controller = controller;
 				return panel;
 			});
+		}
+
+		/// <summary>A tutorial box, tagged as Utility.RemoveTutorialDialogue finds it.</summary>
+		static void Tagged(string path, System.Type view)
+		{
+			Resources.RegisterPrefab(path, () => new GameObject(System.IO.Path.GetFileName(path), view) { tag = "TutorialDialogue" });
 		}
 	}
 }
