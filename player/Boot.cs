@@ -2,6 +2,8 @@
 // prefabs, the build settings), and no more. Main and the tests start the game through Boot.Start.
 using System;
 using System.IO;
+using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -26,11 +28,32 @@ namespace Player
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
+			ResetStatics();
 			PlayerPrefs.Reload();
 			SceneTable.Register();
 			PrefabTable.Register();
 			SceneManager.LoadNow(0);
 			return boot;
+		}
+
+		/// <summary>A new start of the player is a new process: the game's static fields (singletons, caches) take
+		/// their initial values again (defaults, then the type's static initializer run anew).</summary>
+		static void ResetStatics()
+		{
+			const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters) continue;
+				foreach (FieldInfo field in type.GetFields(all))
+					if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				if (type.TypeInitializer == null) continue;
+				// Reflection runs a type initializer only once; a call from emitted code runs it again.
+				DynamicMethod rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+				ILGenerator il = rerun.GetILGenerator();
+				il.Emit(OpCodes.Call, type.TypeInitializer);
+				il.Emit(OpCodes.Ret);
+				rerun.Invoke(null, null);
+			}
 		}
 
 		public GameServer.StandInServer Server { get { return server; } }

@@ -14,7 +14,15 @@ namespace Player
 				SceneTable.Child(root, "Door", typeof(DoorManager));
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/UI/Alerts/AlertView", () => new GameObject("AlertView", typeof(AlertView)));
+			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas().transform.parent.parent.gameObject);
+			Simple("Prefabs/UI/Alerts/AlertView", typeof(AlertView));
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
+			{
+				GameObject root = new GameObject("ProfileNameAlert", typeof(ProfileNameAlert));
+				root.GetComponent<ProfileNameAlert>()._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				return root;
+			});
+			Simple("Prefabs/UI/Settings/MainMenuSettings", typeof(PauseScreen));
 			RegisterHome();
 			RegisterStore();
 			RegisterPvp();

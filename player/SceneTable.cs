@@ -45,6 +45,17 @@ namespace Player
 			return go;
 		}
 
+		/// <summary>The object at the path under parent, with the missing objects on the way made.</summary>
+		internal static GameObject Path(GameObject parent, string path)
+		{
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = parent.transform.Find(name);
+				parent = next != null ? next.gameObject : Child(parent, name);
+			}
+			return parent;
+		}
+
 		static RectTransform Level(GameObject parent, string name) { return (RectTransform)Child(parent, name).transform; }
 
 		static void Common()
@@ -57,9 +68,13 @@ namespace Player
 
 		static void Boot()
 		{
-			Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
+			GameObject gm = Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
 				typeof(SKApiHandler), typeof(SessionSyncHandler), typeof(AssetBundleHandler), typeof(AsyncPVPController),
 				typeof(InappController), typeof(GameDb), typeof(SessionDb));
+			GameObject reset = Child(gm, "GameResetUpdate", typeof(GameResetUpdate));
+			reset.GetComponent<GameResetUpdate>().AcceptObj = Child(reset, "Accept", typeof(Animator), typeof(Button));
+			reset.SetActive(false);
+			gm.GetComponent<GameManager>().gameResetUpdateAlertView = reset;
 			Root("Assets", typeof(Assets));
 			Root("NotificationManager", typeof(NotificationManager));
 			Root("LocalNotification", typeof(LocalNotification));
@@ -71,17 +86,27 @@ namespace Player
 			Common();
 		}
 
+		/// <summary>HudCanvas (canvas, scaler) / Panel (the HUD and the pop-ups opened over it) / Hud: the
+		/// HudController, with the top bar's dice and lives icons that rewards fly to. Returns the Hud object.</summary>
+		internal static GameObject HudCanvas()
+		{
+			GameObject root = Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler));
+			root.tag = "HudCanvas";
+			GameObject hud = Child(Child(root, "Panel"), "Hud", typeof(HudController));
+			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
+			hud.GetComponent<HudController>().DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
+			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
+			Path(hud, "TopHUD/LivesPanel/Panel/LivesCircle/IconParent/Lives");
+			return hud;
+		}
+
 		static void MainMenu()
 		{
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
 			canvas.AddComponent<global::MainMenu>();
 			canvas.tag = "MainMenu";
-			GameObject hud = Root("HudCanvas", typeof(Canvas), typeof(HudController));
-			hud.tag = "HudCanvas";
-			GameObject dice = Child(hud, "Dice");
-			hud.GetComponent<HudController>().DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
-			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
+			GameObject hud = HudCanvas();
 			AddMainMenuHome(canvas, hud);
 			AddMainMenuStore(canvas, hud);
 			AddMainMenuPvp(canvas, hud);
