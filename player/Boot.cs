@@ -12,19 +12,25 @@ namespace Player
 	public sealed class Boot : IDisposable
 	{
 		GameServer.StandInServer server;
-		bool setServerUrl;
+		bool setServerUrl, ownsServer;
 
-		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set), registers the tables and loads the
-		/// first scene. dataDir, when given, becomes GAME_DATA_DIR (the player's saved data).</summary>
-		public static Boot Start(string dataDir = null)
+		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set or a running server is given, which
+		/// then outlives this start), registers the tables and loads the first scene. dataDir, when given, becomes
+		/// GAME_DATA_DIR (the player's saved data).</summary>
+		public static Boot Start(string dataDir = null, GameServer.StandInServer server = null)
 		{
 			Boot boot = new Boot();
 			if (dataDir != null) Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			if (server == null && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
 			{
-				boot.server = new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
-				boot.server.Start();
-				Environment.SetEnvironmentVariable("GAME_SERVER_URL", boot.server.Url);
+				server = new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
+				server.Start();
+				boot.ownsServer = true;
+			}
+			if (server != null)
+			{
+				boot.server = server;
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
@@ -62,7 +68,7 @@ namespace Player
 		{
 			FrameLoop.Reset();
 			if (setServerUrl) Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			server?.Dispose();
+			if (ownsServer) server.Dispose();
 		}
 	}
 }

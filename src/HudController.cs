@@ -278,8 +278,8 @@ public class HudController : MonoBehaviour
 
     /// <summary>
     /// Credits lives earned while the game was closed. Example: reset time 600, deadline passed
-    /// 1300 seconds ago gives 1 + 1300/600 = 3 lives, and the new deadline is now plus 1300 % 600 =
-    /// 100.
+    /// 1300 seconds ago gives 1 + 1300/600 = 3 lives, and the new deadline is now plus 600 - 1300 % 600 =
+    /// 500.
     /// </summary>
     public void checkLivesOnLoad()
     {
@@ -293,7 +293,7 @@ public class HudController : MonoBehaviour
                 diff = System.Math.Abs(diff);
                 LevelData max_Lives_value = GameDb.DB.livesValues.GetLevelLivesData(0);
                 addLives += diff/max_Lives_value.resetTime;
-                SessionDb.DB.currency.LivesEndTime = ServerTimer.Instance.ServerTimeStamp + (diff % max_Lives_value.resetTime);
+                SessionDb.DB.currency.LivesEndTime = ServerTimer.Instance.ServerTimeStamp + max_Lives_value.resetTime - (diff % max_Lives_value.resetTime);
             }
             int currentLives = SessionDb.DB.currency.Get(CurrencyType.Lives);
             int maxLives = GameDb.DB.livesValues.GetLevelLivesData(0).maxLives;

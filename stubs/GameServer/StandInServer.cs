@@ -36,6 +36,7 @@ namespace GameServer
 			public int[] nameIds;
 			public byte[] session;
 			public int level, sessionCount, sessionSaveCount;
+			public float amountPurchased;
 			public readonly Dictionary<string, Entry> events = new Dictionary<string, Entry>();
 		}
 
@@ -99,6 +100,10 @@ namespace GameServer
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
+
+		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
+		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
+		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
 
 		public void Start()
 		{
@@ -216,7 +221,7 @@ namespace GameServer
 		{
 			User u = Find(c["username"]);
 			return Ok("isLogin", u != null, "skUDID", u != null ? u.skUDID : c["skUDID"], "ts", Now(), "version", GameInfoVersion(),
-				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", 0, "level", u?.level ?? 0,
+				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", u?.amountPurchased ?? 0, "level", u?.level ?? 0,
 				"sessionCount", u?.sessionCount ?? 0, "sessionSaveCount", u?.sessionSaveCount ?? 0, "name", u?.name ?? "");
 		}
 

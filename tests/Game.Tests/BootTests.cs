@@ -1,9 +1,22 @@
+using System.IO;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
 public class BootTests
 {
+	static AlertView CurrentAlert
+	{
+		get
+		{
+			GameObject alert = GameManager.Instance == null ? null : GameManager.Instance.alertController.CurrentAlert;
+			return alert == null ? null : alert.GetComponent<AlertView>();
+		}
+	}
+
+	static HudController Hud { get { return UIManager.Instance.HudControllerInstance; } }
+
 	[Fact]
 	public void The_boot_reaches_the_main_menu_with_the_new_players_HUD()
 	{
@@ -14,5 +27,155 @@ public class BootTests
 			Assert.Equal(SessionDb.DB.currency.Get(CurrencyType.Gems).ToString(), hud.GemsText.text);
 			Assert.StartsWith(SessionDb.DB.currency.Get(CurrencyType.Lives) + "/", hud.LivesText.text);
 		}
+	}
+
+	[Fact]
+	public void A_new_player_without_a_connection_is_told_so_and_reconnects_to_the_main_menu()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Online = false;
+			run.Until(() => CurrentAlert != null);
+			Assert.Equal("No Internet", CurrentAlert.m_TextAlertTitle.text);
+			Assert.Equal("Reconnect", CurrentAlert.m_TextRightButtonl.text);
+			run.Online = true;
+			CurrentAlert.OnRightButtonClick();
+			run.UntilMainMenu();
+			Assert.Null(GameManager.Instance.alertController.CurrentAlert);
+		}
+	}
+
+	[Fact]
+	public void The_session_is_saved_on_pause_and_read_on_the_next_start()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SessionDb.DB.currency.Add(CurrencyType.Coins, 120);
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
+			FrameLoop.Broadcast("OnApplicationPause", true);
+			run.Restart(quit: false);
+			run.UntilMainMenu();
+			Assert.Equal(120, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal("120", Hud.CoinText.text);
+			Assert.NotNull(SessionDb.DB.GetCharacterById("o2101"));
+		}
+	}
+
+	[Fact]
+	public void A_spent_life_comes_back_after_the_reset_time()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			Currency currency = SessionDb.DB.currency;
+			LevelData lives = GameDb.DB.livesValues.GetLevelLivesData(1);
+			currency.Deduct(CurrencyType.Lives, 2, "battle");
+			Assert.Equal(lives.maxLives - 2 + "/" + lives.maxLives, Hud.LivesText.text);
+			run.Wait(lives.resetTime - 2);
+			Assert.Equal(lives.maxLives - 2, currency.Get(CurrencyType.Lives));
+			run.Wait(3);
+			Assert.Equal(lives.maxLives - 1 + "/" + lives.maxLives, Hud.LivesText.text);
+			Assert.InRange(currency.LivesEndTime - ServerTimer.Instance.ServerTimeStamp, lives.resetTime - 3, lives.resetTime);
+		}
+	}
+
+	/// <summary>Lives earned while the game was closed: one at the deadline, one per reset time after it, up to the
+	/// most; the next life is due a whole reset time after the last one earned (times in reset times from now).</summary>
+	[Theory]
+	[InlineData(1, 0.5, 1, 0.5)]
+	[InlineData(1, -0.25, 2, 0.75)]
+	[InlineData(1, -2.0, 4, 1.0)]
+	[InlineData(4, -3.0, 5, 0.0)]
+	public void Lives_earned_while_away_are_credited_on_load(int livesBefore, double deadline, int livesAfter, double nextLife)
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			Currency currency = SessionDb.DB.currency;
+			int resetTime = GameDb.DB.livesValues.GetLevelLivesData(0).resetTime;
+			int now = ServerTimer.Instance.ServerTimeStamp;
+			currency.Set(CurrencyType.Lives, livesBefore);
+			currency.LivesEndTime = now + (int)(deadline * resetTime);
+			Hud.Init();
+			Assert.Equal(livesAfter, currency.Get(CurrencyType.Lives));
+			Assert.Equal(nextLife == 0 ? 0 : now + (int)(nextLife * resetTime), currency.LivesEndTime);
+		}
+	}
+
+	[Fact]
+	public void Sound_settings_chosen_in_the_settings_are_kept_for_the_next_start()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
+			Hud.SettingsTap();
+			run.Wait(0.1f);
+			PauseScreen settings = Object.FindObjectOfType<PauseScreen>();
+			settings.MuteMusicAction();
+			settings.soundSlider.value = 0.25f;
+			settings.ChangeSoundVolume();
+			settings.ResumeAction();
+			run.Restart();
+			run.UntilMainMenu();
+			Assert.True(ATSoundManager.Instance.MusicMute);
+			Assert.False(ATSoundManager.Instance.SoundMute);
+			Assert.Equal(0.25f, ATSoundManager.Instance.SoundVol);
+			Assert.True(PlaySoundManager.Instance.bgAudioSource.isPlaying && PlaySoundManager.Instance.bgAudioSource.mute);
+		}
+	}
+
+	/// <summary>A version the game info does not list is stopped before the menu: the update alert stays up and sends
+	/// the player to the store; while the server is down, the alert asks to try again and checks anew.</summary>
+	[Theory]
+	[InlineData(false)]
+	[InlineData(true)]
+	public void An_unsupported_version_is_stopped_at_the_force_update_gate(bool serverDown)
+	{
+		string gameInfo = GameInfoWith(master => { master["supportedVersions"] = new JsonArray("9.9.9"); master["enableServerDown"] = serverDown; });
+		using (GameRun run = new GameRun(gameInfoPath: gameInfo))
+		{
+			run.Until(() => CurrentAlert != null);
+			MasterValuesInfo master = GameDb.DB.masterValues;
+			Assert.Equal(serverDown ? master.serverDownMsg : master.forceUpdateMsg, CurrentAlert.m_TextNormalMessage.text);
+			CurrentAlert.OnRightButtonClick();
+			run.Wait(3);
+			Assert.False(run.InMainMenu);
+			Assert.NotNull(CurrentAlert);
+			Assert.Equal(serverDown ? new string[0] : new[] { master.storeRedirectLink }, Application.OpenedUrls);
+		}
+	}
+
+	[Fact]
+	public void A_data_reset_deletes_the_account_and_turns_past_purchases_into_IAP_credits()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			string oldUser = SessionDb.DB.userInfo.udid;
+			run.Server.RecordPurchase(oldUser, 4.2f);
+			PlayerPrefs.DeleteKey("dataReset");
+			run.Restart();
+			GameResetUpdate reset = null;
+			run.Until(() => (reset = Object.FindObjectOfType<GameResetUpdate>()) != null);
+			Assert.Equal("$ 5", reset.iapText.text);
+			reset.ToggleStateChanged(true);
+			reset.Accept();
+			run.Until(() => CurrentAlert != null);
+			CurrentAlert.OnRightButtonClick();
+			Assert.True(Application.QuitRequested);
+			run.Restart();
+			run.UntilMainMenu();
+			Assert.NotEqual(oldUser, SessionDb.DB.userInfo.udid);
+			Assert.Equal(5, SessionDb.DB.IapCredits);
+			Assert.True(SessionDb.DB.isIAPConversion);
+			Assert.Equal(GameDb.DB.masterValues.complementoryGems, SessionDb.DB.currency.Get(CurrencyType.Gems));
+		}
+	}
+
+	/// <summary>The shipped game info with the master values changed.</summary>
+	static string GameInfoWith(System.Action<JsonObject> change)
+	{
+		JsonObject info = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"))).AsObject();
+		change(info["masterValues"].AsObject());
+		string path = Path.Combine(Path.GetTempPath(), "gameinfo-" + System.Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(path, info.ToJsonString());
+		return path;
 	}
 }
