@@ -12,25 +12,20 @@ namespace Player
 	public sealed class Boot : IDisposable
 	{
 		GameServer.StandInServer server;
-		bool setServerUrl, ownsServer;
+		bool setServerUrl;
 
-		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set or a running server is given, which
-		/// then outlives this start), registers the tables and loads the first scene. dataDir, when given, becomes
-		/// GAME_DATA_DIR (the player's saved data).</summary>
+		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set), registers the tables and loads the
+		/// first scene. dataDir, when given, becomes GAME_DATA_DIR (the player's saved data); server, when given, is
+		/// the one to use: one a previous start left running (Stop), with the users it keeps, or one a test made.</summary>
 		public static Boot Start(string dataDir = null, GameServer.StandInServer server = null)
 		{
 			Boot boot = new Boot();
 			if (dataDir != null) Environment.SetEnvironmentVariable("GAME_DATA_DIR", dataDir);
-			if (server == null && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
+			if (server != null || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")))
 			{
-				server = new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
-				server.Start();
-				boot.ownsServer = true;
-			}
-			if (server != null)
-			{
-				boot.server = server;
-				Environment.SetEnvironmentVariable("GAME_SERVER_URL", server.Url);
+				boot.server = server ?? new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
+				boot.server.Start();
+				Environment.SetEnvironmentVariable("GAME_SERVER_URL", boot.server.Url);
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
@@ -64,11 +59,20 @@ namespace Player
 
 		public GameServer.StandInServer Server { get { return server; } }
 
+		/// <summary>Ends this start of the player and hands back its server, still running, for a next start.</summary>
+		public GameServer.StandInServer Stop()
+		{
+			FrameLoop.Reset();
+			GameServer.StandInServer s = server;
+			server = null;
+			return s;
+		}
+
 		public void Dispose()
 		{
 			FrameLoop.Reset();
 			if (setServerUrl) Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
-			if (ownsServer) server.Dispose();
+			server?.Dispose();
 		}
 	}
 }

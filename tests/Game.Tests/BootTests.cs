@@ -149,7 +149,7 @@ public class BootTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			string oldUser = SessionDb.DB.userInfo.udid;
-			run.Server.RecordPurchase(oldUser, 4.2f);
+			run.Boot.Server.RecordPurchase(oldUser, 4.2f);
 			PlayerPrefs.DeleteKey("dataReset");
 			run.Restart();
 			GameResetUpdate reset = null;

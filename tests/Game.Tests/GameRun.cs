@@ -9,8 +9,6 @@ using Xunit;
 public sealed class GameRun : IDisposable
 {
 	public readonly string DataDir;
-	/// <summary>The stand-in server: it keeps its state across restarts of the game.</summary>
-	public readonly GameServer.StandInServer Server;
 	public Player.Boot Boot { get; private set; }
 
 	/// <param name="gameInfoPath">The game info the server hands out instead of the shipped one.</param>
@@ -18,10 +16,8 @@ public sealed class GameRun : IDisposable
 	{
 		DataDir = dataDir ?? Path.Combine(Path.GetTempPath(), "game-test-" + Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(DataDir);
-		Debug.Verbose = Environment.GetEnvironmentVariable("GAME_TEST_VERBOSE") != null;
-		Server = new GameServer.StandInServer(gameInfoPath);
-		Server.Start();
-		Boot = Player.Boot.Start(DataDir, Server);
+		Debug.Verbose = false;
+		Boot = Player.Boot.Start(DataDir, gameInfoPath == null ? null : new GameServer.StandInServer(gameInfoPath));
 	}
 
 	/// <summary>Starts the game and runs it until the main menu has loaded and its doors are open.</summary>
@@ -47,7 +43,7 @@ public sealed class GameRun : IDisposable
 	/// <summary>The device's connection: off, the game reaches no server; on, the stand-in server again.</summary>
 	public bool Online
 	{
-		set { Environment.SetEnvironmentVariable("GAME_SERVER_URL", value ? Server.Url : null); }
+		set { Environment.SetEnvironmentVariable("GAME_SERVER_URL", value ? Boot.Server.Url : null); }
 	}
 
 	/// <summary>Runs frames until the condition holds; fails the test when the game seconds run out.</summary>
@@ -58,18 +54,16 @@ public sealed class GameRun : IDisposable
 
 	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
 
-	/// <summary>Ends this run of the game: quits (unless the system ends it in the background without telling it),
-	/// then drops the world and starts again on the same data folder and game info.</summary>
+	/// <summary>Ends this run of the game and starts the next: quits (unless the system ends it in the background
+	/// without telling it), then drops the world; the data folder and the server (with its users) stay.</summary>
 	public void Restart(bool quit = true)
 	{
 		if (quit) Application.Quit();
-		Boot.Dispose();
-		Boot = Player.Boot.Start(DataDir, Server);
+		Boot = Player.Boot.Start(DataDir, Boot.Stop());
 	}
 
 	public void Dispose()
 	{
 		Boot.Dispose();
-		Server.Dispose();
 	}
 }
