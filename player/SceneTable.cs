@@ -89,16 +89,20 @@ namespace Player
 		}
 
 		/// <summary>HudCanvas (canvas, scaler) / Panel (the HUD and the pop-ups opened over it) / Hud: the
-		/// HudController, with the top bar's dice and lives icons that rewards fly to. Returns the Hud object.</summary>
+		/// HudController, with the top bar's counter icons that rewards fly to. Returns the Hud object.</summary>
 		internal static GameObject HudCanvas()
 		{
 			GameObject root = Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler));
 			root.tag = "HudCanvas";
 			GameObject hud = Child(Child(root, "Panel"), "Hud", typeof(HudController));
+			HudController controller = hud.GetComponent<HudController>();
+			controller.topHud = Path(hud, "TopHUD");
 			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
-			hud.GetComponent<HudController>().DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
+			controller.DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
 			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
-			Path(hud, "TopHUD/LivesPanel/Panel/LivesCircle/IconParent/Lives");
+			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon",
+				"LivesPanel/Panel/LivesCircle/IconParent/Icon", "LivesPanel/Panel/LivesCircle/IconParent/Lives", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
+				Path(controller.topHud, icon);
 			return hud;
 		}
 
@@ -106,8 +110,7 @@ namespace Player
 		{
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
-			canvas.AddComponent<global::MainMenu>();
-			canvas.tag = "MainMenu";
+			Root("MainMenu", typeof(Canvas), typeof(CanvasScaler), typeof(global::MainMenu)).tag = "MainMenu";
 			GameObject hud = HudCanvas();
 			AddMainMenuHome(canvas, hud);
 			AddMainMenuStore(canvas, hud);
