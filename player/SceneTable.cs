@@ -76,6 +76,7 @@ namespace Player
 			reset.GetComponent<GameResetUpdate>().AcceptObj = Child(reset, "Accept", typeof(Animator), typeof(Button));
 			reset.SetActive(false);
 			gm.GetComponent<GameManager>().gameResetUpdateAlertView = reset;
+			gm.GetComponent<PlaySoundManager>().backgroundGamePlayMusic = new[] { new AudioClip { name = "BattleMusic" } };
 			Root("Assets", typeof(Assets));
 			Root("NotificationManager", typeof(NotificationManager));
 			Root("LocalNotification", typeof(LocalNotification));

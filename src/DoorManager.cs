@@ -11,7 +11,10 @@ public class DoorManager : MonoBehaviour
 	public Action<Scenes> OnFullDoorOpened;
 	public float openDuration = 0.5f;
 
-	public bool IsDoorOpened = true;
+	/// <summary>
+	/// A scene's doors start closed over it and open once its starter reports it ready.
+	/// </summary>
+	public bool IsDoorOpened;
 
 	public void OnSceneLoadingStart(Scenes scene)
 	{

@@ -60,6 +60,10 @@ public class GameManager : MonoBehaviour
 	public string currentGameVersion;
 	public bool ABTesting;
 	public string ABGameCode { get; set; }
+	/// <summary>
+	/// Live-event gems to hand out on the menu's next launch; nothing in this version grants them (the data-reset
+	/// compensation is MainMenu's own, from the isCompensationRequired flag).
+	/// </summary>
 	public bool IsComplementoryGemsEnable { get; set; }
 
 	public string FailedUrl;
@@ -101,7 +105,6 @@ public class GameManager : MonoBehaviour
 		ABGameCode = PlayerPrefs.GetString("ABGAMECODE");
 		ABTesting = !string.IsNullOrEmpty(ABGameCode);
 		currentGameVersion = Application.version;
-		IsComplementoryGemsEnable = PlayerPrefs.GetInt("isCompensationRequired") == 1;
 	}
 
 	void Start()
@@ -171,7 +174,6 @@ public class GameManager : MonoBehaviour
 		sessionOperationsCompleted = true;
 		canDoGamePauseOpertaions = true;
 		assetBundleHandler.CheckForDownloadableAssetBundles(() => LoadScene(Scenes.MainMenu));
-		PlaySound.AddDoorOpenObserver();
 		if (SessionDb.DB.isCoinOfferPurchased) ShowCoinsOfferTimer();
 		if (SessionDb.DB.isLivesOfferPurchased) ShowLiveOfferTimer();
 		if (SessionDb.DB.isXpOfferPurchased) ShowXpOfferTimer();
@@ -217,11 +219,13 @@ public class GameManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Called by each scene's starter when the scene is ready: the doors open and the menu's first launch is told.
+	/// Called by each scene's starter when the scene is ready: the doors open (the scene's music starts when they
+	/// are open; each scene has doors of its own) and the menu's first launch is told.
 	/// </summary>
 	public void DispatchGameLoadingFinished(Scenes scene)
 	{
 		sceneController.DispatchSceneLoadingFinished(scene);
+		PlaySound.AddDoorOpenObserver();
 		uiManager.SceneLoading(false);
 		if (scene == Scenes.MainMenu)
 		{

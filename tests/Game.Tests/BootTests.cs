@@ -165,7 +165,7 @@ public class BootTests
 			Assert.NotEqual(oldUser, SessionDb.DB.userInfo.udid);
 			Assert.Equal(5, SessionDb.DB.IapCredits);
 			Assert.True(SessionDb.DB.isIAPConversion);
-			Assert.Equal(GameDb.DB.masterValues.complementoryGems, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(200, SessionDb.DB.currency.Get(CurrencyType.Gems));
 		}
 	}
 
