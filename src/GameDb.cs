@@ -81,11 +81,12 @@ public class GameDb : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The level of the game info record, not the player's progress.
+	/// The player's level of the character (the main menu compares the player's own with the PvP unlock level);
+	/// the game info record's for a character the player does not own.
 	/// </summary>
 	public int GetCharacterLevel(string id)
 	{
-		return GetCharacterById(id).level;
+		return Utility.GetCharacterLevel(id);
 	}
 
 	/// <summary>

@@ -212,8 +212,16 @@ public class GameManager : MonoBehaviour
 	#endregion
 
 	#region Scene flow
+	/// <summary>
+	/// The main menu fetches the player's PvP details anew (a battle may have changed them) and opens its doors when
+	/// they arrive.
+	/// </summary>
 	public void LoadScene(Scenes scene)
 	{
+		if (scene == Scenes.MainMenu)
+		{
+			pvpUserDetails = null;
+		}
 		uiManager.SceneLoading(true);
 		sceneController.SwitchScene(scene);
 	}
