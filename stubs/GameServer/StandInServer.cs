@@ -17,7 +17,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// Answers the game's calls. A route is the last two parts of the path without ".json" (the prefix before them,
-	/// "/api/v1/v-1-3-3", may change). JSON answers are compact; numbers the parsers read with `as string` are strings.
+	/// "/api/v1/v-1-3-3", may change). "/bundles/NAME" is an asset bundle file: here, the bundle's name. JSON answers are compact; numbers the parsers read with `as string` are strings.
 	/// </summary>
 	public partial class StandInServer : IDisposable
 	{
@@ -149,7 +149,8 @@ namespace GameServer
 			string raw = request.RawUrl ?? "";
 			Call call = new Call { query = Query(raw.Contains('?') ? raw[(raw.IndexOf('?') + 1)..] : ""), body = body.ToArray(), contentType = request.ContentType ?? "", gameCode = path.Length >= 3 ? path[^3] : "" };
 			object answer = null;
-			if (routes.TryGetValue(route, out Func<Call, object> handler)) lock (gate) answer = handler(call);
+			if (path.Length == 2 && path[0] == "bundles") answer = Encoding.UTF8.GetBytes(path[1]);
+			else if (routes.TryGetValue(route, out Func<Call, object> handler)) lock (gate) answer = handler(call);
 			if (answer == null) Send(context.Response, 404, "application/json", Json(Fail("not found")));
 			else if (answer is byte[] zip) Send(context.Response, 200, "application/zip", zip);
 			else Send(context.Response, 200, "application/json", Json(answer));

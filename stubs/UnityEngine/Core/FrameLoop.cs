@@ -52,6 +52,7 @@ namespace UnityEngine
 			Application.QuitRequested = false;
 			Application.OpenedUrls.Clear();
 			SceneManagement.SceneManager.Reset();
+			Animator.ResetAll();
 			OnReset?.Invoke();
 		}
 
@@ -83,6 +84,7 @@ namespace UnityEngine
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();
+			Animator.Advance();
 			RunInvokes(all);
 			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");

@@ -1,15 +1,44 @@
-// Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is played (a blank
-// clip ends at once, so the current state has ended and no clip is playing); AnimationCurve evaluates its keys.
+// Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
+// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip); the
+// clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
+// AnimationCurve evaluates its keys.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
-	public class RuntimeAnimatorController : Object { }
+	public class RuntimeAnimatorController : Object
+	{
+		readonly Dictionary<int, AnimationClip> clipsByTrigger = new Dictionary<int, AnimationClip>();
+
+		public AnimationClip[] animationClips { get { return clipsByTrigger.Values.Distinct().ToArray(); } }
+
+		/// <summary>The state machine, as the start's tables give it: the trigger moves from any state to one that plays the clip.</summary>
+		public RuntimeAnimatorController OnTrigger(string trigger, AnimationClip clip)
+		{
+			clipsByTrigger[Animator.StringToHash(trigger)] = clip;
+			return this;
+		}
+
+		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
+	}
 
 	public class AnimationClip : Object
 	{
-		public float length { get; }
+		readonly List<AnimationEvent> eventList = new List<AnimationEvent>();
+		public float length { get; set; }
+		public AnimationEvent[] events
+		{
+			get { return eventList.ToArray(); }
+			set { eventList.Clear(); foreach (AnimationEvent e in value) AddEvent(e); }
+		}
+		public void AddEvent(AnimationEvent evt)
+		{
+			eventList.Add(evt);
+			eventList.Sort((a, b) => a.time.CompareTo(b.time));
+			length = Mathf.Max(length, evt.time);
+		}
 	}
 
 	public struct AnimatorClipInfo
@@ -46,7 +75,18 @@ namespace UnityEngine
 		}
 
 		public void SetTrigger(string name) { SetTrigger(StringToHash(name)); }
-		public void SetTrigger(int id) { bools[id] = true; }
+		/// <summary>Sets the trigger; when the controller has a transition on it, the trigger is used up and the clip starts.</summary>
+		public void SetTrigger(int id)
+		{
+			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
+			bools[id] = clip == null;
+			if (clip == null) return;
+			clipTime = 0f;
+			plays++;
+			clipEvents = clip.events;
+			nextEvent = 0;
+			if (!playing.Contains(this)) playing.Add(this);
+		}
 		public void ResetTrigger(string name) { ResetTrigger(StringToHash(name)); }
 		public void ResetTrigger(int id) { bools[id] = false; }
 		public void SetBool(string name, bool value) { bools[StringToHash(name)] = value; }
@@ -58,11 +98,41 @@ namespace UnityEngine
 		public void Play(string stateName, int layer) { state = stateName; }
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { name = state }; }
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
+
+		static readonly List<Animator> playing = new List<Animator>();
+		AnimationEvent[] clipEvents;
+		float clipTime;
+		int nextEvent, plays;
+
+		/// <summary>Each frame: plays the clips on the scaled clock and sends the events that are due (an event handler that
+		/// starts another clip ends the one before). An Animator that is off or on an inactive object holds its clip.</summary>
+		internal static void Advance()
+		{
+			foreach (Animator a in playing.ToArray())
+			{
+				if (a.IsDead() || a.clipEvents == null) { playing.Remove(a); continue; }
+				if (!a.isActiveAndEnabled) continue;
+				a.clipTime += Time.deltaTime;
+				AnimationEvent[] events = a.clipEvents;
+				int play = a.plays;
+				while (a.plays == play && a.nextEvent < events.Length && events[a.nextEvent].time <= a.clipTime + 1e-4f && !a.IsDead())
+				{
+					AnimationEvent e = events[a.nextEvent++];
+					a.gameObject.SendMessage(e.functionName, e);
+				}
+				if (a.plays == play && a.nextEvent >= events.Length) { a.clipEvents = null; playing.Remove(a); }
+			}
+		}
+
+		internal static void ResetAll() { playing.Clear(); }
 	}
 
 	/// <summary>The event an animation clip sends; here the start's animation-event table makes them.</summary>
 	public class AnimationEvent
 	{
+		public string functionName { get; set; } = "";
+		public float time { get; set; }
+		public float floatParameter { get; set; }
 		public string stringParameter { get; set; } = "";
 		public int intParameter { get; set; }
 	}

@@ -42,8 +42,9 @@ namespace UnityEngine
 		public string error { get { return done ? failure : null; } }
 		public byte[] bytes { get { return done && body != null ? body : new byte[0]; } }
 		public string text { get { return Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); } }
-		/// <summary>Null: no answer here is an asset bundle, so the game takes its Resources fallbacks.</summary>
-		public AssetBundle assetBundle { get { return null; } }
+		/// <summary>The bundle the downloaded file names (see AssetBundle), or null: for a failed download or any other answer.</summary>
+		public AssetBundle assetBundle { get { return bundle ?? (bundle = done && failure == null && body != null ? AssetBundle.FromFile(text) : null); } }
+		AssetBundle bundle;
 
 		/// <summary>Drops the request; one still under way never finishes (whoever disposed it reports the failure).</summary>
 		public void Dispose()

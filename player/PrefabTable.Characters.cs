@@ -1,0 +1,136 @@
+// The fighters of the shipped game info: a prefab each at "Characters/<name>/<id>.<name>" (the fighter's components, one
+// attack and trigger per ability of its AttackInfo, the effects those attacks fire) and its asset bundle (skeleton data,
+// texture and the animator controller whose clips send the animation events the attacks wait on).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Text.Json;
+using Spine.Unity;
+using UnityEngine;
+using Gesture = GestureRecognizer.GestureType;
+using Target = AttackTrigger.TriggerType;
+
+namespace Player
+{
+	public static partial class PrefabTable
+	{
+		/// <summary>An attack kind: what it adds to a fighter, and the clips (trigger, clip) its animator plays.</summary>
+		sealed class AttackKind
+		{
+			public Action<GameObject> add;
+			public object[] clips;
+		}
+
+		/// <summary>The attack kind each AttackInfo id of the game info stands for.</summary>
+		static readonly Dictionary<string, AttackKind> AttackKinds = new Dictionary<string, AttackKind>
+		{
+			// Strike: a melee hop to one enemy (double tap on the enemy).
+			["o3001"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<MeleeAttack>().Set("attackId", "Strike", "attackCode", "o3001", "startTriggerName", "StrikeStart",
+					"executeTriggerName", "Strike", "velocity", 14f, "jumpHeight", 1f, "returnVelocity", 14f, "returnHeight", 1f, "startMovementDelay", 0.2f,
+					"endMovementDelay", 0.2f, "targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor"), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Strike", Clip(0.2f, "DispatchImpactEffect", "Strike", 0.5f, "DispatchAttackNext", "Strike") },
+			},
+			// Shot: a projectile at one enemy.
+			["o3002"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<ProjectileAttack>().Set("attackId", "Shot", "attackCode", "o3002", "triggerName", "Shot",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "afterImpactDelay", 0.2f, "attackEffect", Projectile(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Shot", Clip(0.3f, "DispatchExecuteAttack", "Shot") },
+			},
+			// Fury: a volley, one projectile at each enemy slashed.
+			["o3003"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<MultiProjectileAttack>().Set("attackId", "Fury", "attackCode", "o3003", "triggerName", "Fury",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackType", AttackType.Multi, "attackEffect", Projectile(go)), Gesture.Slash, Target.Enemy),
+				clips = new object[] { "Fury", Clip(0.3f, "DispatchExecuteAttack", "Fury", 1.0f, "DispatchExecuteAttack", "Fury", 1.7f, "DispatchExecuteAttack", "Fury", 2.4f, "DispatchEndAttack", "Fury") },
+			},
+			// Mend: a ranged shot at a friend that heals (circle the friend).
+			["o3004"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<SingleShotRangeAttack>().Set("attackId", "Mend", "attackCode", "o3004", "triggerName", "Mend",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "", "attackEffect", Projectile(go)), Gesture.Circle, Target.Friend),
+				clips = new object[] { "Mend", Clip(0.3f, "DispatchExecuteAttack", "Mend") },
+			},
+			// Guard: a shield on the fighter itself (double tap on it).
+			["o3005"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<Shield>().Set("attackId", "Guard", "attackCode", "o3005", "attackTrigger", "Guard", "attackRadius", 1.5f), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Guard", Clip(0.3f, "DispatchExecuteAttack", "Guard", 0.8f, "LateExecuteAttack", null) },
+			},
+			// Provoke: a taunt that draws the enemies' attacks onto the fighter.
+			["o3006"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<TauntAttack>().Set("attackId", "Provoke", "attackCode", "o3006", "attackTrigger", "Provoke", "attackRadius", 1.5f), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Provoke", Clip(0.3f, "DispatchExecuteAttack", "Provoke", 0.8f, "LateExecuteAttack", null) },
+			},
+			// Daze: a beam that stuns one enemy.
+			["o3007"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Daze", "attackCode", "o3007", "triggerName", "Daze",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "Stun", "attackEffect", go.AddComponent<BeamEffect>(), "impactEffectPrefab", Impact(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Daze", Clip(0.3f, "DispatchExecuteAttack", "Daze") },
+			},
+			// Quake: a leap onto a spot that hits every enemy around it.
+			["o3008"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<MeleeAOEAttack>().Set("attackId", "Quake", "attackCode", "o3008", "startTriggerName", "QuakeStart",
+					"executeTriggerName", "Quake", "velocity", 14f, "jumpHeight", 2f, "returnVelocity", 14f, "returnHeight", 1f, "startMovementDelay", 0.2f,
+					"endMovementDelay", 0.2f, "reactTriggerName", "ReactMajor", "effectRadius", 3f, "impactEffectPrefab", Impact(go)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Quake", Clip(0.3f, "DispatchImpactEffect", "Quake") },
+			},
+		};
+
+		static partial void RegisterCharacters()
+		{
+			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
+			foreach (JsonElement character in info.RootElement.GetProperty("characters").EnumerateArray())
+			{
+				string id = character.GetProperty("id").GetString(), name = character.GetProperty("name").GetString();
+				List<string> codes = character.GetProperty("baseAttackInfo").EnumerateArray().Select(a => a.GetProperty("id").GetString()).ToList();
+				Resources.RegisterPrefab("Characters/" + name + "/" + id + "." + name, () => Fighter(name, codes));
+				RuntimeAnimatorController controller = new RuntimeAnimatorController().OnTrigger("Death", Clip(1f, "DispatchDeathAnimationComplete", null));
+				foreach (string code in codes)
+					for (int i = 0; i < AttackKinds[code].clips.Length; i += 2) controller.OnTrigger((string)AttackKinds[code].clips[i], (AnimationClip)AttackKinds[code].clips[i + 1]);
+				AssetBundle.Register(id, asset => asset == id ? new Texture2D(512, 512) { name = id }
+					: asset == id + "_SkeletonData" ? ScriptableObject.CreateInstance<SkeletonDataAsset>()
+					: asset == id + "_Controller" ? controller : (UnityEngine.Object)null);
+			}
+		}
+
+		/// <summary>A fighter: its body (animator, skeleton, collider, sound), its battle components, its attacks, and its UI.</summary>
+		static GameObject Fighter(string name, List<string> codes)
+		{
+			GameObject go = new GameObject(name, typeof(Animator), typeof(SkeletonAnimator), typeof(MeshRenderer), typeof(BoxCollider2D), typeof(AudioSource),
+				typeof(SoundEffect), typeof(SpineFader), typeof(EffectManager), typeof(WizardController), typeof(DamageHandler), typeof(CombatAI), typeof(SelectionTrigger));
+			BoxCollider2D box = go.GetComponent<BoxCollider2D>();
+			box.size = new Vector2(1.5f, 2.5f);
+			box.offset = new Vector2(0f, 1.25f);
+			foreach (string code in codes) AttackKinds[code].add(go);
+			go.AddComponent<AnimationEventDispatcher>();
+			GameObject ui = SceneTable.Child(go, "WizardUI", typeof(WizardUI));
+			ui.GetComponent<WizardUI>().GesturePanel = SceneTable.Child(ui, "GesturePanel");
+			return go;
+		}
+
+		static void Trigger(GameObject go, MonoBehaviour attack, Gesture gesture, Target target)
+		{
+			go.AddComponent<AttackTrigger>().Set("attack", attack, "gestureType", gesture, "triggerType", target);
+		}
+
+		/// <summary>A projectile the attack fires (a sprite flown to the target).</summary>
+		static ProjectileEffect Projectile(GameObject go)
+		{
+			return go.AddComponent<ProjectileEffect>().Set("moveSpeed", 30f);
+		}
+
+		/// <summary>The impact an attack spawns: a template child of the fighter that the attack instantiates.</summary>
+		static GameObject Impact(GameObject go)
+		{
+			GameObject impact = SceneTable.Child(go, "Impact", typeof(ParticleEffect));
+			impact.SetActive(false);
+			return impact;
+		}
+	}
+}

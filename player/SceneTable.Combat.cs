@@ -1,0 +1,72 @@
+// The Combat scene: the arena with its spawn points, the HUD canvases, the input and battle helpers, and the
+// starters (SKGameStarter for the chosen battle, LocalGameStarter as the test arena when SKGameStarter is off).
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		/// <summary>The hero slots of each team size (enemies stand mirrored on the right).</summary>
+		static readonly Vector2[][] SpawnSlots =
+		{
+			new[] { new Vector2(-4f, -1f) },
+			new[] { new Vector2(-3.5f, -2f), new Vector2(-5.5f, 0.5f) },
+			new[] { new Vector2(-3f, -2.5f), new Vector2(-5f, -0.5f), new Vector2(-7f, 1.5f) },
+			new[] { new Vector2(-3f, -3f), new Vector2(-5f, -1f), new Vector2(-7f, 1f), new Vector2(-4.5f, 2.5f) },
+			new[] { new Vector2(-3f, -3f), new Vector2(-5f, -1f), new Vector2(-7f, 1f), new Vector2(-4.5f, 2.5f), new Vector2(-8.5f, -2f) },
+		};
+
+		static partial void AddCombat()
+		{
+			GameObject arena = Root("BattleArena", typeof(ArenaManager), typeof(TurnBasedHandler), typeof(InGameRewardHandler));
+			foreach (string points in new[] { "HeroSpawnPoints", "EnemySpawnPoints" })
+			{
+				GameObject group = Child(arena, points);
+				for (int n = 0; n < SpawnSlots.Length; n++)
+				{
+					GameObject size = Child(group, (n + 1) + "v" + (n + 1));
+					foreach (Vector2 slot in SpawnSlots[n]) Child(size, "Point", typeof(SpriteRenderer)).transform.position = slot;
+				}
+			}
+			ArenaManager manager = arena.GetComponent<ArenaManager>();
+			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));
+			manager.grassPatchPrefab.SetActive(false);
+
+			GameObject canvas = GameObject.Find("Canvas");
+			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
+
+			GameObject hud = Root("GameUI", typeof(Canvas), typeof(GameUI), typeof(Animator), typeof(AudioSource));
+			GameUI gameUI = hud.GetComponent<GameUI>();
+			GameObject abilityBars = Child(hud, "AbilityBars");
+			Child(Child(abilityBars, "Image"), "ManaBar");
+			manager.abilityBars = abilityBars;
+			gameUI.abilities = new TrickItemUI[4];
+			for (int i = 0; i < gameUI.abilities.Length; i++) gameUI.abilities[i] = Child(abilityBars, "Ability" + i, typeof(RectTransform), typeof(TrickItemUI)).GetComponent<TrickItemUI>();
+			gameUI.leftCharacterDetails = Child(hud, "LeftCharacterDetails", typeof(DisplayCharacterDetails));
+			gameUI.rightCharacterDetails = Child(hud, "RightCharacterDetails", typeof(DisplayCharacterDetails));
+			GameObject tricks = Child(hud, "Tricks", typeof(TrickManager));
+			manager.tricksManager = gameUI.trickManager = tricks.GetComponent<TrickManager>();
+			GameObject helpScreen = Child(hud, "HelpScreen", typeof(HelpScreenUI));
+			helpScreen.GetComponent<HelpScreenUI>().hintPopUpView = Child(helpScreen, "HintPopUpView", typeof(HintPopUp)).GetComponent<HintPopUp>();
+			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
+			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
+
+			GameObject gameplay = Root("GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
+			Child(Child(Child(gameplay, "GameOverPanel"), "Image"), "Text", typeof(Text));
+			gameplay.GetComponent<GameplayUI>().gameOverPanel = gameplay.transform.Find("GameOverPanel").gameObject;
+
+			GameObject input = Root("Input", typeof(GestureRecognizer), typeof(HoldTimer), typeof(TouchAndHold));
+			GameObject touch = Root("TouchController", typeof(TouchController), typeof(BoxCollider2D));
+			manager.touchController = touch.GetComponent<TouchController>();
+			touch.GetComponent<TouchController>().boxCollider2D = touch.GetComponent<BoxCollider2D>();
+			Root("HintPopUp", typeof(HintPopUp));
+			GameObject bg = Root("BGZoomIn", typeof(BGZoomIn), typeof(Animator), typeof(AudioSource));
+			AnimationClip intro = PrefabTable.Clip(0.5f, "ShowDialogue", null, 1.5f, "StartTheGame", null);
+			bg.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("iPhone", intro).OnTrigger("iPad", intro)
+				.OnTrigger("iPhoneX", intro).OnTrigger("ZoomOut", PrefabTable.Clip(1.5f, "ShowGameOverDialogues", null));
+			Root("StopWatchManager", typeof(StopWatchManager));
+			GameObject starter = Root("GameStarter", typeof(SKGameStarter), typeof(LocalGameStarter));
+		}
+	}
+}
