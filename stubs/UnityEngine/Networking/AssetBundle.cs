@@ -35,9 +35,15 @@ namespace UnityEngine
 			if (!loaded.TryGetValue(name, out Object asset)) loaded[name] = asset = content(name);
 			return asset;
 		}
+		public AssetBundleRequest LoadAssetAsync(string name, Type type) { AssetBundleRequest r = new AssetBundleRequest { asset = LoadAsset(name) }; r.Finish(); return r; }
 		public bool Contains(string name) { return LoadAsset(name) != null; }
 		public void Unload(bool unloadAllLoadedObjects) { loaded.Clear(); }
 	}
 
 	public sealed class AssetBundleManifest : Object { }
+
+	public sealed class AssetBundleRequest : AsyncOperation
+	{
+		public Object asset { get; internal set; }
+	}
 }
