@@ -4,6 +4,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Text.Json;
 using Spine.Unity;
 using UnityEngine;
@@ -69,7 +70,7 @@ namespace Player
 			["o3007"] = new AttackKind
 			{
 				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Daze", "attackCode", "o3007", "triggerName", "Daze",
-					"targetBoneName", "ImpactChestFx", "reactTriggerName", "Stun", "attackEffect", go.AddComponent<BeamEffect>(), "impactEffectPrefab", Impact(go)), Gesture.DoubleTap, Target.Enemy),
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "Stun", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Daze", Clip(0.3f, "DispatchExecuteAttack", "Daze") },
 			},
 			// Quake: a leap onto a spot that hits every enemy around it.
@@ -77,13 +78,14 @@ namespace Player
 			{
 				add = go => Trigger(go, go.AddComponent<MeleeAOEAttack>().Set("attackId", "Quake", "attackCode", "o3008", "startTriggerName", "QuakeStart",
 					"executeTriggerName", "Quake", "velocity", 14f, "jumpHeight", 2f, "returnVelocity", 14f, "returnHeight", 1f, "startMovementDelay", 0.2f,
-					"endMovementDelay", 0.2f, "reactTriggerName", "ReactMajor", "effectRadius", 3f, "impactEffectPrefab", Impact(go)), Gesture.Slash, Target.AOE),
+					"endMovementDelay", 0.2f, "reactTriggerName", "ReactMajor", "effectRadius", 3f), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Quake", Clip(0.3f, "DispatchImpactEffect", "Quake") },
 			},
 		};
 
 		static partial void RegisterCharacters()
 		{
+			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
 			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
 			foreach (JsonElement character in info.RootElement.GetProperty("characters").EnumerateArray())
 			{
@@ -108,6 +110,12 @@ namespace Player
 			box.size = new Vector2(1.5f, 2.5f);
 			box.offset = new Vector2(0f, 1.25f);
 			foreach (string code in codes) AttackKinds[code].add(go);
+			// Every effect an attack spawns is the one effect prefab; tap-to-block prompts are the shared Resources prefab.
+			foreach (MonoBehaviour attack in go.GetComponents<MonoBehaviour>())
+				if (attack is IAttack)
+					foreach (FieldInfo field in attack.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+						if (field.FieldType == typeof(GameObject) && field.GetValue(attack) == null && (field.IsPublic || field.IsDefined(typeof(SerializeField))))
+							field.SetValue(attack, field.Name.StartsWith("tapToBlock") ? Resources.Load<GameObject>("Prefabs/GamePlay/TapToBlock") : Effect);
 			go.AddComponent<AnimationEventDispatcher>();
 			GameObject ui = SceneTable.Child(go, "WizardUI", typeof(WizardUI));
 			ui.GetComponent<WizardUI>().GesturePanel = SceneTable.Child(ui, "GesturePanel");
@@ -125,12 +133,15 @@ namespace Player
 			return go.AddComponent<ProjectileEffect>().Set("moveSpeed", 30f);
 		}
 
-		/// <summary>The impact an attack spawns: a template child of the fighter that the attack instantiates.</summary>
-		static GameObject Impact(GameObject go)
+		/// <summary>A beam the attack casts (a line textured frame by frame).</summary>
+		static BeamEffect Beam(GameObject go)
 		{
-			GameObject impact = SceneTable.Child(go, "Impact", typeof(ParticleEffect));
-			impact.SetActive(false);
-			return impact;
+			Texture[] frames = { new Texture2D(64, 64) };
+			return go.AddComponent<BeamEffect>().Set("beamStartSpriteList", frames, "beamRunSpriteList", frames, "beamEndSpriteList", frames);
 		}
+
+		/// <summary>The effect prefab the attacks' inspector fields point at: a sprite effect without frames, which plays
+		/// its start, loop and end and is gone.</summary>
+		static GameObject Effect;
 	}
 }

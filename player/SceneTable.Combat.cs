@@ -19,6 +19,7 @@ namespace Player
 
 		static partial void AddCombat()
 		{
+			Root("GameStarter", typeof(SKGameStarter), typeof(LocalGameStarter));
 			GameObject arena = Root("BattleArena", typeof(ArenaManager), typeof(TurnBasedHandler), typeof(InGameRewardHandler));
 			foreach (string points in new[] { "HeroSpawnPoints", "EnemySpawnPoints" })
 			{
@@ -31,28 +32,40 @@ namespace Player
 			}
 			ArenaManager manager = arena.GetComponent<ArenaManager>();
 			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));
+			manager.grassPatchPrefab.GetComponent<CharacterBase>().Set("baseSprites", PrefabTable.Sprites(5));
 			manager.grassPatchPrefab.SetActive(false);
 
 			GameObject canvas = GameObject.Find("Canvas");
 			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
 
+			HintPopUp hint = Root("HintPopUp", typeof(HintPopUp)).GetComponent<HintPopUp>();
 			GameObject hud = Root("GameUI", typeof(Canvas), typeof(GameUI), typeof(Animator), typeof(AudioSource));
 			GameUI gameUI = hud.GetComponent<GameUI>();
 			GameObject abilityBars = Child(hud, "AbilityBars");
 			Child(Child(abilityBars, "Image"), "ManaBar");
 			manager.abilityBars = abilityBars;
-			gameUI.abilities = new TrickItemUI[4];
+			gameUI.ArenaCounterText = Child(hud, "ArenaCounterText", typeof(Text), typeof(Animator)).GetComponent<Text>();
+			gameUI.abilities = new TrickItemUI[5];
 			for (int i = 0; i < gameUI.abilities.Length; i++) gameUI.abilities[i] = Child(abilityBars, "Ability" + i, typeof(RectTransform), typeof(TrickItemUI)).GetComponent<TrickItemUI>();
 			gameUI.leftCharacterDetails = Child(hud, "LeftCharacterDetails", typeof(DisplayCharacterDetails));
 			gameUI.rightCharacterDetails = Child(hud, "RightCharacterDetails", typeof(DisplayCharacterDetails));
 			GameObject tricks = Child(hud, "Tricks", typeof(TrickManager));
 			manager.tricksManager = gameUI.trickManager = tricks.GetComponent<TrickManager>();
 			GameObject helpScreen = Child(hud, "HelpScreen", typeof(HelpScreenUI));
-			helpScreen.GetComponent<HelpScreenUI>().hintPopUpView = Child(helpScreen, "HintPopUpView", typeof(HintPopUp)).GetComponent<HintPopUp>();
+			helpScreen.GetComponent<HelpScreenUI>().hintPopUpView = hint;
 			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
 			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
 
 			GameObject gameplay = Root("GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
+			// The floating texts are copies of these, placed among their siblings.
+			manager.gameText = Child(gameplay, "GameText", typeof(Image), typeof(GameText));
+			GameObject texts = Child(manager.gameText, "Text");
+			Child(texts, "Text", typeof(Text));
+			Child(texts, "Outline", typeof(Text), typeof(Outline));
+			manager.notReady = Child(gameplay, "NotReady");
+			Child(manager.notReady, "Text", typeof(Text));
+			manager.readyprefab = Resources.Prefab(() => new GameObject("Ready", typeof(Ready)));
+			manager.waitABitDudePrefab = Resources.Prefab(() => new GameObject("WaitABitDude", typeof(WaitABitDude)));
 			Child(Child(Child(gameplay, "GameOverPanel"), "Image"), "Text", typeof(Text));
 			gameplay.GetComponent<GameplayUI>().gameOverPanel = gameplay.transform.Find("GameOverPanel").gameObject;
 
@@ -60,13 +73,12 @@ namespace Player
 			GameObject touch = Root("TouchController", typeof(TouchController), typeof(BoxCollider2D));
 			manager.touchController = touch.GetComponent<TouchController>();
 			touch.GetComponent<TouchController>().boxCollider2D = touch.GetComponent<BoxCollider2D>();
-			Root("HintPopUp", typeof(HintPopUp));
 			GameObject bg = Root("BGZoomIn", typeof(BGZoomIn), typeof(Animator), typeof(AudioSource));
+			bg.GetComponent<BGZoomIn>().bgNamesForPvp = new[] { "o122" };
 			AnimationClip intro = PrefabTable.Clip(0.5f, "ShowDialogue", null, 1.5f, "StartTheGame", null);
 			bg.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("iPhone", intro).OnTrigger("iPad", intro)
 				.OnTrigger("iPhoneX", intro).OnTrigger("ZoomOut", PrefabTable.Clip(1.5f, "ShowGameOverDialogues", null));
 			Root("StopWatchManager", typeof(StopWatchManager));
-			GameObject starter = Root("GameStarter", typeof(SKGameStarter), typeof(LocalGameStarter));
 		}
 	}
 }

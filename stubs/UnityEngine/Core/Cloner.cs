@@ -124,7 +124,8 @@ namespace UnityEngine
 		}
 
 		/// <summary>Gives each serialized field that is still null a blank placeholder: engine components and
-		/// GameObjects become a child named after the field, assets a blank asset, arrays and lists empty ones.</summary>
+		/// GameObjects become a child named after the field, assets a blank asset, arrays and lists empty ones. A reference
+		/// hidden from the inspector stays null, as no one could have set it there.</summary>
 		internal static void FillPlaceholders(GameObject root)
 		{
 			foreach (Component c in root.GetComponentsInChildren<Component>(true))
@@ -132,7 +133,7 @@ namespace UnityEngine
 				if (c is Transform || IsEngineType(c.GetType())) continue;
 				foreach (FieldInfo f in SerializedFields(c.GetType()))
 				{
-					if (f.GetValue(c) != null) continue;
+					if (f.GetValue(c) != null || (f.IsDefined(typeof(HideInInspector)) && typeof(Object).IsAssignableFrom(f.FieldType))) continue;
 					object blank = Blank(f.FieldType, f.Name, c.gameObject);
 					if (blank != null) f.SetValue(c, blank);
 				}

@@ -29,6 +29,23 @@ namespace UnityEngine
 		}
 		public static bool HasPrefab(string path) { return prefabBuilders.ContainsKey(path); }
 
+		/// <summary>A prefab asset as the start's tables build it, with blank placeholders: one under Resources, or one that
+		/// a scene or another prefab points at.</summary>
+		public static GameObject Prefab(Func<GameObject> build)
+		{
+			return FrameLoop.BuildAsset(() =>
+			{
+				GameObject root = build();
+				Cloner.FillPlaceholders(root);
+				return root;
+			});
+		}
+
+		/// <summary>The start's asset table: an asset the game loads without naming its type (a material), which Unity
+		/// finds by path alone.</summary>
+		public static void RegisterAsset(string path, Object asset) { registered[path] = asset; }
+		static readonly Dictionary<string, Object> registered = new Dictionary<string, Object>(StringComparer.OrdinalIgnoreCase);
+
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
 		public static T Load<T>(string path) where T : Object { return Load(path, typeof(T)) as T; }
 		public static Object Load(string path, Type type)
@@ -39,17 +56,13 @@ namespace UnityEngine
 			{
 				if (!prefabs.TryGetValue(path, out GameObject prefab))
 				{
-					prefab = FrameLoop.BuildAsset(() =>
-					{
-						GameObject root = build();
-						Cloner.FillPlaceholders(root);
-						return root;
-					});
+					prefab = Prefab(build);
 					prefab.name = Path.GetFileName(path);
 					prefabs[path] = prefab;
 				}
 				return typeof(Component).IsAssignableFrom(type) ? prefab.GetComponent(type) : prefab;
 			}
+			if (registered.TryGetValue(path, out Object known) && type.IsInstanceOfType(known)) return known;
 			if (type == typeof(Object) || type == typeof(TextAsset))
 			{
 				string file = FindText(path);
