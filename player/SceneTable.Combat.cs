@@ -36,6 +36,7 @@ namespace Player
 			manager.grassPatchPrefab.SetActive(false);
 
 			GameObject canvas = GameObject.Find("Canvas");
+			Child(canvas, "Level");
 			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
 
 			HintPopUp hint = Root("HintPopUp", typeof(HintPopUp)).GetComponent<HintPopUp>();

@@ -98,7 +98,7 @@ public class BattleRewardDice : MonoBehaviour
     }
 
     /// <summary>
-    /// The level-up screen when the player levelled up, else the map, with the game saved.
+    /// The level-up screen when the player levelled up, else the map (on the screen of the battle's mode), with the game saved.
     /// </summary>
     static void ContinueTheFlow()
     {
@@ -113,6 +113,10 @@ public class BattleRewardDice : MonoBehaviour
         {
             UIManager.Instance.NavigationControllerInstance.GoToHomeScreen();
             GameManager.Instance.SaveGame(Utility.IsEpisodeCompleted(RewardsHandler.Instance.episodeCode) ? GameSavingStates.EpisodeFinish : GameSavingStates.BattleFinish);
+            UIManager.Instance.SwitchToMap();
+            CombatGamePlayType type = GameManager.Instance.CombatType;
+            if (type == CombatGamePlayType.NormalCombat || type == CombatGamePlayType.AsynchronousPVP || type == CombatGamePlayType.LiveEventCombat)
+                UILocalStatus.SetScreenPath(type == CombatGamePlayType.NormalCombat ? "StoryModes/EpisodePanel" : type == CombatGamePlayType.AsynchronousPVP ? "LiveEvents/LiveEventsPanel" : "LiveEvents/NewLiveEvent/LiveEventsPanelNew");
         }
     }
 }
