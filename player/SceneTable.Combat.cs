@@ -31,6 +31,10 @@ namespace Player
 				}
 			}
 			ArenaManager manager = arena.GetComponent<ArenaManager>();
+			GameObject tutorial = Child(arena, "Tutorial", typeof(TutorialManager));
+			Child(Child(tutorial, "handgestures1", typeof(Animator)), "Parent_Battle");
+			manager.tutorial = tutorial;
+			manager.tutorialManager = tutorial.GetComponent<TutorialManager>();
 			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));
 			manager.grassPatchPrefab.GetComponent<CharacterBase>().Set("baseSprites", PrefabTable.Sprites(5));
 			manager.grassPatchPrefab.SetActive(false);

@@ -675,9 +675,16 @@ public partial class ArenaManager : MonoBehaviour
         UIManager.Instance.DialogueControllerInstance.LastDialogueRemoved -= OnFinisheDialogues;
     }
 
+    /// <summary>
+    /// Ends the tap-to-block tutorial once the player has blocked: the game frozen for it runs again.
+    /// </summary>
     public void StopTapToBlockTutorial()
     {
-
+        if (!isTapToBlockTutorial)
+            return;
+        isTapToBlockTutorial = false;
+        Time.timeScale = 1;
+        ResetTutorial(true);
     }
     public void StopCollectablesTutorial()
     {

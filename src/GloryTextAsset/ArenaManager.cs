@@ -422,11 +422,15 @@ using Random = UnityEngine.Random;
             else
                 tapToBlockButton.interactable = true;
         }
+        /// <summary>
+        /// An enemy attack shows its tap-to-block prompt: while the block button is on (an enemy's turn), the next
+        /// TapToBlock blocks it.
+        /// </summary>
         public void BlockReady()
         {
             if (tapToBlockButton.IsInteractable())
             {
-
+                isTapToBlockEnabled = true;
             }
         }
 
