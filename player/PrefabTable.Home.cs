@@ -1,0 +1,113 @@
+// The home screens' prefabs: the story map (episode cards, battle nodes), squad selection, the hero gallery, hero
+// info and training with their pop-ups, artifacts and tricks, the profile, the rating prompt.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class PrefabTable
+	{
+		static GameObject Child(GameObject parent, string name, params System.Type[] components) { return SceneTable.Child(parent, name, components); }
+		static T Child<T>(GameObject parent, string name) where T : Component { return Child(parent, name, typeof(T)).GetComponent<T>(); }
+
+		static partial void RegisterHome()
+		{
+			Resources.RegisterPrefab("Prefabs/UI/StoryModes/EpisodePanel", () =>
+			{
+				GameObject panel = new GameObject("EpisodePanel");
+				GameObject content = Child(Child(panel, "Scroll", typeof(ScrollRect)), "Content", typeof(ToggleGroup), typeof(EpisodesContent));
+				content.GetComponent<EpisodesContent>().touchPanel = Child(panel, "TouchPanel").transform;
+				return panel;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/StoryModes/EpisodeItem", () =>
+			{
+				GameObject root = new GameObject("EpisodeItem", typeof(Animator), typeof(EpisodeItem));
+				EpisodeItem item = root.GetComponent<EpisodeItem>();
+				item.episodeMain = Child(root, "EpisodeMain", typeof(Toggle)).transform;
+				GameObject sub = Child(Child(root, "Mask"), "EpisodeSub");
+				item.levelPanelTrans = Child(Child(sub, "LevelScroll", typeof(ScrollRect)), "LevelPanel").transform;
+				Child(item.levelPanelTrans.gameObject, "MapBG");
+				item.partPanelTrans = Child(sub, "PartPanel").transform;
+				return root;
+			});
+			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
+			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
+			{
+				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));
+				NewLevelItem item = root.GetComponent<NewLevelItem>();
+				item.battleCost = Child<Text>(Child(root, "Cost"), "battleCost");
+				item.NormalModeStars = Stars(Child(Child(root, "NormalStars"), "Holder"), 3);
+				item.HardModeStars = Stars(Child(Child(root, "HardStars"), "Holder"), 4);
+				item.autoWinTickMark = Child<Image>(Child(item.AutoWinPanel = Child(root, "AutoWin"), "Toggle"), "Tick");
+				item.waveCache = Child(Child(root, "Waves"), "WaveTab", typeof(Toggle));
+				Child(item.waveCache, "waveText", typeof(Text));
+				item.waveCache.SetActive(false);
+				item.EnemyCellCache = Child(Child(root, "Enemies"), "EnemyCell", typeof(CSEnemyCell));
+				item.EnemyCellCache.GetComponent<CSEnemyCell>().starImages = Stars(item.EnemyCellCache, 5);
+				item.RewardCellCache = Child(Child(root, "Rewards"), "RewardCell", typeof(TSRewardCell));
+				return root;
+			});
+			Simple("Prefabs/UI/BattleScreen/CombatScene");
+			Resources.RegisterPrefab("Prefabs/UI/CharacterSelection/CharacterSelection-New_V2", () =>
+			{
+				GameObject root = new GameObject("CharacterSelection-New_V2", typeof(CharacterSelectionNewV2));
+				CharacterSelectionNewV2 squad = root.GetComponent<CharacterSelectionNewV2>();
+				squad.SelectedHeroCellCache = HeroCell(Child(root, "Squad"), "selectedCharacterCell");
+				squad.SelectedHeroCellCache.GetComponent<CSCharacterCell>().isCharacterSelectedCell = true;
+				squad.AvailableCharacterCellCache = HeroCell(Child(root, "Heroes"), "CharacterCell", typeof(Dragable));
+				squad.EnemyCellCache = Child(Child(root, "Enemies"), "EnemyCell", typeof(CSEnemyCell));
+				squad.EnemyCellCache.GetComponent<CSEnemyCell>().starImages = Stars(squad.EnemyCellCache, 5);
+				squad.RewardCellCache = Child(Child(root, "Rewards"), "RewardCell", typeof(TSRewardCell));
+				squad.waveCache = Child(Child(root, "Waves"), "WaveTab", typeof(Toggle));
+				Child(squad.waveCache, "waveText", typeof(Text));
+				squad.waveCache.SetActive(false);
+				squad.BattleButton = Child<Button>(root, "BattleButton");
+				squad.BattleButton.gameObject.AddComponent<Animator>();
+				squad.cheatButton = Child<Button>(root, "CheatButton");
+				squad.cheatButton.gameObject.AddComponent<Animator>();
+				squad.CostText = Child<Text>(Child(root, "Cost"), "CostText");
+				squad.cheatCostText = Child<Text>(squad.cheatButton.gameObject, "CheatCostText");
+				squad.gmEasyStarObject = StarRow(root, "GameModeStars", 5);
+				squad.rmEasyStarObject = StarRow(root, "ReplayModeStars", 3);
+				squad.tricksPanel = Child<CSTricksManager>(root, "Tricks");
+				squad.tricksPanel.trickcell = Child(Child(squad.tricksPanel.gameObject, "Cells"), "TrickCell", typeof(CSTrickCell), typeof(Button));
+				return root;
+			});
+		}
+
+		/// <summary>A hero card of squad selection: the level, rank, drag hint and stars sit in holders the screen
+		/// shows and hides.</summary>
+		static GameObject HeroCell(GameObject parent, string name, params System.Type[] more)
+		{
+			GameObject go = Child(parent, name, typeof(CSCharacterCell), typeof(Button));
+			foreach (System.Type t in more) go.AddComponent(t);
+			CSCharacterCell cell = go.GetComponent<CSCharacterCell>();
+			cell.levelText = Child<Text>(Child(go, "Level"), "levelText");
+			cell.rankText = Child<Text>(Child(go, "Rank"), "rankText");
+			cell.dragText = Child<Text>(Child(go, "Drag"), "dragText");
+			cell.starImages = Stars(Child(go, "Stars"), 5);
+			return go;
+		}
+
+		/// <summary>A row of hidden star objects, one lit by its index.</summary>
+		static GameObject StarRow(GameObject parent, string name, int count)
+		{
+			GameObject row = Child(parent, name);
+			row.SetActive(false);
+			Stars(row, count);
+			return row;
+		}
+
+		/// <summary>Star images under a holder, each hidden until lit.</summary>
+		static Image[] Stars(GameObject holder, int count)
+		{
+			Image[] stars = new Image[count];
+			for (int i = 0; i < count; i++)
+			{
+				stars[i] = Child<Image>(holder, "Star" + (i + 1));
+				stars[i].gameObject.SetActive(false);
+			}
+			return stars;
+		}
+	}
+}
