@@ -30,6 +30,7 @@ namespace Player
 			FrameLoop.Reset();
 			// A new start of the player is a new process: the game's plain singletons begin empty.
 			typeof(SKAnalytics).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+			TutorialController.Instance = null;
 			PlayerPrefs.Reload();
 			SceneTable.Register();
 			PrefabTable.Register();
