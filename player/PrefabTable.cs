@@ -11,7 +11,8 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/DoorLoading/Doors", () =>
 			{
 				GameObject root = new GameObject("Doors");
-				SceneTable.Child(root, "Door", typeof(DoorManager));
+				// The doors are shut while a scene loads; its starter opens them.
+				SceneTable.Child(root, "Door", typeof(DoorManager)).GetComponent<DoorManager>().IsDoorOpened = false;
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/AlertView", () => new GameObject("AlertView", typeof(AlertView)));
