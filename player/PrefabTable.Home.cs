@@ -26,7 +26,6 @@ namespace Player
 				item.episodeMain = Child(root, "EpisodeMain", typeof(Toggle)).transform;
 				GameObject sub = Child(Child(root, "Mask"), "EpisodeSub");
 				item.levelPanelTrans = Child(Child(sub, "LevelScroll", typeof(ScrollRect)), "LevelPanel").transform;
-				Child(item.levelPanelTrans.gameObject, "MapBG");
 				item.partPanelTrans = Child(sub, "PartPanel").transform;
 				return root;
 			});
@@ -73,6 +72,113 @@ namespace Player
 				squad.tricksPanel.trickcell = Child(Child(squad.tricksPanel.gameObject, "Cells"), "TrickCell", typeof(CSTrickCell), typeof(Button));
 				return root;
 			});
+			Resources.RegisterPrefab("Prefabs/UI/CharacterGallery/CharacterGalleryNewPanel", () =>
+			{
+				GameObject root = new GameObject("CharacterGalleryNewPanel", typeof(CharacterGallery));
+				CharacterGallery gallery = root.GetComponent<CharacterGallery>();
+				gallery.coverFlow = Child<CoverFlow>(root, "CoverFlow");
+				gallery.glowObjects = Many(10, i => Child(root, "Glow" + i));
+				gallery.TabsAnimator = Many(10, i => Child<Animator>(root, "Tab" + i));
+				gallery.countObjects = Many(7, i => Badge(root, "NewCount" + i));
+				gallery.trainCountObjects = Many(7, i => Badge(root, "TrainCount" + i));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/CharacterGallery/CharacterItem", () =>
+			{
+				GameObject root = new GameObject("CharacterItem", typeof(CharacterItem));
+				CharacterItem item = root.GetComponent<CharacterItem>();
+				item.starImages = Stars(Child(root, "Stars"), 5);
+				item.levelBGObject = Child(root, "LevelBG", typeof(Image));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Characters/CharacterInfoNew", () =>
+			{
+				GameObject root = new GameObject("CharacterInfoNew", typeof(Animator), typeof(CharacterInformationNew));
+				CharacterInformationNew info = root.GetComponent<CharacterInformationNew>();
+				info.profileTab = Tab(root, "ProfileTab");
+				info.abilityTab = Tab(root, "AbilityTab");
+				info.synergyTab = Tab(root, "SynergyTab");
+				info.AbiltyCellCache = Child(Child(root, "Abilities"), "AbilityCell", typeof(AbilityCell));
+				AbilityCell ability = info.AbiltyCellCache.GetComponent<AbilityCell>();
+				ability.staticObj = Child(Child(info.AbiltyCellCache, "Effects"), "Effect", typeof(Image));
+				foreach (string part in new[] { "Increase", "Decrease" }) Child(ability.staticObj, part);
+				Child(ability.staticObj, "Value", typeof(Text));
+				ability.MojoCountText = Child<Text>(Child(info.AbiltyCellCache, "Mojo"), "MojoCountText");
+				ability.countText = Child<Text>(Child(info.AbiltyCellCache, "Count"), "countText");
+				info.SynergyCellCache = Child(Child(root, "Synergies"), "SynergyCell", typeof(SynergyCell));
+				info.ArtifactTrans = Child(root, "Slots").transform;
+				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++) Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact));
+				info.synergyIcons = Many(3, i => Child<Image>(root, "SynergyIcon" + i));
+				info.StatsPanel = Child(root, "StatsPanel", typeof(CharacterTrainingNew));
+				CharacterTrainingNew training = info.StatsPanel.GetComponent<CharacterTrainingNew>();
+				training.characterInfo = info;
+				training.LevelUpBlock = Child(info.StatsPanel, "LevelUpBlock", typeof(Text));
+				training.LevelUpBlock.SetActive(false);
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Tutorial/LevelUpDialogueAlert", () => new GameObject("LevelUpDialogueAlert", typeof(LevelUpAlertView)));
+			Simple("Prefabs/UI/Characters/CharacterLevelUp", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
+			Simple("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
+			Simple("Prefabs/UI/Characters/CharacterRankUp", typeof(AudioSource), typeof(CharacterRankUpAnimation));
+			Simple("Prefabs/UI/Characters/CharacterTierUp", typeof(AudioSource), typeof(CharacterTierUpAnimation));
+			Resources.RegisterPrefab("Prefabs/UI/Characters/abilityLevelUp", () =>
+			{
+				GameObject root = new GameObject("abilityLevelUp", typeof(Animator), typeof(AbilityCellAnimation));
+				AbilityCellAnimation anim = root.GetComponent<AbilityCellAnimation>();
+				anim.endAnimator = root.GetComponent<Animator>();
+				anim.countText = Child<Text>(Child(root, "Count"), "countText");
+				GameObject damage = Child(root, "Damage");
+				anim.DamageText = Child<Text>(damage, "DamageText");
+				Child(damage, "upArrow").SetActive(false);
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Characters/ArtifactsSelectPanel", () =>
+			{
+				GameObject root = new GameObject("ArtifactsSelectPanel", typeof(Animator), typeof(ArtifactsSelection));
+				ArtifactsSelection panel = root.GetComponent<ArtifactsSelection>();
+				GameObject slots = Child(root, "Slots");
+				panel.lockedItem = Child(slots, "LockedItem");
+				panel.selectedItem = ArtifactCell(slots, "SelectedItem", true);
+				panel.availableItem = ArtifactCell(Child(root, "Available"), "AvailableItem", false);
+				return root;
+			});
+		}
+
+		/// <summary>An artifact cell: its count sits in a holder the cell hides once the item is equipped.</summary>
+		static GameObject ArtifactCell(GameObject parent, string name, bool selected)
+		{
+			GameObject go = Child(parent, name, typeof(CanvasGroup), typeof(ArtifactsItem));
+			ArtifactsItem item = go.GetComponent<ArtifactsItem>();
+			item.isSelectedCell = selected;
+			item.artifactButton = Child(go, "ArtifactButton", typeof(Button));
+			item.itemCount = Child<Text>(Child(go, "Count"), "itemCount");
+			item.usageCount = Child<Text>(Child(go, "Usage"), "usageCount");
+			item.closeButton = Child(go, "CloseButton");
+			item.closeButton.SetActive(false);
+			return go;
+		}
+
+		/// <summary>A tab of hero info: an image with its "Text" label.</summary>
+		static Transform Tab(GameObject parent, string name)
+		{
+			GameObject tab = Child(parent, name, typeof(Image));
+			Child(tab, "Text", typeof(Text));
+			return tab.transform;
+		}
+
+		/// <summary>A count badge with the "Text" child the screen writes the count in.</summary>
+		static GameObject Badge(GameObject parent, string name)
+		{
+			GameObject badge = Child(parent, name);
+			Child(badge, "Text", typeof(Text));
+			return badge;
+		}
+
+		static T[] Many<T>(int count, System.Func<int, T> make)
+		{
+			T[] items = new T[count];
+			for (int i = 0; i < count; i++) items[i] = make(i);
+			return items;
 		}
 
 		/// <summary>A hero card of squad selection: the level, rank, drag hint and stars sit in holders the screen

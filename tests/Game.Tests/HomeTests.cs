@@ -1,0 +1,102 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class HomeTests
+{
+	/// <summary>A player back after the tutorial: the first start leaves the saved game as the tutorial does (leader
+	/// and tutorial hero picked, every tutorial done), then the game starts again on that data.</summary>
+	public static GameRun Returning(Action<SessionDb> setup = null)
+	{
+		GameRun run = GameRun.ToMainMenu();
+		TutorialSession t = SessionDb.DB.GetTutorialSession();
+		t.groupCompleted = 5;
+		t.IsTutorialCompleted = true;
+		t.isDiceTutorialCompleted = t.isCharacterGalleryTutorialCompleted = t.isCharacterUpgradeTutorialCompleted = t.isCharacterRankUpTutorialCompleted = true;
+		t.isPvpTutorialCompleted = t.isHardModeTutorialCompleted = t.isArtifactTutorialCompleted = t.isTricksTutorialCompleted = true;
+		t.characterUpgradeTutorialCount = t.characterTutorialCount = 2;
+		Utility.UnlockCustomCharacterFirstOneTime("o1276");
+		Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
+		SessionDb.DB.profilePic = "o1276_1";
+		SessionDb.DB.CharacterSelectionTutorialCompleted = true;
+		setup?.Invoke(SessionDb.DB);
+		SessionDb.DB.Save();
+		run.Restart();
+		run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
+		return run;
+	}
+
+	static T Find<T>(GameRun run) where T : Object
+	{
+		run.Until(() => Object.FindObjectOfType<T>() != null);
+		return Object.FindObjectOfType<T>();
+	}
+
+	static MainScreenScroll Home { get { return Object.FindObjectOfType<MainScreenScroll>(); } }
+	static int Lives { get { return SessionDb.DB.currency.Get(CurrencyType.Lives); } }
+
+	/// <summary>Opens the story map from the home screen; returns the episode cards once they show.</summary>
+	static EpisodeItem[] OpenStory(GameRun run)
+	{
+		Home.OnClickStory();
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2 && Object.FindObjectsOfType<EpisodeItem>().All(e => e.gameObject.activeSelf));
+		return Object.FindObjectsOfType<EpisodeItem>();
+	}
+
+	/// <summary>Taps an episode card; returns its battle nodes.</summary>
+	static NewLevelItem[] Expand(GameRun run, EpisodeItem episode)
+	{
+		episode.episodeMain.GetComponent<Toggle>().isOn = true;
+		run.Wait(0.5f);
+		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
+	}
+
+	static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
+	{
+		node.OnClick();
+		CharacterSelectionNewV2 squad = Find<CharacterSelectionNewV2>(run);
+		run.Wait(0.5f);
+		return squad;
+	}
+
+	static void Tap(CharacterSelectionNewV2 squad, string hero)
+	{
+		squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero).OnCharacterCellClick();
+		FrameLoop.Step();
+	}
+
+	[Fact]
+	public void The_story_map_locks_the_episodes_after_the_first_unfinished_and_the_battles_after_the_first_not_won()
+	{
+		using (GameRun run = Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0)))
+		{
+			EpisodeItem[] episodes = OpenStory(run);
+			Assert.Empty(Expand(run, episodes[1]));
+			Assert.Equal(new[] { true, true, false }, Expand(run, episodes[0]).Select(n => n.ClickButton.gameObject.activeSelf));
+			Assert.Equal("3/12", episodes[0].earnedStars.text);
+		}
+	}
+
+	[Fact]
+	public void A_squad_fills_its_slots_and_starts_the_battle_for_its_lives()
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565")); }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			Tap(squad, "o2101");
+			Tap(squad, "o545");
+			Assert.False(squad.BattleButton.interactable);
+			Tap(squad, "o565");
+			Assert.True(squad.BattleButton.interactable);
+			int lives = Lives;
+			squad.BattleButtonClick(false);
+			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
+			Assert.Equal(lives - 1, Lives);
+			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
+			Assert.Equal("o2002", RewardsHandler.Instance.battleCode);
+		}
+	}
+}
