@@ -30,6 +30,7 @@ namespace Player
 				return root;
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
+			Simple("Prefabs/UI/StoryModes/BattleVictory");
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));
@@ -37,6 +38,7 @@ namespace Player
 				item.battleCost = Child<Text>(Child(root, "Cost"), "battleCost");
 				item.NormalModeStars = Stars(Child(Child(root, "NormalStars"), "Holder"), 3);
 				item.HardModeStars = Stars(Child(Child(root, "HardStars"), "Holder"), 4);
+				item.HardModeStars[0].transform.parent.parent.gameObject.SetActive(false);
 				item.autoWinTickMark = Child<Image>(Child(item.AutoWinPanel = Child(root, "AutoWin"), "Toggle"), "Tick");
 				item.waveCache = Child(Child(root, "Waves"), "WaveTab", typeof(Toggle));
 				Child(item.waveCache, "waveText", typeof(Text));

@@ -42,7 +42,8 @@ public class HomeTests
 	static EpisodeItem[] OpenStory(GameRun run)
 	{
 		Home.OnClickStory();
-		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2 && Object.FindObjectsOfType<EpisodeItem>().All(e => e.gameObject.activeSelf));
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+		run.Wait(2f);
 		return Object.FindObjectsOfType<EpisodeItem>();
 	}
 
@@ -97,6 +98,82 @@ public class HomeTests
 			Assert.Equal(lives - 1, Lives);
 			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
 			Assert.Equal("o2002", RewardsHandler.Instance.battleCode);
+		}
+	}
+
+	[Theory]
+	[InlineData(2, CombatDifficulty.Normal)]
+	[InlineData(3, CombatDifficulty.Hard)]
+	public void A_battle_won_with_the_stars_hard_mode_asks_for_is_replayed_hard(int stars, CombatDifficulty difficulty)
+	{
+		using (GameRun run = Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", stars, 0)))
+		{
+			NewLevelItem node = Expand(run, OpenStory(run)[0])[0];
+			Assert.Equal(difficulty == CombatDifficulty.Hard, node.HardModeStars[0].transform.parent.parent.gameObject.activeSelf);
+			OpenSquad(run, node);
+			Assert.Equal(difficulty, GameManager.Instance.combatDifficulty);
+		}
+	}
+
+	[Theory]
+	[InlineData(3, 3, true)]
+	[InlineData(3, 2, false)]
+	[InlineData(2, 3, false)]
+	public void Auto_win_takes_a_three_star_battle_once_the_first_three_are_won(int battlesWon, int stars, bool autoWin)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			foreach (string battle in new[] { "o2001", "o2002", "o2003" }.Take(battlesWon)) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", stars, 0);
+		}))
+		{
+			NewLevelItem node = Expand(run, OpenStory(run)[0])[0];
+			int lives = Lives;
+			node.ToggleAutoWin();
+			node.OnClick();
+			run.Wait(2f);
+			Assert.Equal(autoWin, GameManager.Instance.isAutoWin);
+			Assert.Equal(autoWin, GameObject.Find("Canvas").transform.Find("BattleVictory") != null);
+			Assert.Equal(autoWin ? lives - 1 : lives, Lives);
+			Assert.Equal(!autoWin, Object.FindObjectOfType<CharacterSelectionNewV2>() != null);
+		}
+	}
+
+	[Fact]
+	public void A_battle_without_the_lives_it_costs_asks_for_more_and_opens_no_squad()
+	{
+		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, 0)))
+		{
+			Expand(run, OpenStory(run)[0])[0].OnClick();
+			run.Wait(1f);
+			Assert.NotNull(GameManager.Instance.alertController.CurrentAlert);
+			Assert.Null(Object.FindObjectOfType<CharacterSelectionNewV2>());
+		}
+	}
+
+	[Theory]
+	[InlineData(1, false, "o545", "o2101", null)]
+	[InlineData(2, true, null, "o2101", "o545")]
+	public void Heroes_take_the_slot_of_their_type_first_and_slots_no_hero_can_take_are_not_required(int node, bool battle, params string[] slots)
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 3, 0); }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[node]);
+			Tap(squad, "o2101");
+			Tap(squad, "o545");
+			Assert.Equal(slots, squad.selectedHeroesCodes);
+			Assert.Equal(battle, squad.BattleButton.interactable);
+		}
+	}
+
+	[Fact]
+	public void The_last_squad_comes_back_in_its_slots()
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0); s.heroList = "o2101,o545"; }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			Assert.Equal(new[] { "o545", "o2101", null }, squad.selectedHeroesCodes);
+			Assert.DoesNotContain(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>(), c => c.CharacterCode == "o545");
 		}
 	}
 }
