@@ -35,6 +35,12 @@ public class HomeTests
 		return Object.FindObjectOfType<T>();
 	}
 
+	static string AlertText()
+	{
+		GameObject alert = GameManager.Instance.alertController.CurrentAlert;
+		return alert == null ? null : alert.GetComponent<AlertView>().m_TextMessage.text;
+	}
+
 	static MainScreenScroll Home { get { return Object.FindObjectOfType<MainScreenScroll>(); } }
 	static int Lives { get { return SessionDb.DB.currency.Get(CurrencyType.Lives); } }
 
@@ -53,6 +59,18 @@ public class HomeTests
 		episode.episodeMain.GetComponent<Toggle>().isOn = true;
 		run.Wait(0.5f);
 		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
+	}
+
+	/// <summary>Opens the heroes page and taps the hero's card; returns the hero info screen.</summary>
+	static CharacterInformationNew OpenHero(GameRun run, string name)
+	{
+		Home.OnClickCharacters();
+		Find<CharacterGallery>(run);
+		run.Wait(0.5f);
+		Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == name).OnClick();
+		CharacterInformationNew info = Find<CharacterInformationNew>(run);
+		run.Wait(0.5f);
+		return info;
 	}
 
 	static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
@@ -146,7 +164,7 @@ public class HomeTests
 		{
 			Expand(run, OpenStory(run)[0])[0].OnClick();
 			run.Wait(1f);
-			Assert.NotNull(GameManager.Instance.alertController.CurrentAlert);
+			Assert.Equal(LocalizationManager.Instance.GetText("moreEnergy"), AlertText());
 			Assert.Null(Object.FindObjectOfType<CharacterSelectionNewV2>());
 		}
 	}
@@ -174,6 +192,72 @@ public class HomeTests
 			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
 			Assert.Equal(new[] { "o545", "o2101", null }, squad.selectedHeroesCodes);
 			Assert.DoesNotContain(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>(), c => c.CharacterCode == "o545");
+		}
+	}
+
+	[Fact]
+	public void Hero_info_shows_the_heros_stats_abilities_and_synergies()
+	{
+		using (GameRun run = Returning())
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal(new[] { "1", "1", "100", "20", mage.Power.ToString() }, new[] { info.LevelText, info.RankText, info.HealthText, info.DamageText, info.PowerValueText }.Select(t => t.text));
+			info.AbilityTabClick(false);
+			Assert.True(info.AbilityPanel.activeSelf);
+			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
+			info.SynergyTabClick();
+			Assert.True(info.SynergyPanel.activeSelf);
+			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Where(c => c.gameObject.activeSelf).Select(c => c.synergyNameText.text));
+		}
+	}
+
+	[Theory]
+	[InlineData(1000, 10, 2, 900)]
+	[InlineData(50, 10, 1, 50)]
+	[InlineData(1000, 4, 1, 1000)]
+	public void Training_a_hero_a_level_takes_coins_and_tokens(int coins, int tokens, int level, int coinsLeft)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, coins);
+			s.AddToken(s.GetCharacterById("o545").GetTokenID(), tokens);
+		}))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			Assert.Equal(tokens >= 5, training.trainButton.interactable);
+			if (training.trainButton.interactable) training.LevelUpButtonAction();
+			run.Wait(0.5f);
+			Assert.Equal(level, SessionDb.DB.GetCharacterById("o545").Level);
+			Assert.Equal(coinsLeft, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(coins == 50, AlertText() == LocalizationManager.Instance.GetText("moreCoins"));
+		}
+	}
+
+	[Fact]
+	public void Ranking_a_hero_up_takes_the_coins_of_its_rank()
+	{
+		using (GameRun run = Returning(s => s.currency.Add(CurrencyType.Coins, 100)))
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			info.StatsPanel.GetComponent<CharacterTrainingNew>().RankUpButtonAction();
+			Assert.Equal(2, SessionDb.DB.GetCharacterById("o545").rank);
+			Assert.Equal(95, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal("2", info.RankText.text);
+		}
+	}
+
+	[Fact]
+	public void Tiering_a_hero_up_takes_the_cards_and_coins_of_the_next_tier()
+	{
+		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 2500); s.GetCharacterById("o545").collectedCardCount = 120; }))
+		{
+			OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>().TierUpButtonAction();
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal("oc71-o1013", mage.tier);
+			Assert.Equal(20, mage.collectedCardCount);
+			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
 		}
 	}
 }
