@@ -144,6 +144,39 @@ namespace Player
 				panel.availableItem = ArtifactCell(Child(root, "Available"), "AvailableItem", false);
 				return root;
 			});
+			Resources.RegisterPrefab("Prefabs/UI/Statisctics/PlayerInfoNew", () =>
+			{
+				GameObject root = new GameObject("PlayerInfoNew");
+				ProfileNameController profile = Child<ProfileNameController>(root, "Profile");
+				profile._animator = profile.gameObject.AddComponent<Animator>();
+				profile._selectAvatarObject = Child(Child(profile.gameObject, "Avatars"), "Avatar", typeof(Toggle), typeof(SelectAvatar));
+				profile._selectAvatarObject.GetComponent<SelectAvatar>().playerInfo = profile;
+				profile.firstNameSnap = Wheel(profile.gameObject, "PrefixWheel", out profile.firstName);
+				profile.secondNameSnap = Wheel(profile.gameObject, "FirstNameWheel", out profile.secondName);
+				profile.thirdNameSnap = Wheel(profile.gameObject, "LastNameWheel", out profile.lastName);
+				return root;
+			});
+			Simple("Prefabs/UI/Statisctics/LoadingBar");
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/RatingPanel", () =>
+			{
+				GameObject root = new GameObject("RatingPanel", typeof(RatingController));
+				RatingController rating = root.GetComponent<RatingController>();
+				rating._emailText = Child<Text>(Child(root, "Email", typeof(InputField)), "Text");
+				rating._commentText = Child<Text>(Child(root, "Comment", typeof(InputField)), "Text");
+				rating.sendButton = Child<Button>(root, "SendButton");
+				rating.sendButton.gameObject.AddComponent<Animator>();
+				return root;
+			});
+			Simple("Prefabs/UI/Alerts/SendEmailPanel");
+		}
+
+		/// <summary>A name wheel of the profile: its content holds the word cells, the first being the template.</summary>
+		static SnapScrollrect Wheel(GameObject parent, string name, out GameObject cell)
+		{
+			SnapScrollrect wheel = Child<SnapScrollrect>(parent, name);
+			wheel.content = Child(wheel.gameObject, "Content").transform;
+			cell = Child(wheel.content.gameObject, "NameCell", typeof(NameCell));
+			return wheel;
 		}
 
 		/// <summary>An artifact cell: its count sits in a holder the cell hides once the item is equipped.</summary>

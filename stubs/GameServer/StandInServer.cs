@@ -99,6 +99,8 @@ namespace GameServer
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
 		/// <summary>The push device tokens sent with start-session, by uid.</summary>
 		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
+		/// <summary>The PvP names the users saved, by uid.</summary>
+		public IDictionary<string, string> Names { get { lock (gate) return users.Where(u => u.nameIds != null).ToDictionary(u => u.uid, u => u.name); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
 

@@ -260,4 +260,63 @@ public class HomeTests
 			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
 		}
 	}
+
+	[Fact]
+	public void An_artifact_equipped_leaves_the_inventory_and_comes_back_when_taken_off()
+	{
+		using (GameRun run = Returning(s => s.AddArtifact("o3201", 1, 2)))
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			CharacterInfoArtifact slot = info.ArtifactTrans.GetChild(0).GetComponent<CharacterInfoArtifact>();
+			info.OnArtifactsClick(slot);
+			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
+			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First(i => i.gameObject.activeSelf);
+			amulet.selectArtifact();
+			panel.OkButtonClick();
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal("o3201", mage.artifacts[0].id);
+			Assert.Equal(1, SessionDb.DB.GetArtifact("o3201", 1).count);
+			Assert.Equal("Amulet", slot.searchText.text);
+			amulet.closeAction();
+			Assert.Null(mage.artifacts[0]);
+			Assert.Equal(2, SessionDb.DB.GetArtifact("o3201", 1).count);
+		}
+	}
+
+	[Fact]
+	public void The_profile_saves_the_PvP_name_picked_from_the_servers_words()
+	{
+		using (GameRun run = Returning())
+		{
+			UIManager.Instance.HudControllerInstance.OpenPlayerInfo();
+			ProfileNameController profile = Find<ProfileNameController>(run);
+			run.Until(() => profile.firstNameSnap.content.childCount > 1);
+			Assert.Contains("Brave", profile.firstNameSnap.content.GetComponentsInChildren<NameCell>().Select(c => c.namePrefix.text));
+			profile.SaveButtonAction();
+			run.Until(() => SessionDb.DB.profileName != null);
+			Assert.Equal(run.Boot.Server.Names[SKApiHandler.Instance.Username], SessionDb.DB.profileName);
+			Assert.Equal(profile.firstNameSnap.currentIndex, SessionDb.DB.pnID);
+			Assert.True(SessionDb.DB.isPvPNameShow);
+		}
+	}
+
+	[Theory]
+	[InlineData("player@mail.example", 1)]
+	[InlineData("player", 0)]
+	public void The_rating_prompt_sends_the_support_mail_with_a_valid_address(string email, int mails)
+	{
+		using (GameRun run = Returning(s => { foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0); }))
+		{
+			RatingController rating = Find<RatingController>(run);
+			rating._emailText.text = email;
+			rating._commentText.text = "Great game";
+			rating.OnValueChange();
+			Assert.True(rating.sendButton.interactable);
+			rating.OnClickSend();
+			run.Wait(2f);
+			Assert.Equal(mails, run.Boot.Server.SupportMails.Count(m => m["email"] == email && m["description"] == "Great game"));
+			Assert.Equal(mails == 1, SessionDb.DB.isRate);
+			Assert.Equal(mails == 0, rating != null);
+		}
+	}
 }
