@@ -31,6 +31,8 @@ namespace Player
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
 			Simple("Prefabs/UI/StoryModes/BattleVictory");
+			Simple("Prefabs/UI/Inventory/InventoryNew");
+			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI));
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));

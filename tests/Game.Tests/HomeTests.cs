@@ -319,4 +319,47 @@ public class HomeTests
 			Assert.Equal(mails == 0, rating != null);
 		}
 	}
+
+	[Theory]
+	[InlineData(3, "CharacterGallery/CharacterGalleryNewPanel")]
+	[InlineData(4, "Inventory/InventoryNew")]
+	public void The_bottom_bar_pages_open_their_screens_over_the_home(int page, string screen)
+	{
+		using (GameRun run = Returning())
+		{
+			Home.bottomHUD.SelectView(page);
+			run.Until(() => UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName() == screen);
+			Assert.Null(GameObject.FindGameObjectWithTag("MainMenu"));
+		}
+	}
+
+	[Theory]
+	[InlineData(-250, 3)]
+	[InlineData(250, 1)]
+	[InlineData(-150, 2)]
+	public void A_swipe_past_200_points_turns_one_page(float drag, int page)
+	{
+		using (GameRun run = Returning())
+		{
+			MainScreenScroll home = Home;
+			home.StartDrag();
+			home.panel.anchoredPosition = new Vector2(-4720 + drag, 0);
+			FrameLoop.Step();
+			home.EndDrag();
+			run.Wait(3f);
+			Assert.Equal(-2360 * page, home.panel.anchoredPosition.x);
+		}
+	}
+
+	[Fact]
+	public void The_arena_stays_locked_below_its_player_level()
+	{
+		using (GameRun run = Returning())
+		{
+			Home.OnClickArena();
+			LockedItemUI locked = Find<LockedItemUI>(run);
+			Assert.EndsWith(" 5", locked.description.text);
+			Assert.Equal(string.Empty, UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
+		}
+	}
 }
