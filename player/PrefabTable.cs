@@ -11,11 +11,18 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/DoorLoading/Doors", () =>
 			{
 				GameObject root = new GameObject("Doors");
-				// The doors are shut while a scene loads; its starter opens them.
-				SceneTable.Child(root, "Door", typeof(DoorManager)).GetComponent<DoorManager>().IsDoorOpened = false;
+				SceneTable.Child(root, "Door", typeof(DoorManager));
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/UI/Alerts/AlertView", () => new GameObject("AlertView", typeof(AlertView)));
+			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas().transform.parent.parent.gameObject);
+			Simple("Prefabs/UI/Alerts/AlertView", typeof(AlertView));
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
+			{
+				GameObject root = new GameObject("ProfileNameAlert", typeof(ProfileNameAlert));
+				root.GetComponent<ProfileNameAlert>()._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				return root;
+			});
+			Simple("Prefabs/UI/Settings/MainMenuSettings", typeof(PauseScreen));
 			RegisterHome();
 			RegisterStore();
 			RegisterPvp();
