@@ -75,8 +75,7 @@ namespace Player
 		{
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
-			canvas.AddComponent<global::MainMenu>();
-			canvas.tag = "MainMenu";
+			Root("MainMenu", typeof(Canvas), typeof(CanvasScaler), typeof(global::MainMenu)).tag = "MainMenu";
 			GameObject hud = Root("HudCanvas", typeof(Canvas), typeof(HudController));
 			hud.tag = "HudCanvas";
 			GameObject dice = Child(hud, "Dice");

@@ -1,0 +1,70 @@
+// The store area's prefabs: the store screen with its tabs and cells, offers, dice, daily rewards, spin wheel, quests,
+// achievements, ads and the reward widgets.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using static Player.SceneTable;
+
+namespace Player
+{
+	public static partial class PrefabTable
+	{
+		static partial void RegisterStore()
+		{
+			Resources.RegisterPrefab("Prefabs/UI/Store/StoreScreen", StoreScreen);
+		}
+
+		static GameObject StoreScreen()
+		{
+			GameObject root = new GameObject("StoreScreen", typeof(global::StoreScreen));
+			global::StoreScreen s = root.GetComponent<global::StoreScreen>();
+			GameObject View(string name, out GameObject content)
+			{
+				GameObject view = Child(root, name, typeof(ScrollRect));
+				content = Child(Child(view, "Viewport"), name.Replace("View", "Content"));
+				return view;
+			}
+			s.OffersView = View("OffersView", out s.offersContent);
+			s.OffersDefaultCellCache = StoreCell(s.offersContent, "offerItemCell", Constants.Store_Type.Dice);
+			s.OffersGemsCellCache = StoreCell(s.offersContent, "gemsOfferItemCell", Constants.Store_Type.Gems);
+			s.OffersCoinsCellCache = StoreCell(s.offersContent, "coinsOfferItemCell", Constants.Store_Type.Coins);
+			s.OffersLivesCellCache = StoreCell(s.offersContent, "LivesOfferItemCell", Constants.Store_Type.Lives);
+			s.OffersXpCellCache = StoreCell(s.offersContent, "XpOfferItemCell", Constants.Store_Type.Xp);
+			s.CoinsView = View("CoinsView", out s.coinsContent);
+			s.CoinCellCache = StoreCell(s.coinsContent, "itemCell", Constants.Store_Type.Coins);
+			s.CoinsOfferCache = StoreCell(s.coinsContent, "coinsOfferItemCell", Constants.Store_Type.Coins);
+			s.GemsView = View("GemsView", out s.gemsContent);
+			s.GemCellCache = StoreCell(s.gemsContent, "itemCell", Constants.Store_Type.Gems);
+			s.GemsOfferCache = StoreCell(s.gemsContent, "gemsOfferItemCell", Constants.Store_Type.Gems);
+			s.LivesView = View("LivesView", out GameObject livesContent);
+			s.LivesCellCache = StoreCell(livesContent, "itemCell", Constants.Store_Type.Lives);
+			s.LivesOfferCache = StoreCell(livesContent, "LivesOfferItemCell", Constants.Store_Type.Lives);
+			s.DiceView = View("DiceView", out s.diceContent);
+			s.DiceCellCache = StoreCell(s.diceContent, "itemCell", Constants.Store_Type.Dice);
+			s.DiceOfferCache = StoreCell(s.diceContent, "offerItemCell", Constants.Store_Type.Dice);
+			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }.Select(t => Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>()).ToArray();
+			return root;
+		}
+
+		/// <summary>A store cell of the given type: its buy button with the price two levels down, the currency
+		/// icon, the dice toggle and the template of the dice contents rows.</summary>
+		static GameObject StoreCell(GameObject content, string name, Constants.Store_Type type)
+		{
+			GameObject go = Child(content, name, typeof(global::StoreCell), typeof(Animator));
+			global::StoreCell c = go.GetComponent<global::StoreCell>();
+			c.storeType = type;
+			c.BuyButton = Child(go, "BuyButton", typeof(Button));
+			c.buyButton = c.BuyButton.GetComponent<Button>();
+			c.costText = Child(Child(c.BuyButton, "Price"), "CostText", typeof(Text)).GetComponent<Text>();
+			c.diamondImage = Child(c.BuyButton, "Diamond", typeof(Image));
+			c.timerPanel = Child(go, "TimerPanel");
+			c.timerText = Child(c.timerPanel, "TimerText", typeof(Text)).GetComponent<Text>();
+			c.DiceMain = Child(go, "DiceMain", typeof(Toggle)).transform;
+			c.DiceAnimator = go.GetComponent<Animator>();
+			GameObject rewards = Child(go, "Rewards");
+			c.DiceRewardInfoObject = Child(rewards, "RewardInfo", typeof(DiceRewardInfo));
+			c.possibleReward = Child(rewards, "PossibleReward", typeof(DiceRewardInfo));
+			return go;
+		}
+	}
+}

@@ -1,0 +1,13 @@
+// What the main menu holds for the store area: the canvas's "Level" layer that pop-ups go under, and the rewards hub.
+using UnityEngine;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static partial void AddMainMenuStore(GameObject canvas, GameObject hud)
+		{
+			if (canvas.transform.Find("Level") == null) Child(canvas, "Level");
+		}
+	}
+}
