@@ -12,6 +12,11 @@ namespace Player
 		static partial void RegisterStore()
 		{
 			Resources.RegisterPrefab("Prefabs/UI/Store/StoreScreen", StoreScreen);
+			Resources.RegisterPrefab("Prefabs/UI/Store/OfferPack", OfferPack);
+			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
+			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
+			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy", "OfferTricks",
+				"OfferArtifacts", "offerCards", "DifferentTypeToken", "multipleDarkToken");
 		}
 
 		static GameObject StoreScreen()
@@ -44,6 +49,30 @@ namespace Player
 			s.DiceOfferCache = StoreCell(s.diceContent, "offerItemCell", Constants.Store_Type.Dice);
 			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }.Select(t => Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>()).ToArray();
 			return root;
+		}
+
+		static GameObject OfferPack()
+		{
+			GameObject root = new GameObject("OfferPack", typeof(StarterPack));
+			StarterPack p = root.GetComponent<StarterPack>();
+			p.rewardPanelTransform = Child(root, "Rewards", typeof(HorizontalLayoutGroup)).transform;
+			p.horizontalLayoutGroup = p.rewardPanelTransform.GetComponent<HorizontalLayoutGroup>();
+			p.rewardItem = RewardTile(root);
+			p.rewardItem.SetActive(false);
+			return root;
+		}
+
+		/// <summary>A reward tile: its picture, its amount (child 1/0) and its name (child 2/2).</summary>
+		static GameObject RewardTile(GameObject parent)
+		{
+			GameObject tile = Child(parent, "RewardItem");
+			Child(tile, "Icon", typeof(Image));
+			Child(Child(tile, "Amount"), "Text", typeof(Text));
+			GameObject name = Child(tile, "Name");
+			Child(name, "Left");
+			Child(name, "Right");
+			Child(name, "Text", typeof(Text));
+			return tile;
 		}
 
 		/// <summary>A store cell of the given type: its buy button with the price two levels down, the currency

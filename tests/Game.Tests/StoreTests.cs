@@ -9,9 +9,9 @@ public class StoreTests
 	public StoreTests(ITestOutputHelper o) { output = o; }
 
 	/// <summary>A returning player of level 4 whose tutorial is done, as the saved game has it, at the main menu.</summary>
-	static GameRun ReturningPlayer()
+	static GameRun ReturningPlayer(string dataDir = null)
 	{
-		GameRun run = new GameRun();
+		GameRun run = new GameRun(dataDir);
 		run.Until(() => GameManager.Instance != null && GameManager.Instance.sessionOperationsCompleted);
 		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true,\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true,\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true}"));
 		CharacterInfo player = SessionDb.DB.GetCharacterById("o615");
@@ -42,6 +42,72 @@ public class StoreTests
 			run.Wait(0.2f);
 			Assert.Equal(15, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
+		}
+	}
+
+	[Fact]
+	public void A_real_money_item_is_given_only_once_the_store_reports_it_paid()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Wait(0.2f);
+			Cell("o1111").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Billing.BillingService.TestCompleteNext("com.example.champions.gems100");
+			Cell("o1111").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(100, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
+
+	[Fact]
+	public void After_a_data_reset_the_IAP_credits_pay_for_a_real_money_item()
+	{
+		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		PlayerPrefs.Reload();
+		// What the reset leaves on the device (SKApiHandler.DataResetCallback): the credits of 5 dollars spent.
+		PlayerPrefs.SetInt("dataReset", 1);
+		PlayerPrefs.SetInt("isCompensationRequired", 1);
+		PlayerPrefs.SetInt("isIAPConversion", 1);
+		PlayerPrefs.SetInt("IapCredits", 5);
+		using (GameRun run = ReturningPlayer(dir))
+		{
+			Assert.Equal(5, SessionDb.DB.IapCredits);
+			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Wait(0.2f);
+			Assert.Equal("1", Cell("o1111").costText.text);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			Cell("o1112").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(0, SessionDb.DB.IapCredits);
+			Assert.False(SessionDb.DB.isIAPConversion);
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
+
+	[Fact]
+	public void The_starter_pack_offer_is_shown_from_the_store_and_bought()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			UIManager.Instance.HudControllerInstance.OpenStore("Offers");
+			run.Wait(0.2f);
+			Cell("o1920").ShowBanner();
+			run.Wait(0.2f);
+			StarterPack pack = Object.FindObjectOfType<StarterPack>();
+			Assert.Equal("$4.99", pack.cost.text);
+			Billing.BillingService.TestCompleteNext("com.example.champions.starterpack");
+			pack.BuyButonClick();
+			run.Wait(0.2f);
+			Assert.Null(Object.FindObjectOfType<StarterPack>());
+			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
+			Assert.False(Utility.IsValid(GameDb.DB.GetStoreById("o1920")));
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 }

@@ -80,8 +80,14 @@ namespace UnityEngine
 			return Directory.GetFiles(dir).FirstOrDefault(f => Path.GetFileNameWithoutExtension(f).Equals(name, StringComparison.OrdinalIgnoreCase) || Path.GetFileName(f).Equals(name, StringComparison.OrdinalIgnoreCase));
 		}
 
+		static readonly Dictionary<string, string[]> artFolders = new Dictionary<string, string[]>(StringComparer.OrdinalIgnoreCase);
+
+		/// <summary>The start's list of the art files of a folder (not here): LoadAll gives each, blank and named.</summary>
+		public static void RegisterArtFolder(string path, params string[] names) { artFolders[path] = names; }
+
 		public static T[] LoadAll<T>(string path) where T : Object
 		{
+			if (artFolders.TryGetValue(path, out string[] names)) return names.Select(n => Load<T>(path + "/" + n)).Where(a => a != null).ToArray();
 			T one = Load<T>(path);
 			return one == null ? new T[0] : new[] { one };
 		}
