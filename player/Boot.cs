@@ -2,6 +2,7 @@
 // prefabs, the build settings), and no more. Main and the tests start the game through Boot.Start.
 using System;
 using System.IO;
+using System.Reflection;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -26,6 +27,11 @@ namespace Player
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
+			// A new start of the player is a new process: the game's own singletons (a class's static field holding
+			// an object of that class) begin empty.
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+				foreach (FieldInfo field in type.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+					if (field.FieldType == type && !field.IsLiteral && !field.IsInitOnly && !type.ContainsGenericParameters) field.SetValue(null, null);
 			PlayerPrefs.Reload();
 			SceneTable.Register();
 			PrefabTable.Register();

@@ -13,6 +13,13 @@ namespace Player
 		{
 			Resources.RegisterPrefab("Prefabs/UI/Store/StoreScreen", StoreScreen);
 			Resources.RegisterPrefab("Prefabs/UI/Store/OfferPack", OfferPack);
+			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DicePanel", DicePanel);
+			Simple("Prefabs/UI/DailyReward/DiceItem", typeof(DiceItem));
+			Simple("Prefabs/UI/DailyReward/DiceNoCharacterItem", typeof(DiceNoCharacterItem));
+			Simple("Prefabs/UI/DailyReward/StoreDiceItem", typeof(DiceStoreItem));
+			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DiceRewardsPanel", DiceRewardsPanel);
+			Simple("Prefabs/UI/RewardHUD/DiceRewards", typeof(DiceRewards), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy", "OfferTricks",
@@ -59,6 +66,43 @@ namespace Player
 			p.horizontalLayoutGroup = p.rewardPanelTransform.GetComponent<HorizontalLayoutGroup>();
 			p.rewardItem = RewardTile(root);
 			p.rewardItem.SetActive(false);
+			return root;
+		}
+
+		static GameObject DicePanel()
+		{
+			GameObject root = new GameObject("DicePanel", typeof(global::DicePanel), typeof(Animator)) { tag = "DicePanel" };
+			global::DicePanel p = root.GetComponent<global::DicePanel>();
+			p.scrollRect = Child(root, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
+			p.content = Child(p.scrollRect.gameObject, "Content").transform;
+			p.buyMoreItem = Child(p.content.gameObject, "BuyMoreDice", typeof(BuyMoreDice));
+			p.buyMoreItem.GetComponent<BuyMoreDice>().dicePanel = root;
+			p.freeDiceItem = Child(p.content.gameObject, "FreeDice", typeof(FreeDice));
+			FreeDice free = p.freeDiceItem.GetComponent<FreeDice>();
+			free.dicePanel = root;
+			free.timerText = Child(Child(p.freeDiceItem, "Timer"), "TimerText", typeof(Text)).GetComponent<Text>();
+			p.freeHeroDice = Child(p.content.gameObject, "FreeCharacterDice", typeof(FreeHeroDiceItem));
+			p.freeHeroDice.GetComponent<FreeHeroDiceItem>()._dicePanel = p;
+			return root;
+		}
+
+		/// <summary>The dice opening: the die to drag (three levels in, as the drag copy goes to the panel) onto the
+		/// drop area, the summary panel with its button, and the row of reward cells with its template first.</summary>
+		static GameObject DiceRewardsPanel()
+		{
+			GameObject root = new GameObject("DiceRewardsPanel", typeof(global::DiceRewardsPanel)) { tag = "DiceRewardsPanel" };
+			global::DiceRewardsPanel p = root.GetComponent<global::DiceRewardsPanel>();
+			p.dragComponent = Child(Child(Child(root, "DiceArea"), "DiceHolder"), "Drag", typeof(DiceDrag)).GetComponent<DiceDrag>();
+			p.dragComponent.rewardsPanel = p;
+			p.dragComponent.tagName = "DiceDrop";
+			p.dragComponent.diceAnimator = Child(p.dragComponent.gameObject, "Dice", typeof(Image), typeof(Animator)).GetComponent<Animator>();
+			GameObject drop = Child(root, "DropArea", typeof(Image));
+			drop.tag = "DiceDrop";
+			((RectTransform)drop.transform).sizeDelta = new Vector2(4000, 4000);
+			p.consolidateRewardPanel = Child(root, "ConsolidateRewardPanel", typeof(Button));
+			p.content = Child(p.consolidateRewardPanel, "Content", typeof(GridLayoutGroup)).transform;
+			p.gridLayOut = p.content.GetComponent<GridLayoutGroup>();
+			p.rewardCellCache = Child(p.content.gameObject, "RewardCell", typeof(TSRewardCell));
 			return root;
 		}
 

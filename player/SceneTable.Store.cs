@@ -8,6 +8,20 @@ namespace Player
 		static partial void AddMainMenuStore(GameObject canvas, GameObject hud)
 		{
 			if (canvas.transform.Find("Level") == null) Child(canvas, "Level");
+			// The top bar that reward animations fly to: the icons of the coins, gems, lives, xp and dice counters.
+			if (hud.transform.Find("TopHUD") == null)
+			{
+				GameObject top = Child(hud, "TopHUD");
+				top.transform.SetAsFirstSibling();
+				hud.GetComponent<HudController>().topHud = top;
+				foreach (string path in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon",
+					"LivesPanel/Panel/LivesCircle/IconParent/Icon", "LivesPanel/Panel/LivesCircle/IconParent/Lives",
+					"XpPanel/Panel/IconCircle/Level/IconParent/XpIcon", "DicePanel/Panel/DiceCircle/IconParent/Icon" })
+				{
+					Transform t = top.transform;
+					foreach (string name in path.Split('/')) t = t.Find(name) ?? Child(t.gameObject, name).transform;
+				}
+			}
 		}
 	}
 }

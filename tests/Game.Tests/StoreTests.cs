@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -8,12 +9,15 @@ public class StoreTests
 	readonly ITestOutputHelper output;
 	public StoreTests(ITestOutputHelper o) { output = o; }
 
-	/// <summary>A returning player of level 4 whose tutorial is done, as the saved game has it, at the main menu.</summary>
+	/// <summary>A returning player of level 4 whose tutorial is done (the knight picked, the loot dice taught), as the
+	/// saved game has it, at the main menu.</summary>
 	static GameRun ReturningPlayer(string dataDir = null)
 	{
 		GameRun run = new GameRun(dataDir);
 		run.Until(() => GameManager.Instance != null && GameManager.Instance.sessionOperationsCompleted);
-		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true,\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true,\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true}"));
+		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true,\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true,\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true,\"TokenDialogueTutorialCompleted\":true,\"ArtifactsDialogueTutorialCompleted\":true,\"TricksDialogueTutorialCompleted\":true,\"CharacterUnlockCompleted\":true,\"CharacterCardCompleted\":true}"));
+		SessionDb.DB.UnlockCharacter(GameDb.DB.GetCharacterById("o1276"));
+		SessionDb.DB.isLootDiceTutorial = SessionDb.DB.isSimpleLootDiceTutorial = SessionDb.DB.isMightTokenCollected = true;
 		CharacterInfo player = SessionDb.DB.GetCharacterById("o615");
 		player.xp = 450;
 		player.Level = 4;
@@ -107,6 +111,69 @@ public class StoreTests
 			Assert.Null(Object.FindObjectOfType<StarterPack>());
 			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
 			Assert.False(Utility.IsValid(GameDb.DB.GetStoreById("o1920")));
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
+
+	/// <summary>The chest of a won battle on the mage, as the victory screen leaves it: a die opening in the given seconds.</summary>
+	static void HeroDie(int seconds)
+	{
+		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).ToList();
+		Utility.AddTreasureToCharacter("o545", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
+	}
+
+	/// <summary>Drags the die of the rewards panel onto its drop area.</summary>
+	static void DragDie(DiceRewardsPanel panel)
+	{
+		UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Vector2.zero };
+		panel.dragComponent.OnBeginDrag(drag);
+		panel.dragComponent.OnDrag(drag);
+		panel.dragComponent.OnEndDrag(drag);
+	}
+
+	[Fact]
+	public void A_hero_die_counts_down_then_opens_for_its_rewards()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			HeroDie(10);
+			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Wait(0.5f);
+			DiceItem die = Object.FindObjectOfType<DiceItem>();
+			Assert.Equal(DiceState.Timer_State, die.diceState);
+			Assert.Equal("00:10", die.timerText.text);
+			run.Wait(11);
+			Assert.Equal(DiceState.Claim_State, die.diceState);
+			die.RollTapAction();
+			run.Wait(1);
+			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			run.Until(() => SessionDb.DB.GetCharacterById("o545").tresureChest.Count == 0, 30);
+			output.WriteLine(Player.Program.Show());
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
+			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
+			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+		}
+	}
+
+	[Theory]
+	[InlineData(25, true)]
+	[InlineData(9, false)]
+	public void A_hero_die_opens_at_once_for_the_gems_of_its_time_left(int gems, bool opened)
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			HeroDie(3600);
+			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
+			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Wait(0.5f);
+			DiceItem die = Object.FindObjectOfType<DiceItem>();
+			die.RollTapAction();
+			GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>().OnRightButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(opened ? DiceState.Claim_State : DiceState.Timer_State, die.diceState);
+			Assert.Equal(opened ? gems - 10 : gems, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(opened, int.Parse(SessionDb.DB.GetCharacterById("o545").diceEndTime) <= ServerTimer.Instance.ServerTimeStamp);
 			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
