@@ -19,6 +19,15 @@ namespace Player
 			Simple("Prefabs/UI/DailyReward/StoreDiceItem", typeof(DiceStoreItem));
 			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DiceRewardsPanel", DiceRewardsPanel);
 			Simple("Prefabs/UI/RewardHUD/DiceRewards", typeof(DiceRewards), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DailyRewardsPanel", () =>
+			{
+				GameObject root = new GameObject("DailyRewardsPanel", typeof(DailyRewards), typeof(Animator));
+				root.GetComponent<DailyRewards>().contentTransform = Child(root, "Content", typeof(GridLayoutGroup)).transform;
+				return root;
+			});
+			Simple("Prefabs/UI/DailyReward/DailyRewardItems", typeof(DailyRewardItem));
+			Simple("Prefabs/UI/DailyReward/DailyRewardIDiceItem", typeof(DailyRewardDiceOffer));
+			Simple("Prefabs/UI/DailyReward/DailyRewardsClaim", typeof(DailyRewardsAnimation), typeof(Animator));
 			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");

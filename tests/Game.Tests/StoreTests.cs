@@ -177,4 +177,27 @@ public class StoreTests
 			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
+
+	[Fact]
+	public void Todays_daily_reward_is_claimed_once()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
+			DailyRewards panel = Object.FindObjectOfType<DailyRewards>();
+			Assert.Equal("100", panel.rewardCountText.text);
+			panel.ClaimButtonAction();
+			run.Wait(3);
+			Assert.Equal(100, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(DailyRewardItem.DailyRewardStatus.Claimed, DailyRewardCalculation.GetTodayStatus());
+			Assert.False(panel.claimButton.interactable);
+			panel.CloseButtonAction();
+			run.Wait(1);
+			GameManager.Instance.ShowDailyRewards();
+			run.Wait(1);
+			Assert.Null(Object.FindObjectOfType<DailyRewards>());
+			output.WriteLine(Player.Program.Show());
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
 }
