@@ -28,6 +28,9 @@ namespace Player
 			Simple("Prefabs/UI/DailyReward/DailyRewardItems", typeof(DailyRewardItem));
 			Simple("Prefabs/UI/DailyReward/DailyRewardIDiceItem", typeof(DailyRewardDiceOffer));
 			Simple("Prefabs/UI/DailyReward/DailyRewardsClaim", typeof(DailyRewardsAnimation), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/SpinWheel/SpinWheelPanel", SpinWheelPanel);
+			Resources.RegisterPrefab("Prefabs/UI/SpinWheel/Sector-Trigger", Sector);
+			Simple("Prefabs/UI/DailyReward/MovableReward", typeof(MoveRewardsOnCurve));
 			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
@@ -112,6 +115,38 @@ namespace Player
 			p.content = Child(p.consolidateRewardPanel, "Content", typeof(GridLayoutGroup)).transform;
 			p.gridLayOut = p.content.GetComponent<GridLayoutGroup>();
 			p.rewardCellCache = Child(p.content.gameObject, "RewardCell", typeof(TSRewardCell));
+			return root;
+		}
+
+		/// <summary>The spin wheel: the wheel that turns (its sectors are its children), and the pointer above its centre,
+		/// four levels in, whose trigger meets the sector it stops on.</summary>
+		static GameObject SpinWheelPanel()
+		{
+			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel));
+			SpinWheel w = root.GetComponent<SpinWheel>();
+			GameObject wheel = Child(root, "Wheel");
+			w.sectorParent = Child(wheel, "Sectors", typeof(WheelBase)).transform;
+			w.sectorParent.GetComponent<WheelBase>().wheel = w;
+			GameObject pointer = Child(Child(Child(wheel, "PointerArm"), "PointerBase"), "Pointer", typeof(BoxCollider2D), typeof(PointerCollision));
+			pointer.transform.localPosition = new Vector3(0, 300, 0);
+			pointer.GetComponent<BoxCollider2D>().isTrigger = true;
+			w.spinButton = Child(root, "SpinButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			w.rewardImage = Child(root, "RewardImage", typeof(Image)).GetComponent<Image>();
+			Child(w.rewardImage.gameObject, "Icon", typeof(Image));
+			return root;
+		}
+
+		/// <summary>A wheel sector: a 45-degree wedge from the wheel's centre, its trigger outline the same wedge.</summary>
+		static GameObject Sector()
+		{
+			GameObject root = new GameObject("Sector-Trigger", typeof(Image), typeof(WheelSector), typeof(PolygonCollider2D));
+			WheelSector s = root.GetComponent<WheelSector>();
+			PolygonCollider2D wedge = root.GetComponent<PolygonCollider2D>();
+			wedge.isTrigger = true;
+			wedge.points = new[] { 0f, 22.5f, 45f }.Select(a => new Vector2(400 * Mathf.Cos(a * Mathf.Deg2Rad), 400 * Mathf.Sin(a * Mathf.Deg2Rad))).Prepend(Vector2.zero).ToArray();
+			s.colliders = new[] { wedge };
+			s.go_mItem = Child(root, "Item", typeof(Image));
+			Child(s.go_mItem, "Icon", typeof(Image));
 			return root;
 		}
 

@@ -200,4 +200,44 @@ public class StoreTests
 			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
+
+	/// <summary>The wheel's prizes as the player holds them: coins, xp, gems and fire tokens.</summary>
+	static int[] Prizes() { return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.GetCharacterById("o615").xp, SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetTokenCount("o1444") }; }
+
+	/// <summary>Spins and says which prize (its index in Prizes) grew, by how much.</summary>
+	static (int, int) Spin(GameRun run, SpinWheel wheel)
+	{
+		int[] before = Prizes();
+		wheel.SpinButtonAction();
+		run.Wait(1);
+		run.Until(() => !wheel.isSpinning, 10);
+		int[] after = Prizes();
+		int[] won = Enumerable.Range(0, 4).Where(i => after[i] != before[i]).ToArray();
+		Assert.Single(won);
+		return (won[0], after[won[0]] - before[won[0]]);
+	}
+
+	[Fact]
+	public void The_daily_wheel_gives_the_prize_it_stops_on_for_the_free_spin_then_for_gems()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			SessionDb.DB.currency.Set(CurrencyType.Gems, 10);
+			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Wait(1);
+			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			int[] counts = { 200, 80, 8, 4 };
+			(int prize, int count) = Spin(run, wheel);
+			output.WriteLine(prize + " " + count + "\n" + string.Join("\n", FrameLoop.Errors));
+			Assert.Equal(counts[prize], count);
+			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			wheel.BuySpinButtonAction();
+			AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
+			alert.OnRightButtonClick();
+			alert.OnRightButtonClick();
+			Assert.Equal(5, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			(prize, count) = Spin(run, wheel);
+			Assert.Equal(counts[prize], count);
+		}
+	}
 }

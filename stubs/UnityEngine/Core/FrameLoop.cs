@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's frame loop. The start (player/) and the tests drive it: each Step is one frame of
-// 1/30 s (scaled by Time.timeScale): scene loads, Start, Update, Invoke, coroutines, LateUpdate, end of frame,
-// destroys, then web requests that have finished are marked done for the next frame.
+// 1/30 s (scaled by Time.timeScale): scene loads, Start, trigger contacts, Update, Invoke, coroutines, LateUpdate,
+// end of frame, destroys, then web requests that have finished are marked done for the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -80,6 +80,7 @@ namespace UnityEngine
 				mb.started = true;
 				Lifecycle.Message(mb, "Start");
 			}
+			Physics2D.Step();
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();

@@ -1,6 +1,9 @@
 // Stand-in for Unity's 2-D physics queries: no simulation; queries test the world bounds of the live, enabled
-// colliders (boxes axis-aligned, rotation ignored as elsewhere in the stand-in).
+// colliders (boxes axis-aligned, rotation ignored as elsewhere in the stand-in). Trigger contacts: each frame, before
+// Update, a trigger that starts to overlap another collider sends OnTriggerEnter2D to both objects (a polygon is
+// turned with its object; other shapes are their bounds).
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -8,6 +11,13 @@ namespace UnityEngine
 	{
 		/// <summary>World bounds; a collider without a shape of its own is an empty box at its position.</summary>
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
+		public bool isTrigger { get; set; }
+		/// <summary>The world outline used for contacts: the corners of the bounds.</summary>
+		internal virtual Vector2[] Outline()
+		{
+			Bounds b = bounds;
+			return new[] { new Vector2(b.min.x, b.min.y), new Vector2(b.max.x, b.min.y), new Vector2(b.max.x, b.max.y), new Vector2(b.min.x, b.max.y) };
+		}
 	}
 
 	public class BoxCollider2D : Collider2D
@@ -24,7 +34,15 @@ namespace UnityEngine
 		}
 	}
 
-	public class PolygonCollider2D : Collider2D { }
+	public class PolygonCollider2D : Collider2D
+	{
+		/// <summary>The outline in the object's own space.</summary>
+		public Vector2[] points { get; set; } = new Vector2[0];
+		internal override Vector2[] Outline()
+		{
+			return points.Select(p => (Vector2)(transform.position + transform.rotation * Vector3.Scale(transform.lossyScale, p))).ToArray();
+		}
+	}
 
 	public class Collision2D
 	{
@@ -44,6 +62,37 @@ namespace UnityEngine
 
 	public static class Physics2D
 	{
+		static readonly HashSet<(Collider2D, Collider2D)> touching = new HashSet<(Collider2D, Collider2D)>();
+
+		static Physics2D() { FrameLoop.OnReset += touching.Clear; }
+
+		/// <summary>One physics step: the trigger contacts that begin now are sent to both objects.</summary>
+		internal static void Step()
+		{
+			Collider2D[] all = LiveColliders().ToArray();
+			HashSet<(Collider2D, Collider2D)> now = new HashSet<(Collider2D, Collider2D)>();
+			for (int i = 0; i < all.Length; i++)
+				for (int j = i + 1; j < all.Length; j++)
+					if ((all[i].isTrigger || all[j].isTrigger) && Overlap(all[i].Outline(), all[j].Outline())) now.Add((all[i], all[j]));
+			foreach ((Collider2D a, Collider2D b) in now.Where(c => !touching.Contains(c)).ToArray())
+			{
+				if (a != null && b != null) a.gameObject.SendMessage("OnTriggerEnter2D", b, SendMessageOptions.DontRequireReceiver);
+				if (a != null && b != null) b.gameObject.SendMessage("OnTriggerEnter2D", a, SendMessageOptions.DontRequireReceiver);
+			}
+			touching.Clear();
+			touching.UnionWith(now);
+		}
+
+		static bool Overlap(Vector2[] a, Vector2[] b) { return a.Any(p => Inside(p, b)) || b.Any(p => Inside(p, a)); }
+
+		static bool Inside(Vector2 p, Vector2[] poly)
+		{
+			bool inside = false;
+			for (int i = 0, j = poly.Length - 1; i < poly.Length; j = i++)
+				if ((poly[i].y > p.y) != (poly[j].y > p.y) && p.x < (poly[j].x - poly[i].x) * (p.y - poly[i].y) / (poly[j].y - poly[i].y) + poly[i].x) inside = !inside;
+			return inside;
+		}
+
 		static IEnumerable<Collider2D> LiveColliders()
 		{
 			foreach (GameObject go in GameObject.Live.ToArray())
