@@ -31,6 +31,17 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/SpinWheel/SpinWheelPanel", SpinWheelPanel);
 			Resources.RegisterPrefab("Prefabs/UI/SpinWheel/Sector-Trigger", Sector);
 			Simple("Prefabs/UI/DailyReward/MovableReward", typeof(MoveRewardsOnCurve));
+			Resources.RegisterPrefab("Prefabs/UI/Quest/QuestPanel", () =>
+			{
+				GameObject root = new GameObject("QuestPanel", typeof(QuestView), typeof(Animator));
+				QuestView v = root.GetComponent<QuestView>();
+				v.itemPanel = Child(root, "Items").transform;
+				v.contentTrans = Child(v.itemPanel.gameObject, "Content").transform;
+				v.allQuestObj = Child(root, "AllQuests", typeof(QuestItem));
+				return root;
+			});
+			Simple("Prefabs/UI/Quest/QuestItem", typeof(QuestItem));
+			Simple("Prefabs/UI/Quest/QuestNotification", typeof(QuestItemNotification), typeof(Animator));
 			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");

@@ -240,4 +240,27 @@ public class StoreTests
 			Assert.Equal(counts[prize], count);
 		}
 	}
+
+	[Fact]
+	public void A_spin_counts_for_the_daily_quest_whose_reward_is_then_collected()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
+			rewards.OnClickSpin(false);
+			run.Wait(1);
+			Spin(run, Object.FindObjectOfType<SpinWheel>());
+			DailyQuestActivity quest = SessionDb.DB.GetDailyQuestInfo().questActivityList.Single(q => q.questActivity == QuestActivity.Spin);
+			Assert.True(quest.isCompleted);
+			rewards.OnClickDailyQuest(false);
+			run.Wait(1);
+			QuestItem[] items = Object.FindObjectsOfType<QuestItem>().Where(i => i.titleText.text != "").ToArray();
+			Assert.Equal(new[] { "Spin the wheel" }, items.Where(i => i.claimButton.interactable).Select(i => i.titleText.text));
+			int xp = SessionDb.DB.GetCharacterById("o615").xp;
+			items.Single(i => i.claimButton.interactable).ClaimButtonAction();
+			Assert.Equal(xp + 30, SessionDb.DB.GetCharacterById("o615").xp);
+			Assert.True(quest.isRewardCollected);
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
 }
