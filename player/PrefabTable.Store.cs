@@ -42,6 +42,20 @@ namespace Player
 			});
 			Simple("Prefabs/UI/Quest/QuestItem", typeof(QuestItem));
 			Simple("Prefabs/UI/Quest/QuestNotification", typeof(QuestItemNotification), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/Achievements/AchievementPanel", () =>
+			{
+				GameObject root = new GameObject("AchievementPanel", typeof(AchievementView));
+				root.GetComponent<AchievementView>().contentTrans = Child(root, "Content").transform;
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Achievements/AchievementItem", () =>
+			{
+				GameObject root = new GameObject("AchievementItem", typeof(AchievementItem));
+				AchievementItem item = root.GetComponent<AchievementItem>();
+				item.claimButtonObj = Child(root, "ClaimButton", typeof(Button));
+				item.claimButton = item.claimButtonObj.GetComponent<Button>();
+				return root;
+			});
 			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");

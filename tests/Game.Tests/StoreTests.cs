@@ -263,4 +263,29 @@ public class StoreTests
 			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
+
+	[Fact]
+	public void Opening_a_die_earns_the_first_star_of_its_achievement_and_the_star_is_claimed()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
+			rewards.OnClickTreasures(true);
+			run.Wait(1);
+			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			run.Until(() => SessionDb.DB.GetDailySpinInfo().freeDiceCount == 0, 30);
+			AchievementInfo dice = SessionDb.DB.GetAchievementById("o3504");
+			Assert.Equal(1, dice.starCollected);
+			rewards.OnClickAchievement();
+			run.Wait(3);
+			AchievementItem item = Object.FindObjectsOfType<AchievementItem>().Single(i => i.titleText.text == "Open # dice");
+			Assert.True(item.claimButtonObj.activeSelf && item.claimButton.interactable);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			item.ClaimButtonAction();
+			Assert.Equal(gems + 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal("1,0,0", dice.status);
+			Assert.False(item.claimButtonObj.activeSelf);
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
 }
