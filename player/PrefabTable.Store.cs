@@ -56,6 +56,7 @@ namespace Player
 				item.claimButton = item.claimButtonObj.GetComponent<Button>();
 				return root;
 			});
+			Simple("Prefabs/UI/Alerts/AdRewardAlertPanel", typeof(AdRewardsAlert));
 			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");

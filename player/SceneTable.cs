@@ -58,13 +58,14 @@ namespace Player
 
 		static void Boot()
 		{
-			Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
+			GameObject gameManager = Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
 				typeof(SKApiHandler), typeof(SessionSyncHandler), typeof(AssetBundleHandler), typeof(AsyncPVPController),
 				typeof(InappController), typeof(GameDb), typeof(SessionDb));
 			Root("Assets", typeof(Assets));
 			Root("NotificationManager", typeof(NotificationManager));
 			Root("LocalNotification", typeof(LocalNotification));
-			Root("UnityAdNetwork", typeof(UnityAdNetwork));
+			// Kept with the GameManager across scenes: every scene finds it by name.
+			Child(gameManager, "UnityAdNetwork", typeof(UnityAdNetwork));
 			GameObject top = Root("TopMostCanvas", typeof(Canvas), typeof(TopMostCanvas));
 			TopMostCanvas topMost = top.GetComponent<TopMostCanvas>();
 			topMost.canvas = top.GetComponent<Canvas>();

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
+using UnityEngine.Advertisements;
 using Xunit;
 using Xunit.Abstractions;
 
@@ -9,8 +10,8 @@ public class StoreTests
 	readonly ITestOutputHelper output;
 	public StoreTests(ITestOutputHelper o) { output = o; }
 
-	/// <summary>A returning player of level 4 whose tutorial is done (the knight picked, the loot dice taught), as the
-	/// saved game has it, at the main menu.</summary>
+	/// <summary>A returning player of level 4 who has won two battles and done the tutorial (the knight picked, the loot
+	/// dice taught), as the saved game has it, at the main menu.</summary>
 	static GameRun ReturningPlayer(string dataDir = null)
 	{
 		GameRun run = new GameRun(dataDir);
@@ -18,6 +19,7 @@ public class StoreTests
 		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true,\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true,\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true,\"TokenDialogueTutorialCompleted\":true,\"ArtifactsDialogueTutorialCompleted\":true,\"TricksDialogueTutorialCompleted\":true,\"CharacterUnlockCompleted\":true,\"CharacterCardCompleted\":true}"));
 		SessionDb.DB.UnlockCharacter(GameDb.DB.GetCharacterById("o1276"));
 		SessionDb.DB.isLootDiceTutorial = SessionDb.DB.isSimpleLootDiceTutorial = SessionDb.DB.isMightTokenCollected = true;
+		foreach (CombatStat battle in SessionDb.DB.GetAllEpisodes()[0].battles.Take(2)) battle.stars = 3;
 		CharacterInfo player = SessionDb.DB.GetCharacterById("o615");
 		player.xp = 450;
 		player.Level = 4;
@@ -285,6 +287,30 @@ public class StoreTests
 			Assert.Equal(gems + 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal("1,0,0", dice.status);
 			Assert.False(item.claimButtonObj.activeSelf);
+			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
+
+	[Fact]
+	public void The_wheels_ad_spin_is_refused_while_no_ad_is_ready_and_given_once_an_ad_finishes()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Wait(1);
+			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			Spin(run, wheel);
+			Assert.True(wheel.spinAdRewards.activeSelf);
+			wheel.FreeWheelAdButton();
+			run.Wait(0.5f);
+			Assert.NotNull(Object.FindObjectOfType<AdRewardsAlert>());
+			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			Advertisement.TestFinishNext();
+			wheel.FreeWheelAdButton();
+			run.Wait(0.5f);
+			Assert.Equal(1, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			Assert.True(wheel.spinButtonObject.activeSelf);
+			Assert.True(SessionDb.DB.isAdsSpin);
 			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
