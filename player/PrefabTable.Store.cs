@@ -14,6 +14,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/Store/StoreScreen", StoreScreen);
 			Resources.RegisterPrefab("Prefabs/UI/Store/OfferPack", OfferPack);
 			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DicePanel", DicePanel);
+			Simple("Prefabs/UI/Other/Dice", typeof(Image));
 			Simple("Prefabs/UI/DailyReward/DiceItem", typeof(DiceItem));
 			Simple("Prefabs/UI/DailyReward/DiceNoCharacterItem", typeof(DiceNoCharacterItem));
 			Simple("Prefabs/UI/DailyReward/StoreDiceItem", typeof(DiceStoreItem));
@@ -57,7 +58,35 @@ namespace Player
 				return root;
 			});
 			Simple("Prefabs/UI/Alerts/AdRewardAlertPanel", typeof(AdRewardsAlert));
-			Resources.RegisterPrefab("Prefabs/UI/RewardHUD/RewardsBottom", () => new GameObject("RewardsBottom", typeof(RewardsBottom), typeof(Animator)) { tag = "RewardsBottom" });
+			foreach (System.Type hud in new[] { typeof(RewardsBottom), typeof(RewardTop), typeof(RewardTopXp) })
+				Resources.RegisterPrefab("Prefabs/UI/RewardHUD/" + hud.Name, () => new GameObject(hud.Name, hud, typeof(Animator)) { tag = hud.Name });
+			Resources.RegisterPrefab("Prefabs/UI/DailyReward/StoreDiceInfoAlert", () =>
+			{
+				GameObject root = new GameObject("StoreDiceInfoAlert", typeof(StoreDiceInfoAlert));
+				StoreDiceInfoAlert a = root.GetComponent<StoreDiceInfoAlert>();
+				GameObject rewards = Child(root, "Rewards");
+				a.rewardCell = Child(rewards, "RewardCell", typeof(DiceRewardInfo));
+				a.possibleCard = Child(rewards, "PossibleCard", typeof(DiceRewardInfo));
+				a.diamondImage = Child(root, "Diamond", typeof(Image));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/Store/AnnoucementView", () =>
+			{
+				GameObject root = new GameObject("AnnoucementView", typeof(AnnoucementView));
+				AnnoucementView v = root.GetComponent<AnnoucementView>();
+				GameObject Cell(string name, Constants.Store_Type type)
+				{
+					GameObject cell = Child(root, name, typeof(AnnoucementCell));
+					cell.GetComponent<AnnoucementCell>().storeType = type;
+					cell.SetActive(false);
+					return cell;
+				}
+				v.diceAnnoucement = Cell("DiceAnnoucement", Constants.Store_Type.Dice);
+				v.gemsAnnoucement = Cell("GemsAnnoucement", Constants.Store_Type.Gems);
+				v.livesAnnoucement = Cell("LivesAnnoucement", Constants.Store_Type.Lives);
+				return root;
+			});
+			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI), typeof(Animator));
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy", "OfferTricks",

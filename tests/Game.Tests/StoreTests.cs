@@ -30,24 +30,26 @@ public class StoreTests
 
 	static StoreCell Cell(string storeId) { return Object.FindObjectsOfType<StoreCell>().Single(c => c.name.EndsWith("(Clone)") && c.GetType().GetField("storeInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c) is StoreInfo i && i.id == storeId); }
 
-	[Fact]
-	public void Coins_bought_with_gems_take_the_price_and_give_the_coins()
+	[Theory]
+	[InlineData("Coins", "o1101", 25, 0, 15, 500, 0)]
+	[InlineData("Dice", "o1149", 0, 150, 0, 50, 1)]
+	[InlineData("Coins", "o1101", 5, 0, 5, 0, 0)]
+	public void Buying_with_coins_or_gems_takes_the_price_and_gives_the_item(string tab, string id, int gems, int coins, int gemsAfter, int coinsAfter, int dice)
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			SessionDb.DB.currency.Set(CurrencyType.Gems, 25);
-			UIManager.Instance.HudControllerInstance.OpenStore("Coins");
+			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
+			SessionDb.DB.currency.Set(CurrencyType.Coins, coins);
+			UIManager.Instance.HudControllerInstance.OpenStore(tab);
 			run.Wait(0.5f);
-			output.WriteLine(Player.Program.Show());
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
-			Cell("o1101").BuyButtonClick();
+			Cell(id).BuyButtonClick();
+			AlertView alert = GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>();
+			alert?.OnRightButtonClick();
+			if (GameManager.Instance.alertController.CurrentAlert != null) alert.OnRightButtonClick();
 			run.Wait(0.2f);
-			AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
-			alert.OnRightButtonClick();
-			alert.OnRightButtonClick();
-			run.Wait(0.2f);
-			Assert.Equal(15, SessionDb.DB.currency.Get(CurrencyType.Gems));
-			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(gemsAfter, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(coinsAfter, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(dice, SessionDb.DB.GetAllTreasureDice().Count);
 		}
 	}
 
