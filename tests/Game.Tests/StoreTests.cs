@@ -3,13 +3,9 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
 using Xunit;
-using Xunit.Abstractions;
 
 public class StoreTests
 {
-	readonly ITestOutputHelper output;
-	public StoreTests(ITestOutputHelper o) { output = o; }
-
 	/// <summary>A returning player of level 4 who has won two battles and done the tutorial (the knight picked, the loot
 	/// dice taught), as the saved game has it, at the main menu.</summary>
 	static GameRun ReturningPlayer(string dataDir = null)
@@ -28,13 +24,14 @@ public class StoreTests
 		return run;
 	}
 
-	static StoreCell Cell(string storeId) { return Object.FindObjectsOfType<StoreCell>().Single(c => c.name.EndsWith("(Clone)") && c.GetType().GetField("storeInfo", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(c) is StoreInfo i && i.id == storeId); }
+	/// <summary>The store's cell showing that item.</summary>
+	static StoreCell Cell(string title) { return Object.FindObjectsOfType<StoreCell>().Single(c => c.nameText.text == title); }
 
 	[Theory]
-	[InlineData("Coins", "o1101", 25, 0, 15, 500, 0)]
-	[InlineData("Dice", "o1149", 0, 150, 0, 50, 1)]
-	[InlineData("Coins", "o1101", 5, 0, 5, 0, 0)]
-	public void Buying_with_coins_or_gems_takes_the_price_and_gives_the_item(string tab, string id, int gems, int coins, int gemsAfter, int coinsAfter, int dice)
+	[InlineData("Coins", "Pile of Coins", 25, 0, 15, 500, 0)]
+	[InlineData("Dice", "Loot Dice", 0, 150, 0, 50, 1)]
+	[InlineData("Coins", "Pile of Coins", 5, 0, 5, 0, 0)]
+	public void Buying_with_coins_or_gems_takes_the_price_and_gives_the_item(string tab, string item, int gems, int coins, int gemsAfter, int coinsAfter, int dice)
 	{
 		using (GameRun run = ReturningPlayer())
 		{
@@ -42,7 +39,8 @@ public class StoreTests
 			SessionDb.DB.currency.Set(CurrencyType.Coins, coins);
 			UIManager.Instance.HudControllerInstance.OpenStore(tab);
 			run.Wait(0.5f);
-			Cell(id).BuyButtonClick();
+			Cell(item).BuyButtonClick();
+			// The player confirms and closes the note of the purchase (a dice cell confirms by itself).
 			AlertView alert = GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>();
 			alert?.OnRightButtonClick();
 			if (GameManager.Instance.alertController.CurrentAlert != null) alert.OnRightButtonClick();
@@ -54,20 +52,23 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void A_real_money_item_is_given_only_once_the_store_reports_it_paid()
+	public void A_real_money_item_is_given_only_when_the_store_reports_it_paid()
 	{
 		using (GameRun run = ReturningPlayer())
 		{
 			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
 			run.Wait(0.2f);
-			Cell("o1111").BuyButtonClick();
+			StoreCell gems = Cell("Handful of Gems");
+			gems.BuyButtonClick();
 			run.Wait(0.2f);
 			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Gems));
-			Billing.BillingService.TestCompleteNext("com.example.champions.gems100");
-			Cell("o1111").BuyButtonClick();
-			run.Wait(0.2f);
-			Assert.Equal(100, SessionDb.DB.currency.Get(CurrencyType.Gems));
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+			for (int i = 1; i <= 2; i++)
+			{
+				Billing.BillingService.TestCompleteNext("com.example.champions.gems100");
+				gems.BuyButtonClick();
+				run.Wait(0.2f);
+				Assert.Equal(100 * i, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			}
 		}
 	}
 
@@ -87,14 +88,16 @@ public class StoreTests
 			Assert.Equal(5, SessionDb.DB.IapCredits);
 			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
 			run.Wait(0.2f);
-			Assert.Equal("1", Cell("o1111").costText.text);
+			Assert.Equal("1", Cell("Handful of Gems").costText.text);
 			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
-			Cell("o1112").BuyButtonClick();
+			Cell("Chest of Gems").BuyButtonClick();
 			run.Wait(0.2f);
 			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(0, SessionDb.DB.IapCredits);
 			Assert.False(SessionDb.DB.isIAPConversion);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+			Cell("Handful of Gems").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
 		}
 	}
 
@@ -105,7 +108,7 @@ public class StoreTests
 		{
 			UIManager.Instance.HudControllerInstance.OpenStore("Offers");
 			run.Wait(0.2f);
-			Cell("o1920").ShowBanner();
+			Cell("Starter Pack").ShowBanner();
 			run.Wait(0.2f);
 			StarterPack pack = Object.FindObjectOfType<StarterPack>();
 			Assert.Equal("$4.99", pack.cost.text);
@@ -115,7 +118,6 @@ public class StoreTests
 			Assert.Null(Object.FindObjectOfType<StarterPack>());
 			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
 			Assert.False(Utility.IsValid(GameDb.DB.GetStoreById("o1920")));
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 
@@ -152,8 +154,6 @@ public class StoreTests
 			run.Wait(1);
 			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
 			run.Until(() => SessionDb.DB.GetCharacterById("o545").tresureChest.Count == 0, 30);
-			output.WriteLine(Player.Program.Show());
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
 			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
@@ -178,7 +178,6 @@ public class StoreTests
 			Assert.Equal(opened ? DiceState.Claim_State : DiceState.Timer_State, die.diceState);
 			Assert.Equal(opened ? gems - 10 : gems, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(opened, int.Parse(SessionDb.DB.GetCharacterById("o545").diceEndTime) <= ServerTimer.Instance.ServerTimeStamp);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 
@@ -200,8 +199,6 @@ public class StoreTests
 			GameManager.Instance.ShowDailyRewards();
 			run.Wait(1);
 			Assert.Null(Object.FindObjectOfType<DailyRewards>());
-			output.WriteLine(Player.Program.Show());
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 
@@ -232,7 +229,6 @@ public class StoreTests
 			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
 			int[] counts = { 200, 80, 8, 4 };
 			(int prize, int count) = Spin(run, wheel);
-			output.WriteLine(prize + " " + count + "\n" + string.Join("\n", FrameLoop.Errors));
 			Assert.Equal(counts[prize], count);
 			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			wheel.BuySpinButtonAction();
@@ -264,7 +260,6 @@ public class StoreTests
 			items.Single(i => i.claimButton.interactable).ClaimButtonAction();
 			Assert.Equal(xp + 30, SessionDb.DB.GetCharacterById("o615").xp);
 			Assert.True(quest.isRewardCollected);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 
@@ -289,7 +284,6 @@ public class StoreTests
 			Assert.Equal(gems + 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal("1,0,0", dice.status);
 			Assert.False(item.claimButtonObj.activeSelf);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
 		}
 	}
 
@@ -313,7 +307,24 @@ public class StoreTests
 			Assert.Equal(1, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			Assert.True(wheel.spinButtonObject.activeSelf);
 			Assert.True(SessionDb.DB.isAdsSpin);
-			output.WriteLine(string.Join("\n", FrameLoop.Errors));
+		}
+	}
+
+	[Theory]
+	[InlineData(true, DailyRewardItem.DailyRewardStatus.Claimed)]
+	[InlineData(false, DailyRewardItem.DailyRewardStatus.Missed)]
+	public void A_day_later_the_next_reward_is_ready_and_a_day_left_unclaimed_is_missed(bool claimed, DailyRewardItem.DailyRewardStatus firstDay)
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
+			if (claimed) Object.FindObjectOfType<DailyRewards>().ClaimButtonAction();
+			DailyRewardSession days = SessionDb.DB.GetDailyRewardInfo();
+			Assert.Equal(claimed ? DailyRewardItem.DailyRewardStatus.Claimed : DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
+			days.startTime -= 86401;
+			Assert.Equal(DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
+			Assert.Equal(2, days.today);
+			Assert.Equal((int)firstDay, days.dayStatusList[0].status);
 		}
 	}
 }
