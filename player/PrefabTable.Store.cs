@@ -59,7 +59,8 @@ namespace Player
 			});
 			Simple("Prefabs/UI/Alerts/AdRewardAlertPanel", typeof(AdRewardsAlert));
 			foreach (System.Type hud in new[] { typeof(RewardsBottom), typeof(RewardTop), typeof(RewardTopXp) })
-				Resources.RegisterPrefab("Prefabs/UI/RewardHUD/" + hud.Name, () => new GameObject(hud.Name, hud, typeof(Animator)) { tag = hud.Name });
+				Resources.RegisterPrefab("Prefabs/UI/RewardHUD/" + hud.Name,
+					() => new GameObject(hud.Name, hud, typeof(Animator)) { tag = hud.Name });
 			Resources.RegisterPrefab("Prefabs/UI/DailyReward/StoreDiceInfoAlert", () =>
 			{
 				GameObject root = new GameObject("StoreDiceInfoAlert", typeof(StoreDiceInfoAlert));
@@ -70,27 +71,11 @@ namespace Player
 				a.diamondImage = Child(root, "Diamond", typeof(Image));
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/UI/Store/AnnoucementView", () =>
-			{
-				GameObject root = new GameObject("AnnoucementView", typeof(AnnoucementView));
-				AnnoucementView v = root.GetComponent<AnnoucementView>();
-				GameObject Cell(string name, Constants.Store_Type type)
-				{
-					GameObject cell = Child(root, name, typeof(AnnoucementCell));
-					cell.GetComponent<AnnoucementCell>().storeType = type;
-					cell.SetActive(false);
-					return cell;
-				}
-				v.diceAnnoucement = Cell("DiceAnnoucement", Constants.Store_Type.Dice);
-				v.gemsAnnoucement = Cell("GemsAnnoucement", Constants.Store_Type.Gems);
-				v.livesAnnoucement = Cell("LivesAnnoucement", Constants.Store_Type.Lives);
-				return root;
-			});
 			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI), typeof(Animator));
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
-			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy", "OfferTricks",
-				"OfferArtifacts", "offerCards", "DifferentTypeToken", "multipleDarkToken");
+			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy",
+				"OfferTricks", "OfferArtifacts", "offerCards", "DifferentTypeToken", "multipleDarkToken");
 		}
 
 		static GameObject StoreScreen()
@@ -121,7 +106,8 @@ namespace Player
 			s.DiceView = View("DiceView", out s.diceContent);
 			s.DiceCellCache = StoreCell(s.diceContent, "itemCell", Constants.Store_Type.Dice);
 			s.DiceOfferCache = StoreCell(s.diceContent, "offerItemCell", Constants.Store_Type.Dice);
-			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }.Select(t => Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>()).ToArray();
+			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }
+				.Select(t => Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>()).ToArray();
 			return root;
 		}
 
@@ -162,7 +148,8 @@ namespace Player
 			p.dragComponent = Child(Child(Child(root, "DiceArea"), "DiceHolder"), "Drag", typeof(DiceDrag)).GetComponent<DiceDrag>();
 			p.dragComponent.rewardsPanel = p;
 			p.dragComponent.tagName = "DiceDrop";
-			p.dragComponent.diceAnimator = Child(p.dragComponent.gameObject, "Dice", typeof(Image), typeof(Animator)).GetComponent<Animator>();
+			p.dragComponent.diceAnimator = Child(p.dragComponent.gameObject, "Dice", typeof(Image), typeof(Animator))
+				.GetComponent<Animator>();
 			GameObject drop = Child(root, "DropArea", typeof(Image));
 			drop.tag = "DiceDrop";
 			((RectTransform)drop.transform).sizeDelta = new Vector2(4000, 4000);
@@ -182,7 +169,8 @@ namespace Player
 			GameObject wheel = Child(root, "Wheel");
 			w.sectorParent = Child(wheel, "Sectors", typeof(WheelBase)).transform;
 			w.sectorParent.GetComponent<WheelBase>().wheel = w;
-			GameObject pointer = Child(Child(Child(wheel, "PointerArm"), "PointerBase"), "Pointer", typeof(BoxCollider2D), typeof(PointerCollision));
+			GameObject pointer = Child(Child(Child(wheel, "PointerArm"), "PointerBase"), "Pointer", typeof(BoxCollider2D),
+				typeof(PointerCollision));
 			pointer.transform.localPosition = new Vector3(0, 300, 0);
 			pointer.GetComponent<BoxCollider2D>().isTrigger = true;
 			w.spinButton = Child(root, "SpinButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
@@ -198,7 +186,8 @@ namespace Player
 			WheelSector s = root.GetComponent<WheelSector>();
 			PolygonCollider2D wedge = root.GetComponent<PolygonCollider2D>();
 			wedge.isTrigger = true;
-			wedge.points = new[] { 0f, 22.5f, 45f }.Select(a => new Vector2(400 * Mathf.Cos(a * Mathf.Deg2Rad), 400 * Mathf.Sin(a * Mathf.Deg2Rad))).Prepend(Vector2.zero).ToArray();
+			wedge.points = new[] { 0f, 22.5f, 45f }.Select(a => 400 * new Vector2(Mathf.Cos(a * Mathf.Deg2Rad), Mathf.Sin(a * Mathf.Deg2Rad)))
+				.Prepend(Vector2.zero).ToArray();
 			s.colliders = new[] { wedge };
 			s.go_mItem = Child(root, "Item", typeof(Image));
 			Child(s.go_mItem, "Icon", typeof(Image));

@@ -9,7 +9,8 @@ namespace Player
 		{
 			if (canvas.transform.Find("Level") == null) Child(canvas, "Level");
 			// The rewards page's buttons (dice, quests, daily reward, spin, achievements), unless the home screen has them.
-			if (Object.FindObjectOfType<MainPanelRewards>() == null) Child(GameObject.FindGameObjectWithTag("MainMenu"), "Rewards", typeof(MainPanelRewards));
+			if (Object.FindObjectOfType<MainPanelRewards>() == null)
+				Child(GameObject.FindGameObjectWithTag("MainMenu"), "Rewards", typeof(MainPanelRewards));
 			// The top bar that reward animations fly to: the icons of the coins, gems, lives, xp and dice counters.
 			if (hud.transform.Find("TopHUD") == null)
 			{

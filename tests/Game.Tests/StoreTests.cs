@@ -12,7 +12,11 @@ public class StoreTests
 	{
 		GameRun run = new GameRun(dataDir);
 		run.Until(() => GameManager.Instance != null && GameManager.Instance.sessionOperationsCompleted);
-		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true,\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true,\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true,\"TokenDialogueTutorialCompleted\":true,\"ArtifactsDialogueTutorialCompleted\":true,\"TricksDialogueTutorialCompleted\":true,\"CharacterUnlockCompleted\":true,\"CharacterCardCompleted\":true}"));
+		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true," +
+			"\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true," +
+			"\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true," +
+			"\"TokenDialogueTutorialCompleted\":true,\"ArtifactsDialogueTutorialCompleted\":true,\"TricksDialogueTutorialCompleted\":true," +
+			"\"CharacterUnlockCompleted\":true,\"CharacterCardCompleted\":true}"));
 		SessionDb.DB.UnlockCharacter(GameDb.DB.GetCharacterById("o1276"));
 		SessionDb.DB.isLootDiceTutorial = SessionDb.DB.isSimpleLootDiceTutorial = SessionDb.DB.isMightTokenCollected = true;
 		foreach (CombatStat battle in SessionDb.DB.GetAllEpisodes()[0].battles.Take(2)) battle.stars = 3;
@@ -203,7 +207,11 @@ public class StoreTests
 	}
 
 	/// <summary>The wheel's prizes as the player holds them: coins, xp, gems and fire tokens.</summary>
-	static int[] Prizes() { return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.GetCharacterById("o615").xp, SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetTokenCount("o1444") }; }
+	static int[] Prizes()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.GetCharacterById("o615").xp,
+			SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetTokenCount("o1444") };
+	}
 
 	/// <summary>Spins and says which prize (its index in Prizes) grew, by how much.</summary>
 	static (int, int) Spin(GameRun run, SpinWheel wheel)
@@ -231,11 +239,12 @@ public class StoreTests
 			(int prize, int count) = Spin(run, wheel);
 			Assert.Equal(counts[prize], count);
 			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
 			wheel.BuySpinButtonAction();
 			AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
 			alert.OnRightButtonClick();
 			alert.OnRightButtonClick();
-			Assert.Equal(5, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(gems - 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			(prize, count) = Spin(run, wheel);
 			Assert.Equal(counts[prize], count);
 		}
