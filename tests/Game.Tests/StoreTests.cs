@@ -23,8 +23,7 @@ public class StoreTests
 		CharacterInfo player = SessionDb.DB.GetCharacterById("o615");
 		player.xp = 450;
 		player.Level = 4;
-		run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu
-			&& UIManager.Instance != null && UIManager.Instance.DoorManagerInstance != null && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
+		run.UntilMainMenu();
 		return run;
 	}
 
