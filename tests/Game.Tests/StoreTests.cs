@@ -1,0 +1,338 @@
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.Advertisements;
+using Xunit;
+
+public class StoreTests
+{
+	/// <summary>A returning player of level 4 who has won two battles and done the tutorial (the knight picked, the loot
+	/// dice taught), as the saved game has it, at the main menu.</summary>
+	static GameRun ReturningPlayer(string dataDir = null)
+	{
+		GameRun run = new GameRun(dataDir);
+		run.Until(() => GameManager.Instance != null && GameManager.Instance.sessionOperationsCompleted);
+		SessionDb.DB.GetTutorialSession().FromJsonObject(new JSONObject("{\"GroupCount\":5,\"TutorialCompleted\":true," +
+			"\"DiceTutorialCompleted\":true,\"BattleRewardTutorialCompleted\":true,\"SpinWheelTutorialCompleted\":true," +
+			"\"isDailyQuestTutorialCompleted\":true,\"isDailyRewardsTutorialCompleted\":true,\"isDiceFullTutorialCompleted\":true," +
+			"\"TokenDialogueTutorialCompleted\":true,\"ArtifactsDialogueTutorialCompleted\":true,\"TricksDialogueTutorialCompleted\":true," +
+			"\"CharacterUnlockCompleted\":true,\"CharacterCardCompleted\":true}"));
+		SessionDb.DB.UnlockCharacter(GameDb.DB.GetCharacterById("o1276"));
+		SessionDb.DB.isLootDiceTutorial = SessionDb.DB.isSimpleLootDiceTutorial = SessionDb.DB.isMightTokenCollected = true;
+		foreach (CombatStat battle in SessionDb.DB.GetAllEpisodes()[0].battles.Take(2)) battle.stars = 3;
+		CharacterInfo player = SessionDb.DB.GetCharacterById("o615");
+		player.xp = 450;
+		player.Level = 4;
+		run.UntilMainMenu();
+		return run;
+	}
+
+	/// <summary>The store's cell showing that item.</summary>
+	static StoreCell Cell(string title) { return Object.FindObjectsOfType<StoreCell>().Single(c => c.nameText.text == title); }
+
+	[Theory]
+	[InlineData("Coins", "Pile of Coins", 25, 0, 15, 500, 0)]
+	[InlineData("Dice", "Loot Dice", 0, 150, 0, 50, 1)]
+	[InlineData("Coins", "Pile of Coins", 5, 0, 5, 0, 0)]
+	public void Buying_with_coins_or_gems_takes_the_price_and_gives_the_item(string tab, string item, int gems, int coins, int gemsAfter, int coinsAfter, int dice)
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
+			SessionDb.DB.currency.Set(CurrencyType.Coins, coins);
+			UIManager.Instance.HudControllerInstance.OpenStore(tab);
+			run.Wait(0.5f);
+			Cell(item).BuyButtonClick();
+			// The player confirms and closes the note of the purchase (a dice cell confirms by itself).
+			AlertView alert = GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>();
+			alert?.OnRightButtonClick();
+			if (GameManager.Instance.alertController.CurrentAlert != null) alert.OnRightButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(gemsAfter, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(coinsAfter, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(dice, SessionDb.DB.GetAllTreasureDice().Count);
+		}
+	}
+
+	[Fact]
+	public void A_real_money_item_is_given_only_when_the_store_reports_it_paid()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Wait(0.2f);
+			StoreCell gems = Cell("Handful of Gems");
+			gems.BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			for (int i = 1; i <= 2; i++)
+			{
+				Billing.BillingService.TestCompleteNext("com.example.champions.gems100");
+				gems.BuyButtonClick();
+				run.Wait(0.2f);
+				Assert.Equal(100 * i, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			}
+		}
+	}
+
+	[Fact]
+	public void After_a_data_reset_the_IAP_credits_pay_for_a_real_money_item()
+	{
+		string dir = System.IO.Path.Combine(System.IO.Path.GetTempPath(), "game-test-" + System.Guid.NewGuid().ToString("N"));
+		System.Environment.SetEnvironmentVariable("GAME_DATA_DIR", dir);
+		PlayerPrefs.Reload();
+		// What the reset leaves on the device (SKApiHandler.DataResetCallback): the credits of 5 dollars spent.
+		PlayerPrefs.SetInt("dataReset", 1);
+		PlayerPrefs.SetInt("isCompensationRequired", 1);
+		PlayerPrefs.SetInt("isIAPConversion", 1);
+		PlayerPrefs.SetInt("IapCredits", 5);
+		using (GameRun run = ReturningPlayer(dir))
+		{
+			Assert.Equal(5, SessionDb.DB.IapCredits);
+			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Wait(0.2f);
+			Assert.Equal("1", Cell("Handful of Gems").costText.text);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			Cell("Chest of Gems").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(0, SessionDb.DB.IapCredits);
+			Assert.False(SessionDb.DB.isIAPConversion);
+			Cell("Handful of Gems").BuyButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
+		}
+	}
+
+	[Fact]
+	public void The_starter_pack_offer_is_shown_from_the_store_and_bought()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			UIManager.Instance.HudControllerInstance.OpenStore("Offers");
+			run.Wait(0.2f);
+			Cell("Starter Pack").ShowBanner();
+			run.Wait(0.2f);
+			StarterPack pack = Object.FindObjectOfType<StarterPack>();
+			Assert.Equal("$4.99", pack.cost.text);
+			Billing.BillingService.TestCompleteNext("com.example.champions.starterpack");
+			pack.BuyButonClick();
+			run.Wait(0.2f);
+			Assert.Null(Object.FindObjectOfType<StarterPack>());
+			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
+			Assert.False(Utility.IsValid(GameDb.DB.GetStoreById("o1920")));
+		}
+	}
+
+	/// <summary>The chest of a won battle on the mage, as the victory screen leaves it: a die opening in the given seconds.</summary>
+	static void HeroDie(int seconds)
+	{
+		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).ToList();
+		Utility.AddTreasureToCharacter("o545", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
+	}
+
+	/// <summary>Drags the die of the rewards panel onto its drop area.</summary>
+	static void DragDie(DiceRewardsPanel panel)
+	{
+		UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Vector2.zero };
+		panel.dragComponent.OnBeginDrag(drag);
+		panel.dragComponent.OnDrag(drag);
+		panel.dragComponent.OnEndDrag(drag);
+	}
+
+	[Fact]
+	public void A_hero_die_counts_down_then_opens_for_its_rewards()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			HeroDie(10);
+			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Wait(0.5f);
+			DiceItem die = Object.FindObjectOfType<DiceItem>();
+			Assert.Equal(DiceState.Timer_State, die.diceState);
+			Assert.Equal("00:10", die.timerText.text);
+			run.Wait(11);
+			Assert.Equal(DiceState.Claim_State, die.diceState);
+			die.RollTapAction();
+			run.Wait(1);
+			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			run.Until(() => SessionDb.DB.GetCharacterById("o545").tresureChest.Count == 0, 30);
+			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
+			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
+			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+		}
+	}
+
+	[Theory]
+	[InlineData(25, true)]
+	[InlineData(9, false)]
+	public void A_hero_die_opens_at_once_for_the_gems_of_its_time_left(int gems, bool opened)
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			HeroDie(3600);
+			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
+			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Wait(0.5f);
+			DiceItem die = Object.FindObjectOfType<DiceItem>();
+			die.RollTapAction();
+			GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>().OnRightButtonClick();
+			run.Wait(0.2f);
+			Assert.Equal(opened ? DiceState.Claim_State : DiceState.Timer_State, die.diceState);
+			Assert.Equal(opened ? gems - 10 : gems, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal(opened, int.Parse(SessionDb.DB.GetCharacterById("o545").diceEndTime) <= ServerTimer.Instance.ServerTimeStamp);
+		}
+	}
+
+	[Fact]
+	public void Todays_daily_reward_is_claimed_once()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
+			DailyRewards panel = Object.FindObjectOfType<DailyRewards>();
+			Assert.Equal("100", panel.rewardCountText.text);
+			panel.ClaimButtonAction();
+			run.Wait(3);
+			Assert.Equal(100, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(DailyRewardItem.DailyRewardStatus.Claimed, DailyRewardCalculation.GetTodayStatus());
+			Assert.False(panel.claimButton.interactable);
+			panel.CloseButtonAction();
+			run.Wait(1);
+			GameManager.Instance.ShowDailyRewards();
+			run.Wait(1);
+			Assert.Null(Object.FindObjectOfType<DailyRewards>());
+		}
+	}
+
+	/// <summary>The wheel's prizes as the player holds them: coins, xp, gems and fire tokens.</summary>
+	static int[] Prizes()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.GetCharacterById("o615").xp,
+			SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetTokenCount("o1444") };
+	}
+
+	/// <summary>Spins and says which prize (its index in Prizes) grew, by how much.</summary>
+	static (int, int) Spin(GameRun run, SpinWheel wheel)
+	{
+		int[] before = Prizes();
+		wheel.SpinButtonAction();
+		run.Wait(1);
+		run.Until(() => !wheel.isSpinning, 10);
+		int[] after = Prizes();
+		int[] won = Enumerable.Range(0, 4).Where(i => after[i] != before[i]).ToArray();
+		Assert.Single(won);
+		return (won[0], after[won[0]] - before[won[0]]);
+	}
+
+	[Fact]
+	public void The_daily_wheel_gives_the_prize_it_stops_on_for_the_free_spin_then_for_gems()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			SessionDb.DB.currency.Set(CurrencyType.Gems, 10);
+			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Wait(1);
+			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			int[] counts = { 200, 80, 8, 4 };
+			(int prize, int count) = Spin(run, wheel);
+			Assert.Equal(counts[prize], count);
+			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			wheel.BuySpinButtonAction();
+			AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
+			alert.OnRightButtonClick();
+			alert.OnRightButtonClick();
+			Assert.Equal(gems - 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			(prize, count) = Spin(run, wheel);
+			Assert.Equal(counts[prize], count);
+		}
+	}
+
+	[Fact]
+	public void A_spin_counts_for_the_daily_quest_whose_reward_is_then_collected()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
+			rewards.OnClickSpin(false);
+			run.Wait(1);
+			Spin(run, Object.FindObjectOfType<SpinWheel>());
+			DailyQuestActivity quest = SessionDb.DB.GetDailyQuestInfo().questActivityList.Single(q => q.questActivity == QuestActivity.Spin);
+			Assert.True(quest.isCompleted);
+			rewards.OnClickDailyQuest(false);
+			run.Wait(1);
+			QuestItem[] items = Object.FindObjectsOfType<QuestItem>().Where(i => i.titleText.text != "").ToArray();
+			Assert.Equal(new[] { "Spin the wheel" }, items.Where(i => i.claimButton.interactable).Select(i => i.titleText.text));
+			int xp = SessionDb.DB.GetCharacterById("o615").xp;
+			items.Single(i => i.claimButton.interactable).ClaimButtonAction();
+			Assert.Equal(xp + 30, SessionDb.DB.GetCharacterById("o615").xp);
+			Assert.True(quest.isRewardCollected);
+		}
+	}
+
+	[Fact]
+	public void Opening_a_die_earns_the_first_star_of_its_achievement_and_the_star_is_claimed()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
+			rewards.OnClickTreasures(true);
+			run.Wait(1);
+			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			run.Until(() => SessionDb.DB.GetDailySpinInfo().freeDiceCount == 0, 30);
+			AchievementInfo dice = SessionDb.DB.GetAchievementById("o3504");
+			Assert.Equal(1, dice.starCollected);
+			rewards.OnClickAchievement();
+			run.Wait(3);
+			AchievementItem item = Object.FindObjectsOfType<AchievementItem>().Single(i => i.titleText.text == "Open # dice");
+			Assert.True(item.claimButtonObj.activeSelf && item.claimButton.interactable);
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			item.ClaimButtonAction();
+			Assert.Equal(gems + 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.Equal("1,0,0", dice.status);
+			Assert.False(item.claimButtonObj.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void The_wheels_ad_spin_is_refused_while_no_ad_is_ready_and_given_once_an_ad_finishes()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Wait(1);
+			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			Spin(run, wheel);
+			Assert.True(wheel.spinAdRewards.activeSelf);
+			wheel.FreeWheelAdButton();
+			run.Wait(0.5f);
+			Assert.NotNull(Object.FindObjectOfType<AdRewardsAlert>());
+			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			Advertisement.TestFinishNext();
+			wheel.FreeWheelAdButton();
+			run.Wait(0.5f);
+			Assert.Equal(1, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
+			Assert.True(wheel.spinButtonObject.activeSelf);
+			Assert.True(SessionDb.DB.isAdsSpin);
+		}
+	}
+
+	[Theory]
+	[InlineData(true, DailyRewardItem.DailyRewardStatus.Claimed)]
+	[InlineData(false, DailyRewardItem.DailyRewardStatus.Missed)]
+	public void A_day_later_the_next_reward_is_ready_and_a_day_left_unclaimed_is_missed(bool claimed, DailyRewardItem.DailyRewardStatus firstDay)
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
+			if (claimed) Object.FindObjectOfType<DailyRewards>().ClaimButtonAction();
+			DailyRewardSession days = SessionDb.DB.GetDailyRewardInfo();
+			Assert.Equal(claimed ? DailyRewardItem.DailyRewardStatus.Claimed : DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
+			days.startTime -= 86401;
+			Assert.Equal(DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
+			Assert.Equal(2, days.today);
+			Assert.Equal((int)firstDay, days.dayStatusList[0].status);
+		}
+	}
+}
