@@ -22,6 +22,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/EpisodeItem", () =>
 			{
 				GameObject root = new GameObject("EpisodeItem", typeof(Animator), typeof(EpisodeItem));
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnPlay("Episode_Expand_Tap", Clip(0.5f, "OnExpandAnimationCompleted", null));
 				EpisodeItem item = root.GetComponent<EpisodeItem>();
 				item.episodeMain = Child(root, "EpisodeMain", typeof(Toggle)).transform;
 				GameObject sub = Child(Child(root, "Mask"), "EpisodeSub");

@@ -15,7 +15,12 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/Store/OfferPack", OfferPack);
 			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DicePanel", DicePanel);
 			Simple("Prefabs/UI/Other/Dice", typeof(Image));
-			Simple("Prefabs/UI/DailyReward/DiceItem", typeof(DiceItem));
+			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DiceItem", () =>
+			{
+				GameObject root = new GameObject("DiceItem", typeof(DiceItem));
+				root.GetComponent<DiceItem>().claimButton = Child<Button>(root, "ClaimButton");
+				return root;
+			});
 			Simple("Prefabs/UI/DailyReward/DiceNoCharacterItem", typeof(DiceNoCharacterItem));
 			Simple("Prefabs/UI/DailyReward/StoreDiceItem", typeof(DiceStoreItem));
 			Resources.RegisterPrefab("Prefabs/UI/DailyReward/DiceRewardsPanel", DiceRewardsPanel);

@@ -15,7 +15,11 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
 				GameObject tutorial = new GameObject("Tutorial", typeof(TutorialManager));
+				TutorialManager manager = tutorial.GetComponent<TutorialManager>();
 				SceneTable.Child(tutorial, "handgestures1", typeof(Animator));
+				GameObject banner = SceneTable.Child(tutorial, "GestureBanner");
+				manager.gestureImage = SceneTable.Child(banner, "GestureIcon", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
+				manager.GestureText = SceneTable.Child(banner, "GestureText", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
 				return tutorial;
 			});
 			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));

@@ -39,7 +39,6 @@ public enum TutorialID
 	DiceNextSecond,
 	// BattleReward
 	BattleRewardChest,
-	BattleRewardContinue,
 	// LevelUp
 	LevelUpTap,
 	// CharacterUpgrade

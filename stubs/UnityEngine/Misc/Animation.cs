@@ -1,7 +1,7 @@
 // Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
-// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip); the
-// clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
-// AnimationCurve evaluates its keys.
+// controller holds only the transitions that the start's tables give (a trigger, or Play by state name, moves to a
+// state playing a clip); the clip's animation events are sent to the Animator's GameObject at their times. Any other
+// clip ends at once. AnimationCurve evaluates its keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -20,6 +20,9 @@ namespace UnityEngine
 			clipsByTrigger[Animator.StringToHash(trigger)] = clip;
 			return this;
 		}
+
+		/// <summary>A state that Animator.Play enters by name, playing the clip.</summary>
+		public RuntimeAnimatorController OnPlay(string state, AnimationClip clip) { return OnTrigger(state, clip); }
 
 		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
 	}
@@ -80,6 +83,11 @@ namespace UnityEngine
 		{
 			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
 			bools[id] = clip == null;
+			StartClip(clip);
+		}
+
+		void StartClip(AnimationClip clip)
+		{
 			if (clip == null) return;
 			clipTime = 0f;
 			plays++;
@@ -95,7 +103,12 @@ namespace UnityEngine
 		public float GetFloat(string name) { return floats.TryGetValue(StringToHash(name), out float v) ? v : 0f; }
 
 		public void Play(string stateName) { Play(stateName, -1); }
-		public void Play(string stateName, int layer) { state = stateName; }
+		/// <summary>Enters the state; the clip the controller gives it starts.</summary>
+		public void Play(string stateName, int layer)
+		{
+			state = stateName;
+			if (runtimeAnimatorController != null) StartClip(runtimeAnimatorController.ClipFor(StringToHash(stateName)));
+		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { name = state }; }
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
 
