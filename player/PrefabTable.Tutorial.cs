@@ -23,6 +23,14 @@ namespace Player
 				return tutorial;
 			});
 			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));
+			Resources.RegisterPrefab("DragDropAbilityV2", () =>
+			{
+				GameObject card = new GameObject("DragDropAbilityV2");
+				GameObject box = SceneTable.Child(SceneTable.Child(card, "Box"), "box", typeof(UnityEngine.UI.Image));
+				SceneTable.Child(box, "Text", typeof(UnityEngine.UI.Text));
+				SceneTable.Child(box.transform.parent.gameObject, "box-line", typeof(UnityEngine.UI.Image));
+				return card;
+			});
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/TutorialHand", () =>
 			{
 				GameObject hand = new GameObject("TutorialHand") { tag = "TutorialHand" };

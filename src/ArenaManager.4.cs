@@ -966,6 +966,10 @@ public partial class ArenaManager : MonoBehaviour
 	
 	public bool  isMojoTutorialAvailable  ()        //used for all mojo items
 	{
+		// Only while the mojo tutorial is the one showing: nothing in this version shows it or marks it learned, and
+		// the turn-based gesture check it raises drops the targets of every gesture of the hero's turn.
+		if (currentTutorialType != TutorialSession.TutorialType.Mojo)
+			return false;
 		//tutorial available after completing arena 2
 		if(TutorialController.Instance.sessionInfo.CanLearnGesture(GestureRecognizer.GestureType.Click, AttackTrigger.TriggerType.None, TutorialSession.TutorialType.Mojo)) //MAIN CONDITION TO SHOW TUTORIAL
 		{
