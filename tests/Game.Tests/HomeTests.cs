@@ -362,4 +362,25 @@ public class HomeTests
 			Assert.Equal(string.Empty, UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
 		}
 	}
+
+	[Fact]
+	public void The_first_run_pick_makes_the_tapped_hero_the_leader()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			HeroSelectionController pick = Find<HeroSelectionController>(run);
+			while (TutorialController.Instance.GetTutorialCurrentStep() < 3)
+			{
+				Find<TutorialDialogueView>(run).ButtonAction();
+				run.Wait(1.2f);
+			}
+			HeroSelectionUINew pyro = pick.content.GetComponentsInChildren<HeroSelectionUINew>().First(h => h.heroName.text == "Pyro");
+			pyro.OnClickCharacter();
+			pick.OnClickOk();
+			Assert.NotNull(SessionDb.DB.GetCharacterById("o1277"));
+			Assert.Null(SessionDb.DB.GetCharacterById("o1276"));
+			Assert.Equal("o1277", Utility.GetActiveCustomCharacter());
+			Assert.Equal("o1277_1", SessionDb.DB.profilePic);
+		}
+	}
 }
