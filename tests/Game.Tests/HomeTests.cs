@@ -100,11 +100,17 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void A_squad_fills_its_slots_and_starts_the_battle_for_its_lives()
+	public void A_squad_fills_its_slots_and_starts_the_battle_with_its_tricks_for_its_lives()
 	{
-		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565")); }))
+		using (GameRun run = Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
+			s.AddTrick("o3102", 1, 2);
+		}))
 		{
 			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			squad.tricksPanel.loadedTricks[0].GetComponent<CSTrickCell>().OnTricksClick();
 			Tap(squad, "o2101");
 			Tap(squad, "o545");
 			Assert.False(squad.BattleButton.interactable);
@@ -116,6 +122,7 @@ public class HomeTests
 			Assert.Equal(lives - 1, Lives);
 			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
 			Assert.Equal("o2002", RewardsHandler.Instance.battleCode);
+			Assert.Equal(new[] { "o3102" }, Globals.Instance.battleTricks.Select(t => t.id));
 		}
 	}
 
