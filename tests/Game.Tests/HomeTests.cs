@@ -390,4 +390,20 @@ public class HomeTests
 			Assert.Equal("o1277_1", SessionDb.DB.profilePic);
 		}
 	}
+
+	[Theory]
+	[InlineData("MightCharactersTab", "Brute,Rock")]
+	[InlineData("UnLockedCharactersTab", "Brute,Mage")]
+	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Rock,Sage,Shade,Tinker,Wraith")]
+	public void Gallery_tabs_show_their_heroes(string tab, string heroes)
+	{
+		using (GameRun run = Returning())
+		{
+			Home.OnClickCharacters();
+			CharacterGallery gallery = Find<CharacterGallery>(run);
+			run.Wait(0.5f);
+			typeof(CharacterGallery).GetMethod(tab).Invoke(gallery, null);
+			Assert.Equal(heroes, string.Join(",", gallery.coverFlow.GetComponentsInChildren<CharacterItem>().Where(c => c.gameObject.activeSelf).Select(c => c.CharacterName.text).OrderBy(n => n)));
+		}
+	}
 }
