@@ -80,7 +80,8 @@ namespace Player
 			Root("Assets", typeof(Assets));
 			Root("NotificationManager", typeof(NotificationManager));
 			Root("LocalNotification", typeof(LocalNotification));
-			Root("UnityAdNetwork", typeof(UnityAdNetwork));
+			// Kept with the GameManager across scenes: every scene finds it by name.
+			Child(gm, "UnityAdNetwork", typeof(UnityAdNetwork));
 			GameObject top = Root("TopMostCanvas", typeof(Canvas), typeof(TopMostCanvas));
 			TopMostCanvas topMost = top.GetComponent<TopMostCanvas>();
 			topMost.canvas = top.GetComponent<Canvas>();
