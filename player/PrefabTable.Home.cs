@@ -30,9 +30,7 @@ namespace Player
 				return root;
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
-			Simple("Prefabs/UI/StoryModes/BattleVictory");
 			Simple("Prefabs/UI/Inventory/InventoryNew");
-			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI));
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));
@@ -121,15 +119,16 @@ namespace Player
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/LevelUpDialogueAlert", () => new GameObject("LevelUpDialogueAlert", typeof(LevelUpAlertView)));
-			Simple("Prefabs/UI/Characters/CharacterLevelUp", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterRankUp", typeof(AudioSource), typeof(CharacterRankUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterTierUp", typeof(AudioSource), typeof(CharacterTierUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterLevelUp", typeof(CharacterLevelUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(CharacterLevelUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterRankUp", typeof(CharacterRankUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterTierUp", typeof(CharacterTierUpAnimation));
 			Resources.RegisterPrefab("Prefabs/UI/Characters/abilityLevelUp", () =>
 			{
 				GameObject root = new GameObject("abilityLevelUp", typeof(Animator), typeof(AbilityCellAnimation));
 				AbilityCellAnimation anim = root.GetComponent<AbilityCellAnimation>();
 				anim.endAnimator = root.GetComponent<Animator>();
+				anim.endAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("end", Clip(0.5f, "AnimationOver", null));
 				anim.countText = Child<Text>(Child(root, "Count"), "countText");
 				GameObject damage = Child(root, "Damage");
 				anim.DamageText = Child<Text>(damage, "DamageText");
@@ -179,6 +178,17 @@ namespace Player
 			wheel.content = Child(wheel.gameObject, "Content").transform;
 			cell = Child(wheel.content.gameObject, "NameCell", typeof(NameCell));
 			return wheel;
+		}
+
+		/// <summary>An upgrade pop-up: its clip plays on arrival and calls AnimationOver at its end.</summary>
+		static void Popup(string path, System.Type animation)
+		{
+			Resources.RegisterPrefab(path, () =>
+			{
+				GameObject root = new GameObject(System.IO.Path.GetFileName(path), typeof(AudioSource), typeof(Animator), animation);
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(2f, "AnimationOver", null));
+				return root;
+			});
 		}
 
 		/// <summary>An artifact cell: its count sits in a holder the cell hides once the item is equipped.</summary>

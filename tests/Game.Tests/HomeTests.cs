@@ -243,15 +243,18 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void Ranking_a_hero_up_takes_the_coins_of_its_rank()
+	public void Ranking_a_hero_up_takes_its_ranks_coins_and_levels_up_the_abilities_of_the_new_rank()
 	{
-		using (GameRun run = Returning(s => s.currency.Add(CurrencyType.Coins, 100)))
+		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 100); s.GetCharacterById("o545").rank = 2; }))
 		{
 			CharacterInformationNew info = OpenHero(run, "Mage");
 			info.StatsPanel.GetComponent<CharacterTrainingNew>().RankUpButtonAction();
-			Assert.Equal(2, SessionDb.DB.GetCharacterById("o545").rank);
-			Assert.Equal(95, SessionDb.DB.currency.Get(CurrencyType.Coins));
-			Assert.Equal("2", info.RankText.text);
+			Assert.Equal(3, SessionDb.DB.GetCharacterById("o545").rank);
+			Assert.Equal(90, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Find<AbilityCellAnimation>(run);
+			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null, 10f);
+			Assert.True(info.AbilityPanel.activeSelf);
+			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
 		}
 	}
 

@@ -111,12 +111,14 @@ namespace UnityEngine
 			else DeactivateTree(go);
 		}
 
-		/// <summary>Awake and OnEnable for each live component of an active tree, in hierarchy order.</summary>
+		/// <summary>Awake and OnEnable for each live component of an active tree, in hierarchy order; each Animator starts its
+		/// default state.</summary>
 		internal static void ActivateTree(GameObject go)
 		{
 			if (go.IsDead() || !go.activeInHierarchy) return;
 			foreach (Component c in go.components.ToArray())
 			{
+				if (c is Animator animator && animator.enabled) animator.Enter();
 				if (!(c is MonoBehaviour mb) || mb.IsDead() || !go.activeInHierarchy) continue;
 				Awake(mb);
 				if (go.activeInHierarchy) Enable(mb);

@@ -1,6 +1,6 @@
 // Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
-// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip); the
-// clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
+// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip) and
+// its default state's clip (played when the Animator comes alive); the clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
 // AnimationCurve evaluates its keys.
 using System;
 using System.Collections.Generic;
@@ -22,6 +22,15 @@ namespace UnityEngine
 		}
 
 		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
+
+		/// <summary>The default state's clip, played each time the Animator comes alive on an active object.</summary>
+		public RuntimeAnimatorController OnEnter(AnimationClip clip)
+		{
+			EntryClip = clip;
+			return this;
+		}
+
+		internal AnimationClip EntryClip { get; private set; }
 	}
 
 	public class AnimationClip : Object
@@ -80,7 +89,17 @@ namespace UnityEngine
 		{
 			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
 			bools[id] = clip == null;
-			if (clip == null) return;
+			if (clip != null) Start(clip);
+		}
+
+		/// <summary>Plays the controller's default state clip, if it has one (the object has just become active).</summary>
+		internal void Enter()
+		{
+			if (runtimeAnimatorController != null && runtimeAnimatorController.EntryClip != null) Start(runtimeAnimatorController.EntryClip);
+		}
+
+		void Start(AnimationClip clip)
+		{
 			clipTime = 0f;
 			plays++;
 			clipEvents = clip.events;
