@@ -331,6 +331,7 @@ public class HomeTests
 	}
 
 	[Theory]
+	[InlineData(0, "Store/StoreScreen")]
 	[InlineData(3, "CharacterGallery/CharacterGalleryNewPanel")]
 	[InlineData(4, "Inventory/InventoryNew")]
 	public void The_bottom_bar_pages_open_their_screens_over_the_home(int page, string screen)
