@@ -31,6 +31,7 @@ namespace Player
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
 			Simple("Prefabs/UI/Inventory/InventoryNew");
+			Simple("Prefabs/UI/StoryModes/CCLevelUp");
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));
