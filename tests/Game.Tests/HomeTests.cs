@@ -212,10 +212,10 @@ public class HomeTests
 			Assert.Equal(new[] { "1", "1", "100", "20", mage.Power.ToString() }, new[] { info.LevelText, info.RankText, info.HealthText, info.DamageText, info.PowerValueText }.Select(t => t.text));
 			info.AbilityTabClick(false);
 			Assert.True(info.AbilityPanel.activeSelf);
-			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
+			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
 			info.SynergyTabClick();
 			Assert.True(info.SynergyPanel.activeSelf);
-			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Where(c => c.gameObject.activeSelf).Select(c => c.synergyNameText.text));
+			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Select(c => c.synergyNameText.text));
 		}
 	}
 
@@ -254,7 +254,7 @@ public class HomeTests
 			Find<AbilityCellAnimation>(run);
 			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null, 10f);
 			Assert.True(info.AbilityPanel.activeSelf);
-			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
+			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
 		}
 	}
 
@@ -280,7 +280,7 @@ public class HomeTests
 			CharacterInfoArtifact slot = info.ArtifactTrans.GetChild(0).GetComponent<CharacterInfoArtifact>();
 			info.OnArtifactsClick(slot);
 			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
-			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First(i => i.gameObject.activeSelf);
+			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First();
 			amulet.selectArtifact();
 			panel.OkButtonClick();
 			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
@@ -407,7 +407,7 @@ public class HomeTests
 			CharacterGallery gallery = Find<CharacterGallery>(run);
 			run.Wait(0.5f);
 			typeof(CharacterGallery).GetMethod(tab).Invoke(gallery, null);
-			Assert.Equal(heroes, string.Join(",", gallery.coverFlow.GetComponentsInChildren<CharacterItem>().Where(c => c.gameObject.activeSelf).Select(c => c.CharacterName.text).OrderBy(n => n)));
+			Assert.Equal(heroes, string.Join(",", gallery.coverFlow.GetComponentsInChildren<CharacterItem>().Select(c => c.CharacterName.text).OrderBy(n => n)));
 		}
 	}
 }
