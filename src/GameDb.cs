@@ -81,11 +81,11 @@ public class GameDb : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The level of the game info record, not the player's progress.
+	/// The player's level of the character (the game info record's when not owned).
 	/// </summary>
 	public int GetCharacterLevel(string id)
 	{
-		return GetCharacterById(id).level;
+		return Utility.GetCharacterLevel(id);
 	}
 
 	/// <summary>

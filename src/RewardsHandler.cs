@@ -22,7 +22,8 @@ public class RewardsHandler
 	public int min_Rank;
 	/// <summary>0: no upper limit.</summary>
 	public int max_Rank;
-	public WizardController.CharacterType raceType = WizardController.CharacterType.Any;
+	/// <summary>None: any hero type.</summary>
+	public WizardController.CharacterType raceType;
 
 	public static RewardsHandler Instance
 	{

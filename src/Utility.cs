@@ -629,7 +629,7 @@ public static class Utility
 	public static CharacterInfo[] GetRandomCharactersForLiveEvent(int count)
 	{
 		WizardController.CharacterType race = RewardsHandler.Instance.raceType;
-		return PickRandom(Array.FindAll(GameDb.DB.GetAllCharacters(), c => IsBotHero(c) && (race == WizardController.CharacterType.Any || c.characterType == race)), count);
+		return PickRandom(Array.FindAll(GameDb.DB.GetAllCharacters(), c => IsBotHero(c) && (race == WizardController.CharacterType.None || race == WizardController.CharacterType.Any || c.characterType == race)), count);
 	}
 
 	static bool IsBotHero(CharacterInfo info)

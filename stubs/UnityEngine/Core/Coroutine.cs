@@ -115,6 +115,7 @@ namespace UnityEngine
 					Stop();
 					return;
 				}
+				if (done) return;
 				if (!moved)
 				{
 					stack.Pop();

@@ -1,0 +1,160 @@
+// Arena PvP and live events: the arena list and its tiles, the arena detail with its attack and defence logs, the
+// defence log pop-up, the PvP squad screens, the opponent screen, the trophy tally, and the new live-event list with
+// its chapters, battles and squad screens.
+using System;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class PrefabTable
+	{
+		static partial void RegisterPvp()
+		{
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/LiveEventsPanel", () =>
+			{
+				GameObject root = new GameObject("LiveEventsPanel");
+				Go(root, "Content", typeof(ToggleGroup), typeof(LiveEventContent));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/LiveEventArenaItem", () => ArenaTile<ArenaItemLiveEvent>("LiveEventArenaItem"));
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/ArenaItem", () => ArenaTile<ArenaItem>("ArenaItem"));
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/ArenaLiveEventDetail", () => ArenaDetail<ArenaLiveEventDetail>("ArenaLiveEventDetail"));
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/ArenaTrophiesDetail", () => ArenaDetail<ArenaTrophiesDetail>("ArenaTrophiesDetail"));
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/LiveEventNotification", () =>
+			{
+				GameObject root = new GameObject("LiveEventNotification", typeof(LiveEventBattleLogNotification));
+				LiveEventBattleLogNotification log = root.GetComponent<LiveEventBattleLogNotification>();
+				log.content = Go(root, "content");
+				log.DefenceCell = DefenceRow(log.content);
+				log.DefenceCell.GetComponent<DefenceBattleItem>().notificationPanel = root;
+				log.LiveEventCell = Go(Go(root, "Tabs"), "LiveEventCell", typeof(Toggle), typeof(LiveEventCell));
+				log.LiveEventCell.GetComponent<LiveEventCell>().battleLog = log;
+				log.PlayerDeckContent = Go(root, "PlayerDeckContent");
+				log.PlayerDeckCell = Cell(log.PlayerDeckContent, "PlayerDeckCell");
+				return root;
+			});
+			Simple("Prefabs/UI/AsyncPVP/PVPSearching");
+			Simple("Prefabs/UI/DailyReward/MovableReward", typeof(MoveRewardsOnCurve));
+			Resources.RegisterPrefab("Prefabs/UI/AsyncPVP/PVPOpponentSelect", () =>
+			{
+				GameObject root = new GameObject("PVPOpponentSelect", typeof(AsyncPVPOpponentSelect));
+				AsyncPVPOpponentSelect screen = root.GetComponent<AsyncPVPOpponentSelect>();
+				screen.opponentCell = Cell(Go(root, "OpponentTeam"), "opponentCell");
+				screen.playerCell = Cell(Go(root, "PlayerTeam"), "playerCell");
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/StoryModes/PvPBattleVictory", () => new GameObject("PvPBattleVictory", typeof(Animator), typeof(PvPBattleOver)));
+			Resources.RegisterPrefab("Prefabs/UI/CharacterSelection/CharacterSelectionArenaLiveEvent", () =>
+			{
+				GameObject root = Squad<CharacterselectionArenaLiveEvent>("CharacterSelectionArenaLiveEvent");
+				CharacterselectionArenaLiveEvent screen = root.GetComponent<CharacterselectionArenaLiveEvent>();
+				Go(screen.PowerUpObject = Go(root, "PowerUpObject"), "Text", typeof(Text));
+				screen.rewardScrollTrans = (RectTransform)Go(root, "RewardScroll", typeof(ScrollRect)).transform;
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/CharacterSelection/CharacterSelectionArena", () =>
+			{
+				GameObject root = Squad<CharacterSelectionArena>("CharacterSelectionArena");
+				CharacterSelectionArena screen = root.GetComponent<CharacterSelectionArena>();
+				Go(screen.PowerUpObject = Go(root, "PowerUpObject"), "Text", typeof(Text));
+				return root;
+			});
+		}
+
+		/// <summary>A child object with the given components.</summary>
+		static GameObject Go(GameObject parent, string name, params Type[] components) { return SceneTable.Child(parent, name, components); }
+
+		/// <summary>Sets a field of a component by name (the twin screens have the same field names).</summary>
+		static void Set(Component c, string field, object value)
+		{
+			c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value);
+		}
+
+		/// <summary>A team cell template (an OpponentCharacterCell) under the given list.</summary>
+		static GameObject Cell(GameObject list, string name) { return Go(list, name, typeof(OpponentCharacterCell)); }
+
+		/// <summary>An arena tile: the toggle that expands it, and a timer text inside its own panel.</summary>
+		static GameObject ArenaTile<T>(string name) where T : Component
+		{
+			GameObject root = new GameObject(name, typeof(Animator), typeof(T));
+			T tile = root.GetComponent<T>();
+			GameObject main = Go(root, "episodeMain", typeof(Toggle));
+			Set(tile, "episodeMain", main.transform);
+			Set(tile, "toggleInteractable", main.GetComponent<Toggle>());
+			if (tile is ArenaItemLiveEvent live)
+			{
+				live.timerPanel = Go(root, "timerPanel");
+				live.timerText = Go(live.timerPanel, "timerText", typeof(Text)).GetComponent<Text>();
+			}
+			return root;
+		}
+
+		/// <summary>An arena detail: info, attack and defence tabs, with row and reward templates in their lists.</summary>
+		static GameObject ArenaDetail<T>(string name) where T : Component
+		{
+			GameObject root = new GameObject(name, typeof(T));
+			T detail = root.GetComponent<T>();
+			GameObject info = Go(root, "InfoPanel"), attack = Go(root, "AttackPanel"), defence = Go(root, "DefencePanel");
+			Set(detail, "InfoPanel", info);
+			Set(detail, "AttackPanel", attack);
+			Set(detail, "DefencePanel", defence);
+			Set(detail, "AttackCell", AttackRow(Go(attack, "Content")));
+			Set(detail, "DefenceCell", DefenceRow(Go(defence, "Content")));
+			Set(detail, "rewardCell", Go(Go(info, "Rewards"), "rewardCell", typeof(TSRewardCell)));
+			return root;
+		}
+
+		/// <summary>An attack log row template: status text with its outline, the opponent's team cell, the expired label.</summary>
+		static GameObject AttackRow(GameObject list)
+		{
+			GameObject row = Go(list, "AttackCell", typeof(AttackBattleItem));
+			AttackBattleItem item = row.GetComponent<AttackBattleItem>();
+			item.statusText = Go(row, "statusText", typeof(Text), typeof(Outline)).GetComponent<Text>();
+			item.Expired = Go(row, "Expired", typeof(Text));
+			item.cell = Cell(Go(row, "Team"), "cell");
+			return row;
+		}
+
+		/// <summary>A defence log row template: as the attack row, plus the reward item with its icon and count.</summary>
+		static GameObject DefenceRow(GameObject list)
+		{
+			GameObject row = Go(list, "DefenceCell", typeof(DefenceBattleItem));
+			DefenceBattleItem item = row.GetComponent<DefenceBattleItem>();
+			item.statusText = Go(row, "statusText", typeof(Text), typeof(Outline)).GetComponent<Text>();
+			item.cell = Cell(Go(row, "Team"), "cell");
+			GameObject reward = Go(Go(row, "Rewards"), "rewardItemCache");
+			Go(reward, "Icon", typeof(Image));
+			Go(reward, "Count", typeof(Text));
+			item.rewardItemCache = reward.transform;
+			return row;
+		}
+
+		/// <summary>
+		/// A squad screen of the CharacterSelectionNewV2 family: the battle button with its animator, the available
+		/// hero template in its list, the squad slot template first in its row (both draggable buttons), the reward
+		/// template, and the level and rank labels inside their own badges.
+		/// </summary>
+		static GameObject Squad<T>(string name) where T : CharacterSelectionNewV2
+		{
+			GameObject root = new GameObject(name, typeof(T));
+			T screen = root.GetComponent<T>();
+			screen.BattleButton = Go(root, "BattleButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			screen.AvailableCharacterCellCache = HeroCell(Go(root, "Available"), "AvailableCharacterCellCache");
+			screen.SelectedHeroCellCache = HeroCell(Go(root, "Squad"), "SelectedHeroCellCache");
+			screen.RewardCellCache = Go(Go(root, "Rewards"), "RewardCellCache", typeof(TSRewardCell));
+			return root;
+		}
+
+		static GameObject HeroCell(GameObject list, string name)
+		{
+			GameObject cell = Go(list, name, typeof(Dragable), typeof(Button), typeof(CSCharacterCell));
+			CSCharacterCell c = cell.GetComponent<CSCharacterCell>();
+			c.levelText = Go(Go(cell, "Level"), "levelText", typeof(Text)).GetComponent<Text>();
+			c.rankText = Go(Go(cell, "Rank"), "rankText", typeof(Text)).GetComponent<Text>();
+			c.dragText = Go(Go(cell, "Drag"), "dragText", typeof(Text)).GetComponent<Text>();
+			return cell;
+		}
+	}
+}

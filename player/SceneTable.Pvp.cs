@@ -1,0 +1,28 @@
+// Arena PvP and live events in the main menu: the home tile of the live events; the HUD placed inside the main canvas
+// (screens and pop-ups are its siblings: the navigation and the PvP screens reach them through the HUD's parent), with
+// the counter icons of its top bar that the reward flights aim at.
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Player
+{
+	public static partial class SceneTable
+	{
+		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud)
+		{
+			hud.transform.SetParent(canvas.transform, false);
+			MainScreen_LiveEventItem tile = Child(GameObject.FindGameObjectWithTag("MainMenu"), "LiveEventItem", typeof(MainScreen_LiveEventItem)).GetComponent<MainScreen_LiveEventItem>();
+			tile.timerText = Child(Child(tile.gameObject, "Timer"), "timerText", typeof(Text)).GetComponent<Text>();
+			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
+				Path(hud, "TopHUD/" + icon);
+		}
+
+		/// <summary>The object at that path under the root, made (with the missing objects on the way) when absent.</summary>
+		internal static GameObject Path(GameObject root, string path)
+		{
+			foreach (string name in path.Split('/'))
+				root = root.transform.Find(name)?.gameObject ?? Child(root, name);
+			return root;
+		}
+	}
+}
