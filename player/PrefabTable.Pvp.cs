@@ -59,6 +59,7 @@ namespace Player
 				GameObject root = Squad<CharacterSelectionArena>("CharacterSelectionArena");
 				CharacterSelectionArena screen = root.GetComponent<CharacterSelectionArena>();
 				Go(screen.PowerUpObject = Go(root, "PowerUpObject"), "Text", typeof(Text));
+				screen.rewardScrollTrans = (RectTransform)Go(root, "RewardScroll", typeof(ScrollRect)).transform;
 				return root;
 			});
 		}

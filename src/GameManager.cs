@@ -269,10 +269,14 @@ public class GameManager : MonoBehaviour
 
 	#region Saving and analytics
 	/// <summary>
-	/// Keeps the session on the device and sends it to the server.
+	/// Keeps the session on the device and sends it to the server; leaving the game (quit or pause) stamps the time it was left.
 	/// </summary>
 	public void SaveGame(GameSavingStates state)
 	{
+		if (state == GameSavingStates.QuitGame || state == GameSavingStates.PauseGame)
+		{
+			SessionDb.DB.quitTimeStamp = ServerTimer.Instance.TimeStamp;
+		}
 		SessionDb.DB.Write();
 		if (sessionOperationsCompleted && Utility.IsInternetAvailable())
 		{

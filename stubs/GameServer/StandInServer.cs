@@ -57,6 +57,7 @@ namespace GameServer
 		readonly List<string[]> analytics = new List<string[]>();
 		readonly List<IDictionary<string, string>> mails = new List<IDictionary<string, string>>();
 		int userCount;
+		long clockShift;
 		HttpListener listener;
 
 		/// <param name="gameInfoPath">The game info served by the download; default Resources/LocalGameInfo/GameInfo.json in the output folder.</param>
@@ -99,6 +100,9 @@ namespace GameServer
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
+
+		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
+		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
 
 		public void Start()
 		{
@@ -185,7 +189,7 @@ namespace GameServer
 		static Dictionary<string, object> Ok(params object[] pairs) { return Map(new object[] { "status", "success" }.Concat(pairs).ToArray()); }
 		static Dictionary<string, object> Fail(string why, params object[] pairs) { return Map(new object[] { "status", "failure", "errorDescription", why }.Concat(pairs).ToArray()); }
 		static int Int(string s, int fallback = 0) { return int.TryParse(s, out int v) ? v : fallback; }
-		static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + clockShift; }
 
 		User Find(string name) { return !string.IsNullOrEmpty(name) && byName.TryGetValue(name, out User u) ? u : null; }
 		bool NameTaken(string name, User except) { return users.Any(o => o != except && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)); }

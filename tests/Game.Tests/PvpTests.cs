@@ -1,0 +1,184 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// Arena PvP and live events against the stand-in server: a server of the test's own that outlives the player's
+/// restarts, and a rival who plays on it as another copy of the game would.
+/// </summary>
+public sealed class PvpRun : IDisposable
+{
+	public readonly GameServer.StandInServer Server = new GameServer.StandInServer(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"));
+	public GameRun Run;
+	public Rival Rival;
+
+	/// <summary>The player at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the arena.</summary>
+	public PvpRun(string arena = "o1601")
+	{
+		Server.Start();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
+		Run = GameRun.ToMainMenu();
+		SessionDb.DB.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
+		SessionDb.DB.currency.Add(CurrencyType.Coins, 500);
+		Rival = new Rival(Server.Url, "rival");
+		Rival.Team(arena, "o1276|3,o1277|2");
+	}
+
+	public string Player { get { return SKApiHandler.Instance.Username; } }
+
+	/// <summary>Quits the game; the rival may play before the player comes back.</summary>
+	public void Quit()
+	{
+		Application.Quit();
+		Run.Dispose();
+	}
+
+	/// <summary>Starts the game again on the same data and runs it to the main menu and the PvP calls it makes.</summary>
+	public void Start()
+	{
+		Run = GameRun.ToMainMenu(Run.DataDir);
+		Run.Wait(1);
+	}
+
+	public void Restart()
+	{
+		Quit();
+		Start();
+	}
+
+	/// <summary>Opens the arena list as the arena button does, and the first arena's detail with its tap to start.</summary>
+	public ArenaLiveEventDetail OpenArena()
+	{
+		UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+		Run.Wait(0.5f);
+		UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>().SetUI(true);
+		Run.Wait(1);
+		return UnityEngine.Object.FindObjectOfType<ArenaLiveEventDetail>();
+	}
+
+	public void Dispose()
+	{
+		Run.Dispose();
+		Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
+		Server.Dispose();
+	}
+}
+
+/// <summary>Another player of the stand-in server, calling it as the game does.</summary>
+public sealed class Rival
+{
+	static readonly HttpClient http = new HttpClient();
+	readonly string users;
+	public readonly string Name;
+
+	public Rival(string server, string name)
+	{
+		users = server + "/api/v1/v-1-3-3/users/";
+		Name = name;
+		Call("login", "username=" + name);
+		Call("edit-profile", "username=" + name + "&name=" + name.ToUpperInvariant());
+	}
+
+	public string Call(string route, string query) { return http.GetStringAsync(users + route + ".json?" + query).Result; }
+
+	/// <summary>Uploads the rival's team for the arena, as the squad screens do with their match call.</summary>
+	public void Team(string arena, string team)
+	{
+		Call("getPvPMatchUser", "username=" + Name + "&eventId=" + arena + "&range=50&value=0&userlimit=1&playerLevel=5&troopString=" + Uri.EscapeDataString(team));
+	}
+
+	/// <summary>Reports the rival's attack on the player in the arena with the arena's trophies, as the battle's end does.</summary>
+	public void Attack(string player, string arena, bool rivalWon)
+	{
+		ArenaInfo info = GameDb.DB.GetArenaById(arena);
+		Call("updatePvPMatchStatusNew", "username=" + Name + "&opponentUsername=" + player + "&eventId=" + arena + "&arenaId=" + arena
+			+ "&userScore=" + (rivalWon ? info.attackWinTrophies : info.attackLostTrophies) + "&opponentScore=" + (rivalWon ? info.defenceLostTrophies : info.defenceWinTrophies)
+			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o1276|3,o1277|2\",\"oT\":\"o545|1\"}"));
+	}
+}
+
+public class PvpTests
+{
+	[Fact]
+	public void The_players_PvP_record_and_defence_log_come_from_the_server_at_the_main_menu()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			PVPUser me = GameManager.Instance.pvpUserDetails;
+			Assert.Equal((pvp.Player, 10, 1, 1), (me.udid, me.eventScore, me.winBattles, me.lossBattle));
+			Assert.Equal(new[] { BattleStatus.Lost, BattleStatus.Win }, GameManager.Instance.defenceBattleInfo.Select(b => b.battleWinStatus));
+			Assert.All(GameManager.Instance.defenceBattleInfo, b => Assert.Equal("rival", b.opponent.udid));
+		}
+	}
+
+	[Fact]
+	public void The_defence_log_pops_up_at_start_with_the_battles_since_the_last_quit()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Quit();
+			pvp.Server.Shift(60);
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Start();
+			DefenceBattleItem[] rows = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>();
+			Assert.Single(rows);
+			Assert.Equal("RIVAL", rows[0].opponentText.text);
+			Assert.True(rows[0].lostPanel.activeSelf);
+		}
+	}
+
+	[Fact]
+	public void A_won_defence_is_claimed_once_for_the_arenas_revenge_rewards()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Restart();
+			pvp.OpenArena().SetPanel("Defence");
+			DefenceBattleItem row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
+			Assert.True(row.winPanel.activeSelf);
+			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
+			row.OnClickClaim();
+			pvp.Run.Wait(1);
+			Assert.Equal(coins + 50, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.True(row.claimedObj.activeSelf && !row.winPanel.activeSelf);
+			pvp.Restart();
+			pvp.OpenArena().SetPanel("Defence");
+			row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
+			Assert.True(row.claimedObj.activeSelf && !row.winPanel.activeSelf);
+		}
+	}
+
+	[Fact(Skip = "until the battle screen lands")]
+	public void A_lost_defence_starts_a_revenge_on_that_rival_paid_with_the_arena_entry()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			pvp.OpenArena().SetPanel("Defence");
+			PVPBattleInfo battle = GameManager.Instance.defenceBattleInfo[0];
+			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
+			pvp.Run.Wait(1);
+			UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().First(c => c.CharacterCode == "o545" && !c.HeroSquadCell).OnCharacterCellClick();
+			UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
+			pvp.Run.Wait(1);
+			AsyncPVPOpponentSelect opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>();
+			Assert.Equal("RIVAL", opponent.opponentName.text);
+			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
+			opponent.OnClickFight();
+			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
+			Assert.Equal(coins - GameDb.DB.GetArenaById("o1601").entryCost, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(CombatGamePlayType.AsynchronousPVP, GameManager.Instance.CombatType);
+			Assert.Equal(new[] { "o1276", "o1277" }, SessionDb.DB.enemies.Select(e => e.id));
+			Assert.Equal((battle.battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+		}
+	}
+}
