@@ -62,6 +62,64 @@ namespace Player
 				screen.rewardScrollTrans = (RectTransform)Go(root, "RewardScroll", typeof(ScrollRect)).transform;
 				return root;
 			});
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/LiveEventsPanelNew", () =>
+			{
+				GameObject root = new GameObject("LiveEventsPanelNew");
+				GameObject content = Go(root, "Content", typeof(ToggleGroup), typeof(HorizontalLayoutGroup), typeof(LiveEventContentNew));
+				LiveEventContentNew list = content.GetComponent<LiveEventContentNew>();
+				list.hLayOutGroup = content.GetComponent<HorizontalLayoutGroup>();
+				list.touchPanel = Go(root, "touchPanel").transform;
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/LiveEventBattleInfo", () =>
+			{
+				GameObject root = new GameObject("LiveEventBattleInfo", typeof(Animator), typeof(LiveEventItemNew));
+				LiveEventItemNew card = root.GetComponent<LiveEventItemNew>();
+				card.animator = root.GetComponent<Animator>();
+				card.eventMain = Go(root, "eventMain", typeof(Toggle)).transform;
+				card.isToggle = card.eventMain.GetComponent<Toggle>();
+				card.timerText = Go(Go(root, "Timer"), "timerText", typeof(Text)).GetComponent<Text>();
+				GameObject rewards = Go(root, "Rewards");
+				card.RewardCellCache = Go(rewards, "RewardCellCache", typeof(TSRewardCell));
+				card.characterCellCache = Go(rewards, "characterCellCache", typeof(TSRewardCell));
+				card.claimObject = Go(root, "claimObject", typeof(Button));
+				card.BattleScreen = Go(root, "BattleScreen");
+				card.chapterItems = Go(Go(card.BattleScreen, "Chapters"), "chapterItems", typeof(ChapterCell));
+				card.chapterItems.GetComponent<ChapterCell>().battleCell = Go(Go(card.chapterItems, "Battles"), "battleCell", typeof(BattleCell));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/ResetInfo", () => new GameObject("ResetInfo", typeof(ResetLiveEvent)));
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/LiveEventCharacterSelection", () =>
+			{
+				GameObject root = LiveSquad<CharacterSelectionLiveEventNew>("LiveEventCharacterSelection");
+				CharacterSelectionLiveEventNew screen = root.GetComponent<CharacterSelectionLiveEventNew>();
+				GameObject rewards = Go(root, "Rewards");
+				screen.RewardCellCache = Go(rewards, "RewardCellCache", typeof(TSRewardCell));
+				screen.battleRewardCell = Go(rewards, "battleRewardCell", typeof(TSRewardCell));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/LiveEventCharacterSelection2", () => LiveSquad<LiveCharacterSelectionNewV2>("LiveEventCharacterSelection2"));
+		}
+
+		/// <summary>A squad screen of the live-event family, as Squad with the live-event hero cells.</summary>
+		static GameObject LiveSquad<T>(string name) where T : LiveCharacterSelectionNewV2
+		{
+			GameObject root = new GameObject(name, typeof(T));
+			T screen = root.GetComponent<T>();
+			screen.BattleButton = Go(root, "BattleButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			screen.cheatButton = Go(root, "cheatButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			screen.AvailableCharacterCellCache = LiveHeroCell(Go(root, "Available"), "AvailableCharacterCellCache");
+			screen.SelectedHeroCellCache = LiveHeroCell(Go(root, "Squad"), "SelectedHeroCellCache");
+			return root;
+		}
+
+		static GameObject LiveHeroCell(GameObject list, string name)
+		{
+			GameObject cell = Go(list, name, typeof(LiveEventDragable), typeof(Button), typeof(LiveEventCSCharacterCell));
+			LiveEventCSCharacterCell c = cell.GetComponent<LiveEventCSCharacterCell>();
+			c.levelText = Go(Go(cell, "Level"), "levelText", typeof(Text)).GetComponent<Text>();
+			c.rankText = Go(Go(cell, "Rank"), "rankText", typeof(Text)).GetComponent<Text>();
+			return cell;
 		}
 
 		/// <summary>A child object with the given components.</summary>

@@ -209,7 +209,7 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 				base.Invoke ("CheckDicePanelCondition", 1f);
 			}
 		}
-		calculateEnemiesAvgPower();
+		if (battleInfo != null) calculateEnemiesAvgPower();
 		if (battleInfo != null && battleInfo.hardModeStarRequirement == 0)
 		{
 			setDescription = true;

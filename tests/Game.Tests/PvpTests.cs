@@ -15,12 +15,16 @@ public sealed class PvpRun : IDisposable
 	public GameRun Run;
 	public Rival Rival;
 
-	/// <summary>The player at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the arena.</summary>
+	/// <summary>
+	/// The player past the tutorial at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the
+	/// arena (or live event).
+	/// </summary>
 	public PvpRun(string arena = "o1601")
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
 		Run = GameRun.ToMainMenu();
+		SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
 		SessionDb.DB.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
 		SessionDb.DB.currency.Add(CurrencyType.Coins, 500);
 		Rival = new Rival(Server.Url, "rival");
@@ -84,10 +88,10 @@ public sealed class Rival
 
 	public string Call(string route, string query) { return http.GetStringAsync(users + route + ".json?" + query).Result; }
 
-	/// <summary>Uploads the rival's team for the arena, as the squad screens do with their match call.</summary>
-	public void Team(string arena, string team)
+	/// <summary>Uploads the rival's team for the arena, as the squad screens do with their match call; the answer lists the match.</summary>
+	public string Team(string arena, string team)
 	{
-		Call("getPvPMatchUser", "username=" + Name + "&eventId=" + arena + "&range=50&value=0&userlimit=1&playerLevel=5&troopString=" + Uri.EscapeDataString(team));
+		return Call("getPvPMatchUser", "username=" + Name + "&eventId=" + arena + "&range=50&value=0&userlimit=1&playerLevel=5&troopString=" + Uri.EscapeDataString(team));
 	}
 
 	/// <summary>Reports the rival's attack on the player in the arena with the arena's trophies, as the battle's end does.</summary>
@@ -179,6 +183,24 @@ public class PvpTests
 			Assert.Equal(CombatGamePlayType.AsynchronousPVP, GameManager.Instance.CombatType);
 			Assert.Equal(new[] { "o1276", "o1277" }, SessionDb.DB.enemies.Select(e => e.id));
 			Assert.Equal((battle.battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+		}
+	}
+
+	[Fact]
+	public void Saving_a_live_event_squad_uploads_the_team_and_matches_a_rival_of_the_event()
+	{
+		using (PvpRun pvp = new PvpRun("o1702"))
+		{
+			pvp.Restart();
+			Player.Program.Call("MainScreen_LiveEventItem.TestArenaTap", new string[0]);
+			pvp.Run.Wait(1);
+			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Arena Cup").OnCLickNext();
+			pvp.Run.Wait(1);
+			UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == "o545" && !c.HeroSquadCell).OnCharacterCellClick();
+			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
+			pvp.Run.Wait(1);
+			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
+			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o1276|3"));
 		}
 	}
 }

@@ -83,7 +83,7 @@ namespace UnityEngine
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();
-			RunInvokes(all);
+			RunInvokes(Behaviours(true));
 			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");
 			foreach (MonoBehaviour mb in Behaviours()) RunCoroutines(mb, true);
@@ -91,11 +91,13 @@ namespace UnityEngine
 			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
 		}
 
-		static MonoBehaviour[] Behaviours()
+		/// <summary>The live behaviours of the active objects, or (withInactive, as for Invoke, which Unity runs on inactive
+		/// objects too) of all live objects.</summary>
+		static MonoBehaviour[] Behaviours(bool withInactive = false)
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
 			foreach (GameObject go in GameObject.Live.ToArray())
-				if (!go.IsDead() && go.activeInHierarchy)
+				if (!go.IsDead() && (withInactive || go.activeInHierarchy))
 					foreach (Component c in go.components) if (c is MonoBehaviour mb && !mb.IsDead()) list.Add(mb);
 			return list.ToArray();
 		}
@@ -116,7 +118,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 				foreach (Invocation inv in mb.invokes.ToArray())
 				{
-					if (mb.IsDead() || !mb.gameObject.activeInHierarchy || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
+					if (mb.IsDead() || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
 					if (inv.repeat > 0) inv.due += inv.repeat;
 					else mb.invokes.Remove(inv);
 					if (!Lifecycle.Methods(mb.GetType(), inv.method).Any(m => m.GetParameters().Length == 0))
