@@ -35,22 +35,22 @@ public enum TutorialID
 	DiceClaim,
 	DiceDrag,
 	DiceNext,
+	DiceDragSecond,
+	DiceNextSecond,
 	// BattleReward
 	BattleRewardChest,
 	BattleRewardContinue,
 	// LevelUp
 	LevelUpTap,
 	// CharacterUpgrade
-	UpgradeHeroesTap,
-	UpgradeHeroTap,
 	UpgradeLevelUp,
 	// CharacterRankUp
-	RankUpHeroTap,
 	RankUpTap,
 	// SpinWheel
 	SpinWheelSpin,
 	// HardModeEnable
 	HardModeLevelTap,
+	HardModeSquadFull,
 	HardModeBattleTap,
 	HardModeDefeat,
 	// Artifacts
