@@ -126,7 +126,7 @@ namespace Player
 		static GameObject Go(GameObject parent, string name, params Type[] components) { return SceneTable.Child(parent, name, components); }
 
 		/// <summary>Sets a field of a component by name (the twin screens have the same field names).</summary>
-		static void Set(Component c, string field, object value)
+		internal static void SetField(Component c, string field, object value)
 		{
 			c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value);
 		}
@@ -140,8 +140,8 @@ namespace Player
 			GameObject root = new GameObject(name, typeof(Animator), typeof(T));
 			T tile = root.GetComponent<T>();
 			GameObject main = Go(root, "episodeMain", typeof(Toggle));
-			Set(tile, "episodeMain", main.transform);
-			Set(tile, "toggleInteractable", main.GetComponent<Toggle>());
+			SetField(tile, "episodeMain", main.transform);
+			SetField(tile, "toggleInteractable", main.GetComponent<Toggle>());
 			if (tile is ArenaItemLiveEvent live)
 			{
 				live.timerPanel = Go(root, "timerPanel");
@@ -156,12 +156,12 @@ namespace Player
 			GameObject root = new GameObject(name, typeof(T));
 			T detail = root.GetComponent<T>();
 			GameObject info = Go(root, "InfoPanel"), attack = Go(root, "AttackPanel"), defence = Go(root, "DefencePanel");
-			Set(detail, "InfoPanel", info);
-			Set(detail, "AttackPanel", attack);
-			Set(detail, "DefencePanel", defence);
-			Set(detail, "AttackCell", AttackRow(Go(attack, "Content")));
-			Set(detail, "DefenceCell", DefenceRow(Go(defence, "Content")));
-			Set(detail, "rewardCell", Go(Go(info, "Rewards"), "rewardCell", typeof(TSRewardCell)));
+			SetField(detail, "InfoPanel", info);
+			SetField(detail, "AttackPanel", attack);
+			SetField(detail, "DefencePanel", defence);
+			SetField(detail, "AttackCell", AttackRow(Go(attack, "Content")));
+			SetField(detail, "DefenceCell", DefenceRow(Go(defence, "Content")));
+			SetField(detail, "rewardCell", Go(Go(info, "Rewards"), "rewardCell", typeof(TSRewardCell)));
 			return root;
 		}
 

@@ -9,6 +9,17 @@ namespace Player
 {
 	public static partial class SceneTable
 	{
+		/// <summary>The PvP test panel on the GameManager: its list, whose row template shows its text in a "Text" child.</summary>
+		static partial void AddBootPvp()
+		{
+			AsyncPVPController pvp = GameObject.Find("GameManager").GetComponent<AsyncPVPController>();
+			GameObject logs = Child(pvp.gameObject, "logsView");
+			GameObject cell = Child(Child(logs, "Content"), "cell");
+			Child(cell, "Text", typeof(Text));
+			PrefabTable.SetField(pvp, "logsView", logs);
+			PrefabTable.SetField(pvp, "cell", cell);
+		}
+
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud)
 		{
 			hud.transform.SetParent(canvas.transform, false);

@@ -25,6 +25,7 @@ namespace Player
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud);
 		static partial void AddCombat();
 		static partial void AddBootServices();
+		static partial void AddBootPvp();
 
 		static void Combat()
 		{
@@ -70,6 +71,7 @@ namespace Player
 			topMost.canvas = top.GetComponent<Canvas>();
 			topMost.levelTransforms = new[] { Level(top, "Confirm"), Level(top, "Level1"), Level(top, "Level2"), Level(top, "AlertLayer") };
 			AddBootServices();
+			AddBootPvp();
 			Common();
 		}
 

@@ -19,14 +19,14 @@ public sealed class PvpRun : IDisposable
 	/// The player past the tutorial at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the
 	/// arena (or live event).
 	/// </summary>
-	public PvpRun(string arena = "o1601")
+	public PvpRun(string arena = "o1601", int coins = 500)
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
 		Run = GameRun.ToMainMenu();
 		SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
 		SessionDb.DB.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
-		SessionDb.DB.currency.Add(CurrencyType.Coins, 500);
+		SessionDb.DB.currency.Add(CurrencyType.Coins, coins);
 		Rival = new Rival(Server.Url, "rival");
 		Rival.Team(arena, "o1276|3,o1277|2");
 	}
@@ -61,6 +61,17 @@ public sealed class PvpRun : IDisposable
 		UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>().SetUI(true);
 		Run.Wait(1);
 		return UnityEngine.Object.FindObjectOfType<ArenaLiveEventDetail>();
+	}
+
+	/// <summary>The shown alert's view, or null.</summary>
+	public static AlertView Alert { get { return GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>(); } }
+
+	/// <summary>Taps the squad screen's hero card of that character, as the player does to put it in the squad.</summary>
+	public static void Pick(string code)
+	{
+		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().FirstOrDefault(c => c.CharacterCode == code && !c.HeroSquadCell);
+		if (cell != null) cell.OnCharacterCellClick();
+		else UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell).OnCharacterCellClick();
 	}
 
 	public void Dispose()
@@ -171,7 +182,7 @@ public class PvpTests
 			PVPBattleInfo battle = GameManager.Instance.defenceBattleInfo[0];
 			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
 			pvp.Run.Wait(1);
-			UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().First(c => c.CharacterCode == "o545" && !c.HeroSquadCell).OnCharacterCellClick();
+			PvpRun.Pick("o545");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
 			pvp.Run.Wait(1);
 			AsyncPVPOpponentSelect opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>();
@@ -196,11 +207,81 @@ public class PvpTests
 			pvp.Run.Wait(1);
 			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Arena Cup").OnCLickNext();
 			pvp.Run.Wait(1);
-			UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == "o545" && !c.HeroSquadCell).OnCharacterCellClick();
+			PvpRun.Pick("o545");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
 			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o1276|3"));
+		}
+	}
+
+	[Fact]
+	public void The_leaderboard_lists_the_arenas_players_best_first()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			AsyncPVPController panel = GameManager.Instance.AsyncPVPControllerInstance;
+			panel.attackerUdid = pvp.Player;
+			panel.eventId = "o1601";
+			panel.OnLeaderboardAction();
+			pvp.Run.Wait(1);
+			string[] rows = panel.transform.Find("logsView/Content").GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).Select(t => t.text).ToArray();
+			Assert.Equal(2, rows.Length);
+			Assert.StartsWith("udid: rival\nname: RIVAL", rows[0]);
+			Assert.EndsWith("WinBattles: 1\nLossBattle: 0\nRank: 1", rows[0]);
+			Assert.StartsWith("udid: " + pvp.Player, rows[1]);
+			Assert.EndsWith("WinBattles: 0\nLossBattle: 1\nRank: 2", rows[1]);
+		}
+	}
+
+	[Fact]
+	public void Without_the_entry_coins_the_arena_squad_asks_for_coins_instead_of_searching()
+	{
+		using (PvpRun pvp = new PvpRun(coins: 20))
+		{
+			pvp.OpenArena().OnClickNextAction();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().ContinueButtonClick();
+			pvp.Run.Wait(2);
+			Assert.Equal("You need more coins.", PvpRun.Alert.m_TextMessage.text);
+			Assert.Null(GameObject.Find("PVPSearching(Clone)"));
+			Assert.Equal(20, SessionDb.DB.currency.Get(CurrencyType.Coins));
+		}
+	}
+
+	[Fact]
+	public void A_won_defence_left_past_its_claim_day_expires_unclaimed()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Server.Shift(-90000);
+			pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Server.Shift(90000);
+			pvp.Restart();
+			pvp.OpenArena().SetPanel("Defence");
+			DefenceBattleItem row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
+			Assert.True(row.Expired.activeSelf && !row.winPanel.activeSelf);
+			Assert.Equal(2, SessionDb.DB.GetPVPDefenceStatusForBattleId(GameManager.Instance.defenceBattleInfo[0].battleId).status);
+		}
+	}
+
+	[Fact]
+	public void With_no_server_answer_saving_a_squad_shows_the_no_internet_alert()
+	{
+		using (PvpRun pvp = new PvpRun("o1702"))
+		{
+			Player.Program.Call("MainScreen_LiveEventItem.TestArenaTap", new string[0]);
+			pvp.Run.Wait(1);
+			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Arena Cup").OnCLickNext();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			pvp.Server.Dispose();
+			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
+			pvp.Run.Wait(2);
+			Assert.Equal("No Internet", PvpRun.Alert.m_TextAlertTitle.text);
+			Assert.Null(GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
 		}
 	}
 }
