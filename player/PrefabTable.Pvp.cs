@@ -150,7 +150,7 @@ namespace Player
 			return root;
 		}
 
-		/// <summary>An arena detail: info, attack and defence tabs, with row and reward templates in their lists.</summary>
+		/// <summary>An arena detail: info, attack and defence tabs, with row, reward and reward hero templates in their lists.</summary>
 		static GameObject ArenaDetail<T>(string name) where T : Component
 		{
 			GameObject root = new GameObject(name, typeof(T));
@@ -161,7 +161,9 @@ namespace Player
 			SetField(detail, "DefencePanel", defence);
 			SetField(detail, "AttackCell", AttackRow(Go(attack, "Content")));
 			SetField(detail, "DefenceCell", DefenceRow(Go(defence, "Content")));
-			SetField(detail, "rewardCell", Go(Go(info, "Rewards"), "rewardCell", typeof(TSRewardCell)));
+			GameObject rewards = Go(info, "Rewards");
+			SetField(detail, "rewardCell", Go(rewards, "rewardCell", typeof(TSRewardCell)));
+			SetField(detail, "characterCell", Go(rewards, "characterCell", typeof(ArenaCharacterCell)));
 			return root;
 		}
 

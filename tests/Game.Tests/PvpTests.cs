@@ -284,4 +284,23 @@ public class PvpTests
 			Assert.Null(GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
 		}
 	}
+
+	[Theory]
+	[InlineData(4, false)]
+	[InlineData(5, true)]
+	public void A_trophy_arena_opens_once_the_player_has_its_trophies(int defencesWon, bool open)
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Restart();
+			UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+			pvp.Run.Wait(0.5f);
+			ArenaItem silver = UnityEngine.Object.FindObjectOfType<ArenaItem>();
+			silver.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			pvp.Run.Wait(1);
+			Assert.Equal(!open, silver.Locked.activeSelf);
+			Assert.Equal(open, UnityEngine.Object.FindObjectOfType<ArenaTrophiesDetail>() != null);
+		}
+	}
 }
