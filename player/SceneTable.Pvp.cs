@@ -29,13 +29,5 @@ namespace Player
 			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
 				Path(hud, "TopHUD/" + icon);
 		}
-
-		/// <summary>The object at that path under the root, made (with the missing objects on the way) when absent.</summary>
-		internal static GameObject Path(GameObject root, string path)
-		{
-			foreach (string name in path.Split('/'))
-				root = root.transform.Find(name)?.gameObject ?? Child(root, name);
-			return root;
-		}
 	}
 }
