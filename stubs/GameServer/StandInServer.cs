@@ -58,6 +58,7 @@ namespace GameServer
 		readonly List<string[]> analytics = new List<string[]>();
 		readonly List<IDictionary<string, string>> mails = new List<IDictionary<string, string>>();
 		int userCount;
+		long clockShift;
 		HttpListener listener;
 
 		/// <param name="gameInfoPath">The game info served by the download; default Resources/LocalGameInfo/GameInfo.json in the output folder.</param>
@@ -108,6 +109,8 @@ namespace GameServer
 		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
 		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
 		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
+		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
+		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
 
 		public void Start()
 		{
@@ -195,7 +198,7 @@ namespace GameServer
 		static Dictionary<string, object> Ok(params object[] pairs) { return Map(new object[] { "status", "success" }.Concat(pairs).ToArray()); }
 		static Dictionary<string, object> Fail(string why, params object[] pairs) { return Map(new object[] { "status", "failure", "errorDescription", why }.Concat(pairs).ToArray()); }
 		static int Int(string s, int fallback = 0) { return int.TryParse(s, out int v) ? v : fallback; }
-		static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + clockShift; }
 
 		User Find(string name) { return !string.IsNullOrEmpty(name) && byName.TryGetValue(name, out User u) ? u : null; }
 		bool NameTaken(string name, User except) { return users.Any(o => o != except && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)); }
