@@ -1,7 +1,5 @@
 // Arena PvP and live events in the main menu: the home tile of the live events; the canvas's "Level" layer that
-// pop-ups open in; the HUD placed inside the main canvas
-// (screens and pop-ups are its siblings: the navigation and the PvP screens reach them through the HUD's parent), with
-// the counter icons of its top bar that the reward flights aim at.
+// pop-ups open in; the counter icons of the HUD's top bar that the reward flights aim at.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -22,7 +20,6 @@ namespace Player
 
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud)
 		{
-			hud.transform.SetParent(canvas.transform, false);
 			Path(canvas, "Level");
 			MainScreen_LiveEventItem tile = Child(GameObject.FindGameObjectWithTag("MainMenu"), "LiveEventItem", typeof(MainScreen_LiveEventItem)).GetComponent<MainScreen_LiveEventItem>();
 			tile.timerText = Child(Child(tile.gameObject, "Timer"), "timerText", typeof(Text)).GetComponent<Text>();

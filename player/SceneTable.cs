@@ -92,13 +92,14 @@ namespace Player
 			Common();
 		}
 
-		/// <summary>HudCanvas (canvas, scaler) / Panel (the HUD and the pop-ups opened over it) / Hud: the
-		/// HudController, with the top bar's counter icons that rewards fly to. Returns the Hud object.</summary>
-		internal static GameObject HudCanvas()
+		/// <summary>HudCanvas (a canvas of its own: the HUD and the pop-ups opened over it) / Hud: the HudController,
+		/// with the top bar's counter icons that rewards fly to. In the main menu it lies in the main canvas (whose
+		/// scaler the HUD adjusts), over the screens; the prefab's is a root canvas. Returns the Hud object.</summary>
+		internal static GameObject HudCanvas(GameObject mainCanvas)
 		{
-			GameObject root = Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler));
+			GameObject root = mainCanvas == null ? Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler)) : Child(mainCanvas, "HudCanvas", typeof(Canvas));
 			root.tag = "HudCanvas";
-			GameObject hud = Child(Child(root, "Panel"), "Hud", typeof(HudController));
+			GameObject hud = Child(root, "Hud", typeof(HudController));
 			HudController controller = hud.GetComponent<HudController>();
 			controller.topHud = Path(hud, "TopHUD");
 			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
@@ -115,7 +116,7 @@ namespace Player
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
 			Root("MainMenu", typeof(Canvas), typeof(CanvasScaler), typeof(global::MainMenu)).tag = "MainMenu";
-			GameObject hud = HudCanvas();
+			GameObject hud = HudCanvas(canvas);
 			AddMainMenuHome(canvas, hud);
 			AddMainMenuStore(canvas, hud);
 			AddMainMenuPvp(canvas, hud);
