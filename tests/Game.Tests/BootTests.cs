@@ -46,6 +46,54 @@ public class BootTests
 	}
 
 	[Fact]
+	public void Screens_opened_by_path_stack_up_and_back_returns_through_them_to_the_menu()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
+			NavigationController navigation = UIManager.Instance.NavigationControllerInstance;
+			GameObject menu = GameObject.FindGameObjectWithTag("MainMenu");
+			Hud.OpenStore("Coins");
+			UIManager.Instance.CreateScreen("Inventory/InventoryNew", false);
+			run.Wait(0.5f);
+			Assert.Equal("Inventory/InventoryNew", navigation.GetCurrentScreenName());
+			Assert.False(menu.activeSelf);
+			Assert.True(Hud.BackButton.activeSelf);
+
+			Hud.BackClick();
+			run.Wait(0.5f);
+			Assert.Equal("Store/StoreScreen", navigation.GetCurrentScreenName());
+			Assert.NotNull(UIManager.Instance.CanvasInstance.transform.Find("StoreScreen"));
+			Assert.Null(UIManager.Instance.CanvasInstance.transform.Find("InventoryNew"));
+
+			Hud.BackClick();
+			run.Wait(0.5f);
+			Assert.Equal(string.Empty, navigation.GetCurrentScreenName());
+			Assert.Null(UIManager.Instance.CanvasInstance.transform.Find("StoreScreen"));
+			Assert.True(menu.activeSelf);
+			Assert.False(Hud.BackButton.activeSelf);
+			Assert.True(Hud.SettingButton.activeSelf);
+		}
+	}
+
+	/// <summary>From the PvP unlock level the menu opens its doors once the player's PvP details arrive, on the first
+	/// launch and on each return to it (as from a battle).</summary>
+	[Fact]
+	public void A_player_past_the_PvP_unlock_level_reaches_the_menu_and_comes_back_to_it()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			Utility.UpdateCharacterXp("o615", 700);
+			run.Restart();
+			run.UntilMainMenu();
+			Assert.NotNull(GameManager.Instance.pvpUserDetails);
+			GameManager.Instance.LoadScene(Scenes.MainMenu);
+			run.Wait(1.5f);
+			run.UntilMainMenu();
+		}
+	}
+
+	[Fact]
 	public void The_session_is_saved_on_pause_and_read_on_the_next_start()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
