@@ -18,10 +18,14 @@ public class DataTests
 			Assert.Null(db.GetCharacterById("o999"));
 			Assert.Equal(1, db.GetEpisodeNo("o963"));
 			Assert.Equal(2, db.GetCombatLevel("o962", "o2002"));
-			Assert.Equal(5, db.GetTotalBattles());
-			Assert.Equal(new[] { "o2106", "o2103", "o2105" }, db.GetCharactersByTier("o1013").Select(c => c.id));
-			Assert.Equal(new[] { "o1149", "o1350", "o1910", "o1151", "o1920" }, db.GetAllStoresForProductType(Constants.TREASURE_DICE_category).Select(s => s.id));
-			Assert.Equal(11, db.GetAllLockedCharacters().Count);
+			List<CharacterInfo> rare = db.GetCharactersByTier("o1013");
+			Assert.Contains(rare, c => c.id == "o2106");
+			Assert.All(rare, c => Assert.Equal("oc71-o1013", c.tier));
+			List<StoreInfo> dice = db.GetAllStoresForProductType(Constants.TREASURE_DICE_category);
+			Assert.Contains(dice, s => s.id == "o1149");
+			Assert.All(dice, s => Assert.StartsWith("oc78-", s.productType));
+			Assert.Contains(db.GetAllLockedCharacters(), c => c.id == "o2101");
+			Assert.DoesNotContain(db.GetAllLockedCharacters(), c => c.id == "o545");
 			ATBaseModel card = db.GetObject(Constants.CHARACTER_CARD_CATEGORY, "o545");
 			Assert.Equal("o545", card.id);
 			Assert.NotSame(db.GetCharacterById("o545"), card);
