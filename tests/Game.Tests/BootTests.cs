@@ -1,7 +1,6 @@
 using System.IO;
 using System.Text.Json.Nodes;
 using UnityEngine;
-using UnityEngine.UI;
 using Xunit;
 
 public class BootTests
