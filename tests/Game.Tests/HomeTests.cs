@@ -100,11 +100,17 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void A_squad_fills_its_slots_and_starts_the_battle_for_its_lives()
+	public void A_squad_fills_its_slots_and_starts_the_battle_with_its_tricks_for_its_lives()
 	{
-		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565")); }))
+		using (GameRun run = Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
+			s.AddTrick("o3102", 1, 2);
+		}))
 		{
 			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			squad.tricksPanel.loadedTricks[0].GetComponent<CSTrickCell>().OnTricksClick();
 			Tap(squad, "o2101");
 			Tap(squad, "o545");
 			Assert.False(squad.BattleButton.interactable);
@@ -116,6 +122,7 @@ public class HomeTests
 			Assert.Equal(lives - 1, Lives);
 			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
 			Assert.Equal("o2002", RewardsHandler.Instance.battleCode);
+			Assert.Equal(new[] { "o3102" }, Globals.Instance.battleTricks.Select(t => t.id));
 		}
 	}
 
@@ -205,10 +212,10 @@ public class HomeTests
 			Assert.Equal(new[] { "1", "1", "100", "20", mage.Power.ToString() }, new[] { info.LevelText, info.RankText, info.HealthText, info.DamageText, info.PowerValueText }.Select(t => t.text));
 			info.AbilityTabClick(false);
 			Assert.True(info.AbilityPanel.activeSelf);
-			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
+			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
 			info.SynergyTabClick();
 			Assert.True(info.SynergyPanel.activeSelf);
-			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Where(c => c.gameObject.activeSelf).Select(c => c.synergyNameText.text));
+			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Select(c => c.synergyNameText.text));
 		}
 	}
 
@@ -236,15 +243,18 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void Ranking_a_hero_up_takes_the_coins_of_its_rank()
+	public void Ranking_a_hero_up_takes_its_ranks_coins_and_levels_up_the_abilities_of_the_new_rank()
 	{
-		using (GameRun run = Returning(s => s.currency.Add(CurrencyType.Coins, 100)))
+		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 100); s.GetCharacterById("o545").rank = 2; }))
 		{
 			CharacterInformationNew info = OpenHero(run, "Mage");
 			info.StatsPanel.GetComponent<CharacterTrainingNew>().RankUpButtonAction();
-			Assert.Equal(2, SessionDb.DB.GetCharacterById("o545").rank);
-			Assert.Equal(95, SessionDb.DB.currency.Get(CurrencyType.Coins));
-			Assert.Equal("2", info.RankText.text);
+			Assert.Equal(3, SessionDb.DB.GetCharacterById("o545").rank);
+			Assert.Equal(90, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Find<AbilityCellAnimation>(run);
+			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null, 10f);
+			Assert.True(info.AbilityPanel.activeSelf);
+			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
 		}
 	}
 
@@ -270,7 +280,7 @@ public class HomeTests
 			CharacterInfoArtifact slot = info.ArtifactTrans.GetChild(0).GetComponent<CharacterInfoArtifact>();
 			info.OnArtifactsClick(slot);
 			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
-			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First(i => i.gameObject.activeSelf);
+			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First();
 			amulet.selectArtifact();
 			panel.OkButtonClick();
 			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
@@ -321,6 +331,7 @@ public class HomeTests
 	}
 
 	[Theory]
+	[InlineData(0, "Store/StoreScreen")]
 	[InlineData(3, "CharacterGallery/CharacterGalleryNewPanel")]
 	[InlineData(4, "Inventory/InventoryNew")]
 	public void The_bottom_bar_pages_open_their_screens_over_the_home(int page, string screen)
@@ -360,6 +371,43 @@ public class HomeTests
 			LockedItemUI locked = Find<LockedItemUI>(run);
 			Assert.EndsWith(" 5", locked.description.text);
 			Assert.Equal(string.Empty, UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
+		}
+	}
+
+	[Fact]
+	public void The_first_run_pick_makes_the_tapped_hero_the_leader()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			HeroSelectionController pick = Find<HeroSelectionController>(run);
+			while (TutorialController.Instance.GetTutorialCurrentStep() < 3)
+			{
+				Find<TutorialDialogueView>(run).ButtonAction();
+				run.Wait(1.2f);
+			}
+			HeroSelectionUINew pyro = pick.content.GetComponentsInChildren<HeroSelectionUINew>().First(h => h.heroName.text == "Pyro");
+			pyro.OnClickCharacter();
+			pick.OnClickOk();
+			Assert.NotNull(SessionDb.DB.GetCharacterById("o1277"));
+			Assert.Null(SessionDb.DB.GetCharacterById("o1276"));
+			Assert.Equal("o1277", Utility.GetActiveCustomCharacter());
+			Assert.Equal("o1277_1", SessionDb.DB.profilePic);
+		}
+	}
+
+	[Theory]
+	[InlineData("MightCharactersTab", "Brute,Rock")]
+	[InlineData("UnLockedCharactersTab", "Brute,Mage")]
+	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Rock,Sage,Shade,Tinker,Wraith")]
+	public void Gallery_tabs_show_their_heroes(string tab, string heroes)
+	{
+		using (GameRun run = Returning())
+		{
+			Home.OnClickCharacters();
+			CharacterGallery gallery = Find<CharacterGallery>(run);
+			run.Wait(0.5f);
+			typeof(CharacterGallery).GetMethod(tab).Invoke(gallery, null);
+			Assert.Equal(heroes, string.Join(",", gallery.coverFlow.GetComponentsInChildren<CharacterItem>().Select(c => c.CharacterName.text).OrderBy(n => n)));
 		}
 	}
 }

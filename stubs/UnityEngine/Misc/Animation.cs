@@ -1,7 +1,8 @@
 // Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
 // controller holds only the transitions that the start's tables give (a trigger, or Play by state name, moves to a
-// state playing a clip); the clip's animation events are sent to the Animator's GameObject at their times. Any other
-// clip ends at once. AnimationCurve evaluates its keys.
+// state playing a clip) and its default state's clip (played when the Animator comes alive); the clip's animation
+// events are sent to the Animator's GameObject at their times. Any other clip ends at once. AnimationCurve evaluates
+// its keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -25,6 +26,15 @@ namespace UnityEngine
 		public RuntimeAnimatorController OnPlay(string state, AnimationClip clip) { return OnTrigger(state, clip); }
 
 		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
+
+		/// <summary>The default state's clip, played each time the Animator comes alive on an active object.</summary>
+		public RuntimeAnimatorController OnEnter(AnimationClip clip)
+		{
+			EntryClip = clip;
+			return this;
+		}
+
+		internal AnimationClip EntryClip { get; private set; }
 	}
 
 	public class AnimationClip : Object
@@ -83,12 +93,17 @@ namespace UnityEngine
 		{
 			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
 			bools[id] = clip == null;
-			StartClip(clip);
+			if (clip != null) Start(clip);
 		}
 
-		void StartClip(AnimationClip clip)
+		/// <summary>Plays the controller's default state clip, if it has one (the object has just become active).</summary>
+		internal void Enter()
 		{
-			if (clip == null) return;
+			if (runtimeAnimatorController != null && runtimeAnimatorController.EntryClip != null) Start(runtimeAnimatorController.EntryClip);
+		}
+
+		void Start(AnimationClip clip)
+		{
 			clipTime = 0f;
 			plays++;
 			clipEvents = clip.events;
@@ -107,7 +122,8 @@ namespace UnityEngine
 		public void Play(string stateName, int layer)
 		{
 			state = stateName;
-			if (runtimeAnimatorController != null) StartClip(runtimeAnimatorController.ClipFor(StringToHash(stateName)));
+			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(StringToHash(stateName)) : null;
+			if (clip != null) Start(clip);
 		}
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { name = state }; }
 		public AnimatorClipInfo[] GetCurrentAnimatorClipInfo(int layerIndex) { return new AnimatorClipInfo[0]; }
