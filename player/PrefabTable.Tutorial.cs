@@ -10,7 +10,12 @@ namespace Player
 		{
 			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
 			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
-			Tagged("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
+			Resources.RegisterPrefab("Prefabs/UI/Tutorial/GamePlayHintPopUp", () =>
+			{
+				GameObject popUp = new GameObject("GamePlayHintPopUp", typeof(HintPopUp)) { tag = "TutorialDialogue" };
+				Animate(popUp.GetComponent<HintPopUp>());
+				return popUp;
+			});
 			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
@@ -49,6 +54,17 @@ namespace Player
 					SceneTable.Child(controller.content, "Hero" + i, typeof(HeroSelectionUINew)).GetComponent<HeroSelectionUINew>().controller = controller;
 				return panel;
 			});
+		}
+
+		/// <summary>The hint pop-up's animator on its own object: each show clip starts with OnShowStart (the text is set
+		/// then), each hide clip ends with OnHideFinished.</summary>
+		internal static void Animate(HintPopUp hint)
+		{
+			RuntimeAnimatorController clips = new RuntimeAnimatorController();
+			foreach (string show in new[] { "TopLeftCorner_Show", "BottomCenter_Show", "BottomCentre_AboveAbility" }) clips.OnTrigger(show, Clip(0f, "OnShowStart", null));
+			foreach (string hide in new[] { "TopLeftCorner_Hide", "BottomCenter_Hide", "BottomCentre_AboveAbilityHide" }) clips.OnTrigger(hide, Clip(0.5f, "OnHideFinished", null));
+			hint.animator = hint.gameObject.AddComponent<Animator>();
+			hint.animator.runtimeAnimatorController = clips;
 		}
 
 		/// <summary>A tutorial box, tagged as Utility.RemoveTutorialDialogue finds it.</summary>

@@ -44,6 +44,7 @@ namespace Player
 			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
 
 			HintPopUp hint = Root("HintPopUp", typeof(HintPopUp)).GetComponent<HintPopUp>();
+			PrefabTable.Animate(hint);
 			GameObject hud = Root("GameUI", typeof(Canvas), typeof(GameUI), typeof(Animator), typeof(AudioSource));
 			GameUI gameUI = hud.GetComponent<GameUI>();
 			GameObject abilityBars = Child(hud, "AbilityBars");

@@ -1,20 +1,89 @@
 using System.Linq;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 using Xunit;
-using Xunit.Abstractions;
+using Team = WizardController.Team;
 
+/// <summary>
+/// The tutorial a new player is led through (its groups and steps, the in-battle lessons, the dice), the dynamic
+/// tutorials and the story dialogues, each driven by the taps the player makes.
+/// </summary>
 public class TutorialTests
 {
-	readonly ITestOutputHelper output;
-	public TutorialTests(ITestOutputHelper output) { this.output = output; }
 	static TutorialController Tc { get { return TutorialController.Instance; } }
+	static T Find<T>() where T : Object { return Object.FindObjectOfType<T>(); }
+	static TutorialDialogueView Box { get { return Object.FindObjectsOfType<TutorialDialogueView>().FirstOrDefault(v => !(v is HintPopUp)); } }
+	static ArenaManager Arena { get { return Find<ArenaManager>(); } }
 
 	/// <summary>Taps the tutorial box on screen and lets its closing animation end.</summary>
-	static void TapDialogue(GameRun run)
+	static void TapBox(GameRun run)
 	{
-		run.Until(() => Object.FindObjectOfType<TutorialDialogueView>() != null);
-		Object.FindObjectOfType<TutorialDialogueView>().ButtonAction();
+		run.Until(() => Box != null);
+		Box.ButtonAction();
 		run.Wait(1.2f);
+	}
+
+	/// <summary>The two boxes of the leader pick, then OK on the leader offered.</summary>
+	static void PickLeader(GameRun run)
+	{
+		TapBox(run);
+		TapBox(run);
+		Find<HeroSelectionController>().OnClickOk();
+	}
+
+	/// <summary>Taps story on the home screen and the first episode's card; returns its battle nodes.</summary>
+	static NewLevelItem[] OpenStoryMap(GameRun run)
+	{
+		Find<MainScreenScroll>().OnClickStory();
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > 0);
+		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.transform.GetSiblingIndex()).First();
+		episode.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		run.Wait(1f);
+		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
+	}
+
+	static void Tap(Vector3 world)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+		Input.SetMouseButton(0, true);
+		FrameLoop.Step();
+		Input.SetMouseButton(0, false);
+		FrameLoop.Step();
+	}
+
+	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked, and on the hero's turn a
+	/// double tap on the weakest enemy in base. Returns the winning team.</summary>
+	static Team Fight(GameRun run)
+	{
+		run.Until(() => Arena != null && (Arena.isBattleStarted || Find<DialogueView>() != null), 30f);
+		ArenaManager arena = Arena;
+		while (!arena.isGameOver)
+		{
+			run.Until(() => arena.isGameOver || Find<DialogueView>() != null || arena.isTapToBlockTutorial || arena.tapToBlockButton.interactable
+				|| WizardController.FindAll(Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
+			if (Find<DialogueView>() != null) { Find<DialogueView>().SkipButtonClick(); FrameLoop.Step(); continue; }
+			if (arena.isTapToBlockTutorial || arena.tapToBlockButton.interactable) { arena.TapToBlock(); FrameLoop.Step(); continue; }
+			WizardController enemy = WizardController.FindAll(Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
+			if (enemy != null && !arena.isGameOver) { Tap(enemy.transform.position + Vector3.up); Tap(enemy.transform.position + Vector3.up); }
+			else FrameLoop.Step();
+		}
+		return arena.winningTeam;
+	}
+
+	/// <summary>The results after the battle: the dialogues, the result screen and the chest, back to the main menu.</summary>
+	static void LeaveResults(GameRun run)
+	{
+		while (SceneManager.GetActiveScene().buildIndex != (int)Scenes.MainMenu)
+		{
+			BattleOver result = null;
+			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu || Find<DialogueView>() != null || Find<BattleRewardDice>() != null
+				|| (result = Find<BattleOver>()) != null && result.GetComponent<UnityEngine.UI.Button>().interactable, 30f);
+			if (Find<DialogueView>() != null) Find<DialogueView>().SkipButtonClick();
+			else if (Find<BattleRewardDice>() != null) Find<BattleRewardDice>().TapAction();
+			else if (result != null && result.type == BattleOver.BattleOverType.BattleVictory) result.OnClickBattleVictory();
+			else if (result != null) result.OnClickBattleDefeat();
+			run.Wait(0.5f);
+		}
 	}
 
 	[Fact]
@@ -23,19 +92,64 @@ public class TutorialTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			Assert.Equal(2, Tc.GetTutorialCurrentGroup());
-			run.Until(() => Object.FindObjectOfType<TutorialDialogueView>() != null);
-			Assert.Equal(LocalizationManager.Instance.GetText("tutorialLeaderWelcome"), Object.FindObjectOfType<TutorialDialogueView>().descriptionText.text);
-			TapDialogue(run);
+			run.Until(() => Box != null);
+			Assert.Equal(LocalizationManager.Instance.GetText("tutorialLeaderWelcome"), Box.descriptionText.text);
+			TapBox(run);
 			Assert.Equal(2, Tc.GetTutorialCurrentStep());
-			TapDialogue(run);
+			TapBox(run);
 			Assert.Equal(3, Tc.GetTutorialCurrentStep());
-			HeroSelectionController pick = Object.FindObjectOfType<HeroSelectionController>();
+			HeroSelectionController pick = Find<HeroSelectionController>();
 			Assert.Equal("o1276", pick.id);
 			pick.OnClickOk();
 			run.Wait(0.5f);
 			Assert.Equal(3, Tc.GetTutorialCurrentGroup());
 			Assert.Equal(2, SessionDb.DB.GetTutorialSession().groupCompleted);
 			Assert.NotNull(SessionDb.DB.GetCharacterById("o1276"));
+		}
+	}
+
+	[Fact]
+	public void A_new_player_wins_the_first_story_battle_in_group_3_with_its_lessons_then_rolls_the_dice_of_group_4()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			PickLeader(run);
+			NewLevelItem[] battles = OpenStoryMap(run);
+			run.Until(() => Box != null);
+			Assert.Equal(LocalizationManager.Instance.GetText("tutorialFirstEpisodeMap"), Box.descriptionText.text);
+			Assert.Equal(3, Tc.GetTutorialCurrentStep());
+			battles[0].OnClick();
+			CharacterSelectionNewV2 squad = null;
+			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
+			run.Wait(1f);
+			Assert.Equal(4, Tc.GetTutorialCurrentStep());
+			squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First().OnCharacterCellClick();
+			run.Wait(1f);
+			Assert.Equal(LocalizationManager.Instance.GetText("tutorialFirstSquadInfo"), Find<HintPopUp>().descriptionText.text);
+			Assert.Equal(6, Tc.GetTutorialCurrentStep());
+			squad.BattleButtonClick(false);
+			Assert.Equal(7, Tc.GetTutorialCurrentStep());
+
+			Assert.Equal(Team.Left, Fight(run));
+			Assert.True(SessionDb.DB.isBasicAbilityAttackTutorialDone && SessionDb.DB.isSpecialDamageAttackTutorialDone);
+			LeaveResults(run);
+			Assert.Equal(3, Tc.sessionInfo.groupCompleted);
+			Assert.True(Tc.sessionInfo.isBattleRewardTutorialCompleted);
+
+			DiceItem die = null;
+			run.Until(() => (die = Find<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
+			Assert.Equal("DiceReward", Tc.DynamicTutorialName);
+			die.RollTapAction();
+			run.Wait(1f);
+			DiceRewardsPanel dice = Find<DiceRewardsPanel>();
+			UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
+			dice.dragComponent.OnBeginDrag(drag);
+			dice.dragComponent.OnDrag(drag);
+			dice.dragComponent.OnEndDrag(drag);
+			for (int i = 0; i < 4 && !Tc.sessionInfo.isDiceTutorialCompleted; i++) { run.Wait(2f); dice.OnTapAction(); }
+			Assert.True(Tc.sessionInfo.isDiceTutorialCompleted);
+			Assert.False(Tc.IsDynamicTutorialRunning);
+			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
 		}
 	}
 }
