@@ -152,4 +152,100 @@ public class TutorialTests
 			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
 		}
 	}
+
+	[Fact]
+	public void A_lost_tutorial_battle_sends_the_group_back_to_its_first_step()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			TutorialSession tutorial = SessionDb.DB.GetTutorialSession();
+			tutorial.groupCompleted = 3;
+			tutorial.isDiceTutorialCompleted = tutorial.isBattleRewardTutorialCompleted = true;
+			Utility.UnlockCustomCharacterFirstOneTime("o1276");
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0);
+			SessionDb.DB.heroList = "o545";
+			SessionDb.DB.Save();
+			run.Restart();
+			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
+			OpenStoryMap(run)[1].OnClick();
+			CharacterSelectionNewV2 squad = null;
+			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
+			run.Wait(1f);
+			squad.BattleButtonClick(false);
+			int step = Tc.GetTutorialCurrentStep();
+			Assert.True(step > 1);
+
+			Assert.Equal(Team.Right, Fight(run));
+			run.Until(() => Find<BattleOver>() != null);
+			run.Wait(0.5f);
+			Assert.Equal(BattleOver.BattleOverType.BattleDefeat, Find<BattleOver>().type);
+			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
+			Assert.Equal(1, Tc.GetTutorialCurrentStep());
+		}
+	}
+
+	[Fact]
+	public void The_hero_upgrade_tutorial_starts_when_a_hero_can_train_and_ends_with_the_training()
+	{
+		using (GameRun run = HomeTests.Returning(s =>
+		{
+			TutorialSession tutorial = s.GetTutorialSession();
+			tutorial.isCharacterGalleryTutorialCompleted = tutorial.isCharacterUpgradeTutorialCompleted = false;
+			tutorial.characterUpgradeTutorialCount = 0;
+			foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, 1000);
+			s.AddToken(s.GetCharacterById("o545").GetTokenID(), 10);
+		}))
+		{
+			run.Wait(1f);
+			Assert.True(Tc.IsDynamicTutorialRunning);
+			Assert.Equal("CharacterUpgrade", Tc.DynamicTutorialName);
+			Assert.Equal(LocalizationManager.Instance.GetText("heroTrainReady"), Find<HintPopUp>().descriptionText.text);
+			Find<MainScreenScroll>().OnClickCharacters();
+			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
+			Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage").OnClick();
+			CharacterInformationNew info = null;
+			run.Until(() => (info = Find<CharacterInformationNew>()) != null);
+			run.Wait(1f);
+			Assert.NotNull(GameObject.FindGameObjectWithTag("TutorialHand"));
+			info.StatsPanel.GetComponent<CharacterTrainingNew>().LevelUpButtonAction();
+			run.Wait(0.5f);
+			Assert.False(Tc.IsDynamicTutorialRunning);
+			Assert.True(Tc.sessionInfo.isCharacterUpgradeTutorialCompleted && Tc.sessionInfo.isCharacterGalleryTutorialCompleted);
+			Assert.Equal(1, Tc.sessionInfo.characterUpgradeTutorialCount);
+			Assert.Equal(2, SessionDb.DB.GetCharacterById("o545").Level);
+		}
+	}
+
+	[Fact]
+	public void The_story_dialogues_show_before_and_after_the_battle_with_next_and_skip()
+	{
+		using (GameRun run = HomeTests.Returning())
+		{
+			OpenStoryMap(run)[0].OnClick();
+			CharacterSelectionNewV2 squad = null;
+			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
+			run.Wait(1f);
+			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().Take(2).ToArray()) cell.OnCharacterCellClick();
+			squad.BattleButtonClick(false);
+			DialogueView view = null;
+			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
+			Assert.Equal("Turn back! No one crosses this valley.", view.descriptionText.text);
+			Assert.False(Arena.isBattleStarted);
+			view.NextButtonClick();
+			DialogueView next = UIManager.Instance.DialogueControllerInstance.dialogueView;
+			Assert.NotEqual(view, next);
+			Assert.Equal("We will see about that. Heroes, get ready!", next.descriptionText.text);
+			next.SkipButtonClick();
+			run.Until(() => Arena.isBattleStarted && Find<DialogueView>() == null);
+
+			Assert.Equal(Team.Left, Fight(run));
+			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
+			Assert.Equal("This is not over...", view.descriptionText.text);
+			Assert.Null(Find<BattleOver>());
+			view.NextButtonClick();
+			run.Until(() => Find<BattleOver>() != null && Find<DialogueView>() == null, 30f);
+		}
+	}
 }
