@@ -61,7 +61,7 @@ namespace Player
 			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
 			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
 
-			GameObject gameplay = Root("GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
+			GameObject gameplay = Child(canvas, "GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
 			// The floating texts are copies of these, placed among their siblings.
 			manager.gameText = Child(gameplay, "GameText", typeof(Image), typeof(GameText));
 			GameObject texts = Child(manager.gameText, "Text");

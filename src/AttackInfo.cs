@@ -46,6 +46,7 @@ public class AttackInfo : AbilitiesModel
         result.triggerType = this.triggerType;
         result.team = this.team;
         result.remainingUsage = this.remainingUsage;
+        result.usageCount = this.usageCount;
         result.count = this.count;
         result.reactTrigger = this.reactTrigger;
         result.artifactTriggerType = this.artifactTriggerType;

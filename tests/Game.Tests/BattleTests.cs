@@ -12,10 +12,12 @@ public class BattleTests
 	static ArenaManager Arena { get { return Object.FindObjectOfType<ArenaManager>(); } }
 
 	/// <summary>The battle of an episode, with the squad picked (heroes the player does not own yet are unlocked first),
-	/// started as the squad screen starts it, and run until the battle has begun.</summary>
-	static GameRun Battle(string episode, string battle, params string[] heroes)
+	/// started as the squad screen starts it, and run until the battle has begun. A player past the battle lessons has
+	/// every ability card to play from the first turn.</summary>
+	static GameRun Battle(string episode, string battle, string[] heroes, bool pastLessons = false)
 	{
 		GameRun run = GameRun.ToMainMenu();
+		SessionDb.DB.GamePlayTutorialFinish = pastLessons;
 		foreach (string hero in heroes)
 			if (SessionDb.DB.GetCharacterById(hero) == null) Utility.UnlockCharacter(GameDb.DB.GetCharacterById(hero));
 		SessionDb.DB.SelectedHeroesCodes = heroes;
@@ -47,10 +49,15 @@ public class BattleTests
 		Tap(target.transform.position + Vector3.up);
 	}
 
-	/// <summary>Waits for the hero's turn (or the end of the battle).</summary>
+	/// <summary>Waits for the hero's next turn (the game raises OnAttackReady once the hero stands selected and its
+	/// cards are dealt) with the touches taken, or for the end of the battle.</summary>
 	static bool TurnOf(GameRun run, WizardController hero)
 	{
-		run.Until(() => Arena.isGameOver || hero.AttackReady && !hero.attacking, 60f);
+		bool turn = false;
+		System.Action ready = () => turn = true;
+		hero.OnAttackReady += ready;
+		run.Until(() => Arena.isGameOver || turn && Arena.gestureRecognizer.IsGestureSystemEnabled, 60f);
+		hero.OnAttackReady -= ready;
 		return !Arena.isGameOver;
 	}
 
@@ -72,10 +79,45 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>Plays the hero's ability card: dragged from the ability bar and dropped where the point is seen.</summary>
+	static void Play(WizardController hero, string code, Vector3 at)
+	{
+		TrickItemUI card = Arena.ArenaGameUI.abilities.First(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code);
+		PointerEventData drag = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(at) };
+		card.OnBeginDrag(drag);
+		card.OnDrag(drag);
+		card.OnEndDrag(drag);
+	}
+
+	[Theory]
+	[InlineData("o3001", "o1251", "o2001", false)]
+	[InlineData("o3002", "o545", "o2001", false)]
+	[InlineData("o3003", "o545", "o2001", true)]
+	[InlineData("o3008", "o1277", "o2003", true)]
+	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
+	{
+		using (GameRun run = Battle("o962", battle, new[] { heroId }, true))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			Vector3 at = enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up;
+			if (card) Play(hero, code, at);
+			else DoubleTap(enemies[0]);
+			Assert.True(FrameLoop.RunUntil(() => hero.attacking, 5), hero.name + " ready=" + hero.AttackReady + " sel=" + hero.selectionTrigger.selected + " at " + enemies[0].transform.position + " hit=" + GestureRecognizer.GetWizardAtPosition(enemies[0].transform.position + Vector3.up, false) + " gt=" + Arena.isGestureTutorial + " ts=" + Time.timeScale);
+			run.Until(() => !hero.attacking);
+			AttackInfo ability = hero.abilitesInfo.First(a => a.id == code);
+			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
+			for (int i = 0; i < enemies.Length; i++)
+				Assert.Equal(before[i] - each, enemies[i].health, 3);
+		}
+	}
+
 	[Fact]
 	public void A_story_battle_is_won_wave_by_wave_and_its_stars_progress_and_rewards_are_saved()
 	{
-		using (GameRun run = Battle("o962", "o2002", "o615", "o545"))
+		using (GameRun run = Battle("o962", "o2002", new[] { "o615", "o545" }))
 		{
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
@@ -110,7 +152,7 @@ public class BattleTests
 	[Fact]
 	public void A_story_battle_lost_shows_the_defeat_counts_the_try_and_leaves_the_battle_to_win()
 	{
-		using (GameRun run = Battle("o962", "o2003", "o615"))
+		using (GameRun run = Battle("o962", "o2003", new[] { "o615" }))
 		{
 			FightWithGestures(run);
 			BattleOver defeat = null;
