@@ -60,12 +60,9 @@ namespace Player
 				add = go => Trigger(go, go.AddComponent<Shield>().Set("attackId", "Guard", "attackCode", "o3005", "attackTrigger", "Guard", "attackRadius", 1.5f), Gesture.DoubleTap, Target.Self),
 				clips = new object[] { "Guard", Clip(0.3f, "DispatchExecuteAttack", "Guard", 0.8f, "LateExecuteAttack", null) },
 			},
-			// Provoke: a taunt that draws the enemies' attacks onto the fighter.
-			["o3006"] = new AttackKind
-			{
-				add = go => Trigger(go, go.AddComponent<TauntAttack>().Set("attackId", "Provoke", "attackCode", "o3006", "attackTrigger", "Provoke", "attackRadius", 1.5f), Gesture.DoubleTap, Target.Self),
-				clips = new object[] { "Provoke", Clip(0.3f, "DispatchExecuteAttack", "Provoke", 0.8f, "LateExecuteAttack", null) },
-			},
+			// Provoke: a taunt that draws the enemies' attacks onto the fighter. A non-gesture active ability (2): the
+			// arena adds its attack component when it loads the fighter, and a TrickAttack taunts the enemies.
+			["o3006"] = new AttackKind { add = go => { }, clips = new object[0] },
 			// Daze: a beam that stuns one enemy.
 			["o3007"] = new AttackKind
 			{

@@ -31,8 +31,7 @@ namespace Player
 				}
 			}
 			ArenaManager manager = arena.GetComponent<ArenaManager>();
-			GameObject tutorial = Child(arena, "Tutorial", typeof(TutorialManager));
-			Child(Child(tutorial, "handgestures1", typeof(Animator)), "Parent_Battle");
+			GameObject tutorial = PrefabTable.Tutorial(Child(arena, "Tutorial", typeof(TutorialManager)));
 			manager.tutorial = tutorial;
 			manager.tutorialManager = tutorial.GetComponent<TutorialManager>();
 			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));

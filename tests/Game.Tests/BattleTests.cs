@@ -12,12 +12,12 @@ public class BattleTests
 	static ArenaManager Arena { get { return Object.FindObjectOfType<ArenaManager>(); } }
 
 	/// <summary>The battle of an episode, with the squad picked (heroes the player does not own yet are unlocked first),
-	/// started as the squad screen starts it, and run until the battle has begun. A player past the battle lessons has
-	/// every ability card to play from the first turn.</summary>
-	static GameRun Battle(string episode, string battle, string[] heroes, bool pastLessons = false)
+	/// started as the squad screen starts it, and run until the battle has begun. The player is past the battle lessons
+	/// (the tutorial's), so every ability card can be played from the first turn.</summary>
+	static GameRun Battle(string episode, string battle, params string[] heroes)
 	{
 		GameRun run = GameRun.ToMainMenu();
-		SessionDb.DB.GamePlayTutorialFinish = pastLessons;
+		SessionDb.DB.GamePlayTutorialFinish = true;
 		foreach (string hero in heroes)
 			if (SessionDb.DB.GetCharacterById(hero) == null) Utility.UnlockCharacter(GameDb.DB.GetCharacterById(hero));
 		SessionDb.DB.SelectedHeroesCodes = heroes;
@@ -27,8 +27,21 @@ public class BattleTests
 		GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 		GameManager.Instance.combatDifficulty = CombatDifficulty.Normal;
 		GameManager.Instance.LoadScene(Scenes.Combat);
-		run.Until(() => Arena != null && Arena.isBattleStarted);
+		run.Until(() => Arena != null && Arena.heroWizards.Count == heroes.Length);
+		turns.Clear();
+		foreach (WizardController hero in Arena.heroWizards) hero.OnAttackReady += () => turns[hero] = Time.time;
+		run.Until(() => Arena.isBattleStarted);
 		return run;
+	}
+
+	/// <summary>When each hero's turn began (the game raises OnAttackReady once the hero stands selected with its cards
+	/// dealt), for the turns the test has not played yet.</summary>
+	static readonly System.Collections.Generic.Dictionary<WizardController, float> turns = new System.Collections.Generic.Dictionary<WizardController, float>();
+
+	static bool InTurn(WizardController hero)
+	{
+		return turns.TryGetValue(hero, out float began) && began >= hero.selectionTrigger.selectionTimeStamp && hero.selectionTrigger.selected
+			&& hero.AttackReady && !hero.attacking && Arena.gestureRecognizer.IsGestureSystemEnabled;
 	}
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
@@ -49,34 +62,41 @@ public class BattleTests
 		Tap(target.transform.position + Vector3.up);
 	}
 
-	/// <summary>Waits for the hero's next turn (the game raises OnAttackReady once the hero stands selected and its
-	/// cards are dealt) with the touches taken, or for the end of the battle.</summary>
+	/// <summary>Waits for the hero's turn (or the end of the battle); the turn is then the test's to play.</summary>
 	static bool TurnOf(GameRun run, WizardController hero)
 	{
-		bool turn = false;
-		System.Action ready = () => turn = true;
-		hero.OnAttackReady += ready;
-		run.Until(() => Arena.isGameOver || turn && Arena.gestureRecognizer.IsGestureSystemEnabled, 60f);
-		hero.OnAttackReady -= ready;
+		run.Until(() => Arena.isGameOver || InTurn(hero), 60f);
+		turns.Remove(hero);
 		return !Arena.isGameOver;
 	}
 
-	/// <summary>The player's fight: on each hero's turn, a double tap on the weakest enemy in base; the block button
-	/// when the tutorial asks for it.</summary>
-	static void FightWithGestures(GameRun run)
+	/// <summary>The player's fight until done: the block button when the tutorial asks for it, and on each hero's turn
+	/// the play given (by default a double tap on the weakest enemy in base).</summary>
+	static void Fight(GameRun run, System.Func<bool> done = null, System.Action<WizardController> play = null)
 	{
-		while (!Arena.isGameOver)
+		done = done ?? (() => false);
+		while (!Arena.isGameOver && !done())
 		{
-			run.Until(() => Arena.isGameOver || Arena.isTapToBlockTutorial || Fighters(Team.Left).Any(w => w.AttackReady && !w.attacking), 60f);
-			if (Arena.isTapToBlockTutorial)
+			WizardController hero = null;
+			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
+			if (Arena.isTapToBlockTutorial) Arena.TapToBlock();
+			else if (hero != null && !Arena.isGameOver && !done())
 			{
-				Arena.TapToBlock();
-				continue;
+				turns.Remove(hero);
+				WizardController enemy = Fighters(Team.Right).Where(w => w.InBase).OrderBy(w => w.health).FirstOrDefault();
+				if (play != null) play(hero);
+				else if (enemy != null) DoubleTap(enemy);
+				run.Until(() => Arena.isGameOver || !hero.AttackReady);
 			}
-			WizardController enemy = Fighters(Team.Right).Where(w => w.InBase).OrderBy(w => w.health).FirstOrDefault();
-			if (enemy != null && !Arena.isGameOver) DoubleTap(enemy);
-			else FrameLoop.Step();
 		}
+	}
+
+	/// <summary>Each hit the fighter takes, as the game reports it: the damage and the share blocked (percent).</summary>
+	static System.Collections.Generic.List<(float damage, float blocked)> Hits(WizardController fighter)
+	{
+		System.Collections.Generic.List<(float, float)> hits = new System.Collections.Generic.List<(float, float)>();
+		fighter.OnTakeDamage += (damage, blocked, combo, type, extra) => { if (type == AttackDamage.DamageType.Damage) hits.Add((damage, blocked)); };
+		return hits;
 	}
 
 	/// <summary>Plays the hero's ability card: dragged from the ability bar and dropped where the point is seen.</summary>
@@ -96,7 +116,7 @@ public class BattleTests
 	[InlineData("o3008", "o1277", "o2003", true)]
 	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
 	{
-		using (GameRun run = Battle("o962", battle, new[] { heroId }, true))
+		using (GameRun run = Battle("o962", battle, heroId))
 		{
 			WizardController hero = Fighters(Team.Left)[0];
 			WizardController[] enemies = Fighters(Team.Right);
@@ -105,7 +125,7 @@ public class BattleTests
 			Vector3 at = enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up;
 			if (card) Play(hero, code, at);
 			else DoubleTap(enemies[0]);
-			Assert.True(FrameLoop.RunUntil(() => hero.attacking, 5), hero.name + " ready=" + hero.AttackReady + " sel=" + hero.selectionTrigger.selected + " at " + enemies[0].transform.position + " hit=" + GestureRecognizer.GetWizardAtPosition(enemies[0].transform.position + Vector3.up, false) + " gt=" + Arena.isGestureTutorial + " ts=" + Time.timeScale);
+			run.Until(() => hero.attacking);
 			run.Until(() => !hero.attacking);
 			AttackInfo ability = hero.abilitesInfo.First(a => a.id == code);
 			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
@@ -115,14 +135,84 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_shield_absorbs_its_share_of_each_hit()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o130"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3005", hero.transform.position + Vector3.up);
+			Shield shield = hero.GetComponents<Shield>().First(s => s.AttackCode == "o3005");
+			run.Until(() => shield.IsActive);
+			var hits = Hits(hero);
+			Fight(run, () => hits.Count > 0);
+			Assert.Equal(enemy.characterDamage * (1f - shield.Damages[0].damage / 100f) * (1f - hits[0].blocked / 100f), hits[0].damage, 3);
+		}
+	}
+
+	[Fact]
+	public void A_taunt_draws_the_enemies_hits_away_from_the_weakest_hero()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o1276", "o2106", "o545"))
+		{
+			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276"), mage = Fighters(Team.Left).First(w => w.id == "o545");
+			Assert.True(mage.HealthPercentage < knight.HealthPercentage, "the enemies' aim: the weakest hero");
+			bool taunted = false;
+			var knightHits = Hits(knight);
+			var mageHits = Hits(mage);
+			Fight(run, () => taunted && knightHits.Count + mageHits.Count > 0, hero =>
+			{
+				if (hero == knight && !taunted) Play(knight, "o3006", knight.transform.position + Vector3.up);
+				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
+				taunted |= hero == knight;
+			});
+			Assert.Single(knightHits);
+			Assert.Empty(mageHits);
+		}
+	}
+
+	[Fact]
+	public void A_stun_holds_the_turn_timer_of_its_target()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o565"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3007", enemy.transform.position + Vector3.up);
+			run.Until(() => enemy.IsStunning);
+			run.Until(() => !hero.attacking);
+			float held = enemy.TurnTimer.CurrentTime, heroTime = hero.TurnTimer.CurrentTime;
+			run.Wait(0.5f);
+			Assert.True(hero.TurnTimer.CurrentTime > heroTime);
+			Assert.Equal(held, enemy.TurnTimer.CurrentTime);
+			Fight(run, () => !enemy.IsStunning);
+			Assert.False(Arena.isGameOver);
+		}
+	}
+
+	[Fact]
+	public void A_heal_gives_back_its_share_of_the_healers_health()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Fight(run, () => hero.health < hero.initialHealth * 0.7f && InTurn(hero));
+			float before = hero.health;
+			Play(hero, "o3004", hero.transform.position + Vector3.up);
+			run.Until(() => hero.health > before);
+			Assert.Equal(before + hero.initialHealth * 0.25f, hero.health, 3);
+		}
+	}
+
+	[Fact]
 	public void A_story_battle_is_won_wave_by_wave_and_its_stars_progress_and_rewards_are_saved()
 	{
-		using (GameRun run = Battle("o962", "o2002", new[] { "o615", "o545" }))
+		using (GameRun run = Battle("o962", "o2002", "o615", "o545"))
 		{
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
 			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			FightWithGestures(run);
+			Fight(run);
 			run.Until(() => winner != Team.None);
 			Assert.Equal(Team.Left, winner);
 			Assert.Equal(1, Arena.currentWaveID);
@@ -132,7 +222,7 @@ public class BattleTests
 			run.Until(() => victory.GetComponent<UnityEngine.UI.Button>().interactable);
 			Assert.Equal(BattleOver.BattleOverType.BattleVictory, victory.type);
 			int stars = Utility.GetStoryModeBattleStar("o962", "o2002");
-			Assert.True(stars > 0, GameManager.Instance.CombatType + " auto=" + GameManager.Instance.isAutoWin + " " + string.Join(",", SessionDb.DB.GetAllEpisodes().SelectMany(e => e.battles.Select(b => e.id + ":" + b.id + "=" + b.stars))) + string.Join(" | ", FrameLoop.Errors));
+			Assert.True(stars > 0);
 			victory.OnClickBattleVictory();
 			BattleRewardDice chest = null;
 			run.Until(() => (chest = Object.FindObjectOfType<BattleRewardDice>()) != null);
@@ -142,7 +232,7 @@ public class BattleTests
 			run.Restart();
 			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance != null
 				&& UIManager.Instance.DoorManagerInstance != null && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
-			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2002"), "coins " + SessionDb.DB.currency.Get(CurrencyType.Coins) + " stars " + Utility.GetStoryModeBattleStar("o962", "o2002") + " scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2002"));
 			Assert.Equal(stars, Utility.GetStoryModeBattleStar("o962", "o2002"));
 			Assert.Equal(coins + 60, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Single(new[] { "o615", "o545" }.Where(h => SessionDb.DB.GetCharacterById(h).tresureChest.Count == 1));
@@ -152,9 +242,9 @@ public class BattleTests
 	[Fact]
 	public void A_story_battle_lost_shows_the_defeat_counts_the_try_and_leaves_the_battle_to_win()
 	{
-		using (GameRun run = Battle("o962", "o2003", new[] { "o615" }))
+		using (GameRun run = Battle("o962", "o2003", "o615"))
 		{
-			FightWithGestures(run);
+			Fight(run);
 			BattleOver defeat = null;
 			run.Until(() => (defeat = Object.FindObjectOfType<BattleOver>()) != null && SessionDb.DB.GetCombatTries("o962", "o2003") > 0);
 			Assert.Equal(Team.Right, Arena.winningTeam);
