@@ -70,7 +70,8 @@ public class BattleTests
 		return !Arena.isGameOver;
 	}
 
-	/// <summary>The player's fight until done: the block button when the tutorial asks for it, and on each hero's turn
+	/// <summary>The player's fight until done: a tap on the block prompt when the tutorial asks for it (the first enemy
+	/// hit of the battle), and on each hero's turn
 	/// the play given (by default a double tap on the weakest enemy in base).</summary>
 	static void Fight(GameRun run, System.Func<bool> done = null, System.Action<WizardController> play = null)
 	{
@@ -79,7 +80,8 @@ public class BattleTests
 		{
 			WizardController hero = null;
 			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
-			if (Arena.isTapToBlockTutorial) Arena.TapToBlock();
+			if (Arena.isTapToBlockTutorial)
+				Fighters(Team.Left).SelectMany(w => w.tapToBlockGos).First().GetComponent<TapToBlock>().OnPointerDown(null);
 			else if (hero != null && !Arena.isGameOver && !done())
 			{
 				turns.Remove(hero);
@@ -131,6 +133,20 @@ public class BattleTests
 			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
 			for (int i = 0; i < enemies.Length; i++)
 				Assert.Equal(before[i] - each, enemies[i].health, 3);
+		}
+	}
+
+	[Fact]
+	public void A_tap_on_the_block_prompt_cuts_the_hit_and_a_hit_not_blocked_lands_whole()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			var hits = Hits(hero);
+			Fight(run, () => hits.Count == 2);
+			Assert.InRange(hits[0].blocked, GameDb.DB.masterValues.minBlockValue, GameDb.DB.masterValues.maxBlockValue);
+			Assert.Equal(enemy.characterDamage * (1f - hits[0].blocked / 100f), hits[0].damage, 3);
+			Assert.Equal((enemy.characterDamage, 0f), hits[1]);
 		}
 	}
 
