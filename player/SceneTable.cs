@@ -25,6 +25,7 @@ namespace Player
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud);
 		static partial void AddCombat();
 		static partial void AddBootServices();
+		static partial void AddBootPvp();
 
 		static void Combat()
 		{
@@ -46,6 +47,17 @@ namespace Player
 			return go;
 		}
 
+		/// <summary>The object at the path under parent, with the missing objects on the way made.</summary>
+		internal static GameObject Path(GameObject parent, string path)
+		{
+			foreach (string name in path.Split('/'))
+			{
+				Transform next = parent.transform.Find(name);
+				parent = next != null ? next.gameObject : Child(parent, name);
+			}
+			return parent;
+		}
+
 		static RectTransform Level(GameObject parent, string name) { return (RectTransform)Child(parent, name).transform; }
 
 		static void Common()
@@ -58,32 +70,52 @@ namespace Player
 
 		static void Boot()
 		{
-			Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
+			GameObject gm = Root("GameManager", typeof(GameManager), typeof(AudioSource), typeof(PlaySoundManager), typeof(ServerTimer),
 				typeof(SKApiHandler), typeof(SessionSyncHandler), typeof(AssetBundleHandler), typeof(AsyncPVPController),
 				typeof(InappController), typeof(GameDb), typeof(SessionDb));
+			GameObject reset = Child(gm, "GameResetUpdate", typeof(GameResetUpdate));
+			reset.GetComponent<GameResetUpdate>().AcceptObj = Child(reset, "Accept", typeof(Animator), typeof(Button));
+			reset.SetActive(false);
+			gm.GetComponent<GameManager>().gameResetUpdateAlertView = reset;
+			gm.GetComponent<PlaySoundManager>().backgroundGamePlayMusic = new[] { new AudioClip { name = "BattleMusic" } };
 			Root("Assets", typeof(Assets));
 			Root("NotificationManager", typeof(NotificationManager));
 			Root("LocalNotification", typeof(LocalNotification));
-			Root("UnityAdNetwork", typeof(UnityAdNetwork));
+			// Kept with the GameManager across scenes: every scene finds it by name.
+			Child(gm, "UnityAdNetwork", typeof(UnityAdNetwork));
 			GameObject top = Root("TopMostCanvas", typeof(Canvas), typeof(TopMostCanvas));
 			TopMostCanvas topMost = top.GetComponent<TopMostCanvas>();
 			topMost.canvas = top.GetComponent<Canvas>();
 			topMost.levelTransforms = new[] { Level(top, "Confirm"), Level(top, "Level1"), Level(top, "Level2"), Level(top, "AlertLayer") };
 			AddBootServices();
+			AddBootPvp();
 			Common();
+		}
+
+		/// <summary>HudCanvas (canvas, scaler) / Panel (the HUD and the pop-ups opened over it) / Hud: the
+		/// HudController, with the top bar's counter icons that rewards fly to. Returns the Hud object.</summary>
+		internal static GameObject HudCanvas()
+		{
+			GameObject root = Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler));
+			root.tag = "HudCanvas";
+			GameObject hud = Child(Child(root, "Panel"), "Hud", typeof(HudController));
+			HudController controller = hud.GetComponent<HudController>();
+			controller.topHud = Path(hud, "TopHUD");
+			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
+			controller.DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
+			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
+			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon",
+				"LivesPanel/Panel/LivesCircle/IconParent/Icon", "LivesPanel/Panel/LivesCircle/IconParent/Lives", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
+				Path(controller.topHud, icon);
+			return hud;
 		}
 
 		static void MainMenu()
 		{
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
-			canvas.AddComponent<global::MainMenu>();
-			canvas.tag = "MainMenu";
-			GameObject hud = Root("HudCanvas", typeof(Canvas), typeof(HudController));
-			hud.tag = "HudCanvas";
-			GameObject dice = Child(hud, "Dice");
-			hud.GetComponent<HudController>().DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
-			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
+			Root("MainMenu", typeof(Canvas), typeof(CanvasScaler), typeof(global::MainMenu)).tag = "MainMenu";
+			GameObject hud = HudCanvas();
 			AddMainMenuHome(canvas, hud);
 			AddMainMenuStore(canvas, hud);
 			AddMainMenuPvp(canvas, hud);

@@ -36,6 +36,7 @@ namespace GameServer
 			public int[] nameIds;
 			public byte[] session;
 			public int level, sessionCount, sessionSaveCount;
+			public float amountPurchased;
 			public readonly Dictionary<string, Entry> events = new Dictionary<string, Entry>();
 		}
 
@@ -57,6 +58,7 @@ namespace GameServer
 		readonly List<string[]> analytics = new List<string[]>();
 		readonly List<IDictionary<string, string>> mails = new List<IDictionary<string, string>>();
 		int userCount;
+		long clockShift;
 		HttpListener listener;
 
 		/// <param name="gameInfoPath">The game info served by the download; default Resources/LocalGameInfo/GameInfo.json in the output folder.</param>
@@ -99,8 +101,16 @@ namespace GameServer
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
 		/// <summary>The push device tokens sent with start-session, by uid.</summary>
 		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
+		/// <summary>The PvP names the users saved, by uid.</summary>
+		public IDictionary<string, string> Names { get { lock (gate) return users.Where(u => u.nameIds != null).ToDictionary(u => u.uid, u => u.name); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
+
+		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
+		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
+		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
+		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
+		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
 
 		public void Start()
 		{
@@ -188,7 +198,7 @@ namespace GameServer
 		static Dictionary<string, object> Ok(params object[] pairs) { return Map(new object[] { "status", "success" }.Concat(pairs).ToArray()); }
 		static Dictionary<string, object> Fail(string why, params object[] pairs) { return Map(new object[] { "status", "failure", "errorDescription", why }.Concat(pairs).ToArray()); }
 		static int Int(string s, int fallback = 0) { return int.TryParse(s, out int v) ? v : fallback; }
-		static long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds(); }
+		long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + clockShift; }
 
 		User Find(string name) { return !string.IsNullOrEmpty(name) && byName.TryGetValue(name, out User u) ? u : null; }
 		bool NameTaken(string name, User except) { return users.Any(o => o != except && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)); }
@@ -219,7 +229,7 @@ namespace GameServer
 		{
 			User u = Find(c["username"]);
 			return Ok("isLogin", u != null, "skUDID", u != null ? u.skUDID : c["skUDID"], "ts", Now(), "version", GameInfoVersion(),
-				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", 0, "level", u?.level ?? 0,
+				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", u?.amountPurchased ?? 0, "level", u?.level ?? 0,
 				"sessionCount", u?.sessionCount ?? 0, "sessionSaveCount", u?.sessionSaveCount ?? 0, "name", u?.name ?? "");
 		}
 

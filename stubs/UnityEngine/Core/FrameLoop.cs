@@ -1,6 +1,6 @@
 // Stand-in for the Unity player's frame loop. The start (player/) and the tests drive it: each Step is one frame of
-// 1/30 s (scaled by Time.timeScale): scene loads, Start, Update, Invoke, coroutines, LateUpdate, end of frame,
-// destroys, then web requests that have finished are marked done for the next frame.
+// 1/30 s (scaled by Time.timeScale): scene loads, Start, trigger contacts, Update, Invoke, coroutines, LateUpdate,
+// end of frame, destroys, then web requests that have finished are marked done for the next frame.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -81,11 +81,12 @@ namespace UnityEngine
 				mb.started = true;
 				Lifecycle.Message(mb, "Start");
 			}
+			Physics2D.Step();
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();
 			Animator.Advance();
-			RunInvokes(all);
+			RunInvokes(Behaviours(true));
 			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");
 			foreach (MonoBehaviour mb in Behaviours()) RunCoroutines(mb, true);
@@ -93,11 +94,13 @@ namespace UnityEngine
 			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
 		}
 
-		static MonoBehaviour[] Behaviours()
+		/// <summary>The live behaviours on active objects; with inactive, also those on inactive objects (Invoke calls
+		/// them there too).</summary>
+		static MonoBehaviour[] Behaviours(bool inactive = false)
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
 			foreach (GameObject go in GameObject.Live.ToArray())
-				if (!go.IsDead() && go.activeInHierarchy)
+				if (!go.IsDead() && (inactive || go.activeInHierarchy))
 					foreach (Component c in go.components) if (c is MonoBehaviour mb && !mb.IsDead()) list.Add(mb);
 			return list.ToArray();
 		}
@@ -118,7 +121,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 				foreach (Invocation inv in mb.invokes.ToArray())
 				{
-					if (mb.IsDead() || !mb.gameObject.activeInHierarchy || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
+					if (mb.IsDead() || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
 					if (inv.repeat > 0) inv.due += inv.repeat;
 					else mb.invokes.Remove(inv);
 					if (!Lifecycle.Methods(mb.GetType(), inv.method).Any(m => m.GetParameters().Length == 0))
