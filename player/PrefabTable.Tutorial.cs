@@ -12,12 +12,7 @@ namespace Player
 			Simple("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
 			Simple("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
 			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
-			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
-			{
-				GameObject tutorial = new GameObject("Tutorial", typeof(TutorialManager));
-				SceneTable.Child(tutorial, "handgestures1", typeof(Animator));
-				return tutorial;
-			});
+			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () => Tutorial(new GameObject("Tutorial", typeof(TutorialManager))));
 			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/TutorialHand", () =>
 			{

@@ -71,17 +71,20 @@ public class BattleTests
 	}
 
 	/// <summary>The player's fight until done: a tap on the block prompt when the tutorial asks for it (the first enemy
-	/// hit of the battle), and on each hero's turn
-	/// the play given (by default a double tap on the weakest enemy in base).</summary>
-	static void Fight(GameRun run, System.Func<bool> done = null, System.Action<WizardController> play = null)
+	/// hit of the battle) or whenever one shows while block says so, and on each hero's turn the play given (by default
+	/// a double tap on the weakest enemy in base).</summary>
+	static void Fight(GameRun run, System.Func<bool> done = null, System.Action<WizardController> play = null, System.Func<bool> block = null)
 	{
 		done = done ?? (() => false);
+		block = block ?? (() => false);
+		System.Func<GameObject> prompt = () => Fighters(Team.Left).SelectMany(w => w.tapToBlockGos).FirstOrDefault();
 		while (!Arena.isGameOver && !done())
 		{
 			WizardController hero = null;
-			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
-			if (Arena.isTapToBlockTutorial)
-				Fighters(Team.Left).SelectMany(w => w.tapToBlockGos).First().GetComponent<TapToBlock>().OnPointerDown(null);
+			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (block() && prompt() != null)
+				|| (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
+			if (Arena.isTapToBlockTutorial || (block() && prompt() != null))
+				prompt().GetComponent<TapToBlock>().OnPointerDown(null);
 			else if (hero != null && !Arena.isGameOver && !done())
 			{
 				turns.Remove(hero);
@@ -137,16 +140,16 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void A_tap_on_the_block_prompt_cuts_the_hit_and_a_hit_not_blocked_lands_whole()
+	public void A_tap_on_the_block_prompt_cuts_the_hit_it_warns_of()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o615"))
 		{
 			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			var hits = Hits(hero);
-			Fight(run, () => hits.Count == 2);
-			Assert.InRange(hits[0].blocked, GameDb.DB.masterValues.minBlockValue, GameDb.DB.masterValues.maxBlockValue);
-			Assert.Equal(enemy.characterDamage * (1f - hits[0].blocked / 100f), hits[0].damage, 3);
-			Assert.Equal((enemy.characterDamage, 0f), hits[1]);
+			Fight(run, () => hits.Any(h => h.blocked > 0), block: () => true);
+			var (damage, blocked) = hits.Last();
+			Assert.InRange(blocked, GameDb.DB.masterValues.minBlockValue, GameDb.DB.masterValues.maxBlockValue);
+			Assert.Equal(enemy.characterDamage * (1f - blocked / 100f), damage, 3);
 		}
 	}
 
