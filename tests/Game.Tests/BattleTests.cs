@@ -16,7 +16,11 @@ public class BattleTests
 	/// (the tutorial's), so every ability card can be played from the first turn.</summary>
 	static GameRun Battle(string episode, string battle, params string[] heroes)
 	{
-		GameRun run = GameRun.ToMainMenu();
+		return Battle(GameRun.ToMainMenu(), episode, battle, heroes);
+	}
+
+	static GameRun Battle(GameRun run, string episode, string battle, params string[] heroes)
+	{
 		SessionDb.DB.GamePlayTutorialFinish = true;
 		foreach (string hero in heroes)
 			if (SessionDb.DB.GetCharacterById(hero) == null) Utility.UnlockCharacter(GameDb.DB.GetCharacterById(hero));
@@ -107,7 +111,11 @@ public class BattleTests
 	/// <summary>Plays the hero's ability card: dragged from the ability bar and dropped where the point is seen.</summary>
 	static void Play(WizardController hero, string code, Vector3 at)
 	{
-		TrickItemUI card = Arena.ArenaGameUI.abilities.First(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code);
+		Play(Arena.ArenaGameUI.abilities.First(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code), at);
+	}
+
+	static void Play(TrickItemUI card, Vector3 at)
+	{
 		PointerEventData drag = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(at) };
 		card.OnBeginDrag(drag);
 		card.OnDrag(drag);
@@ -150,6 +158,25 @@ public class BattleTests
 			var (damage, blocked) = hits.Last();
 			Assert.InRange(blocked, GameDb.DB.masterValues.minBlockValue, GameDb.DB.masterValues.maxBlockValue);
 			Assert.Equal(enemy.characterDamage * (1f - blocked / 100f), damage, 3);
+		}
+	}
+
+	[Fact]
+	public void A_trick_from_the_bag_played_on_an_enemy_is_spent_and_takes_its_share_of_the_enemys_health_once_charged()
+	{
+		GameRun run = GameRun.ToMainMenu();
+		SessionDb.DB.AddTrick("o3101", 1, 1);
+		using (run = Battle(run, "o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			TrickInfo fireball = GameDb.DB.GetTrickById("o3101");
+			Assert.True(TurnOf(run, hero));
+			float before = enemy.health, played = Time.time;
+			Play(Arena.ArenaGameUI.trickManager.trickUIItems.Single(c => c.trickData.id == "o3101"), enemy.transform.position + Vector3.up);
+			Assert.Equal(0, SessionDb.DB.GetAllTricks().Single(t => t.id == "o3101").count);
+			run.Until(() => enemy.health < before);
+			Assert.True(Time.time - played >= fireball.cooldownTime);
+			Assert.Equal(before - enemy.initialHealth * fireball.Damages[0].damage / 100f, enemy.health, 3);
 		}
 	}
 
