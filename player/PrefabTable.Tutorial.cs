@@ -19,12 +19,8 @@ namespace Player
 			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
-				GameObject tutorial = new GameObject("Tutorial", typeof(TutorialManager));
-				TutorialManager manager = tutorial.GetComponent<TutorialManager>();
-				SceneTable.Child(tutorial, "handgestures1", typeof(Animator));
-				GameObject banner = SceneTable.Child(tutorial, "GestureBanner");
-				manager.gestureImage = SceneTable.Child(banner, "GestureIcon", typeof(UnityEngine.UI.Image)).GetComponent<UnityEngine.UI.Image>();
-				manager.GestureText = SceneTable.Child(banner, "GestureText", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+				GameObject tutorial = Tutorial(new GameObject("Tutorial", typeof(TutorialManager)));
+				tutorial.GetComponent<TutorialManager>().GestureText = SceneTable.Child(tutorial.transform.Find("Gesture").gameObject, "GestureText", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
 				return tutorial;
 			});
 			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));

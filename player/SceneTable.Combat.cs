@@ -31,8 +31,7 @@ namespace Player
 				}
 			}
 			ArenaManager manager = arena.GetComponent<ArenaManager>();
-			GameObject tutorial = Child(arena, "Tutorial", typeof(TutorialManager));
-			Child(Child(tutorial, "handgestures1", typeof(Animator)), "Parent_Battle");
+			GameObject tutorial = PrefabTable.Tutorial(Child(arena, "Tutorial", typeof(TutorialManager)));
 			manager.tutorial = tutorial;
 			manager.tutorialManager = tutorial.GetComponent<TutorialManager>();
 			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));
@@ -62,7 +61,7 @@ namespace Player
 			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
 			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
 
-			GameObject gameplay = Root("GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
+			GameObject gameplay = Child(canvas, "GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
 			// The floating texts are copies of these, placed among their siblings.
 			manager.gameText = Child(gameplay, "GameText", typeof(Image), typeof(GameText));
 			GameObject texts = Child(manager.gameText, "Text");

@@ -12,10 +12,16 @@ public class BattleTests
 	static ArenaManager Arena { get { return Object.FindObjectOfType<ArenaManager>(); } }
 
 	/// <summary>The battle of an episode, with the squad picked (heroes the player does not own yet are unlocked first),
-	/// started as the squad screen starts it, and run until the battle has begun.</summary>
+	/// started as the squad screen starts it, and run until the battle has begun. The player is past the battle lessons
+	/// (the tutorial's), so every ability card can be played from the first turn.</summary>
 	static GameRun Battle(string episode, string battle, params string[] heroes)
 	{
-		GameRun run = GameRun.ToMainMenu();
+		return Battle(GameRun.ToMainMenu(), episode, battle, heroes);
+	}
+
+	static GameRun Battle(GameRun run, string episode, string battle, params string[] heroes)
+	{
+		SessionDb.DB.GamePlayTutorialFinish = true;
 		foreach (string hero in heroes)
 			if (SessionDb.DB.GetCharacterById(hero) == null) Utility.UnlockCharacter(GameDb.DB.GetCharacterById(hero));
 		SessionDb.DB.SelectedHeroesCodes = heroes;
@@ -25,8 +31,21 @@ public class BattleTests
 		GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 		GameManager.Instance.combatDifficulty = CombatDifficulty.Normal;
 		GameManager.Instance.LoadScene(Scenes.Combat);
-		run.Until(() => Arena != null && Arena.isBattleStarted);
+		run.Until(() => Arena != null && Arena.heroWizards.Count == heroes.Length);
+		turns.Clear();
+		foreach (WizardController hero in Arena.heroWizards) hero.OnAttackReady += () => turns[hero] = Time.time;
+		run.Until(() => Arena.isBattleStarted);
 		return run;
+	}
+
+	/// <summary>When each hero's turn began (the game raises OnAttackReady once the hero stands selected with its cards
+	/// dealt), for the turns the test has not played yet.</summary>
+	static readonly System.Collections.Generic.Dictionary<WizardController, float> turns = new System.Collections.Generic.Dictionary<WizardController, float>();
+
+	static bool InTurn(WizardController hero)
+	{
+		return turns.TryGetValue(hero, out float began) && began >= hero.selectionTrigger.selectionTimeStamp && hero.selectionTrigger.selected
+			&& hero.AttackReady && !hero.attacking && Arena.gestureRecognizer.IsGestureSystemEnabled;
 	}
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
@@ -47,28 +66,187 @@ public class BattleTests
 		Tap(target.transform.position + Vector3.up);
 	}
 
-	/// <summary>Waits for the hero's turn (or the end of the battle).</summary>
+	/// <summary>Waits for the hero's turn (or the end of the battle); the turn is then the test's to play.</summary>
 	static bool TurnOf(GameRun run, WizardController hero)
 	{
-		run.Until(() => Arena.isGameOver || hero.AttackReady && !hero.attacking, 60f);
+		run.Until(() => Arena.isGameOver || InTurn(hero), 60f);
+		turns.Remove(hero);
 		return !Arena.isGameOver;
 	}
 
-	/// <summary>The player's fight: on each hero's turn, a double tap on the weakest enemy in base; the block button
-	/// when the tutorial asks for it.</summary>
-	static void FightWithGestures(GameRun run)
+	/// <summary>The player's fight until done: a tap on the block prompt when the tutorial asks for it (the first enemy
+	/// hit of the battle) or whenever one shows while block says so, and on each hero's turn the play given (by default
+	/// a double tap on the weakest enemy in base).</summary>
+	static void Fight(GameRun run, System.Func<bool> done = null, System.Action<WizardController> play = null, System.Func<bool> block = null)
 	{
-		while (!Arena.isGameOver)
+		done = done ?? (() => false);
+		block = block ?? (() => false);
+		System.Func<GameObject> prompt = () => Fighters(Team.Left).SelectMany(w => w.tapToBlockGos).FirstOrDefault();
+		while (!Arena.isGameOver && !done())
 		{
-			run.Until(() => Arena.isGameOver || Arena.isTapToBlockTutorial || Fighters(Team.Left).Any(w => w.AttackReady && !w.attacking), 60f);
-			if (Arena.isTapToBlockTutorial)
+			WizardController hero = null;
+			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (block() && prompt() != null)
+				|| (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
+			if (Arena.isTapToBlockTutorial || (block() && prompt() != null))
+				prompt().GetComponent<TapToBlock>().OnPointerDown(null);
+			else if (hero != null && !Arena.isGameOver && !done())
 			{
-				Arena.TapToBlock();
-				continue;
+				turns.Remove(hero);
+				WizardController enemy = Fighters(Team.Right).Where(w => w.InBase).OrderBy(w => w.health).FirstOrDefault();
+				if (play != null) play(hero);
+				else if (enemy != null) DoubleTap(enemy);
+				run.Until(() => Arena.isGameOver || !hero.AttackReady);
 			}
-			WizardController enemy = Fighters(Team.Right).Where(w => w.InBase).OrderBy(w => w.health).FirstOrDefault();
-			if (enemy != null && !Arena.isGameOver) DoubleTap(enemy);
-			else FrameLoop.Step();
+		}
+	}
+
+	/// <summary>Each hit the fighter takes, as the game reports it: the damage and the share blocked (percent).</summary>
+	static System.Collections.Generic.List<(float damage, float blocked)> Hits(WizardController fighter)
+	{
+		System.Collections.Generic.List<(float, float)> hits = new System.Collections.Generic.List<(float, float)>();
+		fighter.OnTakeDamage += (damage, blocked, combo, type, extra) => { if (type == AttackDamage.DamageType.Damage) hits.Add((damage, blocked)); };
+		return hits;
+	}
+
+	/// <summary>Plays the hero's ability card: dragged from the ability bar and dropped where the point is seen.</summary>
+	static void Play(WizardController hero, string code, Vector3 at)
+	{
+		Play(Arena.ArenaGameUI.abilities.First(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code), at);
+	}
+
+	static void Play(TrickItemUI card, Vector3 at)
+	{
+		PointerEventData drag = new PointerEventData(EventSystem.current) { position = Camera.main.WorldToScreenPoint(at) };
+		card.OnBeginDrag(drag);
+		card.OnDrag(drag);
+		card.OnEndDrag(drag);
+	}
+
+	[Theory]
+	[InlineData("o3001", "o1251", "o2001", false)]
+	[InlineData("o3002", "o545", "o2001", false)]
+	[InlineData("o3003", "o545", "o2001", true)]
+	[InlineData("o3008", "o1277", "o2003", true)]
+	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
+	{
+		using (GameRun run = Battle("o962", battle, heroId))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			Vector3 at = enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up;
+			if (card) Play(hero, code, at);
+			else DoubleTap(enemies[0]);
+			run.Until(() => hero.attacking);
+			run.Until(() => !hero.attacking);
+			AttackInfo ability = hero.abilitesInfo.First(a => a.id == code);
+			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
+			for (int i = 0; i < enemies.Length; i++)
+				Assert.Equal(before[i] - each, enemies[i].health, 3);
+		}
+	}
+
+	[Fact]
+	public void A_tap_on_the_block_prompt_cuts_the_hit_it_warns_of()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			var hits = Hits(hero);
+			Fight(run, () => hits.Any(h => h.blocked > 0), block: () => true);
+			var (damage, blocked) = hits.Last();
+			Assert.InRange(blocked, GameDb.DB.masterValues.minBlockValue, GameDb.DB.masterValues.maxBlockValue);
+			Assert.Equal(enemy.characterDamage * (1f - blocked / 100f), damage, 3);
+		}
+	}
+
+	[Fact]
+	public void A_trick_from_the_bag_played_on_an_enemy_is_spent_and_takes_its_share_of_the_enemys_health_once_charged()
+	{
+		GameRun run = GameRun.ToMainMenu();
+		SessionDb.DB.AddTrick("o3101", 1, 1);
+		using (run = Battle(run, "o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			TrickInfo fireball = GameDb.DB.GetTrickById("o3101");
+			Assert.True(TurnOf(run, hero));
+			float before = enemy.health, played = Time.time;
+			Play(Arena.ArenaGameUI.trickManager.trickUIItems.Single(c => c.trickData.id == "o3101"), enemy.transform.position + Vector3.up);
+			Assert.Equal(0, SessionDb.DB.GetAllTricks().Single(t => t.id == "o3101").count);
+			run.Until(() => enemy.health < before);
+			Assert.True(Time.time - played >= fireball.cooldownTime);
+			Assert.Equal(before - enemy.initialHealth * fireball.Damages[0].damage / 100f, enemy.health, 3);
+		}
+	}
+
+	[Fact]
+	public void A_shield_absorbs_its_share_of_each_hit()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o130"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3005", hero.transform.position + Vector3.up);
+			Shield shield = hero.GetComponents<Shield>().First(s => s.AttackCode == "o3005");
+			run.Until(() => shield.IsActive);
+			var hits = Hits(hero);
+			Fight(run, () => hits.Count > 0);
+			Assert.Equal(enemy.characterDamage * (1f - shield.Damages[0].damage / 100f) * (1f - hits[0].blocked / 100f), hits[0].damage, 3);
+		}
+	}
+
+	[Fact]
+	public void A_taunt_draws_the_enemies_hits_away_from_the_weakest_hero()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o1276", "o2106", "o545"))
+		{
+			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276"), mage = Fighters(Team.Left).First(w => w.id == "o545");
+			Assert.True(mage.HealthPercentage < knight.HealthPercentage, "the enemies' aim: the weakest hero");
+			bool taunted = false;
+			var knightHits = Hits(knight);
+			var mageHits = Hits(mage);
+			Fight(run, () => taunted && knightHits.Count + mageHits.Count > 0, hero =>
+			{
+				if (hero == knight && !taunted) Play(knight, "o3006", knight.transform.position + Vector3.up);
+				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
+				taunted |= hero == knight;
+			});
+			Assert.Single(knightHits);
+			Assert.Empty(mageHits);
+		}
+	}
+
+	[Fact]
+	public void A_stun_holds_the_turn_timer_of_its_target()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o565"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3007", enemy.transform.position + Vector3.up);
+			run.Until(() => enemy.IsStunning);
+			run.Until(() => !hero.attacking);
+			float held = enemy.TurnTimer.CurrentTime, heroTime = hero.TurnTimer.CurrentTime;
+			run.Wait(0.5f);
+			Assert.True(hero.TurnTimer.CurrentTime > heroTime);
+			Assert.Equal(held, enemy.TurnTimer.CurrentTime);
+			Fight(run, () => !enemy.IsStunning);
+			Assert.False(Arena.isGameOver);
+		}
+	}
+
+	[Fact]
+	public void A_heal_gives_back_its_share_of_the_healers_health()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o615"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Fight(run, () => hero.health < hero.initialHealth * 0.7f && InTurn(hero));
+			float before = hero.health;
+			Play(hero, "o3004", hero.transform.position + Vector3.up);
+			run.Until(() => hero.health > before);
+			Assert.Equal(before + hero.initialHealth * 0.25f, hero.health, 3);
 		}
 	}
 
@@ -80,7 +258,7 @@ public class BattleTests
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
 			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			FightWithGestures(run);
+			Fight(run);
 			run.Until(() => winner != Team.None);
 			Assert.Equal(Team.Left, winner);
 			Assert.Equal(1, Arena.currentWaveID);
@@ -90,7 +268,7 @@ public class BattleTests
 			run.Until(() => victory.GetComponent<UnityEngine.UI.Button>().interactable);
 			Assert.Equal(BattleOver.BattleOverType.BattleVictory, victory.type);
 			int stars = Utility.GetStoryModeBattleStar("o962", "o2002");
-			Assert.True(stars > 0, GameManager.Instance.CombatType + " auto=" + GameManager.Instance.isAutoWin + " " + string.Join(",", SessionDb.DB.GetAllEpisodes().SelectMany(e => e.battles.Select(b => e.id + ":" + b.id + "=" + b.stars))) + string.Join(" | ", FrameLoop.Errors));
+			Assert.True(stars > 0);
 			victory.OnClickBattleVictory();
 			BattleRewardDice chest = null;
 			run.Until(() => (chest = Object.FindObjectOfType<BattleRewardDice>()) != null);
@@ -100,7 +278,7 @@ public class BattleTests
 			run.Restart();
 			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance != null
 				&& UIManager.Instance.DoorManagerInstance != null && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
-			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2002"), "coins " + SessionDb.DB.currency.Get(CurrencyType.Coins) + " stars " + Utility.GetStoryModeBattleStar("o962", "o2002") + " scene " + UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2002"));
 			Assert.Equal(stars, Utility.GetStoryModeBattleStar("o962", "o2002"));
 			Assert.Equal(coins + 60, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Single(new[] { "o615", "o545" }.Where(h => SessionDb.DB.GetCharacterById(h).tresureChest.Count == 1));
@@ -112,7 +290,7 @@ public class BattleTests
 	{
 		using (GameRun run = Battle("o962", "o2003", "o615"))
 		{
-			FightWithGestures(run);
+			Fight(run);
 			BattleOver defeat = null;
 			run.Until(() => (defeat = Object.FindObjectOfType<BattleOver>()) != null && SessionDb.DB.GetCombatTries("o962", "o2003") > 0);
 			Assert.Equal(Team.Right, Arena.winningTeam);
