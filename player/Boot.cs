@@ -3,6 +3,7 @@
 using System;
 using System.IO;
 using System.Reflection;
+using System.Reflection.Emit;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 
@@ -15,7 +16,7 @@ namespace Player
 
 		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set), registers the tables and loads the
 		/// first scene. dataDir, when given, becomes GAME_DATA_DIR (the player's saved data); server, when given, is
-		/// the one a previous start left running (Stop), with the users it keeps.</summary>
+		/// the one to use: one a previous start left running (Stop), with the users it keeps, or one a test made.</summary>
 		public static Boot Start(string dataDir = null, GameServer.StandInServer server = null)
 		{
 			Boot boot = new Boot();
@@ -28,14 +29,32 @@ namespace Player
 				boot.setServerUrl = true;
 			}
 			FrameLoop.Reset();
-			// A new start of the player is a new process: the game's plain singletons begin empty.
-			typeof(SKAnalytics).GetField("_instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
-			TutorialController.Instance = null;
+			ResetStatics();
 			PlayerPrefs.Reload();
 			SceneTable.Register();
 			PrefabTable.Register();
 			SceneManager.LoadNow(0);
 			return boot;
+		}
+
+		/// <summary>A new start of the player is a new process: the game's static fields (singletons, caches) take
+		/// their initial values again (defaults, then the type's static initializer run anew).</summary>
+		static void ResetStatics()
+		{
+			const BindingFlags all = BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (Type type in typeof(GameManager).Assembly.GetTypes())
+			{
+				if (type.ContainsGenericParameters) continue;
+				foreach (FieldInfo field in type.GetFields(all))
+					if (!field.IsLiteral && !field.IsInitOnly) field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+				if (type.TypeInitializer == null) continue;
+				// Reflection runs a type initializer only once; a call from emitted code runs it again.
+				DynamicMethod rerun = new DynamicMethod("cctor", null, Type.EmptyTypes, type.Module, true);
+				ILGenerator il = rerun.GetILGenerator();
+				il.Emit(OpCodes.Call, type.TypeInitializer);
+				il.Emit(OpCodes.Ret);
+				rerun.Invoke(null, null);
+			}
 		}
 
 		public GameServer.StandInServer Server { get { return server; } }

@@ -81,7 +81,8 @@ public class GameDb : MonoBehaviour
 	}
 
 	/// <summary>
-	/// The player's level of the character (the game info record's when not owned).
+	/// The player's level of the character (the main menu compares the player's own with the PvP unlock level);
+	/// the game info record's for a character the player does not own.
 	/// </summary>
 	public int GetCharacterLevel(string id)
 	{

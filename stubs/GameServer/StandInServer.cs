@@ -17,7 +17,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// Answers the game's calls. A route is the last two parts of the path without ".json" (the prefix before them,
-	/// "/api/v1/v-1-3-3", may change). JSON answers are compact; numbers the parsers read with `as string` are strings.
+	/// "/api/v1/v-1-3-3", may change). "/bundles/NAME" is an asset bundle file: here, the bundle's name. JSON answers are compact; numbers the parsers read with `as string` are strings.
 	/// </summary>
 	public partial class StandInServer : IDisposable
 	{
@@ -36,6 +36,7 @@ namespace GameServer
 			public int[] nameIds;
 			public byte[] session;
 			public int level, sessionCount, sessionSaveCount;
+			public float amountPurchased;
 			public readonly Dictionary<string, Entry> events = new Dictionary<string, Entry>();
 		}
 
@@ -100,11 +101,17 @@ namespace GameServer
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
 		/// <summary>The push device tokens sent with start-session, by uid.</summary>
 		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
+		/// <summary>The PvP names the users saved, by uid.</summary>
+		public IDictionary<string, string> Names { get { lock (gate) return users.Where(u => u.nameIds != null).ToDictionary(u => u.uid, u => u.name); } }
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
 
 		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
 		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
+
+		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
+		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
+		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
 
 		public void Start()
 		{
@@ -155,7 +162,8 @@ namespace GameServer
 			string raw = request.RawUrl ?? "";
 			Call call = new Call { query = Query(raw.Contains('?') ? raw[(raw.IndexOf('?') + 1)..] : ""), body = body.ToArray(), contentType = request.ContentType ?? "", gameCode = path.Length >= 3 ? path[^3] : "" };
 			object answer = null;
-			if (routes.TryGetValue(route, out Func<Call, object> handler)) lock (gate) answer = handler(call);
+			if (path.Length == 2 && path[0] == "bundles") answer = Encoding.UTF8.GetBytes(path[1]);
+			else if (routes.TryGetValue(route, out Func<Call, object> handler)) lock (gate) answer = handler(call);
 			if (answer == null) Send(context.Response, 404, "application/json", Json(Fail("not found")));
 			else if (answer is byte[] zip) Send(context.Response, 200, "application/zip", zip);
 			else Send(context.Response, 200, "application/json", Json(answer));
@@ -222,7 +230,7 @@ namespace GameServer
 		{
 			User u = Find(c["username"]);
 			return Ok("isLogin", u != null, "skUDID", u != null ? u.skUDID : c["skUDID"], "ts", Now(), "version", GameInfoVersion(),
-				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", 0, "level", u?.level ?? 0,
+				"isUserSessionExists", u?.session != null, "manuallyModified", 0, "amountPurchased", u?.amountPurchased ?? 0, "level", u?.level ?? 0,
 				"sessionCount", u?.sessionCount ?? 0, "sessionSaveCount", u?.sessionSaveCount ?? 0, "name", u?.name ?? "");
 		}
 

@@ -53,10 +53,10 @@ public sealed class PvpRun : IDisposable
 		Start();
 	}
 
-	/// <summary>Opens the arena list as the arena button does, and the first arena's detail with its tap to start.</summary>
+	/// <summary>Opens the arena list from the home page, and the first arena's detail with its tap to start.</summary>
 	public ArenaLiveEventDetail OpenArena()
 	{
-		UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+		UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
 		Run.Wait(0.5f);
 		UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>().SetUI(true);
 		Run.Wait(1);
@@ -171,7 +171,7 @@ public class PvpTests
 		}
 	}
 
-	[Fact(Skip = "until the battle screen lands")]
+	[Fact]
 	public void A_lost_defence_starts_a_revenge_on_that_rival_paid_with_the_arena_entry()
 	{
 		using (PvpRun pvp = new PvpRun())
@@ -294,7 +294,7 @@ public class PvpTests
 		{
 			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Restart();
-			UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+			UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
 			pvp.Run.Wait(0.5f);
 			ArenaItem silver = UnityEngine.Object.FindObjectOfType<ArenaItem>();
 			silver.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;

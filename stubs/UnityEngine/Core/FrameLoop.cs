@@ -52,6 +52,7 @@ namespace UnityEngine
 			Application.QuitRequested = false;
 			Application.OpenedUrls.Clear();
 			SceneManagement.SceneManager.Reset();
+			Animator.ResetAll();
 			OnReset?.Invoke();
 		}
 
@@ -83,6 +84,7 @@ namespace UnityEngine
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();
+			Animator.Advance();
 			RunInvokes(Behaviours(true));
 			foreach (MonoBehaviour mb in all) RunCoroutines(mb, false);
 			foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "LateUpdate");
@@ -91,13 +93,13 @@ namespace UnityEngine
 			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
 		}
 
-		/// <summary>The live behaviours of the active objects, or (withInactive, as for Invoke, which Unity runs on inactive
-		/// objects too) of all live objects.</summary>
-		static MonoBehaviour[] Behaviours(bool withInactive = false)
+		/// <summary>The live behaviours on active objects; with inactive, also those on inactive objects (Invoke calls
+		/// them there too).</summary>
+		static MonoBehaviour[] Behaviours(bool inactive = false)
 		{
 			List<MonoBehaviour> list = new List<MonoBehaviour>();
 			foreach (GameObject go in GameObject.Live.ToArray())
-				if (!go.IsDead() && (withInactive || go.activeInHierarchy))
+				if (!go.IsDead() && (inactive || go.activeInHierarchy))
 					foreach (Component c in go.components) if (c is MonoBehaviour mb && !mb.IsDead()) list.Add(mb);
 			return list.ToArray();
 		}

@@ -1,0 +1,365 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+using Object = UnityEngine.Object;
+
+public class HomeTests
+{
+	/// <summary>A player back after the tutorial: the first start leaves the saved game as the tutorial does (leader
+	/// and tutorial hero picked, every tutorial done), then the game starts again on that data.</summary>
+	public static GameRun Returning(Action<SessionDb> setup = null)
+	{
+		GameRun run = GameRun.ToMainMenu();
+		TutorialSession t = SessionDb.DB.GetTutorialSession();
+		t.groupCompleted = 5;
+		t.IsTutorialCompleted = true;
+		t.isDiceTutorialCompleted = t.isCharacterGalleryTutorialCompleted = t.isCharacterUpgradeTutorialCompleted = t.isCharacterRankUpTutorialCompleted = true;
+		t.isPvpTutorialCompleted = t.isHardModeTutorialCompleted = t.isArtifactTutorialCompleted = t.isTricksTutorialCompleted = true;
+		t.characterUpgradeTutorialCount = t.characterTutorialCount = 2;
+		Utility.UnlockCustomCharacterFirstOneTime("o1276");
+		Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
+		SessionDb.DB.profilePic = "o1276_1";
+		SessionDb.DB.CharacterSelectionTutorialCompleted = true;
+		setup?.Invoke(SessionDb.DB);
+		SessionDb.DB.Save();
+		run.Restart();
+		run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
+		return run;
+	}
+
+	static T Find<T>(GameRun run) where T : Object
+	{
+		run.Until(() => Object.FindObjectOfType<T>() != null);
+		return Object.FindObjectOfType<T>();
+	}
+
+	static string AlertText()
+	{
+		GameObject alert = GameManager.Instance.alertController.CurrentAlert;
+		return alert == null ? null : alert.GetComponent<AlertView>().m_TextMessage.text;
+	}
+
+	static MainScreenScroll Home { get { return Object.FindObjectOfType<MainScreenScroll>(); } }
+	static int Lives { get { return SessionDb.DB.currency.Get(CurrencyType.Lives); } }
+
+	/// <summary>Opens the story map from the home screen; returns the episode cards once they show.</summary>
+	static EpisodeItem[] OpenStory(GameRun run)
+	{
+		Home.OnClickStory();
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+		run.Wait(2f);
+		return Object.FindObjectsOfType<EpisodeItem>();
+	}
+
+	/// <summary>Taps an episode card; returns its battle nodes.</summary>
+	static NewLevelItem[] Expand(GameRun run, EpisodeItem episode)
+	{
+		episode.episodeMain.GetComponent<Toggle>().isOn = true;
+		run.Wait(0.5f);
+		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
+	}
+
+	/// <summary>Opens the heroes page and taps the hero's card; returns the hero info screen.</summary>
+	static CharacterInformationNew OpenHero(GameRun run, string name)
+	{
+		Home.OnClickCharacters();
+		Find<CharacterGallery>(run);
+		run.Wait(0.5f);
+		Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == name).OnClick();
+		CharacterInformationNew info = Find<CharacterInformationNew>(run);
+		run.Wait(0.5f);
+		return info;
+	}
+
+	static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
+	{
+		node.OnClick();
+		CharacterSelectionNewV2 squad = Find<CharacterSelectionNewV2>(run);
+		run.Wait(0.5f);
+		return squad;
+	}
+
+	static void Tap(CharacterSelectionNewV2 squad, string hero)
+	{
+		squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero).OnCharacterCellClick();
+		FrameLoop.Step();
+	}
+
+	[Fact]
+	public void The_story_map_locks_the_episodes_after_the_first_unfinished_and_the_battles_after_the_first_not_won()
+	{
+		using (GameRun run = Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0)))
+		{
+			EpisodeItem[] episodes = OpenStory(run);
+			Assert.Empty(Expand(run, episodes[1]));
+			Assert.Equal(new[] { true, true, false }, Expand(run, episodes[0]).Select(n => n.ClickButton.gameObject.activeSelf));
+			Assert.Equal("3/12", episodes[0].earnedStars.text);
+		}
+	}
+
+	[Fact]
+	public void A_squad_fills_its_slots_and_starts_the_battle_for_its_lives()
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565")); }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			Tap(squad, "o2101");
+			Tap(squad, "o545");
+			Assert.False(squad.BattleButton.interactable);
+			Tap(squad, "o565");
+			Assert.True(squad.BattleButton.interactable);
+			int lives = Lives;
+			squad.BattleButtonClick(false);
+			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
+			Assert.Equal(lives - 1, Lives);
+			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
+			Assert.Equal("o2002", RewardsHandler.Instance.battleCode);
+		}
+	}
+
+	[Theory]
+	[InlineData(2, CombatDifficulty.Normal)]
+	[InlineData(3, CombatDifficulty.Hard)]
+	public void A_battle_won_with_the_stars_hard_mode_asks_for_is_replayed_hard(int stars, CombatDifficulty difficulty)
+	{
+		using (GameRun run = Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", stars, 0)))
+		{
+			NewLevelItem node = Expand(run, OpenStory(run)[0])[0];
+			Assert.Equal(difficulty == CombatDifficulty.Hard, node.HardModeStars[0].transform.parent.parent.gameObject.activeSelf);
+			OpenSquad(run, node);
+			Assert.Equal(difficulty, GameManager.Instance.combatDifficulty);
+		}
+	}
+
+	[Theory]
+	[InlineData(3, 3, true)]
+	[InlineData(3, 2, false)]
+	[InlineData(2, 3, false)]
+	public void Auto_win_takes_a_three_star_battle_once_the_first_three_are_won(int battlesWon, int stars, bool autoWin)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			foreach (string battle in new[] { "o2001", "o2002", "o2003" }.Take(battlesWon)) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", stars, 0);
+		}))
+		{
+			NewLevelItem node = Expand(run, OpenStory(run)[0])[0];
+			int lives = Lives;
+			node.ToggleAutoWin();
+			node.OnClick();
+			run.Wait(2f);
+			Assert.Equal(autoWin, GameManager.Instance.isAutoWin);
+			Assert.Equal(autoWin, GameObject.Find("Canvas").transform.Find("BattleVictory") != null);
+			Assert.Equal(autoWin ? lives - 1 : lives, Lives);
+			Assert.Equal(!autoWin, Object.FindObjectOfType<CharacterSelectionNewV2>() != null);
+		}
+	}
+
+	[Fact]
+	public void A_battle_without_the_lives_it_costs_asks_for_more_and_opens_no_squad()
+	{
+		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, 0)))
+		{
+			Expand(run, OpenStory(run)[0])[0].OnClick();
+			run.Wait(1f);
+			Assert.Equal(LocalizationManager.Instance.GetText("moreEnergy"), AlertText());
+			Assert.Null(Object.FindObjectOfType<CharacterSelectionNewV2>());
+		}
+	}
+
+	[Theory]
+	[InlineData(1, false, "o545", "o2101", null)]
+	[InlineData(2, true, null, "o2101", "o545")]
+	public void Heroes_take_the_slot_of_their_type_first_and_slots_no_hero_can_take_are_not_required(int node, bool battle, params string[] slots)
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 3, 0); }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[node]);
+			Tap(squad, "o2101");
+			Tap(squad, "o545");
+			Assert.Equal(slots, squad.selectedHeroesCodes);
+			Assert.Equal(battle, squad.BattleButton.interactable);
+		}
+	}
+
+	[Fact]
+	public void The_last_squad_comes_back_in_its_slots()
+	{
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0); s.heroList = "o2101,o545"; }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			Assert.Equal(new[] { "o545", "o2101", null }, squad.selectedHeroesCodes);
+			Assert.DoesNotContain(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>(), c => c.CharacterCode == "o545");
+		}
+	}
+
+	[Fact]
+	public void Hero_info_shows_the_heros_stats_abilities_and_synergies()
+	{
+		using (GameRun run = Returning())
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal(new[] { "1", "1", "100", "20", mage.Power.ToString() }, new[] { info.LevelText, info.RankText, info.HealthText, info.DamageText, info.PowerValueText }.Select(t => t.text));
+			info.AbilityTabClick(false);
+			Assert.True(info.AbilityPanel.activeSelf);
+			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Where(c => c.gameObject.activeSelf).Select(c => c.UnlockLevelText.text));
+			info.SynergyTabClick();
+			Assert.True(info.SynergyPanel.activeSelf);
+			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Where(c => c.gameObject.activeSelf).Select(c => c.synergyNameText.text));
+		}
+	}
+
+	[Theory]
+	[InlineData(1000, 10, 2, 900)]
+	[InlineData(50, 10, 1, 50)]
+	[InlineData(1000, 4, 1, 1000)]
+	public void Training_a_hero_a_level_takes_coins_and_tokens(int coins, int tokens, int level, int coinsLeft)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, coins);
+			s.AddToken(s.GetCharacterById("o545").GetTokenID(), tokens);
+		}))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			Assert.Equal(tokens >= 5, training.trainButton.interactable);
+			if (training.trainButton.interactable) training.LevelUpButtonAction();
+			run.Wait(0.5f);
+			Assert.Equal(level, SessionDb.DB.GetCharacterById("o545").Level);
+			Assert.Equal(coinsLeft, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal(coins == 50, AlertText() == LocalizationManager.Instance.GetText("moreCoins"));
+		}
+	}
+
+	[Fact]
+	public void Ranking_a_hero_up_takes_the_coins_of_its_rank()
+	{
+		using (GameRun run = Returning(s => s.currency.Add(CurrencyType.Coins, 100)))
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			info.StatsPanel.GetComponent<CharacterTrainingNew>().RankUpButtonAction();
+			Assert.Equal(2, SessionDb.DB.GetCharacterById("o545").rank);
+			Assert.Equal(95, SessionDb.DB.currency.Get(CurrencyType.Coins));
+			Assert.Equal("2", info.RankText.text);
+		}
+	}
+
+	[Fact]
+	public void Tiering_a_hero_up_takes_the_cards_and_coins_of_the_next_tier()
+	{
+		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 2500); s.GetCharacterById("o545").collectedCardCount = 120; }))
+		{
+			OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>().TierUpButtonAction();
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal("oc71-o1013", mage.tier);
+			Assert.Equal(20, mage.collectedCardCount);
+			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
+		}
+	}
+
+	[Fact]
+	public void An_artifact_equipped_leaves_the_inventory_and_comes_back_when_taken_off()
+	{
+		using (GameRun run = Returning(s => s.AddArtifact("o3201", 1, 2)))
+		{
+			CharacterInformationNew info = OpenHero(run, "Mage");
+			CharacterInfoArtifact slot = info.ArtifactTrans.GetChild(0).GetComponent<CharacterInfoArtifact>();
+			info.OnArtifactsClick(slot);
+			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
+			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First(i => i.gameObject.activeSelf);
+			amulet.selectArtifact();
+			panel.OkButtonClick();
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal("o3201", mage.artifacts[0].id);
+			Assert.Equal(1, SessionDb.DB.GetArtifact("o3201", 1).count);
+			Assert.Equal("Amulet", slot.searchText.text);
+			amulet.closeAction();
+			Assert.Null(mage.artifacts[0]);
+			Assert.Equal(2, SessionDb.DB.GetArtifact("o3201", 1).count);
+		}
+	}
+
+	[Fact]
+	public void The_profile_saves_the_PvP_name_picked_from_the_servers_words()
+	{
+		using (GameRun run = Returning())
+		{
+			UIManager.Instance.HudControllerInstance.OpenPlayerInfo();
+			ProfileNameController profile = Find<ProfileNameController>(run);
+			run.Until(() => profile.firstNameSnap.content.childCount > 1);
+			Assert.Contains("Brave", profile.firstNameSnap.content.GetComponentsInChildren<NameCell>().Select(c => c.namePrefix.text));
+			profile.SaveButtonAction();
+			run.Until(() => SessionDb.DB.profileName != null);
+			Assert.Equal(run.Boot.Server.Names[SKApiHandler.Instance.Username], SessionDb.DB.profileName);
+			Assert.Equal(profile.firstNameSnap.currentIndex, SessionDb.DB.pnID);
+			Assert.True(SessionDb.DB.isPvPNameShow);
+		}
+	}
+
+	[Theory]
+	[InlineData("player@mail.example", 1)]
+	[InlineData("player", 0)]
+	public void The_rating_prompt_sends_the_support_mail_with_a_valid_address(string email, int mails)
+	{
+		using (GameRun run = Returning(s => { foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0); }))
+		{
+			RatingController rating = Find<RatingController>(run);
+			rating._emailText.text = email;
+			rating._commentText.text = "Great game";
+			rating.OnValueChange();
+			Assert.True(rating.sendButton.interactable);
+			rating.OnClickSend();
+			run.Wait(2f);
+			Assert.Equal(mails, run.Boot.Server.SupportMails.Count(m => m["email"] == email && m["description"] == "Great game"));
+			Assert.Equal(mails == 1, SessionDb.DB.isRate);
+			Assert.Equal(mails == 0, rating != null);
+		}
+	}
+
+	[Theory]
+	[InlineData(3, "CharacterGallery/CharacterGalleryNewPanel")]
+	[InlineData(4, "Inventory/InventoryNew")]
+	public void The_bottom_bar_pages_open_their_screens_over_the_home(int page, string screen)
+	{
+		using (GameRun run = Returning())
+		{
+			Home.bottomHUD.SelectView(page);
+			run.Until(() => UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName() == screen);
+			Assert.Null(GameObject.FindGameObjectWithTag("MainMenu"));
+		}
+	}
+
+	[Theory]
+	[InlineData(-250, 3)]
+	[InlineData(250, 1)]
+	[InlineData(-150, 2)]
+	public void A_swipe_past_200_points_turns_one_page(float drag, int page)
+	{
+		using (GameRun run = Returning())
+		{
+			MainScreenScroll home = Home;
+			home.StartDrag();
+			home.panel.anchoredPosition = new Vector2(-4720 + drag, 0);
+			FrameLoop.Step();
+			home.EndDrag();
+			run.Wait(3f);
+			Assert.Equal(-2360 * page, home.panel.anchoredPosition.x);
+		}
+	}
+
+	[Fact]
+	public void The_arena_stays_locked_below_its_player_level()
+	{
+		using (GameRun run = Returning())
+		{
+			Home.OnClickArena();
+			LockedItemUI locked = Find<LockedItemUI>(run);
+			Assert.EndsWith(" 5", locked.description.text);
+			Assert.Equal(string.Empty, UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
+		}
+	}
+}
