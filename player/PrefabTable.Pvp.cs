@@ -45,7 +45,12 @@ namespace Player
 				screen.playerCell = Cell(Go(root, "PlayerTeam"), "playerCell");
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/UI/StoryModes/PvPBattleVictory", () => new GameObject("PvPBattleVictory", typeof(Animator), typeof(PvPBattleOver)));
+			Resources.RegisterPrefab("Prefabs/UI/StoryModes/PvPBattleVictory", () => new GameObject("PvPBattleVictory", typeof(Animator), typeof(PvPBattleOver))
+				.With(go =>
+				{
+					go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEntry(Clip(1.5f, "AddRewardTrophies", null));
+					(go.GetComponent<PvPBattleOver>().tapButton = Go(go, "tapButton", typeof(Button)).GetComponent<Button>()).interactable = false;
+				}));
 			Resources.RegisterPrefab("Prefabs/UI/CharacterSelection/CharacterSelectionArenaLiveEvent", () =>
 			{
 				GameObject root = Squad<CharacterselectionArenaLiveEvent>("CharacterSelectionArenaLiveEvent");

@@ -86,7 +86,7 @@ public class BGZoomIn : MonoBehaviour {
 			backgroundBundleName = bgNamesForPvp [Random.Range (0, bgNamesForPvp.Length)];
 		}
 		bgList.Clear ();
-		if (GameDb.DB != null && RewardsHandler.Instance != null && RewardsHandler.Instance.battleCode != null) {
+		if (GameDb.DB != null && RewardsHandler.Instance != null && !string.IsNullOrEmpty (RewardsHandler.Instance.battleCode)) {
 			CombatInfo combatDetails = GameDb.DB.GetCombatById (RewardsHandler.Instance.battleCode).Duplicate () as CombatInfo;
 			// One entry per enemy wave: the chosen background for wave 0, then one new pick for
 			// each later wave, indexed by currentWaveID.

@@ -16,17 +16,18 @@ public sealed class PvpRun : IDisposable
 	public Rival Rival;
 
 	/// <summary>
-	/// The player past the tutorial at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the
-	/// arena (or live event).
+	/// A returning player (past the tutorial) at the PvP unlock level with coins to spend, on the main menu; a rival with a
+	/// team in the arena (or live event).
 	/// </summary>
 	public PvpRun(string arena = "o1601", int coins = 500)
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
-		Run = GameRun.ToMainMenu();
-		SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
-		SessionDb.DB.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
-		SessionDb.DB.currency.Add(CurrencyType.Coins, coins);
+		Run = HomeTests.Returning(db =>
+		{
+			db.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
+			db.currency.Add(CurrencyType.Coins, coins);
+		});
 		Rival = new Rival(Server.Url, "rival");
 		Rival.Team(arena, "o1276|3,o1277|2");
 	}
@@ -72,6 +73,16 @@ public sealed class PvpRun : IDisposable
 		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().FirstOrDefault(c => c.CharacterCode == code && !c.HeroSquadCell);
 		if (cell != null) cell.OnCharacterCellClick();
 		else UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell).OnCharacterCellClick();
+	}
+
+	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
+	public static void Tap(WizardController target)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position + Vector3.up);
+		Input.SetMouseButton(0, true);
+		FrameLoop.Step();
+		Input.SetMouseButton(0, false);
+		FrameLoop.Step();
 	}
 
 	public void Dispose()
@@ -301,6 +312,29 @@ public class PvpTests
 			pvp.Run.Wait(1);
 			Assert.Equal(!open, silver.Locked.activeSelf);
 			Assert.Equal(open, UnityEngine.Object.FindObjectOfType<ArenaTrophiesDetail>() != null);
+		}
+	}
+
+	[Theory]
+	[InlineData("victory", 4, 110, true)]
+	[InlineData("defeat", 4, 70, false)]
+	[InlineData("defeat", 0, 0, false)]
+	public void The_trophy_tally_after_a_PvP_battle_moves_the_trophies_and_opens_the_next_arena_at_its_trophies(string result, int defencesWon, int trophies, bool silverOpen)
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Restart();
+			RewardsHandler.Instance.episodeCode = "o1601";
+			PvPBattleOver tally = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/PvPBattleVictory"))).GetComponent<PvPBattleOver>();
+			tally.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+			bool closed = false;
+			tally.SetData(result, () => closed = true);
+			pvp.Run.Until(() => tally.tapButton.interactable);
+			Assert.Equal(trophies, GameManager.Instance.pvpUserDetails.eventScore);
+			Assert.Equal(silverOpen, SessionDb.DB.GetArenaById("o1602")?.isUnlocked == true);
+			tally.AnimationOver();
+			Assert.True(closed);
 		}
 	}
 }

@@ -117,6 +117,7 @@ namespace UnityEngine
 			if (go.IsDead() || !go.activeInHierarchy) return;
 			foreach (Component c in go.components.ToArray())
 			{
+				if (c is Animator animator && animator.isActiveAndEnabled) animator.Enter();
 				if (!(c is MonoBehaviour mb) || mb.IsDead() || !go.activeInHierarchy) continue;
 				Awake(mb);
 				if (go.activeInHierarchy) Enable(mb);

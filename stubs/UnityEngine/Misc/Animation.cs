@@ -1,7 +1,7 @@
 // Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
-// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip); the
-// clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
-// AnimationCurve evaluates its keys.
+// controller holds only what the start's tables give (a trigger moves to a state playing a clip; the default state's
+// clip plays when the Animator comes alive); the clip's animation events are sent to the Animator's GameObject at their
+// times. Any other clip ends at once. AnimationCurve evaluates its keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,6 +11,7 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		readonly Dictionary<int, AnimationClip> clipsByTrigger = new Dictionary<int, AnimationClip>();
+		internal AnimationClip entryClip;
 
 		public AnimationClip[] animationClips { get { return clipsByTrigger.Values.Distinct().ToArray(); } }
 
@@ -18,6 +19,13 @@ namespace UnityEngine
 		public RuntimeAnimatorController OnTrigger(string trigger, AnimationClip clip)
 		{
 			clipsByTrigger[Animator.StringToHash(trigger)] = clip;
+			return this;
+		}
+
+		/// <summary>The default state's clip, played each time the Animator comes alive (enabled on an active object).</summary>
+		public RuntimeAnimatorController OnEntry(AnimationClip clip)
+		{
+			entryClip = clip;
 			return this;
 		}
 
@@ -80,7 +88,17 @@ namespace UnityEngine
 		{
 			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
 			bools[id] = clip == null;
-			if (clip == null) return;
+			if (clip != null) PlayClip(clip);
+		}
+
+		/// <summary>Plays the default state's clip from its start (Lifecycle calls it when the Animator comes alive).</summary>
+		internal void Enter()
+		{
+			if (runtimeAnimatorController != null && runtimeAnimatorController.entryClip != null) PlayClip(runtimeAnimatorController.entryClip);
+		}
+
+		void PlayClip(AnimationClip clip)
+		{
 			clipTime = 0f;
 			plays++;
 			clipEvents = clip.events;
