@@ -29,7 +29,7 @@ public sealed class PvpRun : IDisposable
 			db.currency.Add(CurrencyType.Coins, coins);
 		});
 		Rival = new Rival(Server.Url, "rival");
-		Rival.Team(arena, "o1276|3,o1277|2");
+		Rival.Team(arena, "o565|1,o130|1");
 	}
 
 	public string Player { get { return SKApiHandler.Instance.Username; } }
@@ -64,6 +64,21 @@ public sealed class PvpRun : IDisposable
 		return UnityEngine.Object.FindObjectOfType<ArenaLiveEventDetail>();
 	}
 
+	/// <summary>From the arena's defence log, the revenge on the rival's last win, with the squad of the Mage, to the battle's start.</summary>
+	public ArenaManager Revenge()
+	{
+		OpenArena().SetPanel("Defence");
+		UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().First(r => r.lostPanel.activeSelf).RevangeButtonClick();
+		Run.Wait(1);
+		Pick("o545");
+		UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
+		Run.Wait(1);
+		UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>().OnClickFight();
+		ArenaManager arena = null;
+		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+		return arena;
+	}
+
 	/// <summary>The shown alert's view, or null.</summary>
 	public static AlertView Alert { get { return GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>(); } }
 
@@ -73,6 +88,28 @@ public sealed class PvpRun : IDisposable
 		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().FirstOrDefault(c => c.CharacterCode == code && !c.HeroSquadCell);
 		if (cell != null) cell.OnCharacterCellClick();
 		else UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell).OnCharacterCellClick();
+	}
+
+	/// <summary>The player's fight: on each hero's turn, a double tap on the weakest enemy in base; the block button when the
+	/// tutorial asks for it.</summary>
+	public void Fight(ArenaManager arena)
+	{
+		while (!arena.isGameOver)
+		{
+			Run.Until(() => arena.isGameOver || arena.isTapToBlockTutorial || WizardController.FindAll(WizardController.Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
+			if (arena.isTapToBlockTutorial)
+			{
+				arena.TapToBlock();
+				continue;
+			}
+			WizardController enemy = WizardController.FindAll(WizardController.Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
+			if (enemy == null || arena.isGameOver) FrameLoop.Step();
+			else
+			{
+				Tap(enemy);
+				Tap(enemy);
+			}
+		}
 	}
 
 	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
@@ -122,7 +159,7 @@ public sealed class Rival
 		ArenaInfo info = GameDb.DB.GetArenaById(arena);
 		Call("updatePvPMatchStatusNew", "username=" + Name + "&opponentUsername=" + player + "&eventId=" + arena + "&arenaId=" + arena
 			+ "&userScore=" + (rivalWon ? info.attackWinTrophies : info.attackLostTrophies) + "&opponentScore=" + (rivalWon ? info.defenceLostTrophies : info.defenceWinTrophies)
-			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o1276|3,o1277|2\",\"oT\":\"o545|1\"}"));
+			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o565|1,o130|1\",\"oT\":\"o545|1\"}"));
 	}
 }
 
@@ -189,22 +226,61 @@ public class PvpTests
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", true);
 			pvp.Restart();
-			pvp.OpenArena().SetPanel("Defence");
-			PVPBattleInfo battle = GameManager.Instance.defenceBattleInfo[0];
-			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
-			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
-			pvp.Run.Wait(1);
-			AsyncPVPOpponentSelect opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>();
-			Assert.Equal("RIVAL", opponent.opponentName.text);
 			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			opponent.OnClickFight();
-			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
+			pvp.Revenge();
 			Assert.Equal(coins - GameDb.DB.GetArenaById("o1601").entryCost, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(CombatGamePlayType.AsynchronousPVP, GameManager.Instance.CombatType);
-			Assert.Equal(new[] { "o1276", "o1277" }, SessionDb.DB.enemies.Select(e => e.id));
-			Assert.Equal((battle.battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+			Assert.Equal(new[] { "o565", "o130" }, SessionDb.DB.enemies.Select(e => e.id));
+			Assert.Equal((GameManager.Instance.defenceBattleInfo[0].battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+		}
+	}
+
+	[Fact]
+	public void A_revenge_won_is_tallied_reported_and_listed_at_the_next_start_as_a_won_defence_worth_the_attack_trophies()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Team("o1601", "o130|1");
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			ArenaManager arena = pvp.Revenge();
+			pvp.Fight(arena);
+			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
+			BattleOver victory = null;
+			pvp.Run.Until(() => (victory = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable);
+			victory.OnClickBattleVictory();
+			PvPBattleOver tally = null;
+			pvp.Run.Until(() => (tally = UnityEngine.Object.FindObjectOfType<PvPBattleOver>()) != null && tally.tapButton.interactable);
+			Assert.Equal(("0", "+20", "20"), (tally.previousTrophyText.text, tally.addTrophyText.text, tally.totalTrophyText.text));
+			pvp.Restart();
+			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"1\",\"event_score\":\"30\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			PVPBattleInfo defence = GameManager.Instance.defenceBattleInfo.Single();
+			Assert.Equal((BattleStatus.Win, 30, pvp.Player), (defence.battleWinStatus, defence.trophies, defence.latestPlayer));
+		}
+	}
+
+	[Fact]
+	public void A_revenge_lost_is_reported_for_both_players_and_the_next_revenge_waits_for_the_cooldown()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			ArenaManager arena = pvp.Revenge();
+			pvp.Fight(arena);
+			BattleOver defeat = null;
+			pvp.Run.Until(() => (defeat = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null && defeat.GetComponent<UnityEngine.UI.Button>().interactable, 120);
+			Assert.Equal(WizardController.Team.Right, arena.winningTeam);
+			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"2\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			Assert.Contains("\"win_battles_cnt\":\"2\",\"loss_battles_cnt\":\"0\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
+			defeat.OnClickBattleDefeat();
+			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30);
+			pvp.Run.Wait(1);
+			Assert.Equal(pvp.Player, GameManager.Instance.defenceBattleInfo[0].latestPlayer);
+			pvp.OpenArena().SetPanel("Defence");
+			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
+			Assert.Equal("Revenge Cooldown", PvpRun.Alert.m_TextAlertTitle.text);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>());
 		}
 	}
 
@@ -222,7 +298,7 @@ public class PvpTests
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
-			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o1276|3"));
+			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o565|1"));
 		}
 	}
 
@@ -335,6 +411,30 @@ public class PvpTests
 			Assert.Equal(silverOpen, SessionDb.DB.GetArenaById("o1602")?.isUnlocked == true);
 			tally.AnimationOver();
 			Assert.True(closed);
+		}
+	}
+
+	[Fact]
+	public void A_live_event_stage_starts_from_its_chapter_with_the_squad_saved_for_the_event()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>().TestArenaTap();
+			pvp.Run.Wait(1);
+			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Trials").OnCLickNext();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().OnNextButtonclick();
+			pvp.Run.Wait(1);
+			Assert.Equal(new[] { "o545" }, SessionDb.DB.GetLiveEventById("o1701").heroTeam.Where(h => h != null));
+			UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).OnClickSelectionScreen();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButtonClick(false);
+			pvp.Run.Until(() => UnityEngine.Object.FindObjectOfType<ArenaManager>() != null && UnityEngine.Object.FindObjectOfType<ArenaManager>().isBattleStarted);
+			Assert.Equal(CombatGamePlayType.LiveEventCombat, GameManager.Instance.CombatType);
+			Assert.Equal(("o1701", "o2021"), (RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode));
+			Assert.Equal(new[] { "o545" }, SessionDb.DB.SelectedHeroesCodes);
 		}
 	}
 }
