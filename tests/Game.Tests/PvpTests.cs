@@ -19,7 +19,7 @@ public sealed class PvpRun : IDisposable
 	/// A returning player (past the tutorial) at the PvP unlock level with coins to spend, on the main menu; a rival with a
 	/// team in the arena (or live event).
 	/// </summary>
-	public PvpRun(string arena = "o1601", int coins = 500)
+	public PvpRun(string arena = "o1601", int coins = 500, Action<SessionDb> setup = null)
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
@@ -27,6 +27,7 @@ public sealed class PvpRun : IDisposable
 		{
 			db.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
 			db.currency.Add(CurrencyType.Coins, coins);
+			setup?.Invoke(db);
 		});
 		Rival = new Rival(Server.Url, "rival");
 		Rival.Team(arena, "o565|1,o130|1");
@@ -79,6 +80,27 @@ public sealed class PvpRun : IDisposable
 		return arena;
 	}
 
+	/// <summary>The live-event list from the home page's tile, and the card of that event.</summary>
+	public LiveEventItemNew OpenLiveEvent(string name)
+	{
+		UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>().TestArenaTap();
+		Run.Wait(1);
+		return UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == name);
+	}
+
+	/// <summary>From the event's chapter, the open stage with the given squad, fought to its result.</summary>
+	public BattleOver PlayStage(params string[] squad)
+	{
+		UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).OnClickSelectionScreen();
+		Run.Wait(1);
+		foreach (string hero in squad) Pick(hero);
+		UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButtonClick(false);
+		ArenaManager arena = null;
+		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+		Fight(arena);
+		return Result();
+	}
+
 	/// <summary>The shown alert's view, or null.</summary>
 	public static AlertView Alert { get { return GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>(); } }
 
@@ -110,6 +132,16 @@ public sealed class PvpRun : IDisposable
 				Tap(enemy);
 			}
 		}
+	}
+
+	/// <summary>The result screen once it has taken the battle's result and can be tapped.</summary>
+	public BattleOver Result()
+	{
+		BattleOver over = null;
+		Run.Until(() => (over = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null);
+		Run.Wait(0.5f);
+		Run.Until(() => over.GetComponent<UnityEngine.UI.Button>().interactable);
+		return over;
 	}
 
 	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
@@ -246,9 +278,7 @@ public class PvpTests
 			ArenaManager arena = pvp.Revenge();
 			pvp.Fight(arena);
 			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
-			BattleOver victory = null;
-			pvp.Run.Until(() => (victory = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable);
-			victory.OnClickBattleVictory();
+			pvp.Result().OnClickBattleVictory();
 			PvPBattleOver tally = null;
 			pvp.Run.Until(() => (tally = UnityEngine.Object.FindObjectOfType<PvPBattleOver>()) != null && tally.tapButton.interactable);
 			Assert.Equal(("0", "+20", "20"), (tally.previousTrophyText.text, tally.addTrophyText.text, tally.totalTrophyText.text));
@@ -268,8 +298,7 @@ public class PvpTests
 			pvp.Restart();
 			ArenaManager arena = pvp.Revenge();
 			pvp.Fight(arena);
-			BattleOver defeat = null;
-			pvp.Run.Until(() => (defeat = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null && defeat.GetComponent<UnityEngine.UI.Button>().interactable, 120);
+			BattleOver defeat = pvp.Result();
 			Assert.Equal(WizardController.Team.Right, arena.winningTeam);
 			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"2\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
 			Assert.Contains("\"win_battles_cnt\":\"2\",\"loss_battles_cnt\":\"0\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
@@ -415,26 +444,30 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void A_live_event_stage_starts_from_its_chapter_with_the_squad_saved_for_the_event()
+	public void A_live_events_stages_are_won_with_the_squad_saved_for_it_and_its_reward_claimed_once_all_are_won()
 	{
-		using (PvpRun pvp = new PvpRun())
+		using (PvpRun pvp = new PvpRun(setup: db => db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4))
 		{
-			UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>().TestArenaTap();
-			pvp.Run.Wait(1);
-			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Trials").OnCLickNext();
+			pvp.OpenLiveEvent("Trials").OnCLickNext();
 			pvp.Run.Wait(1);
 			PvpRun.Pick("o545");
+			PvpRun.Pick("o2101");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().OnNextButtonclick();
 			pvp.Run.Wait(1);
-			Assert.Equal(new[] { "o545" }, SessionDb.DB.GetLiveEventById("o1701").heroTeam.Where(h => h != null));
-			UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).OnClickSelectionScreen();
-			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButtonClick(false);
-			pvp.Run.Until(() => UnityEngine.Object.FindObjectOfType<ArenaManager>() != null && UnityEngine.Object.FindObjectOfType<ArenaManager>().isBattleStarted);
-			Assert.Equal(CombatGamePlayType.LiveEventCombat, GameManager.Instance.CombatType);
-			Assert.Equal(("o1701", "o2021"), (RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode));
-			Assert.Equal(new[] { "o545" }, SessionDb.DB.SelectedHeroesCodes);
+			foreach (string stage in new[] { "o2021", "o2022" })
+			{
+				Assert.Equal(BattleOver.BattleOverType.BattleVictory, pvp.PlayStage("o545", "o2101").type);
+				Assert.Equal((CombatGamePlayType.LiveEventCombat, "o1701", stage), (GameManager.Instance.CombatType, RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode));
+				Assert.True(Utility.IsliveEventBattleCompleted("o1701", stage));
+				pvp.Restart();
+				LiveEventItemNew card = pvp.OpenLiveEvent("Trials");
+				Assert.Equal(stage == "o2022", card.claimObject.activeSelf);
+			}
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			pvp.OpenLiveEvent("Trials").ClaimReward();
+			pvp.Run.Wait(2);
+			Assert.Equal(gems + 10, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.True(Utility.IsLiveEventRewardCollected("o1701"));
 		}
 	}
 }
