@@ -48,7 +48,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/PvPBattleVictory", () => new GameObject("PvPBattleVictory", typeof(Animator), typeof(PvPBattleOver))
 				.With(go =>
 				{
-					go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEntry(Clip(1.5f, "AddRewardTrophies", null));
+					go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(1.5f, "AddRewardTrophies", null));
 					(go.GetComponent<PvPBattleOver>().tapButton = Go(go, "tapButton", typeof(Button)).GetComponent<Button>()).interactable = false;
 				}));
 			Resources.RegisterPrefab("Prefabs/UI/CharacterSelection/CharacterSelectionArenaLiveEvent", () =>

@@ -106,12 +106,11 @@ namespace GameServer
 		/// <summary>The stored session zips by uid.</summary>
 		public IDictionary<string, byte[]> Sessions { get { lock (gate) return users.Where(u => u.session != null).ToDictionary(u => u.uid, u => u.session); } }
 
-		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
-		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
-
 		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
 		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
 		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
+		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
+		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
 
 		public void Start()
 		{

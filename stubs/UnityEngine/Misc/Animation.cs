@@ -1,7 +1,7 @@
 // Stand-in for Unity's Animator and animation assets: parameters are kept and read back, nothing is drawn. A
-// controller holds only what the start's tables give (a trigger moves to a state playing a clip; the default state's
-// clip plays when the Animator comes alive); the clip's animation events are sent to the Animator's GameObject at their
-// times. Any other clip ends at once. AnimationCurve evaluates its keys.
+// controller holds only the transitions that the start's tables give (a trigger moves to a state playing a clip) and
+// its default state's clip (played when the Animator comes alive); the clip's animation events are sent to the Animator's GameObject at their times. Any other clip ends at once.
+// AnimationCurve evaluates its keys.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +11,6 @@ namespace UnityEngine
 	public class RuntimeAnimatorController : Object
 	{
 		readonly Dictionary<int, AnimationClip> clipsByTrigger = new Dictionary<int, AnimationClip>();
-		internal AnimationClip entryClip;
 
 		public AnimationClip[] animationClips { get { return clipsByTrigger.Values.Distinct().ToArray(); } }
 
@@ -22,14 +21,16 @@ namespace UnityEngine
 			return this;
 		}
 
-		/// <summary>The default state's clip, played each time the Animator comes alive (enabled on an active object).</summary>
-		public RuntimeAnimatorController OnEntry(AnimationClip clip)
+		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
+
+		/// <summary>The default state's clip, played each time the Animator comes alive on an active object.</summary>
+		public RuntimeAnimatorController OnEnter(AnimationClip clip)
 		{
-			entryClip = clip;
+			EntryClip = clip;
 			return this;
 		}
 
-		internal AnimationClip ClipFor(int trigger) { return clipsByTrigger.TryGetValue(trigger, out AnimationClip clip) ? clip : null; }
+		internal AnimationClip EntryClip { get; private set; }
 	}
 
 	public class AnimationClip : Object
@@ -88,16 +89,16 @@ namespace UnityEngine
 		{
 			AnimationClip clip = runtimeAnimatorController != null ? runtimeAnimatorController.ClipFor(id) : null;
 			bools[id] = clip == null;
-			if (clip != null) PlayClip(clip);
+			if (clip != null) Start(clip);
 		}
 
-		/// <summary>Plays the default state's clip from its start (Lifecycle calls it when the Animator comes alive).</summary>
+		/// <summary>Plays the controller's default state clip, if it has one (the object has just become active).</summary>
 		internal void Enter()
 		{
-			if (runtimeAnimatorController != null && runtimeAnimatorController.entryClip != null) PlayClip(runtimeAnimatorController.entryClip);
+			if (runtimeAnimatorController != null && runtimeAnimatorController.EntryClip != null) Start(runtimeAnimatorController.EntryClip);
 		}
 
-		void PlayClip(AnimationClip clip)
+		void Start(AnimationClip clip)
 		{
 			clipTime = 0f;
 			plays++;
