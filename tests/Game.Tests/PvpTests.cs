@@ -16,19 +16,21 @@ public sealed class PvpRun : IDisposable
 	public Rival Rival;
 
 	/// <summary>
-	/// The player past the tutorial at the PvP unlock level with coins to spend, on the main menu; a rival with a team in the
-	/// arena (or live event).
+	/// A returning player (past the tutorial) at the PvP unlock level with coins to spend, on the main menu; a rival with a
+	/// team in the arena (or live event).
 	/// </summary>
-	public PvpRun(string arena = "o1601", int coins = 500)
+	public PvpRun(string arena = "o1601", int coins = 500, Action<SessionDb> setup = null)
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
-		Run = GameRun.ToMainMenu();
-		SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
-		SessionDb.DB.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
-		SessionDb.DB.currency.Add(CurrencyType.Coins, coins);
+		Run = HomeTests.Returning(db =>
+		{
+			db.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
+			db.currency.Add(CurrencyType.Coins, coins);
+			setup?.Invoke(db);
+		});
 		Rival = new Rival(Server.Url, "rival");
-		Rival.Team(arena, "o1276|3,o1277|2");
+		Rival.Team(arena, "o565|1,o130|1");
 	}
 
 	public string Player { get { return SKApiHandler.Instance.Username; } }
@@ -53,14 +55,50 @@ public sealed class PvpRun : IDisposable
 		Start();
 	}
 
-	/// <summary>Opens the arena list as the arena button does, and the first arena's detail with its tap to start.</summary>
+	/// <summary>Opens the arena list from the home page, and the first arena's detail with its tap to start.</summary>
 	public ArenaLiveEventDetail OpenArena()
 	{
-		UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+		UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
 		Run.Wait(0.5f);
 		UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>().SetUI(true);
 		Run.Wait(1);
 		return UnityEngine.Object.FindObjectOfType<ArenaLiveEventDetail>();
+	}
+
+	/// <summary>From the arena's defence log, the revenge on the rival's last win, with the squad of the Mage, to the battle's start.</summary>
+	public ArenaManager Revenge()
+	{
+		OpenArena().SetPanel("Defence");
+		UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().First(r => r.lostPanel.activeSelf).RevangeButtonClick();
+		Run.Wait(1);
+		Pick("o545");
+		UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
+		Run.Wait(1);
+		UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>().OnClickFight();
+		ArenaManager arena = null;
+		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+		return arena;
+	}
+
+	/// <summary>The live-event list from the home page's tile, and the card of that event.</summary>
+	public LiveEventItemNew OpenLiveEvent(string name)
+	{
+		UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>().TestArenaTap();
+		Run.Wait(1);
+		return UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == name);
+	}
+
+	/// <summary>From the event's chapter, the open stage with the given squad, fought to its result.</summary>
+	public BattleOver PlayStage(params string[] squad)
+	{
+		UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).OnClickSelectionScreen();
+		Run.Wait(1);
+		foreach (string hero in squad) Pick(hero);
+		UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButtonClick(false);
+		ArenaManager arena = null;
+		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+		Fight(arena);
+		return Result();
 	}
 
 	/// <summary>The shown alert's view, or null.</summary>
@@ -72,6 +110,48 @@ public sealed class PvpRun : IDisposable
 		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().FirstOrDefault(c => c.CharacterCode == code && !c.HeroSquadCell);
 		if (cell != null) cell.OnCharacterCellClick();
 		else UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell).OnCharacterCellClick();
+	}
+
+	/// <summary>The player's fight: on each hero's turn, a double tap on the weakest enemy in base; the block button when the
+	/// tutorial asks for it.</summary>
+	public void Fight(ArenaManager arena)
+	{
+		while (!arena.isGameOver)
+		{
+			Run.Until(() => arena.isGameOver || arena.isTapToBlockTutorial || WizardController.FindAll(WizardController.Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
+			if (arena.isTapToBlockTutorial)
+			{
+				arena.TapToBlock();
+				continue;
+			}
+			WizardController enemy = WizardController.FindAll(WizardController.Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
+			if (enemy == null || arena.isGameOver) FrameLoop.Step();
+			else
+			{
+				Tap(enemy);
+				Tap(enemy);
+			}
+		}
+	}
+
+	/// <summary>The result screen once it has taken the battle's result and can be tapped.</summary>
+	public BattleOver Result()
+	{
+		BattleOver over = null;
+		Run.Until(() => (over = UnityEngine.Object.FindObjectOfType<BattleOver>()) != null);
+		Run.Wait(0.5f);
+		Run.Until(() => over.GetComponent<UnityEngine.UI.Button>().interactable);
+		return over;
+	}
+
+	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
+	public static void Tap(WizardController target)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position + Vector3.up);
+		Input.SetMouseButton(0, true);
+		FrameLoop.Step();
+		Input.SetMouseButton(0, false);
+		FrameLoop.Step();
 	}
 
 	public void Dispose()
@@ -111,7 +191,7 @@ public sealed class Rival
 		ArenaInfo info = GameDb.DB.GetArenaById(arena);
 		Call("updatePvPMatchStatusNew", "username=" + Name + "&opponentUsername=" + player + "&eventId=" + arena + "&arenaId=" + arena
 			+ "&userScore=" + (rivalWon ? info.attackWinTrophies : info.attackLostTrophies) + "&opponentScore=" + (rivalWon ? info.defenceLostTrophies : info.defenceWinTrophies)
-			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o1276|3,o1277|2\",\"oT\":\"o545|1\"}"));
+			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o565|1,o130|1\",\"oT\":\"o545|1\"}"));
 	}
 }
 
@@ -171,29 +251,65 @@ public class PvpTests
 		}
 	}
 
-	[Fact(Skip = "until the battle screen lands")]
+	[Fact]
 	public void A_lost_defence_starts_a_revenge_on_that_rival_paid_with_the_arena_entry()
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", true);
 			pvp.Restart();
-			pvp.OpenArena().SetPanel("Defence");
-			PVPBattleInfo battle = GameManager.Instance.defenceBattleInfo[0];
-			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
-			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
-			pvp.Run.Wait(1);
-			AsyncPVPOpponentSelect opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>();
-			Assert.Equal("RIVAL", opponent.opponentName.text);
 			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			opponent.OnClickFight();
-			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
+			pvp.Revenge();
 			Assert.Equal(coins - GameDb.DB.GetArenaById("o1601").entryCost, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(CombatGamePlayType.AsynchronousPVP, GameManager.Instance.CombatType);
-			Assert.Equal(new[] { "o1276", "o1277" }, SessionDb.DB.enemies.Select(e => e.id));
-			Assert.Equal((battle.battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+			Assert.Equal(new[] { "o565", "o130" }, SessionDb.DB.enemies.Select(e => e.id));
+			Assert.Equal((GameManager.Instance.defenceBattleInfo[0].battleId, "o1601"), (UILocalStatus.GetBattleId(), UILocalStatus.GetRevengeId()));
+		}
+	}
+
+	[Fact]
+	public void A_revenge_won_is_tallied_reported_and_listed_at_the_next_start_as_a_won_defence_worth_the_attack_trophies()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Team("o1601", "o130|1");
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			ArenaManager arena = pvp.Revenge();
+			pvp.Fight(arena);
+			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
+			pvp.Result().OnClickBattleVictory();
+			PvPBattleOver tally = null;
+			pvp.Run.Until(() => (tally = UnityEngine.Object.FindObjectOfType<PvPBattleOver>()) != null && tally.tapButton.interactable);
+			Assert.Equal(("0", "+20", "20"), (tally.previousTrophyText.text, tally.addTrophyText.text, tally.totalTrophyText.text));
+			pvp.Restart();
+			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"1\",\"event_score\":\"30\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			PVPBattleInfo defence = GameManager.Instance.defenceBattleInfo.Single();
+			Assert.Equal((BattleStatus.Win, 30, pvp.Player), (defence.battleWinStatus, defence.trophies, defence.latestPlayer));
+		}
+	}
+
+	[Fact]
+	public void A_revenge_lost_is_reported_for_both_players_and_the_next_revenge_waits_for_the_cooldown()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			ArenaManager arena = pvp.Revenge();
+			pvp.Fight(arena);
+			BattleOver defeat = pvp.Result();
+			Assert.Equal(WizardController.Team.Right, arena.winningTeam);
+			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"2\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			Assert.Contains("\"win_battles_cnt\":\"2\",\"loss_battles_cnt\":\"0\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
+			defeat.OnClickBattleDefeat();
+			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30);
+			pvp.Run.Wait(1);
+			Assert.Equal(pvp.Player, GameManager.Instance.defenceBattleInfo[0].latestPlayer);
+			pvp.OpenArena().SetPanel("Defence");
+			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
+			Assert.Equal("Revenge Cooldown", PvpRun.Alert.m_TextAlertTitle.text);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>());
 		}
 	}
 
@@ -211,7 +327,7 @@ public class PvpTests
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
-			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o1276|3"));
+			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o565|1"));
 		}
 	}
 
@@ -294,13 +410,64 @@ public class PvpTests
 		{
 			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Restart();
-			UIManager.Instance.CreateScreen("LiveEvents/LiveEventsPanel", true);
+			UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
 			pvp.Run.Wait(0.5f);
 			ArenaItem silver = UnityEngine.Object.FindObjectOfType<ArenaItem>();
 			silver.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
 			pvp.Run.Wait(1);
 			Assert.Equal(!open, silver.Locked.activeSelf);
 			Assert.Equal(open, UnityEngine.Object.FindObjectOfType<ArenaTrophiesDetail>() != null);
+		}
+	}
+
+	[Theory]
+	[InlineData("victory", 4, 110, true)]
+	[InlineData("defeat", 4, 70, false)]
+	[InlineData("defeat", 0, 0, false)]
+	public void The_trophy_tally_after_a_PvP_battle_moves_the_trophies_and_opens_the_next_arena_at_its_trophies(string result, int defencesWon, int trophies, bool silverOpen)
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
+			pvp.Restart();
+			RewardsHandler.Instance.episodeCode = "o1601";
+			PvPBattleOver tally = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/PvPBattleVictory"))).GetComponent<PvPBattleOver>();
+			tally.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+			bool closed = false;
+			tally.SetData(result, () => closed = true);
+			pvp.Run.Until(() => tally.tapButton.interactable);
+			Assert.Equal(trophies, GameManager.Instance.pvpUserDetails.eventScore);
+			Assert.Equal(silverOpen, SessionDb.DB.GetArenaById("o1602")?.isUnlocked == true);
+			tally.AnimationOver();
+			Assert.True(closed);
+		}
+	}
+
+	[Fact]
+	public void A_live_events_stages_are_won_with_the_squad_saved_for_it_and_its_reward_claimed_once_all_are_won()
+	{
+		using (PvpRun pvp = new PvpRun(setup: db => db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4))
+		{
+			pvp.OpenLiveEvent("Trials").OnCLickNext();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			PvpRun.Pick("o2101");
+			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().OnNextButtonclick();
+			pvp.Run.Wait(1);
+			foreach (string stage in new[] { "o2021", "o2022" })
+			{
+				Assert.Equal(BattleOver.BattleOverType.BattleVictory, pvp.PlayStage("o545", "o2101").type);
+				Assert.Equal((CombatGamePlayType.LiveEventCombat, "o1701", stage), (GameManager.Instance.CombatType, RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode));
+				Assert.True(Utility.IsliveEventBattleCompleted("o1701", stage));
+				pvp.Restart();
+				LiveEventItemNew card = pvp.OpenLiveEvent("Trials");
+				Assert.Equal(stage == "o2022", card.claimObject.activeSelf);
+			}
+			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
+			pvp.OpenLiveEvent("Trials").ClaimReward();
+			pvp.Run.Wait(2);
+			Assert.Equal(gems + 10, SessionDb.DB.currency.Get(CurrencyType.Gems));
+			Assert.True(Utility.IsLiveEventRewardCollected("o1701"));
 		}
 	}
 }
