@@ -31,12 +31,12 @@ public class TutorialTests
 		Find<HeroSelectionController>().OnClickOk();
 	}
 
-	/// <summary>Taps story on the home screen and the first episode's card; returns its battle nodes.</summary>
-	static NewLevelItem[] OpenStoryMap(GameRun run)
+	/// <summary>Taps story on the home screen and an episode's card; returns its battle nodes.</summary>
+	static NewLevelItem[] OpenStoryMap(GameRun run, int episodeIndex = 0)
 	{
 		Find<MainScreenScroll>().OnClickStory();
-		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > 0);
-		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.transform.GetSiblingIndex()).First();
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > episodeIndex);
+		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.transform.GetSiblingIndex()).ElementAt(episodeIndex);
 		episode.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
 		run.Wait(1f);
 		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
@@ -221,17 +221,21 @@ public class TutorialTests
 	[Fact]
 	public void The_story_dialogues_show_before_and_after_the_battle_with_next_and_skip()
 	{
-		using (GameRun run = HomeTests.Returning())
+		using (GameRun run = HomeTests.Returning(s =>
 		{
-			OpenStoryMap(run)[0].OnClick();
+			foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
+			foreach (string hero in new[] { "o545", "o2101" }) s.GetCharacterById(hero).Level = 5;
+		}))
+		{
+			OpenStoryMap(run, 1)[0].OnClick();
 			CharacterSelectionNewV2 squad = null;
 			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
 			run.Wait(1f);
-			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().Take(2).ToArray()) cell.OnCharacterCellClick();
+			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray()) cell.OnCharacterCellClick();
 			squad.BattleButtonClick(false);
 			DialogueView view = null;
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
-			Assert.Equal("Turn back! No one crosses this valley.", view.descriptionText.text);
+			Assert.Equal("Turn back! These woods belong to the dark.", view.descriptionText.text);
 			Assert.False(Arena.isBattleStarted);
 			view.NextButtonClick();
 			DialogueView next = UIManager.Instance.DialogueControllerInstance.dialogueView;
