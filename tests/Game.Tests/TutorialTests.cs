@@ -224,7 +224,8 @@ public class TutorialTests
 		using (GameRun run = HomeTests.Returning(s =>
 		{
 			foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
-			foreach (string hero in new[] { "o545", "o2101" }) s.GetCharacterById(hero).Level = 5;
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
+			foreach (string hero in new[] { "o545", "o2101", "o565" }) s.GetCharacterById(hero).Level = 5;
 		}))
 		{
 			OpenStoryMap(run, 1)[0].OnClick();
@@ -232,6 +233,7 @@ public class TutorialTests
 			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
 			run.Wait(1f);
 			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray()) cell.OnCharacterCellClick();
+			Assert.True(squad.BattleButton.interactable);
 			squad.BattleButtonClick(false);
 			DialogueView view = null;
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
