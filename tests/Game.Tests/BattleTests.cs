@@ -31,7 +31,13 @@ public class BattleTests
 		GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 		GameManager.Instance.combatDifficulty = CombatDifficulty.Normal;
 		GameManager.Instance.LoadScene(Scenes.Combat);
-		run.Until(() => Arena != null && Arena.heroWizards.Count == heroes.Length);
+		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>The battle being loaded, once its squad stands and it has begun.</summary>
+	static GameRun Joined(GameRun run, int heroes)
+	{
+		run.Until(() => Arena != null && Arena.heroWizards.Count == heroes);
 		turns.Clear();
 		foreach (WizardController hero in Arena.heroWizards) hero.OnAttackReady += () => turns[hero] = Time.time;
 		run.Until(() => Arena.isBattleStarted);
@@ -181,6 +187,64 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void Pause_stops_the_battle_and_its_speed_button_until_resumed()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1251"))
+		{
+			MeleeAttack strike = Fighters(Team.Left)[0].GetComponent<MeleeAttack>();
+			float speed = strike.velocity;
+			Arena.PauseGame();
+			PauseScreen pause = Object.FindObjectOfType<PauseScreen>();
+			float now = Time.time;
+			run.Wait(1f);
+			Assert.Equal(now, Time.time);
+			Arena.IncreaseTimeScaleValue();
+			Assert.Equal(speed, strike.velocity);
+			pause.ResumeAction();
+			Assert.Equal(1f, Time.timeScale);
+			Assert.False(pause.gameObject.activeSelf);
+			run.Wait(0.1f);
+			Assert.True(Time.time > now);
+		}
+	}
+
+	[Fact]
+	public void The_speed_button_steps_the_hops_through_2x_and_3x_and_back_to_1x()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1251"))
+		{
+			MeleeAttack strike = Fighters(Team.Left)[0].GetComponent<MeleeAttack>();
+			float speed = strike.velocity;
+			float[] steps = new float[3];
+			for (int i = 0; i < steps.Length; i++)
+			{
+				Arena.IncreaseTimeScaleValue();
+				steps[i] = strike.velocity;
+			}
+			Assert.Equal(new[] { speed * 2.5f, speed * 6f, speed }, steps);
+		}
+	}
+
+	[Fact]
+	public void With_its_usual_starter_off_the_battle_scene_starts_the_test_arena()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			SessionDb.DB.GamePlayTutorialFinish = true;
+			RewardsHandler.Instance.battleCode = null;
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			{
+				if (scene.buildIndex == (int)Scenes.Combat) Object.FindObjectOfType<SKGameStarter>().enabled = false;
+			};
+			GameManager.Instance.LoadScene(Scenes.Combat);
+			run.Until(() => Arena != null && Arena.isBattleStarted);
+			Assert.Equal(new[] { "o545", "o545", "o545" }, Arena.heroWizards.Select(w => w.id));
+			Assert.Equal(new[] { "o1251,o1251,o1251", "o130,o565" }, Arena.enemyWizards.Select(wave => string.Join(",", wave.Value.Select(w => w.id).OrderBy(id => id))));
+			Assert.All(WizardController.FindAll(Team.Both), w => Assert.All(w.GetComponents<IAttack>(), a => Assert.Equal(8f, a.CooldownTime)));
+		}
+	}
+
+	[Fact]
 	public void A_shield_absorbs_its_share_of_each_hit()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o130"))
@@ -251,18 +315,29 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void A_story_battle_is_won_wave_by_wave_and_its_stars_progress_and_rewards_are_saved()
+	public void A_story_battle_from_the_squad_screen_is_won_wave_by_wave_and_its_stars_progress_and_rewards_are_saved()
 	{
-		using (GameRun run = Battle("o962", "o2002", "o615", "o545"))
+		GameRun run = HomeTests.Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0);
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
+			s.GamePlayTutorialFinish = true;
+			s.GetTutorialSession().gestureTutorialInfo.Add(new GestureTutorialInfo(GestureRecognizer.GestureType.Click, AttackTrigger.TriggerType.None, 1, TutorialSession.TutorialType.Mojo));
+		});
+		CharacterSelectionNewV2 squad = HomeTests.OpenSquad(run, HomeTests.Expand(run, HomeTests.OpenStory(run)[0])[1]);
+		foreach (string hero in new[] { "o2101", "o545", "o565" }) HomeTests.Tap(squad, hero);
+		int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
+		squad.BattleButtonClick(false);
+		using (run = Joined(run, 3))
 		{
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
-			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			Fight(run);
-			run.Until(() => winner != Team.None);
+			Fight(run, () => Arena.currentWaveID == 1);
+			Arena.AutoPlay();
+			run.Until(() => winner != Team.None, 60f);
 			Assert.Equal(Team.Left, winner);
 			Assert.Equal(1, Arena.currentWaveID);
-			Assert.True(Fighters(Team.Left).Sum(w => w.health) < 210f, "the enemies hit back");
+			Assert.True(Arena.heroWizards.Sum(w => w.health) < Arena.heroWizards.Sum(w => w.initialHealth), "the enemies hit back");
 			BattleOver victory = null;
 			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null && Utility.IsStoryModeBattleCompleted("o962", "o2002"));
 			run.Until(() => victory.GetComponent<UnityEngine.UI.Button>().interactable);
@@ -281,7 +356,7 @@ public class BattleTests
 			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2002"));
 			Assert.Equal(stars, Utility.GetStoryModeBattleStar("o962", "o2002"));
 			Assert.Equal(coins + 60, SessionDb.DB.currency.Get(CurrencyType.Coins));
-			Assert.Single(new[] { "o615", "o545" }.Where(h => SessionDb.DB.GetCharacterById(h).tresureChest.Count == 1));
+			Assert.Single(new[] { "o2101", "o545", "o565" }.Where(h => SessionDb.DB.GetCharacterById(h).tresureChest.Count == 1));
 		}
 	}
 

@@ -45,7 +45,7 @@ public class HomeTests
 	static int Lives { get { return SessionDb.DB.currency.Get(CurrencyType.Lives); } }
 
 	/// <summary>Opens the story map from the home screen; returns the episode cards once they show.</summary>
-	static EpisodeItem[] OpenStory(GameRun run)
+	internal static EpisodeItem[] OpenStory(GameRun run)
 	{
 		Home.OnClickStory();
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
@@ -54,7 +54,7 @@ public class HomeTests
 	}
 
 	/// <summary>Taps an episode card; returns its battle nodes.</summary>
-	static NewLevelItem[] Expand(GameRun run, EpisodeItem episode)
+	internal static NewLevelItem[] Expand(GameRun run, EpisodeItem episode)
 	{
 		episode.episodeMain.GetComponent<Toggle>().isOn = true;
 		run.Wait(0.5f);
@@ -73,7 +73,7 @@ public class HomeTests
 		return info;
 	}
 
-	static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
+	internal static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
 	{
 		node.OnClick();
 		CharacterSelectionNewV2 squad = Find<CharacterSelectionNewV2>(run);
@@ -81,7 +81,7 @@ public class HomeTests
 		return squad;
 	}
 
-	static void Tap(CharacterSelectionNewV2 squad, string hero)
+	internal static void Tap(CharacterSelectionNewV2 squad, string hero)
 	{
 		squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero).OnCharacterCellClick();
 		FrameLoop.Step();

@@ -86,7 +86,6 @@ namespace UnityEngine
 				foreach (Component c in go.components.ToArray())
 				{
 					if (!type.IsInstanceOfType(c)) continue;
-					if (!includeInactive && c is Behaviour b && !b.enabled) continue;
 					yield return c;
 				}
 			}
