@@ -22,6 +22,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/EpisodeItem", () =>
 			{
 				GameObject root = new GameObject("EpisodeItem", typeof(Animator), typeof(EpisodeItem));
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnPlay("Episode_Expand_Tap", Clip(0.5f, "OnExpandAnimationCompleted", null));
 				EpisodeItem item = root.GetComponent<EpisodeItem>();
 				item.episodeMain = Child(root, "EpisodeMain", typeof(Toggle)).transform;
 				GameObject sub = Child(Child(root, "Mask"), "EpisodeSub");
@@ -30,9 +31,8 @@ namespace Player
 				return root;
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
-			Simple("Prefabs/UI/StoryModes/BattleVictory");
 			Simple("Prefabs/UI/Inventory/InventoryNew");
-			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI));
+			Simple("Prefabs/UI/StoryModes/CCLevelUp");
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));
@@ -102,14 +102,18 @@ namespace Player
 				info.profileTab = Tab(root, "ProfileTab");
 				info.abilityTab = Tab(root, "AbilityTab");
 				info.synergyTab = Tab(root, "SynergyTab");
-				info.AbiltyCellCache = Child(Child(root, "Abilities"), "AbilityCell", typeof(AbilityCell));
+				info.AbilityPanel = Child(root, "AbilityPanel");
+				info.SynergyPanel = Child(root, "SynergyPanel");
+				info.AbiltyCellCache = Child(Child(info.AbilityPanel, "Abilities"), "AbilityCell", typeof(AbilityCell));
 				AbilityCell ability = info.AbiltyCellCache.GetComponent<AbilityCell>();
 				ability.staticObj = Child(Child(info.AbiltyCellCache, "Effects"), "Effect", typeof(Image));
 				foreach (string part in new[] { "Increase", "Decrease" }) Child(ability.staticObj, part);
 				Child(ability.staticObj, "Value", typeof(Text));
 				ability.MojoCountText = Child<Text>(Child(info.AbiltyCellCache, "Mojo"), "MojoCountText");
 				ability.countText = Child<Text>(Child(info.AbiltyCellCache, "Count"), "countText");
-				info.SynergyCellCache = Child(Child(root, "Synergies"), "SynergyCell", typeof(SynergyCell));
+				info.SynergyCellCache = Child(Child(info.SynergyPanel, "Synergies"), "SynergyCell", typeof(SynergyCell));
+				info.AbilityPanel.SetActive(false);
+				info.SynergyPanel.SetActive(false);
 				info.ArtifactTrans = Child(root, "Slots").transform;
 				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++) Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact));
 				info.synergyIcons = Many(3, i => Child<Image>(root, "SynergyIcon" + i));
@@ -121,15 +125,16 @@ namespace Player
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/LevelUpDialogueAlert", () => new GameObject("LevelUpDialogueAlert", typeof(LevelUpAlertView)));
-			Simple("Prefabs/UI/Characters/CharacterLevelUp", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(AudioSource), typeof(CharacterLevelUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterRankUp", typeof(AudioSource), typeof(CharacterRankUpAnimation));
-			Simple("Prefabs/UI/Characters/CharacterTierUp", typeof(AudioSource), typeof(CharacterTierUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterLevelUp", typeof(CharacterLevelUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(CharacterLevelUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterRankUp", typeof(CharacterRankUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterTierUp", typeof(CharacterTierUpAnimation));
 			Resources.RegisterPrefab("Prefabs/UI/Characters/abilityLevelUp", () =>
 			{
 				GameObject root = new GameObject("abilityLevelUp", typeof(Animator), typeof(AbilityCellAnimation));
 				AbilityCellAnimation anim = root.GetComponent<AbilityCellAnimation>();
 				anim.endAnimator = root.GetComponent<Animator>();
+				anim.endAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("end", Clip(0.5f, "AnimationOver", null));
 				anim.countText = Child<Text>(Child(root, "Count"), "countText");
 				GameObject damage = Child(root, "Damage");
 				anim.DamageText = Child<Text>(damage, "DamageText");
@@ -179,6 +184,17 @@ namespace Player
 			wheel.content = Child(wheel.gameObject, "Content").transform;
 			cell = Child(wheel.content.gameObject, "NameCell", typeof(NameCell));
 			return wheel;
+		}
+
+		/// <summary>An upgrade pop-up: its clip plays on arrival and calls AnimationOver at its end.</summary>
+		static void Popup(string path, System.Type animation)
+		{
+			Resources.RegisterPrefab(path, () =>
+			{
+				GameObject root = new GameObject(System.IO.Path.GetFileName(path), typeof(AudioSource), typeof(Animator), animation);
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(2f, "AnimationOver", null));
+				return root;
+			});
 		}
 
 		/// <summary>An artifact cell: its count sits in a holder the cell hides once the item is equipped.</summary>

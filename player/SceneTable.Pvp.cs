@@ -1,7 +1,4 @@
-// Arena PvP and live events in the main menu: the home tile of the live events; the canvas's "Level" layer that
-// pop-ups open in; the HUD placed inside the main canvas
-// (screens and pop-ups are its siblings: the navigation and the PvP screens reach them through the HUD's parent), with
-// the counter icons of its top bar that the reward flights aim at.
+// Arena PvP and live events in the scenes: the PvP test panel on the GameManager, and the home page's live-event tile.
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -20,14 +17,13 @@ namespace Player
 			PrefabTable.SetField(pvp, "cell", cell);
 		}
 
+		/// <summary>The live-event tile of the home page (the pager's live event object), with its countdown.</summary>
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud)
 		{
-			hud.transform.SetParent(canvas.transform, false);
-			Path(canvas, "Level");
-			MainScreen_LiveEventItem tile = Child(GameObject.FindGameObjectWithTag("MainMenu"), "LiveEventItem", typeof(MainScreen_LiveEventItem)).GetComponent<MainScreen_LiveEventItem>();
-			tile.timerText = Child(Child(tile.gameObject, "Timer"), "timerText", typeof(Text)).GetComponent<Text>();
-			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
-				Path(hud, "TopHUD/" + icon);
+			MainScreenScroll home = GameObject.FindGameObjectWithTag("MainScreenScroll").GetComponent<MainScreenScroll>();
+			MainScreen_LiveEventItem tile = home.liveEvent.AddComponent<MainScreen_LiveEventItem>();
+			tile.mainPanel = home;
+			tile.timerText = Child(Child(home.liveEvent, "Timer"), "timerText", typeof(Text)).GetComponent<Text>();
 		}
 	}
 }
