@@ -34,14 +34,27 @@ public class BattleTests
 		return Joined(run, heroes.Length);
 	}
 
-	/// <summary>The battle being loaded, once its squad stands and it has begun.</summary>
+	/// <summary>The battle being loaded, once its squad stands and it has begun (the story's words before it skipped).</summary>
 	static GameRun Joined(GameRun run, int heroes)
 	{
-		run.Until(() => Arena != null && Arena.heroWizards.Count == heroes);
+		Through(run, () => Arena != null && Arena.heroWizards.Count == heroes);
 		turns.Clear();
 		foreach (WizardController hero in Arena.heroWizards) hero.OnAttackReady += () => turns[hero] = Time.time;
-		run.Until(() => Arena.isBattleStarted);
+		Through(run, () => Arena.isBattleStarted);
 		return run;
+	}
+
+	/// <summary>Runs until the condition holds, skipping the dialogues the battle shows meanwhile.</summary>
+	static void Through(GameRun run, System.Func<bool> condition)
+	{
+		DialogueView talk = null;
+		while (true)
+		{
+			run.Until(() => condition() || (talk = Object.FindObjectOfType<DialogueView>()) != null, 30f);
+			if (condition()) return;
+			talk.SkipButtonClick();
+			FrameLoop.Step();
+		}
 	}
 
 	/// <summary>When each hero's turn began (the game raises OnAttackReady once the hero stands selected with its cards
@@ -231,11 +244,13 @@ public class BattleTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			SessionDb.DB.GamePlayTutorialFinish = true;
-			RewardsHandler.Instance.battleCode = null;
-			UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) =>
+			System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> starterOff = null;
+			starterOff = (scene, mode) =>
 			{
-				if (scene.buildIndex == (int)Scenes.Combat) Object.FindObjectOfType<SKGameStarter>().enabled = false;
+				Object.FindObjectOfType<SKGameStarter>().enabled = false;
+				UnityEngine.SceneManagement.SceneManager.sceneLoaded -= starterOff;
 			};
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded += starterOff;
 			GameManager.Instance.LoadScene(Scenes.Combat);
 			run.Until(() => Arena != null && Arena.isBattleStarted);
 			Assert.Equal(new[] { "o545", "o545", "o545" }, Arena.heroWizards.Select(w => w.id));
@@ -322,7 +337,6 @@ public class BattleTests
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0);
 			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
 			s.GamePlayTutorialFinish = true;
-			s.GetTutorialSession().gestureTutorialInfo.Add(new GestureTutorialInfo(GestureRecognizer.GestureType.Click, AttackTrigger.TriggerType.None, 1, TutorialSession.TutorialType.Mojo));
 		});
 		CharacterSelectionNewV2 squad = HomeTests.OpenSquad(run, HomeTests.Expand(run, HomeTests.OpenStory(run)[0])[1]);
 		foreach (string hero in new[] { "o2101", "o545", "o565" }) HomeTests.Tap(squad, hero);
