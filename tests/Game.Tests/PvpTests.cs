@@ -213,7 +213,7 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void The_defence_log_pops_up_at_start_with_the_battles_since_the_last_quit()
+	public void The_defence_log_pops_up_at_start_with_the_battles_since_the_last_quit_a_tab_for_each_arena()
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
@@ -221,11 +221,17 @@ public class PvpTests
 			pvp.Quit();
 			pvp.Server.Shift(60);
 			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Rival.Attack(pvp.Player, "o1602", false);
 			pvp.Start();
-			DefenceBattleItem[] rows = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>();
-			Assert.Single(rows);
-			Assert.Equal("RIVAL", rows[0].opponentText.text);
-			Assert.True(rows[0].lostPanel.activeSelf);
+			LiveEventCell[] tabs = UnityEngine.Object.FindObjectsOfType<LiveEventCell>();
+			Assert.Equal(new[] { "Silver", "Bronze" }, tabs.Select(t => t.Name.text));
+			DefenceBattleItem row = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().Single();
+			Assert.Equal("RIVAL", row.opponentText.text);
+			Assert.True(row.winPanel.activeSelf);
+			tabs[1].aToggle.isOn = true;
+			pvp.Run.Wait(0.1f);
+			row = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().Single();
+			Assert.True(row.lostPanel.activeSelf);
 		}
 	}
 
