@@ -2,7 +2,6 @@
 // defence log pop-up, the PvP squad screens, the opponent screen, the trophy tally, and the new live-event list with
 // its chapters, battles and squad screens.
 using System;
-using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -36,7 +35,6 @@ namespace Player
 				return root;
 			});
 			Simple("Prefabs/UI/AsyncPVP/PVPSearching");
-			Simple("Prefabs/UI/DailyReward/MovableReward", typeof(MoveRewardsOnCurve));
 			Resources.RegisterPrefab("Prefabs/UI/AsyncPVP/PVPOpponentSelect", () =>
 			{
 				GameObject root = new GameObject("PVPOpponentSelect", typeof(AsyncPVPOpponentSelect));
@@ -130,12 +128,6 @@ namespace Player
 		/// <summary>A child object with the given components.</summary>
 		static GameObject Go(GameObject parent, string name, params Type[] components) { return SceneTable.Child(parent, name, components); }
 
-		/// <summary>Sets a field of a component by name (the twin screens have the same field names).</summary>
-		internal static void SetField(Component c, string field, object value)
-		{
-			c.GetType().GetField(field, BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.Instance).SetValue(c, value);
-		}
-
 		/// <summary>A team cell template (an OpponentCharacterCell) under the given list.</summary>
 		static GameObject Cell(GameObject list, string name) { return Go(list, name, typeof(OpponentCharacterCell)); }
 
@@ -145,8 +137,7 @@ namespace Player
 			GameObject root = new GameObject(name, typeof(Animator), typeof(T));
 			T tile = root.GetComponent<T>();
 			GameObject main = Go(root, "episodeMain", typeof(Toggle));
-			SetField(tile, "episodeMain", main.transform);
-			SetField(tile, "toggleInteractable", main.GetComponent<Toggle>());
+			tile.Set("episodeMain", main.transform, "toggleInteractable", main.GetComponent<Toggle>());
 			if (tile is ArenaItemLiveEvent live)
 			{
 				live.timerPanel = Go(root, "timerPanel");
@@ -160,15 +151,10 @@ namespace Player
 		{
 			GameObject root = new GameObject(name, typeof(T));
 			T detail = root.GetComponent<T>();
-			GameObject info = Go(root, "InfoPanel"), attack = Go(root, "AttackPanel"), defence = Go(root, "DefencePanel");
-			SetField(detail, "InfoPanel", info);
-			SetField(detail, "AttackPanel", attack);
-			SetField(detail, "DefencePanel", defence);
-			SetField(detail, "AttackCell", AttackRow(Go(attack, "Content")));
-			SetField(detail, "DefenceCell", DefenceRow(Go(defence, "Content")));
-			GameObject rewards = Go(info, "Rewards");
-			SetField(detail, "rewardCell", Go(rewards, "rewardCell", typeof(TSRewardCell)));
-			SetField(detail, "characterCell", Go(rewards, "characterCell", typeof(ArenaCharacterCell)));
+			GameObject info = Go(root, "InfoPanel"), attack = Go(root, "AttackPanel"), defence = Go(root, "DefencePanel"), rewards = Go(info, "Rewards");
+			detail.Set("InfoPanel", info, "AttackPanel", attack, "DefencePanel", defence, "AttackCell", AttackRow(Go(attack, "Content")),
+				"DefenceCell", DefenceRow(Go(defence, "Content")), "rewardCell", Go(rewards, "rewardCell", typeof(TSRewardCell)),
+				"characterCell", Go(rewards, "characterCell", typeof(ArenaCharacterCell)));
 			return root;
 		}
 

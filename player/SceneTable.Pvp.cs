@@ -13,8 +13,7 @@ namespace Player
 			GameObject logs = Child(pvp.gameObject, "logsView");
 			GameObject cell = Child(Child(logs, "Content"), "cell");
 			Child(cell, "Text", typeof(Text));
-			PrefabTable.SetField(pvp, "logsView", logs);
-			PrefabTable.SetField(pvp, "cell", cell);
+			pvp.Set("logsView", logs, "cell", cell);
 		}
 
 		/// <summary>The live-event tile of the home page (the pager's live event object), with its countdown.</summary>
