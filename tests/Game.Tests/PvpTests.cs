@@ -324,10 +324,7 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			pvp.Restart();
-			Player.Program.Call("MainScreen_LiveEventItem.TestArenaTap", new string[0]);
-			pvp.Run.Wait(1);
-			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Arena Cup").OnCLickNext();
+			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
 			pvp.Run.Wait(1);
 			PvpRun.Pick("o545");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
@@ -394,9 +391,7 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			Player.Program.Call("MainScreen_LiveEventItem.TestArenaTap", new string[0]);
-			pvp.Run.Wait(1);
-			UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == "Arena Cup").OnCLickNext();
+			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
 			pvp.Run.Wait(1);
 			PvpRun.Pick("o545");
 			pvp.Server.Dispose();
