@@ -8,17 +8,30 @@ namespace Player
 	{
 		static partial void RegisterTutorial()
 		{
-			Simple("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
-			Simple("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
-			Simple("Prefabs/UI/Tutorial/GamePlayHintPopUp", typeof(HintPopUp));
+			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView1", typeof(TutorialDialogueView));
+			Tagged("Prefabs/UI/Tutorial/TutorialDialogueView4", typeof(TutorialDialogueView));
+			Resources.RegisterPrefab("Prefabs/UI/Tutorial/GamePlayHintPopUp", () =>
+			{
+				GameObject popUp = new GameObject("GamePlayHintPopUp", typeof(HintPopUp)) { tag = "TutorialDialogue" };
+				Animate(popUp.GetComponent<HintPopUp>());
+				return popUp;
+			});
 			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
-				GameObject tutorial = new GameObject("Tutorial", typeof(TutorialManager));
-				SceneTable.Child(tutorial, "handgestures1", typeof(Animator));
+				GameObject tutorial = Tutorial(new GameObject("Tutorial", typeof(TutorialManager)));
+				tutorial.GetComponent<TutorialManager>().GestureText = SceneTable.Child(tutorial.transform.Find("Gesture").gameObject, "GestureText", typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
 				return tutorial;
 			});
 			Simple("Prefabs/GamePlay/TutorialBlueCircle", typeof(SpriteRenderer));
+			Resources.RegisterPrefab("DragDropAbilityV2", () =>
+			{
+				GameObject card = new GameObject("DragDropAbilityV2");
+				GameObject box = SceneTable.Child(SceneTable.Child(card, "Box"), "box", typeof(UnityEngine.UI.Image));
+				SceneTable.Child(box, "Text", typeof(UnityEngine.UI.Text));
+				SceneTable.Child(box.transform.parent.gameObject, "box-line", typeof(UnityEngine.UI.Image));
+				return card;
+			});
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/TutorialHand", () =>
 			{
 				GameObject hand = new GameObject("TutorialHand") { tag = "TutorialHand" };
@@ -37,6 +50,23 @@ namespace Player
 					SceneTable.Child(controller.content, "Hero" + i, typeof(HeroSelectionUINew)).GetComponent<HeroSelectionUINew>().controller = controller;
 				return panel;
 			});
+		}
+
+		/// <summary>The hint pop-up's animator on its own object: each show clip starts with OnShowStart (the text is set
+		/// then), each hide clip ends with OnHideFinished.</summary>
+		internal static void Animate(HintPopUp hint)
+		{
+			RuntimeAnimatorController clips = new RuntimeAnimatorController();
+			foreach (string show in new[] { "TopLeftCorner_Show", "BottomCenter_Show", "BottomCentre_AboveAbility" }) clips.OnTrigger(show, Clip(0f, "OnShowStart", null));
+			foreach (string hide in new[] { "TopLeftCorner_Hide", "BottomCenter_Hide", "BottomCentre_AboveAbilityHide" }) clips.OnTrigger(hide, Clip(0.5f, "OnHideFinished", null));
+			hint.animator = hint.gameObject.AddComponent<Animator>();
+			hint.animator.runtimeAnimatorController = clips;
+		}
+
+		/// <summary>A tutorial box, tagged as Utility.RemoveTutorialDialogue finds it.</summary>
+		static void Tagged(string path, System.Type view)
+		{
+			Resources.RegisterPrefab(path, () => new GameObject(System.IO.Path.GetFileName(path), view) { tag = "TutorialDialogue" });
 		}
 	}
 }

@@ -31,8 +31,7 @@ namespace Player
 				}
 			}
 			ArenaManager manager = arena.GetComponent<ArenaManager>();
-			GameObject tutorial = Child(arena, "Tutorial", typeof(TutorialManager));
-			Child(Child(tutorial, "handgestures1", typeof(Animator)), "Parent_Battle");
+			GameObject tutorial = PrefabTable.Tutorial(Child(arena, "Tutorial", typeof(TutorialManager)));
 			manager.tutorial = tutorial;
 			manager.tutorialManager = tutorial.GetComponent<TutorialManager>();
 			manager.grassPatchPrefab = Child(arena, "GrassPatch", typeof(CharacterBase));
@@ -44,6 +43,7 @@ namespace Player
 			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
 
 			HintPopUp hint = Root("HintPopUp", typeof(HintPopUp)).GetComponent<HintPopUp>();
+			PrefabTable.Animate(hint);
 			GameObject hud = Root("GameUI", typeof(Canvas), typeof(GameUI), typeof(Animator), typeof(AudioSource));
 			GameUI gameUI = hud.GetComponent<GameUI>();
 			GameObject abilityBars = Child(hud, "AbilityBars");
@@ -61,7 +61,7 @@ namespace Player
 			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
 			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
 
-			GameObject gameplay = Root("GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
+			GameObject gameplay = Child(canvas, "GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
 			// The floating texts are copies of these, placed among their siblings.
 			manager.gameText = Child(gameplay, "GameText", typeof(Image), typeof(GameText));
 			GameObject texts = Child(manager.gameText, "Text");
