@@ -16,6 +16,8 @@ public class SKGameStarter : MonoBehaviour
 
     void Start()
     {
+        // Quitting from the pause screen leaves the battle for the map.
+        arenaManager.OnGameQuit += () => UIManager.Instance.SwitchToMap();
         arenaManager.LoadGame(GetCombatInfo());
         GameManager.Instance.DispatchGameLoadingFinished(Scenes.Combat);
     }

@@ -222,6 +222,21 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void Quitting_from_pause_leaves_the_battle_for_the_map_with_the_battle_not_won()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1251"))
+		{
+			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
+			Arena.PauseGame();
+			run.Wait(0.1f);
+			Object.FindObjectOfType<PauseScreen>().QuitAction();
+			Assert.Equal(1f, Time.timeScale);
+			run.Until(() => run.InMainMenu);
+			Assert.False(Utility.IsStoryModeBattleCompleted("o962", "o2001"));
+		}
+	}
+
+	[Fact]
 	public void The_speed_button_steps_the_hops_through_2x_and_3x_and_back_to_1x()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o1251"))
