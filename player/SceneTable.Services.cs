@@ -1,5 +1,6 @@
 // The services' scene objects: the Android reminders (PushNotificationController over the AndroidNotification
-// bridge) ride on the LocalNotification object, which lives through every scene.
+// bridge) ride on the LocalNotification object, which lives through every scene; the A/B bucket code panel is in Boot,
+// the version overlay (BuildPlus's build asset) in Splash.
 using UnityEngine;
 
 namespace Player
@@ -11,6 +12,14 @@ namespace Player
 			GameObject reminders = GameObject.Find("LocalNotification");
 			reminders.AddComponent<AndroidHelper.AndroidNotification>();
 			reminders.AddComponent<PushNotificationController>();
+			Root("ABTestingPanel", typeof(ABTesting));
+		}
+
+		static partial void AddSplashServices()
+		{
+			BuildPlusSO build = ScriptableObject.CreateInstance<BuildPlusSO>();
+			build.build = new BuildPlus.Build { versions = { new BuildPlus.Version { major = 1, minor = 3, build = 3 } } };
+			Root("Version", typeof(ShowVersion)).GetComponent<ShowVersion>().buildPlus = build;
 		}
 	}
 }

@@ -13,7 +13,7 @@ namespace Player
 	{
 		public static void Register()
 		{
-			SceneManager.Register(0, "Splash", () => Root("Loader", typeof(AsynchrounousLoader)));
+			SceneManager.Register(0, "Splash", () => { Root("Loader", typeof(AsynchrounousLoader)); AddSplashServices(); });
 			SceneManager.Register((int)Scenes.Boot, "Boot", Boot);
 			SceneManager.Register((int)Scenes.MainMenu, "MainMenu", MainMenu);
 			SceneManager.Register((int)Scenes.Combat, "Combat", Combat);
@@ -25,6 +25,7 @@ namespace Player
 		static partial void AddMainMenuPvp(GameObject canvas, GameObject hud);
 		static partial void AddCombat();
 		static partial void AddBootServices();
+		static partial void AddSplashServices();
 		static partial void AddBootPvp();
 
 		static void Combat()

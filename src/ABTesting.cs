@@ -6,6 +6,8 @@ public class ABTesting : MonoBehaviour
     public Text text;
     public Button btn;
 
+    void Awake() { MainCanvas.abTestingPanel = gameObject; }
+
     public void Submit()
     {
         btn.interactable = false;

@@ -2,8 +2,8 @@ using UnityEngine;
 
 /// <summary>
 /// INative on Android. The language and the bundle version come from the Android SDK through the Java bridge; videos
-/// play in Unity's full-screen movie player, and when one ends (or is skipped) its name goes to the "Native" listener
-/// object that NativeHandler creates.
+/// play in Unity's full-screen movie player, and when one ends (or is skipped) its title goes to the listener object
+/// named by the caller (the "Native" object that NativeHandler creates).
 /// </summary>
 public class AndroidNative : INative
 {
@@ -39,7 +39,7 @@ public class AndroidNative : INative
 	public void PlayVideo(string name, string title, string url, bool showSkip)
 	{
 		Handheld.PlayFullScreenMovie(url, Color.black, showSkip ? FullScreenMovieControlMode.CancelOnInput : FullScreenMovieControlMode.Hidden);
-		GameObject.Find("Native").SendMessage("onVideoFinish", name);
+		GameObject.Find(name).SendMessage("onVideoFinish", title);
 	}
 
 	/// <summary>

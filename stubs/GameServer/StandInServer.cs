@@ -57,6 +57,7 @@ namespace GameServer
 		readonly Dictionary<string, User> byName = new Dictionary<string, User>();
 		readonly List<string[]> analytics = new List<string[]>();
 		readonly List<IDictionary<string, string>> mails = new List<IDictionary<string, string>>();
+		readonly List<string> buckets = new List<string>();
 		int userCount;
 		long clockShift;
 		HttpListener listener;
@@ -69,7 +70,7 @@ namespace GameServer
 			{
 				{ "game-info/latest-version", LatestVersion },
 				{ "game-info/download", c => GameInfoZip() },
-				{ "game-info/downloadGameInfo", c => GameInfoZip() },
+				{ "game-info/downloadGameInfo", c => { buckets.Add(c.gameCode); return GameInfoZip(); } },
 				{ "users/login", Login },
 				{ "users/delete", Delete },
 				{ "users/get-static-session", c => Find(c["username"])?.session },
@@ -99,6 +100,8 @@ namespace GameServer
 		public IList<string[]> AnalyticsBatches { get { lock (gate) return analytics.ToList(); } }
 		/// <summary>The support mails received, as their query fields.</summary>
 		public IList<IDictionary<string, string>> SupportMails { get { lock (gate) return mails.ToList(); } }
+		/// <summary>The A/B buckets whose game info was downloaded, in order.</summary>
+		public IList<string> GameInfoBuckets { get { lock (gate) return buckets.ToList(); } }
 		/// <summary>The push device tokens sent with start-session, by uid.</summary>
 		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
 		/// <summary>The PvP names the users saved, by uid.</summary>

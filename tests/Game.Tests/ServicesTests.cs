@@ -274,4 +274,59 @@ public class ServicesTests
 			Assert.Equal("1", PlayerPrefs.GetString("BundlesVersion"));
 		}
 	}
+
+	static List<string> Logged()
+	{
+		List<string> logged = new List<string>();
+		Application.logMessageReceived += (text, trace, type) => logged.Add(text);
+		return logged;
+	}
+
+	[Fact]
+	public void A_bucket_code_typed_in_is_kept_and_the_next_start_fetches_that_buckets_game_info()
+	{
+		using (GameRun run = new GameRun())
+		{
+			run.Until(() => UnityEngine.Object.FindObjectOfType<ABTesting>() != null);
+			ABTesting panel = UnityEngine.Object.FindObjectOfType<ABTesting>();
+			panel.text.text = "b-7";
+			panel.Submit();
+			run.UntilMainMenu();
+			Assert.Equal("b-7", PlayerPrefs.GetString("ABGAMECODE"));
+			Assert.Empty(run.Boot.Server.GameInfoBuckets);
+			run.Restart();
+			run.UntilMainMenu();
+			Assert.Equal(new[] { "b-7" }, run.Boot.Server.GameInfoBuckets);
+		}
+	}
+
+	[Fact]
+	public void The_intro_video_reports_its_completion_and_its_skip()
+	{
+		List<string> logged = Logged();
+		List<string> raised = new List<string>();
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			NativeHandler.OnVideoFinished += v => raised.Add(v);
+			NativeHandler native = new NativeHandler();
+			native.PlayVideo("Native", "ATMOOIntro", "intro.mp4", true);
+			native.PlayVideo("Native", "BrandVideo", "brand.mp4");
+			GameObject.Find("Native").SendMessage("onVideoClose", "ATMOOIntro");
+			Assert.Equal(new[] { "ATMOOIntro", "BrandVideo", "ATMOOIntro" }, raised);
+			Assert.Equal(new[] { "IntroVideo_Complete", "BrandVideo_Complete", "IntroVideo_Skip" },
+				logged.Where(l => l.Contains("Video_")).Select(l => l.Split(' ')[1]));
+			Assert.Contains("intro.mp4", Handheld.PlayedMovies);
+		}
+	}
+
+	[Fact]
+	public void The_splash_logs_the_builds_version()
+	{
+		List<string> logged = Logged();
+		using (GameRun run = new GameRun())
+		{
+			run.Wait(0.1f);
+			Assert.Contains("1.3.3", logged);
+		}
+	}
 }
