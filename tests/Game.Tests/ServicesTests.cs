@@ -275,10 +275,15 @@ public class ServicesTests
 		}
 	}
 
+	static Application.LogCallback logHook;
+
+	/// <summary>The lines logged from now on (the previous test's hook dropped).</summary>
 	static List<string> Logged()
 	{
 		List<string> logged = new List<string>();
-		Application.logMessageReceived += (text, trace, type) => logged.Add(text);
+		Application.logMessageReceived -= logHook;
+		logHook = (text, trace, type) => logged.Add(text);
+		Application.logMessageReceived += logHook;
 		return logged;
 	}
 
