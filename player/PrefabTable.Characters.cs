@@ -78,6 +78,27 @@ namespace Player
 					"endMovementDelay", 0.2f, "reactTriggerName", "ReactMajor", "effectRadius", 3f), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Quake", Clip(0.3f, "DispatchImpactEffect", "Quake") },
 			},
+			// Bolt: a ranged shot at one enemy.
+			["o3009"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<SingleShotRangeAttack>().Set("attackId", "Bolt", "attackCode", "o3009", "triggerName", "Bolt",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Projectile(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Bolt", Clip(0.3f, "DispatchExecuteAttack", "Bolt") },
+			},
+			// Ray: a beam swept across the enemies.
+			["o3010"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Ray", "attackCode", "o3010", "triggerName", "Ray",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Ray", Clip(0.3f, "DispatchExecuteAttack", "Ray") },
+			},
+			// Hail: a rain on a spot that hits every enemy around it for the attack's time.
+			["o3011"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<RainAttack>().Set("attackId", "Hail", "attackCode", "o3011", "triggerName", "Hail",
+					"reactTriggerName", "ReactMajor", "effectRadius", 3f, "ballDelayRange", new Vector2(0.1f, 0.3f)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Hail", Clip(0.3f, "DispatchExecuteAttack", "Hail") },
+			},
 		};
 
 		static partial void RegisterCharacters()
