@@ -88,7 +88,7 @@ namespace Player
 			// Ray: a beam swept across the enemies.
 			["o3010"] = new AttackKind
 			{
-				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Ray", "attackCode", "o3010", "triggerName", "Ray",
+				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Ray", "attackCode", "o3010", "triggerName", "Ray", "attackDuration", 2f,
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Ray", Clip(0.3f, "DispatchExecuteAttack", "Ray") },
 			},
@@ -96,7 +96,7 @@ namespace Player
 			["o3011"] = new AttackKind
 			{
 				add = go => Trigger(go, go.AddComponent<RainAttack>().Set("attackId", "Hail", "attackCode", "o3011", "triggerName", "Hail",
-					"reactTriggerName", "ReactMajor", "effectRadius", 3f, "ballDelayRange", new Vector2(0.1f, 0.3f)), Gesture.Slash, Target.AOE),
+					"reactTriggerName", "ReactMajor", "attackDuration", 2f, "effectRadius", 3f, "ballDelayRange", new Vector2(0.1f, 0.3f)), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Hail", Clip(0.3f, "DispatchExecuteAttack", "Hail") },
 			},
 		};

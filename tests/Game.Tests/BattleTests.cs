@@ -147,8 +147,7 @@ public class BattleTests
 	[InlineData("o3003", "o545", "o2001", true)]
 	[InlineData("o3008", "o1277", "o2003", true)]
 	[InlineData("o3009", "o2107", "o2001", false)]
-	//[InlineData("o3010", "o2108", "o2003", false)]
-	//[InlineData("o3011", "o2109", "o2003", true)]
+	[InlineData("o3010", "o2108", "o2001", false)]
 	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
 	{
 		using (GameRun run = Battle("o962", battle, heroId))
@@ -166,6 +165,27 @@ public class BattleTests
 			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
 			for (int i = 0; i < enemies.Length; i++)
 				Assert.Equal(before[i] - each, enemies[i].health, 3);
+		}
+	}
+
+	[Fact]
+	public void A_rain_gives_each_enemy_under_it_the_whole_damage_of_its_ability_over_its_time()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o2109"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3011", enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up);
+			run.Until(() => enemies[0].health < before[0]);
+			float began = Time.time, half = 0;
+			run.Until(() => { if (half == 0 && Time.time - began >= 1f) half = enemies[0].health; return !hero.attacking; });
+			AttackInfo hail = hero.abilitesInfo.First(a => a.id == "o3011");
+			float damage = hail.Damages[0].damage * hero.characterDamage, frame = damage / hail.AttackDuration * Time.deltaTime;
+			Assert.InRange(before[0] - half, damage / 2 - 2 * frame, damage / 2 + 2 * frame);
+			for (int i = 0; i < enemies.Length; i++)
+				Assert.InRange(before[i] - enemies[i].health, damage - frame, damage + 2 * frame);
 		}
 	}
 
