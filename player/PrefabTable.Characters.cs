@@ -99,6 +99,12 @@ namespace Player
 					"reactTriggerName", "ReactMajor", "attackDuration", 2f, "effectRadius", 3f, "ballDelayRange", new Vector2(0.1f, 0.3f)), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Hail", Clip(0.3f, "DispatchExecuteAttack", "Hail") },
 			},
+			// Rally: a buff on the fighter itself that shortens its turns (double tap on it).
+			["o3012"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BuffAttack>().Set("attackId", "Rally", "attackCode", "o3012", "attackTrigger", "Rally"), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Rally", Clip(0.3f, "DispatchExecuteAttack", "Rally", 0.8f, "LateExecuteAttack", null) },
+			},
 		};
 
 		static partial void RegisterCharacters()

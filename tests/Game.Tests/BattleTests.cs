@@ -190,6 +190,22 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_buff_shortens_its_casters_turns_by_its_share()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2110"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Assert.True(TurnOf(run, hero));
+			float timeout = hero.TurnTimer.Timeout;
+			Play(hero, "o3012", hero.transform.position + Vector3.up);
+			BuffAttack rally = hero.GetComponents<BuffAttack>().First(b => b.AttackCode == "o3012");
+			run.Until(() => rally.IsActive);
+			run.Until(() => hero.TurnTimer.Timeout != timeout);
+			Assert.Equal(timeout * (1f - rally.AttackDuration / 100f), hero.TurnTimer.Timeout, 3);
+		}
+	}
+
+	[Fact]
 	public void A_tap_on_the_block_prompt_cuts_the_hit_it_warns_of()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o615"))
