@@ -105,24 +105,46 @@ namespace Player
 				add = go => Trigger(go, go.AddComponent<BuffAttack>().Set("attackId", "Rally", "attackCode", "o3012", "attackTrigger", "Rally"), Gesture.DoubleTap, Target.Self),
 				clips = new object[] { "Rally", Clip(0.3f, "DispatchExecuteAttack", "Rally", 0.8f, "LateExecuteAttack", null) },
 			},
+			// Howl: a wolf summoned beside the fighter that shoots the enemy once and leaves.
+			["o3013"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<SummonAttack>().Set("attackId", "Howl", "attackCode", "o3013", "triggerName", "Howl", "initialAlpha", 0f,
+					"finalAlpha", 1f, "attackCount", 1, "summonHealth", 50f, "spawnPoint", SummonAttack.ESpawnPoint.FrontOfCharacter,
+					"finalOffset", new Vector2(0.5f, 0f), "summonPrefab", Wolf), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Howl", Clip(0.3f, "DispatchExecuteAttack", "Howl") },
+			},
 		};
 
 		static partial void RegisterCharacters()
 		{
 			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
+			Wolf = Resources.Prefab(() =>
+			{
+				GameObject wolf = Fighter("Wolf", new List<string> { "o3002" });
+				wolf.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3002" });
+				wolf.GetComponent<WizardController>().Set("initialReadyTime", 1f);
+				return wolf;
+			});
 			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
 			foreach (JsonElement character in info.RootElement.GetProperty("characters").EnumerateArray())
 			{
 				string id = character.GetProperty("id").GetString(), name = character.GetProperty("name").GetString();
 				List<string> codes = character.GetProperty("baseAttackInfo").EnumerateArray().Select(a => a.GetProperty("id").GetString()).ToList();
 				Resources.RegisterPrefab("Characters/" + name + "/" + id + "." + name, () => Fighter(name, codes));
-				RuntimeAnimatorController controller = new RuntimeAnimatorController().OnTrigger("Death", Clip(1f, "DispatchDeathAnimationComplete", null));
-				foreach (string code in codes)
-					for (int i = 0; i < AttackKinds[code].clips.Length; i += 2) controller.OnTrigger((string)AttackKinds[code].clips[i], (AnimationClip)AttackKinds[code].clips[i + 1]);
+				RuntimeAnimatorController controller = Controller(codes);
 				AssetBundle.Register(id, asset => asset == id ? new Texture2D(512, 512) { name = id }
 					: asset == id + "_SkeletonData" ? ScriptableObject.CreateInstance<SkeletonDataAsset>()
 					: asset == id + "_Controller" ? controller : (UnityEngine.Object)null);
 			}
+		}
+
+		/// <summary>The animator controller of a fighter with these abilities: their clips, and its death.</summary>
+		static RuntimeAnimatorController Controller(List<string> codes)
+		{
+			RuntimeAnimatorController controller = new RuntimeAnimatorController().OnTrigger("Death", Clip(1f, "DispatchDeathAnimationComplete", null));
+			foreach (string code in codes)
+				for (int i = 0; i < AttackKinds[code].clips.Length; i += 2) controller.OnTrigger((string)AttackKinds[code].clips[i], (AnimationClip)AttackKinds[code].clips[i + 1]);
+			return controller;
 		}
 
 		/// <summary>A fighter: its body (animator, skeleton, collider, sound), its battle components, its attacks, and its UI.</summary>
@@ -167,5 +189,8 @@ namespace Player
 		/// <summary>The effect prefab the attacks' inspector fields point at: a sprite effect without frames, which plays
 		/// its start, loop and end and is gone.</summary>
 		static GameObject Effect;
+
+		/// <summary>The summon a SummonAttack calls: a fighter outside the game info with a shot of its own.</summary>
+		static GameObject Wolf;
 	}
 }

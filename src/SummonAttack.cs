@@ -631,8 +631,8 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
 
     private int teamSign = 1;
     public ESpawnPoint spawnPoint;
-    Vector2 finalOffset = Vector2.zero;
-    Vector2 intialOffset = Vector2.zero;
+    [SerializeField] Vector2 finalOffset = Vector2.zero;
+    [SerializeField] Vector2 intialOffset = Vector2.zero;
 
     Vector3 summonInitScale;
 

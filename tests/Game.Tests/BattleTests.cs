@@ -206,6 +206,24 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_summon_joins_its_casters_side_hits_the_enemy_with_the_summons_ability_and_leaves()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2111"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			float before = enemy.health;
+			Play(hero, "o3013", enemy.transform.position + Vector3.up);
+			WizardController wolf = null;
+			run.Until(() => (wolf = Fighters(Team.Left).FirstOrDefault(w => w.summonParent == hero)) != null);
+			run.Until(() => enemy.health < before);
+			Assert.Equal(before - hero.abilitesInfo.First(a => a.id == "o3013").Damages[0].damage * hero.characterDamage, enemy.health, 3);
+			run.Until(() => !wolf.gameObject.activeSelf);
+			Assert.DoesNotContain(wolf, Fighters(Team.Left));
+		}
+	}
+
+	[Fact]
 	public void A_tap_on_the_block_prompt_cuts_the_hit_it_warns_of()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o615"))
