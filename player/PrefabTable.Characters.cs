@@ -113,6 +113,21 @@ namespace Player
 					"finalOffset", new Vector2(0.5f, 0f), "summonPrefab", Wolf), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Howl", Clip(0.3f, "DispatchExecuteAttack", "Howl") },
 			},
+			// Volley: a shot at each enemy slashed, one per cast event.
+			["o3014"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<MultipleProjectileAttack>().Set("attackId", "Volley", "attackCode", "o3014", "triggerName", "Volley",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffects", new MonoBehaviour[] { Projectile(go) },
+					"attackStartBoneName", new[] { "Weapon 1" }), Gesture.Slash, Target.Enemy),
+				clips = new object[] { "Volley", Clip(0.3f, "DispatchExecuteAttack", "Volley", 1.0f, "DispatchExecuteAttack", "Volley", 1.7f, "DispatchEndAttack", "Volley") },
+			},
+			// Meteor: a projectile onto a spot that hits every enemy around it.
+			["o3015"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<AOEProjectileAttack>().Set("attackId", "Meteor", "attackCode", "o3015", "triggerName", "Meteor",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "effectRadius", 3f, "attackEffect", Projectile(go)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Meteor", Clip(0.3f, "DispatchExecuteAttack", "Meteor") },
+			},
 		};
 
 		static partial void RegisterCharacters()
