@@ -128,11 +128,27 @@ namespace Player
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "effectRadius", 3f, "attackEffect", Projectile(go)), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Meteor", Clip(0.3f, "DispatchExecuteAttack", "Meteor") },
 			},
+			// Flare: a beam onto a spot that hits every enemy around it.
+			["o3016"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BeamAOEAttack>().Set("attackId", "Flare", "attackCode", "o3016", "triggerName", "Flare",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "effectRadius", 3f, "attackEffect", Beam(go)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Flare", Clip(0.3f, "DispatchExecuteAttack", "Flare") },
+			},
+			// Wall: a beam that raises a wall sweeping through the enemies.
+			["o3017"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<LaserWallAttack>().Set("attackId", "Wall", "attackCode", "o3017", "triggerName", "Wall",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "beamEffect", Beam(go), "wallEffectPrefab", Wall), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Wall", Clip(0.3f, "DispatchExecuteAttack", "Wall") },
+			},
 		};
 
 		static partial void RegisterCharacters()
 		{
 			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
+			Sprite frame = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+			Wall = Resources.Prefab(() => new GameObject("Wall", typeof(SpriteEffect)).GetComponent<SpriteEffect>().Set("loopSpriteList", new[] { frame }, "loop", true, "duration", 1f).gameObject);
 			Wolf = Resources.Prefab(() =>
 			{
 				GameObject wolf = Fighter("Wolf", new List<string> { "o3002" });
@@ -204,6 +220,9 @@ namespace Player
 		/// <summary>The effect prefab the attacks' inspector fields point at: a sprite effect without frames, which plays
 		/// its start, loop and end and is gone.</summary>
 		static GameObject Effect;
+
+		/// <summary>A laser wall: a sprite effect that lasts the wall's sweep.</summary>
+		static GameObject Wall;
 
 		/// <summary>The summon a SummonAttack calls: a fighter outside the game info with a shot of its own.</summary>
 		static GameObject Wolf;

@@ -150,6 +150,8 @@ public class BattleTests
 	[InlineData("o3010", "o2108", "o2001", false)]
 	[InlineData("o3014", "o2112", "o2001", true)]
 	[InlineData("o3015", "o2113", "o2003", true)]
+	[InlineData("o3016", "o2114", "o2003", true)]
+	[InlineData("o3017", "o2115", "o2003", true)]
 	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
 	{
 		using (GameRun run = Battle("o962", battle, heroId))
