@@ -142,6 +142,13 @@ namespace Player
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "beamEffect", Beam(go), "wallEffectPrefab", Wall), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Wall", Clip(0.3f, "DispatchExecuteAttack", "Wall") },
 			},
+			// Shift: the fighter turns into a Shade (the game info's o1251) until the Shade falls (double tap on itself).
+			["o3018"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<ReplaceWizardAttack>().Set("attackId", "Shift", "attackCode", "o3018", "triggerName", "Shift",
+					"replaceWizardID", "o1251", "replacePrefab", Shade, "gestureTrigger", true), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Shift", Clip(0.3f, "DispatchExecuteAttack", "Shift") },
+			},
 		};
 
 		static partial void RegisterCharacters()
@@ -149,6 +156,12 @@ namespace Player
 			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
 			Sprite frame = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
 			Wall = Resources.Prefab(() => new GameObject("Wall", typeof(SpriteEffect)).GetComponent<SpriteEffect>().Set("loopSpriteList", new[] { frame }, "loop", true, "duration", 1f).gameObject);
+			Shade = Resources.Prefab(() =>
+			{
+				GameObject shade = Fighter("Shade", new List<string> { "o3001", "o3007" });
+				shade.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3001", "o3007" });
+				return shade;
+			});
 			Wolf = Resources.Prefab(() =>
 			{
 				GameObject wolf = Fighter("Wolf", new List<string> { "o3002" });
@@ -223,6 +236,9 @@ namespace Player
 
 		/// <summary>A laser wall: a sprite effect that lasts the wall's sweep.</summary>
 		static GameObject Wall;
+
+		/// <summary>The fighter a ReplaceWizardAttack puts in its caster's place.</summary>
+		static GameObject Shade;
 
 		/// <summary>The summon a SummonAttack calls: a fighter outside the game info with a shot of its own.</summary>
 		static GameObject Wolf;

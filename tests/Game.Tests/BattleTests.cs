@@ -228,6 +228,23 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_replacement_takes_its_casters_place_with_the_abilities_of_its_character()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2116"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3018", hero.transform.position + Vector3.up);
+			WizardController shade = null;
+			run.Until(() => (shade = Fighters(Team.Left).FirstOrDefault(w => w != hero && w.gameObject.activeInHierarchy)) != null && shade.InBase);
+			Assert.False(hero.enabled || hero.GetComponent<MeshRenderer>().enabled);
+			Assert.Equal(hero.CurrentBasePosition, (Vector2)shade.transform.position);
+			CharacterInfo character = GameDb.DB.GetCharacterById("o1251");
+			Assert.All(shade.GetComponents<IAttack>(), a => Assert.Equal(character.baseAttackInfo.First(i => i.id == a.AttackCode).Damages[0].damage, a.Damages[0].damage));
+		}
+	}
+
+	[Fact]
 	public void A_tap_on_the_block_prompt_cuts_the_hit_it_warns_of()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o615"))
