@@ -78,24 +78,117 @@ namespace Player
 					"endMovementDelay", 0.2f, "reactTriggerName", "ReactMajor", "effectRadius", 3f), Gesture.Slash, Target.AOE),
 				clips = new object[] { "Quake", Clip(0.3f, "DispatchImpactEffect", "Quake") },
 			},
+			// Bolt: a ranged shot at one enemy.
+			["o3009"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<SingleShotRangeAttack>().Set("attackId", "Bolt", "attackCode", "o3009", "triggerName", "Bolt",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Projectile(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Bolt", Clip(0.3f, "DispatchExecuteAttack", "Bolt") },
+			},
+			// Ray: a beam swept across the enemies.
+			["o3010"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Ray", "attackCode", "o3010", "triggerName", "Ray", "attackDuration", 2f,
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Ray", Clip(0.3f, "DispatchExecuteAttack", "Ray") },
+			},
+			// Hail: a rain on a spot that hits every enemy around it for the attack's time.
+			["o3011"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<RainAttack>().Set("attackId", "Hail", "attackCode", "o3011", "triggerName", "Hail",
+					"reactTriggerName", "ReactMajor", "attackDuration", 2f, "effectRadius", 3f, "ballDelayRange", new Vector2(0.1f, 0.3f)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Hail", Clip(0.3f, "DispatchExecuteAttack", "Hail") },
+			},
+			// Rally: a buff on the fighter itself that shortens its turns (double tap on it).
+			["o3012"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BuffAttack>().Set("attackId", "Rally", "attackCode", "o3012", "attackTrigger", "Rally"), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Rally", Clip(0.3f, "DispatchExecuteAttack", "Rally", 0.8f, "LateExecuteAttack", null) },
+			},
+			// Howl: a wolf summoned beside the fighter that shoots the enemy once and leaves.
+			["o3013"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<SummonAttack>().Set("attackId", "Howl", "attackCode", "o3013", "triggerName", "Howl", "initialAlpha", 0f,
+					"finalAlpha", 1f, "attackCount", 1, "summonHealth", 50f, "spawnPoint", SummonAttack.ESpawnPoint.FrontOfCharacter,
+					"finalOffset", new Vector2(0.5f, 0f), "summonPrefab", Wolf), Gesture.DoubleTap, Target.Enemy),
+				clips = new object[] { "Howl", Clip(0.3f, "DispatchExecuteAttack", "Howl") },
+			},
+			// Volley: a shot at each enemy slashed, one per cast event.
+			["o3014"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<MultipleProjectileAttack>().Set("attackId", "Volley", "attackCode", "o3014", "triggerName", "Volley",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffects", new MonoBehaviour[] { Projectile(go) },
+					"attackStartBoneName", new[] { "Weapon 1" }), Gesture.Slash, Target.Enemy),
+				clips = new object[] { "Volley", Clip(0.3f, "DispatchExecuteAttack", "Volley", 1.0f, "DispatchExecuteAttack", "Volley", 1.7f, "DispatchEndAttack", "Volley") },
+			},
+			// Meteor: a projectile onto a spot that hits every enemy around it.
+			["o3015"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<AOEProjectileAttack>().Set("attackId", "Meteor", "attackCode", "o3015", "triggerName", "Meteor",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "effectRadius", 3f, "attackEffect", Projectile(go)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Meteor", Clip(0.3f, "DispatchExecuteAttack", "Meteor") },
+			},
+			// Flare: a beam onto a spot that hits every enemy around it.
+			["o3016"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<BeamAOEAttack>().Set("attackId", "Flare", "attackCode", "o3016", "triggerName", "Flare",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "effectRadius", 3f, "attackEffect", Beam(go)), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Flare", Clip(0.3f, "DispatchExecuteAttack", "Flare") },
+			},
+			// Wall: a beam that raises a wall sweeping through the enemies.
+			["o3017"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<LaserWallAttack>().Set("attackId", "Wall", "attackCode", "o3017", "triggerName", "Wall",
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "beamEffect", Beam(go), "wallEffectPrefab", Wall), Gesture.Slash, Target.AOE),
+				clips = new object[] { "Wall", Clip(0.3f, "DispatchExecuteAttack", "Wall") },
+			},
+			// Shift: the fighter turns into a Shade (the game info's o1251) until the Shade falls (double tap on itself).
+			["o3018"] = new AttackKind
+			{
+				add = go => Trigger(go, go.AddComponent<ReplaceWizardAttack>().Set("attackId", "Shift", "attackCode", "o3018", "triggerName", "Shift",
+					"replaceWizardID", "o1251", "replacePrefab", Shade, "gestureTrigger", true), Gesture.DoubleTap, Target.Self),
+				clips = new object[] { "Shift", Clip(0.3f, "DispatchExecuteAttack", "Shift") },
+			},
 		};
 
 		static partial void RegisterCharacters()
 		{
 			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
+			Sprite frame = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
+			Wall = Resources.Prefab(() => new GameObject("Wall", typeof(SpriteEffect)).GetComponent<SpriteEffect>().Set("loopSpriteList", new[] { frame }, "loop", true, "duration", 1f).gameObject);
+			Shade = Resources.Prefab(() =>
+			{
+				GameObject shade = Fighter("Shade", new List<string> { "o3001", "o3007" });
+				shade.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3001", "o3007" });
+				return shade;
+			});
+			Wolf = Resources.Prefab(() =>
+			{
+				GameObject wolf = Fighter("Wolf", new List<string> { "o3002" });
+				wolf.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3002" });
+				wolf.GetComponent<WizardController>().Set("initialReadyTime", 1f);
+				return wolf;
+			});
 			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
 			foreach (JsonElement character in info.RootElement.GetProperty("characters").EnumerateArray())
 			{
 				string id = character.GetProperty("id").GetString(), name = character.GetProperty("name").GetString();
 				List<string> codes = character.GetProperty("baseAttackInfo").EnumerateArray().Select(a => a.GetProperty("id").GetString()).ToList();
 				Resources.RegisterPrefab("Characters/" + name + "/" + id + "." + name, () => Fighter(name, codes));
-				RuntimeAnimatorController controller = new RuntimeAnimatorController().OnTrigger("Death", Clip(1f, "DispatchDeathAnimationComplete", null));
-				foreach (string code in codes)
-					for (int i = 0; i < AttackKinds[code].clips.Length; i += 2) controller.OnTrigger((string)AttackKinds[code].clips[i], (AnimationClip)AttackKinds[code].clips[i + 1]);
+				RuntimeAnimatorController controller = Controller(codes);
 				AssetBundle.Register(id, asset => asset == id ? new Texture2D(512, 512) { name = id }
 					: asset == id + "_SkeletonData" ? ScriptableObject.CreateInstance<SkeletonDataAsset>()
 					: asset == id + "_Controller" ? controller : (UnityEngine.Object)null);
 			}
+		}
+
+		/// <summary>The animator controller of a fighter with these abilities: their clips, and its death.</summary>
+		static RuntimeAnimatorController Controller(List<string> codes)
+		{
+			RuntimeAnimatorController controller = new RuntimeAnimatorController().OnTrigger("Death", Clip(1f, "DispatchDeathAnimationComplete", null));
+			foreach (string code in codes)
+				for (int i = 0; i < AttackKinds[code].clips.Length; i += 2) controller.OnTrigger((string)AttackKinds[code].clips[i], (AnimationClip)AttackKinds[code].clips[i + 1]);
+			return controller;
 		}
 
 		/// <summary>A fighter: its body (animator, skeleton, collider, sound), its battle components, its attacks, and its UI.</summary>
@@ -140,5 +233,14 @@ namespace Player
 		/// <summary>The effect prefab the attacks' inspector fields point at: a sprite effect without frames, which plays
 		/// its start, loop and end and is gone.</summary>
 		static GameObject Effect;
+
+		/// <summary>A laser wall: a sprite effect that lasts the wall's sweep.</summary>
+		static GameObject Wall;
+
+		/// <summary>The fighter a ReplaceWizardAttack puts in its caster's place.</summary>
+		static GameObject Shade;
+
+		/// <summary>The summon a SummonAttack calls: a fighter outside the game info with a shot of its own.</summary>
+		static GameObject Wolf;
 	}
 }

@@ -146,6 +146,12 @@ public class BattleTests
 	[InlineData("o3002", "o545", "o2001", false)]
 	[InlineData("o3003", "o545", "o2001", true)]
 	[InlineData("o3008", "o1277", "o2003", true)]
+	[InlineData("o3009", "o2107", "o2001", false)]
+	[InlineData("o3010", "o2108", "o2001", false)]
+	[InlineData("o3014", "o2112", "o2001", true)]
+	[InlineData("o3015", "o2113", "o2003", true)]
+	[InlineData("o3016", "o2114", "o2003", true)]
+	[InlineData("o3017", "o2115", "o2003", true)]
 	public void Each_attack_kind_hits_its_targets_with_the_damage_of_its_ability(string code, string heroId, string battle, bool card)
 	{
 		using (GameRun run = Battle("o962", battle, heroId))
@@ -163,6 +169,78 @@ public class BattleTests
 			float each = ability.Damages[0].damage * hero.characterDamage / (ability.attackType == AttackType.AOE ? enemies.Length : 1);
 			for (int i = 0; i < enemies.Length; i++)
 				Assert.Equal(before[i] - each, enemies[i].health, 3);
+		}
+	}
+
+	[Fact]
+	public void A_rain_gives_each_enemy_under_it_the_whole_damage_of_its_ability_over_its_time()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o2109"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3011", enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up);
+			run.Until(() => enemies[0].health < before[0]);
+			float began = Time.time, half = 0;
+			run.Until(() => { if (half == 0 && Time.time - began >= 1f) half = enemies[0].health; return !hero.attacking; });
+			AttackInfo hail = hero.abilitesInfo.First(a => a.id == "o3011");
+			float damage = hail.Damages[0].damage * hero.characterDamage, frame = damage / hail.AttackDuration * Time.deltaTime;
+			Assert.InRange(before[0] - half, damage / 2 - 2 * frame, damage / 2 + 2 * frame);
+			for (int i = 0; i < enemies.Length; i++)
+				Assert.InRange(before[i] - enemies[i].health, damage - frame, damage + 2 * frame);
+		}
+	}
+
+	[Fact]
+	public void A_buff_shortens_its_casters_turns_by_its_share()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2110"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Assert.True(TurnOf(run, hero));
+			float timeout = hero.TurnTimer.Timeout;
+			Play(hero, "o3012", hero.transform.position + Vector3.up);
+			BuffAttack rally = hero.GetComponents<BuffAttack>().First(b => b.AttackCode == "o3012");
+			run.Until(() => rally.IsActive);
+			run.Until(() => hero.TurnTimer.Timeout != timeout);
+			Assert.Equal(timeout * (1f - rally.AttackDuration / 100f), hero.TurnTimer.Timeout, 3);
+		}
+	}
+
+	[Fact]
+	public void A_summon_joins_its_casters_side_hits_the_enemy_with_the_summons_ability_and_leaves()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2111"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
+			Assert.True(TurnOf(run, hero));
+			float before = enemy.health;
+			Play(hero, "o3013", enemy.transform.position + Vector3.up);
+			WizardController wolf = null;
+			run.Until(() => (wolf = Fighters(Team.Left).FirstOrDefault(w => w.summonParent == hero)) != null);
+			run.Until(() => enemy.health < before);
+			Assert.Equal(before - hero.abilitesInfo.First(a => a.id == "o3013").Damages[0].damage * hero.characterDamage, enemy.health, 3);
+			run.Until(() => !wolf.gameObject.activeSelf);
+			Assert.DoesNotContain(wolf, Fighters(Team.Left));
+		}
+	}
+
+	[Fact]
+	public void A_replacement_takes_its_casters_place_with_the_abilities_of_its_character()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2116"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			Assert.True(TurnOf(run, hero));
+			Play(hero, "o3018", hero.transform.position + Vector3.up);
+			WizardController shade = null;
+			run.Until(() => (shade = Fighters(Team.Left).FirstOrDefault(w => w != hero && w.gameObject.activeInHierarchy)) != null && shade.InBase);
+			Assert.False(hero.enabled || hero.GetComponent<MeshRenderer>().enabled);
+			Assert.Equal(hero.CurrentBasePosition, (Vector2)shade.transform.position);
+			CharacterInfo character = GameDb.DB.GetCharacterById("o1251");
+			Assert.All(shade.GetComponents<IAttack>(), a => Assert.Equal(character.baseAttackInfo.First(i => i.id == a.AttackCode).Damages[0].damage, a.Damages[0].damage));
 		}
 	}
 
