@@ -49,6 +49,8 @@ namespace UnityEngine
 			pumps.Clear();
 			Errors.Clear();
 			Time.Reset();
+			// Each start of the headless player draws the same random numbers, so runs repeat.
+			Random.InitState(12345);
 			Application.QuitRequested = false;
 			Application.OpenedUrls.Clear();
 			SceneManagement.SceneManager.Reset();
