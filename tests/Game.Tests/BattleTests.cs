@@ -69,20 +69,10 @@ public class BattleTests
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
 
-	/// <summary>Touches the screen where the point of the arena is seen, for a frame.</summary>
-	static void Tap(Vector3 world)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-		Input.SetMouseButton(0, true);
-		FrameLoop.Step();
-		Input.SetMouseButton(0, false);
-		FrameLoop.Step();
-	}
-
 	static void DoubleTap(WizardController target)
 	{
-		Tap(target.transform.position + Vector3.up);
-		Tap(target.transform.position + Vector3.up);
+		GameRun.Tap(target.transform.position + Vector3.up);
+		GameRun.Tap(target.transform.position + Vector3.up);
 	}
 
 	/// <summary>Waits for the hero's turn (or the end of the battle); the turn is then the test's to play.</summary>

@@ -54,6 +54,16 @@ public sealed class GameRun : IDisposable
 
 	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
 
+	/// <summary>Touches the screen where the point of the arena is seen, for a frame.</summary>
+	public static void Tap(Vector3 world)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
+		Input.SetMouseButton(0, true);
+		FrameLoop.Step();
+		Input.SetMouseButton(0, false);
+		FrameLoop.Step();
+	}
+
 	/// <summary>Ends this run of the game and starts the next: quits (unless the system ends it in the background
 	/// without telling it), then drops the world; the data folder and the server (with its users) stay.</summary>
 	public void Restart(bool quit = true)

@@ -147,11 +147,7 @@ public sealed class PvpRun : IDisposable
 	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
 	public static void Tap(WizardController target)
 	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(target.transform.position + Vector3.up);
-		Input.SetMouseButton(0, true);
-		FrameLoop.Step();
-		Input.SetMouseButton(0, false);
-		FrameLoop.Step();
+		GameRun.Tap(target.transform.position + Vector3.up);
 	}
 
 	public void Dispose()

@@ -42,15 +42,6 @@ public class TutorialTests
 		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
 	}
 
-	static void Tap(Vector3 world)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-		Input.SetMouseButton(0, true);
-		FrameLoop.Step();
-		Input.SetMouseButton(0, false);
-		FrameLoop.Step();
-	}
-
 	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked, and on the hero's turn a
 	/// double tap on the weakest enemy in base. Returns the winning team.</summary>
 	static Team Fight(GameRun run)
@@ -64,7 +55,7 @@ public class TutorialTests
 			if (Find<DialogueView>() != null) { Find<DialogueView>().SkipButtonClick(); FrameLoop.Step(); continue; }
 			if (arena.isTapToBlockTutorial || arena.tapToBlockButton.interactable) { arena.TapToBlock(); FrameLoop.Step(); continue; }
 			WizardController enemy = WizardController.FindAll(Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
-			if (enemy != null && !arena.isGameOver) { Tap(enemy.transform.position + Vector3.up); Tap(enemy.transform.position + Vector3.up); }
+			if (enemy != null && !arena.isGameOver) { GameRun.Tap(enemy.transform.position + Vector3.up); GameRun.Tap(enemy.transform.position + Vector3.up); }
 			else FrameLoop.Step();
 		}
 		return arena.winningTeam;
