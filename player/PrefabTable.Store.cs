@@ -145,11 +145,14 @@ namespace Player
 		}
 
 		/// <summary>The dice opening: the die to drag (three levels in, as the drag copy goes to the panel) onto the
-		/// drop area, the summary panel with its button, and the row of reward cells with its template first.</summary>
+		/// drop area, the summary panel with its button, and the row of reward cells with its template first; it is removed
+		/// when it has slid back.</summary>
 		static GameObject DiceRewardsPanel()
 		{
-			GameObject root = new GameObject("DiceRewardsPanel", typeof(global::DiceRewardsPanel)) { tag = "DiceRewardsPanel" };
+			GameObject root = new GameObject("DiceRewardsPanel", typeof(global::DiceRewardsPanel), typeof(Animator)) { tag = "DiceRewardsPanel" };
 			global::DiceRewardsPanel p = root.GetComponent<global::DiceRewardsPanel>();
+			p.diceRewardAnimator = root.GetComponent<Animator>();
+			p.diceRewardAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 			p.dragComponent = Child(Child(Child(root, "DiceArea"), "DiceHolder"), "Drag", typeof(DiceDrag)).GetComponent<DiceDrag>();
 			p.dragComponent.rewardsPanel = p;
 			p.dragComponent.tagName = "DiceDrop";

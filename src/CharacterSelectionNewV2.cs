@@ -211,6 +211,11 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             setData();
             setUI();
+            // After the lists are built: the unlocked hero joins them through OnCharacterUnlock, once.
+            if (SessionDb.DB.GetAllNonCustomCharacters().Count <= 1)
+            {
+                TutorialController.Instance.UnlockTutorialCharacter();
+            }
         }
         UIManager.Instance.SceneLoading(false);
         if (!CheckCharacterSelectionTutorial())
@@ -267,11 +272,6 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         availableCharactersInfo.Sort((x, y) => y.Power.CompareTo(x.Power));
 
         List<DialogueData> beforeDiceDialogues = Utility.IsDialogueAvailable(RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode, DialogueData.DialogueTime.SelectSquad);
-
-        if (SessionDb.DB.GetAllNonCustomCharacters().Count <= 1)
-        {
-            TutorialController.Instance.UnlockTutorialCharacter();
-        } 
 
         if (isBeforeDiceDialoguesEnabled && beforeDiceDialogues != null && beforeDiceDialogues.Count > 0)
         {

@@ -25,13 +25,13 @@ public class DataTests
 			Assert.Contains(dice, s => s.id == "o1149");
 			Assert.All(dice, s => Assert.StartsWith("oc78-", s.productType));
 			Assert.Contains(db.GetAllLockedCharacters(), c => c.id == "o2101");
-			Assert.DoesNotContain(db.GetAllLockedCharacters(), c => c.id == "o545");
+			Assert.DoesNotContain(db.GetAllLockedCharacters(), c => c.id == "o615");
 			ATBaseModel card = db.GetObject(Constants.CHARACTER_CARD_CATEGORY, "o545");
 			Assert.Equal("o545", card.id);
 			Assert.NotSame(db.GetCharacterById("o545"), card);
 
 			SessionDb session = SessionDb.DB;
-			Assert.Equal(new[] { "o615", "o545" }, session.GetAllCharacters().Select(c => c.id));
+			Assert.Equal(new[] { "o615" }, session.GetAllCharacters().Select(c => c.id));
 			Assert.Equal(0, session.GetEpisodeWonBattlesCount());
 			Assert.Equal("o962", session.GetCurrentEpisodeCode());
 		}
@@ -89,6 +89,7 @@ public class DataTests
 		using (GameRun.ToMainMenu())
 		{
 			SessionDb db = SessionDb.DB;
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o545"));
 			CharacterInfo mage = db.GetCharacterById("o545");
 			TierInfo common = GameDb.DB.GetTierById("o1012"), rare = GameDb.DB.GetTierById("o1013");
 			db.currency.Add(CurrencyType.Coins, 2000);
@@ -169,6 +170,7 @@ public class DataTests
 			db.currency.Add(CurrencyType.Coins, 321);
 			db.currency.LivesEndTime = 12345;
 			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o545"));
 			db.AddLockedCharacter(GameDb.DB.GetCharacterById("o2102"));
 			Utility.UpdateCharacterXp("o545", 260);
 			Utility.UpdateCharacterRank("o545", 2);

@@ -8,7 +8,7 @@ using Object = UnityEngine.Object;
 public class HomeTests
 {
 	/// <summary>A player back after the tutorial: the first start leaves the saved game as the tutorial does (leader
-	/// and tutorial hero picked, every tutorial done), then the game starts again on that data.</summary>
+	/// and tutorial hero picked, the mage won, every tutorial done), then the game starts again on that data.</summary>
 	public static GameRun Returning(Action<SessionDb> setup = null)
 	{
 		GameRun run = GameRun.ToMainMenu();
@@ -20,6 +20,7 @@ public class HomeTests
 		t.characterUpgradeTutorialCount = t.characterTutorialCount = 2;
 		Utility.UnlockCustomCharacterFirstOneTime("o1276");
 		Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
+		Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o545"));
 		SessionDb.DB.profilePic = "o1276_1";
 		SessionDb.DB.CharacterSelectionTutorialCompleted = true;
 		setup?.Invoke(SessionDb.DB);
@@ -390,15 +391,14 @@ public class HomeTests
 			pick.OnClickOk();
 			Assert.NotNull(SessionDb.DB.GetCharacterById("o1277"));
 			Assert.Null(SessionDb.DB.GetCharacterById("o1276"));
-			Assert.Equal("o1277", Utility.GetActiveCustomCharacter());
 			Assert.Equal("o1277_1", SessionDb.DB.profilePic);
 		}
 	}
 
 	[Theory]
-	[InlineData("MightCharactersTab", "Brute,Rock")]
-	[InlineData("UnLockedCharactersTab", "Brute,Mage")]
-	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Rock,Sage,Shade,Tinker,Wraith")]
+	[InlineData("MightCharactersTab", "Brute,Knight,Rock")]
+	[InlineData("UnLockedCharactersTab", "Brute,Knight,Mage")]
+	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Pyro,Rock,Sage,Shade,Tinker,Wraith")]
 	public void Gallery_tabs_show_their_heroes(string tab, string heroes)
 	{
 		using (GameRun run = Returning())

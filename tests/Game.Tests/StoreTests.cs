@@ -124,11 +124,11 @@ public class StoreTests
 		}
 	}
 
-	/// <summary>The chest of a won battle on the mage, as the victory screen leaves it: a die opening in the given seconds.</summary>
+	/// <summary>The chest of a won battle on the knight, as the victory screen leaves it: a die opening in the given seconds.</summary>
 	static void HeroDie(int seconds)
 	{
 		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).ToList();
-		Utility.AddTreasureToCharacter("o545", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
+		Utility.AddTreasureToCharacter("o1276", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
 	}
 
 	/// <summary>Drags the die of the rewards panel onto its drop area.</summary>
@@ -156,7 +156,7 @@ public class StoreTests
 			die.RollTapAction();
 			run.Wait(1);
 			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
-			run.Until(() => SessionDb.DB.GetCharacterById("o545").tresureChest.Count == 0, 30);
+			run.Until(() => SessionDb.DB.GetCharacterById("o1276").tresureChest.Count == 0, 30);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
 			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
@@ -180,7 +180,7 @@ public class StoreTests
 			run.Wait(0.2f);
 			Assert.Equal(opened ? DiceState.Claim_State : DiceState.Timer_State, die.diceState);
 			Assert.Equal(opened ? gems - 10 : gems, SessionDb.DB.currency.Get(CurrencyType.Gems));
-			Assert.Equal(opened, int.Parse(SessionDb.DB.GetCharacterById("o545").diceEndTime) <= ServerTimer.Instance.ServerTimeStamp);
+			Assert.Equal(opened, int.Parse(SessionDb.DB.GetCharacterById("o1276").diceEndTime) <= ServerTimer.Instance.ServerTimeStamp);
 		}
 	}
 

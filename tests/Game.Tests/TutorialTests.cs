@@ -61,7 +61,8 @@ public class TutorialTests
 		return arena.winningTeam;
 	}
 
-	/// <summary>The results after the battle: the dialogues, the result screen and the chest, back to the main menu.</summary>
+	/// <summary>The results after the battle, each looked at before it is tapped: the dialogues, the result screen and the
+	/// chest, back to the main menu.</summary>
 	static void LeaveResults(GameRun run)
 	{
 		while (SceneManager.GetActiveScene().buildIndex != (int)Scenes.MainMenu)
@@ -69,10 +70,12 @@ public class TutorialTests
 			BattleOver result = null;
 			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu || Find<DialogueView>() != null || Find<BattleRewardDice>() != null
 				|| (result = Find<BattleOver>()) != null && result.GetComponent<UnityEngine.UI.Button>().interactable, 30f);
+			FrameLoop.Step();
 			if (Find<DialogueView>() != null) Find<DialogueView>().SkipButtonClick();
 			else if (Find<BattleRewardDice>() != null) Find<BattleRewardDice>().TapAction();
-			else if (result != null && result.type == BattleOver.BattleOverType.BattleVictory) result.OnClickBattleVictory();
-			else if (result != null) result.OnClickBattleDefeat();
+			else if (result == null || !result.GetComponent<UnityEngine.UI.Button>().interactable) continue;
+			else if (result.type == BattleOver.BattleOverType.BattleVictory) result.OnClickBattleVictory();
+			else result.OnClickBattleDefeat();
 			run.Wait(0.5f);
 		}
 	}
@@ -100,7 +103,7 @@ public class TutorialTests
 	}
 
 	[Fact]
-	public void A_new_player_wins_the_first_story_battle_in_group_3_with_its_lessons_then_rolls_the_dice_of_group_4()
+	public void A_new_player_wins_the_first_story_battle_with_its_lessons_rolls_the_dice_and_wins_the_second_battle_to_the_end_of_the_tutorial()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
@@ -118,6 +121,7 @@ public class TutorialTests
 			run.Wait(1f);
 			Assert.Equal(LocalizationManager.Instance.GetText("tutorialFirstSquadInfo"), Find<HintPopUp>().descriptionText.text);
 			Assert.Equal(6, Tc.GetTutorialCurrentStep());
+			Assert.True(squad.BattleButton.interactable);
 			squad.BattleButtonClick(false);
 			Assert.Equal(7, Tc.GetTutorialCurrentStep());
 
@@ -141,6 +145,29 @@ public class TutorialTests
 			Assert.True(Tc.sessionInfo.isDiceTutorialCompleted);
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
+
+			dice.CloseButtonAction();
+			run.Until(() => Find<DiceRewardsPanel>() == null);
+			run.Until(() => Find<MainScreenScroll>() != null);
+			run.Wait(1f);
+			NewLevelItem[] map = OpenStoryMap(run);
+			map[1].OnClick();
+			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
+			run.Wait(1f);
+			Assert.Equal(4, Tc.GetTutorialCurrentStep());
+			CSCharacterCell[] listed = squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray();
+			string tutorialHero = SessionDb.DB.GetAllCharacters().Last().id;
+			Assert.Equal(new[] { "o615", "o1276", tutorialHero }, SessionDb.DB.GetAllCharacters().Select(c => c.id));
+			Assert.Contains(tutorialHero, new[] { "o2101", "o565" });
+			Assert.Equal(new[] { tutorialHero }, listed.Select(c => c.CharacterCode));
+			Assert.Contains("o1276", squad.selectedHeroesCodes);
+			foreach (CSCharacterCell cell in listed) { cell.OnCharacterCellClick(); run.Wait(1f); }
+			Assert.True(squad.BattleButton.interactable);
+			squad.BattleButtonClick(false);
+			Assert.Equal(Team.Left, Fight(run));
+			LeaveResults(run);
+			Assert.Equal(4, Tc.sessionInfo.groupCompleted);
+			Assert.True(Tc.sessionInfo.IsTutorialCompleted);
 		}
 	}
 
@@ -154,7 +181,7 @@ public class TutorialTests
 			tutorial.isDiceTutorialCompleted = tutorial.isBattleRewardTutorialCompleted = true;
 			Utility.UnlockCustomCharacterFirstOneTime("o1276");
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0);
-			SessionDb.DB.heroList = "o545";
+			SessionDb.DB.heroList = "o1276";
 			SessionDb.DB.Save();
 			run.Restart();
 			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
@@ -162,10 +189,13 @@ public class TutorialTests
 			CharacterSelectionNewV2 squad = null;
 			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
 			run.Wait(1f);
+			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray()) { cell.OnCharacterCellClick(); run.Wait(1f); }
 			squad.BattleButtonClick(false);
-			int step = Tc.GetTutorialCurrentStep();
-			Assert.True(step > 1);
+			Assert.True(Tc.GetTutorialCurrentStep() > 1);
 
+			// The squad is worn down to its last breath, so the player's fight is lost.
+			run.Until(() => Arena != null && Arena.isBattleStarted, 30f);
+			foreach (WizardController hero in WizardController.FindAll(Team.Left)) hero.health = 1;
 			Assert.Equal(Team.Right, Fight(run));
 			run.Until(() => Find<BattleOver>() != null);
 			run.Wait(0.5f);
