@@ -34,7 +34,7 @@ namespace Player
 				log.PlayerDeckCell = Cell(log.PlayerDeckContent, "PlayerDeckCell");
 				return root;
 			});
-			Simple("Prefabs/UI/AsyncPVP/PVPSearching");
+			Simple("Prefabs/UI/AsyncPVP/PVPSearching", typeof(PVPSearching));
 			Resources.RegisterPrefab("Prefabs/UI/AsyncPVP/PVPOpponentSelect", () =>
 			{
 				GameObject root = new GameObject("PVPOpponentSelect", typeof(AsyncPVPOpponentSelect));

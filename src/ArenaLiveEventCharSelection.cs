@@ -484,6 +484,7 @@ public class ArenaLiveEventCharSelection : LiveCharacterSelectionNewV2
 			    GameObject buttonObject = (GameObject) (Instantiate(Resources.Load("Prefabs/UI/AsyncPVP/PVPSearching")));
 			    buttonObject.transform.SetParent(UIManager.Instance.HudControllerInstance.transform.parent, false);
 			    buttonObject.transform.SetAsLastSibling();
+			    buttonObject.GetComponent<PVPSearching>().Search(GetMatchUserAPIModel());
 		    }
 
 	    }

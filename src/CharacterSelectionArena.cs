@@ -480,6 +480,7 @@ public class CharacterSelectionArena : CharacterSelectionNewV2
         GameObject PvpSearch = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/AsyncPVP/PVPSearching")));
         PvpSearch.transform.SetParent(UIManager.Instance.HudControllerInstance.transform.parent, false);
         PvpSearch.transform.SetAsLastSibling();
+        PvpSearch.GetComponent<PVPSearching>().Search(GetMatchUserAPIModel());
     }
 
 

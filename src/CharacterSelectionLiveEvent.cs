@@ -459,6 +459,7 @@ public class CharacterSelectionLiveEvent : CharacterSelectionNewV2
 				GameObject pvpSearching = (GameObject)Instantiate(Resources.Load("Prefabs/UI/AsyncPVP/PVPSearching"));
 				pvpSearching.transform.SetParent(UIManager.Instance.HudControllerInstance.transform.parent, false);
 				pvpSearching.transform.SetAsLastSibling();
+				pvpSearching.GetComponent<PVPSearching>().Search(GetMatchUserAPIModel());
 			}
 		}
 		else

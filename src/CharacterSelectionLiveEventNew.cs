@@ -543,6 +543,7 @@ public class CharacterSelectionLiveEventNew : LiveCharacterSelectionNewV2
                 GameObject searching = ((GameObject)Instantiate(Resources.Load("Prefabs/UI/AsyncPVP/PVPSearching")));
                 searching.transform.SetParent(UIManager.Instance.HudControllerInstance.transform.parent, false);
                 searching.transform.SetAsLastSibling();
+                searching.GetComponent<PVPSearching>().Search(GetMatchUserAPIModel());
             }
         }
         else

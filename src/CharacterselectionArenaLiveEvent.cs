@@ -453,6 +453,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 		pvpSearch.transform.SetParent (UIManager.Instance.HudControllerInstance.transform.parent, false);
 
 		pvpSearch.transform.SetAsLastSibling ();
+		pvpSearch.GetComponent<PVPSearching>().Search(GetMatchUserAPIModel());
 	}
 	void ShowCoinsAnimation (int count)
 	{

@@ -254,6 +254,33 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void A_new_attack_searches_a_rival_of_the_arena_fights_its_team_and_reports_the_result_for_both_players()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Team("o1601", "o130|1");
+			pvp.OpenArena().OnClickNextAction();
+			pvp.Run.Wait(1);
+			PvpRun.Pick("o545");
+			UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().ContinueButtonClick();
+			AsyncPVPOpponentSelect opponent = null;
+			pvp.Run.Until(() => (opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>()) != null);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<PVPSearching>());
+			Assert.Equal("RIVAL", opponent.opponentName.text);
+			Assert.Equal(new[] { "o130" }, SessionDb.DB.enemies.Select(e => e.id));
+			opponent.OnClickFight();
+			ArenaManager arena = null;
+			pvp.Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+			pvp.Fight(arena);
+			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
+			pvp.Result();
+			ArenaInfo info = GameDb.DB.GetArenaById("o1601");
+			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"0\",\"event_score\":\"" + info.attackWinTrophies + "\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"1\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
+		}
+	}
+
+	[Fact]
 	public void A_lost_defence_starts_a_revenge_on_that_rival_paid_with_the_arena_entry()
 	{
 		using (PvpRun pvp = new PvpRun())
