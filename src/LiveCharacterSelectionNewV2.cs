@@ -831,9 +831,11 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 		if (Utility.IsInternetAvailable())
 		{
 			GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Green_Button_Effect);
-			// Battle needs at least its cost in lives; otherwise an alert shows the shortfall.
+			// Battle needs at least its cost in lives, which it takes, as the story squad does; otherwise an alert
+			// shows the shortfall.
 			if (SessionDb.DB.currency.Get(CurrencyType.Lives) >= battleInfo.cost)
 			{
+				SessionDb.DB.currency.Deduct(CurrencyType.Lives, battleInfo.cost, "Live");
 				// Empty slots are dropped, so the stored squad can be shorter than
 				// selectedHeroCount.
 				selectedHeroesCodes = selectedHeroesCodes.Where(x => !string.IsNullOrEmpty(x)).ToArray();

@@ -468,7 +468,7 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void A_live_events_stages_are_won_with_the_squad_saved_for_it_and_its_reward_claimed_once_all_are_won()
+	public void A_live_events_stages_are_paid_won_with_the_squad_saved_for_it_and_its_reward_claimed_once_all_are_won()
 	{
 		using (PvpRun pvp = new PvpRun(setup: db => db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4))
 		{
@@ -480,7 +480,9 @@ public class PvpTests
 			pvp.Run.Wait(1);
 			foreach (string stage in new[] { "o2021", "o2022" })
 			{
+				int lives = SessionDb.DB.currency.Get(CurrencyType.Lives);
 				Assert.Equal(BattleOver.BattleOverType.BattleVictory, pvp.PlayStage("o545", "o2101").type);
+				Assert.Equal(lives - GameDb.DB.GetCombatById(stage).cost, SessionDb.DB.currency.Get(CurrencyType.Lives));
 				Assert.Equal((CombatGamePlayType.LiveEventCombat, "o1701", stage), (GameManager.Instance.CombatType, RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode));
 				Assert.True(Utility.IsliveEventBattleCompleted("o1701", stage));
 				pvp.Restart();
