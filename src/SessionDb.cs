@@ -990,7 +990,7 @@ public class SessionDb : MonoBehaviour
 
 	/// <summary>
 	/// Makes the state a new player's: the heroes GameDb marks unlocked, no currency, every story episode and
-	/// achievement from the start, the arena with the lowest trophy range as default, the tutorial at the leader pick,
+	/// achievement from the start, the first episode current, the arena with the lowest trophy range as default, the tutorial at the leader pick,
 	/// and the saved fields as declared.
 	/// </summary>
 	public void LoadHUDDefaultValues()
@@ -1026,6 +1026,8 @@ public class SessionDb : MonoBehaviour
 		ReadFields(newPlayerValues);
 		ArenaInfo firstArena = gameDb.GetAllArenaInfo().OrderBy(a => a.minTrophiesRange).FirstOrDefault();
 		defaultArenaCode = firstArena == null ? string.Empty : firstArena.id;
+		// The first episode is current, so a new player's story map opens its card (the tutorial has the cards' toggles off).
+		currentEpisodeCode = episodes.Count == 0 ? string.Empty : episodes[0].id;
 		UpdateTotalTokensCount();
 	}
 

@@ -54,6 +54,12 @@ public sealed class GameRun : IDisposable
 
 	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
 
+	/// <summary>Runs one of the player's commands (tap, drag, set, call, pause, ...) and returns what it prints.</summary>
+	public string Cmd(string line) { return Player.Program.Run(line); }
+
+	/// <summary>The object's path as the player's show prints it, for a command.</summary>
+	public static string PathOf(Component c) { return Player.Program.PathOf(c.transform); }
+
 	/// <summary>Touches the screen where the point of the arena is seen, for a frame.</summary>
 	public static void Tap(Vector3 world)
 	{

@@ -12,13 +12,15 @@ namespace UnityEngine.UI
 		public bool IsInteractable() { return interactable && isActiveAndEnabled; }
 	}
 
-	public class Button : Selectable
+	public class Button : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ButtonClickedEvent : UnityEvent { }
 		public ButtonClickedEvent onClick { get; set; } = new ButtonClickedEvent();
+		/// <summary>A touch released on the button: onClick runs when it is active and interactable.</summary>
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) onClick.Invoke(); }
 	}
 
-	public class Toggle : Selectable
+	public class Toggle : Selectable, IPointerClickHandler
 	{
 		[Serializable] public class ToggleEvent : UnityEvent<bool> { }
 		public ToggleEvent onValueChanged = new ToggleEvent();
@@ -37,6 +39,9 @@ namespace UnityEngine.UI
 		}
 
 		bool InScene() { return isActiveAndEnabled && !gameObject.isAsset; }
+		/// <summary>A touch released on the toggle flips it when it is active and interactable (in a group that allows no
+		/// switch-off, the one on stays on).</summary>
+		public virtual void OnPointerClick(PointerEventData eventData) { if (IsInteractable()) isOn = !isOn; }
 		void OnEnable() { if (groupValue != null && on && InScene()) groupValue.TurnOthersOff(this); }
 		/// <summary>Fires onValueChanged when it changes; in a group, turning one on turns the others off, and the last one on
 		/// stays on unless the group allows all off.</summary>
