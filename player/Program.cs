@@ -1,8 +1,8 @@
 // The start of the stand-in player: starts the stand-in server (unless GAME_SERVER_URL is set), registers the
 // scene and prefab tables, loads the first scene, then runs the commands read from standard input:
 //   wait S                      run S seconds of frames
-//   call [PATH] Type.Method [args] call a public method of that type's component on the object at PATH, or else of
-//                               the first live one (as a button wired to it in the editor does)
+//   call [PATH] Type.Method [args] call a public method of that type's component on the object at PATH (or up its
+//                               parents), or else of the first live one, as a button at PATH wired to it in the editor does
 //   show                        print the live objects with the text they show and the controls to touch
 //   tap PATH                    touch the object and let go (a button, a toggle, pointer handlers, or the arena)
 //   drag PATH PATH              drag the first object to where the second is seen
@@ -98,16 +98,17 @@ namespace Player
 			return type != null && type.GetMethods(BindingFlags.Public | BindingFlags.Instance).Any(m => m.Name == token.Substring(dot + 1));
 		}
 
-		/// <summary>Calls a public method of the component of a type on the object (or else of the first live one), with
-		/// the arguments converted. A button or toggle on that object that a touch would not reach ignores it.</summary>
+		/// <summary>Calls a public method of the component of a type on the object or up its parents (or else of the first
+		/// live one), with the arguments converted, as the object's button wired to it does: a button or toggle on that
+		/// object that a touch would not reach ignores it.</summary>
 		public static string Call(GameObject on, string target, string[] args)
 		{
 			int dot = target.LastIndexOf('.');
 			string typeName = target.Substring(0, dot), methodName = target.Substring(dot + 1);
 			Type type = typeof(GameManager).Assembly.GetType(typeName) ?? throw new ArgumentException("no type " + typeName);
-			Component target0 = (on == null ? UnityEngine.Object.FindObjectOfType(type) : on.GetComponent(type)) as Component
-				?? throw new ArgumentException("no live " + typeName + (on == null ? "" : " on " + PathOf(on.transform)));
-			if (Untouchable(target0.gameObject) is string why) return "ignored: " + why;
+			Component target0 = (on == null ? UnityEngine.Object.FindObjectOfType(type) : on.GetComponentsInParent(type, true).FirstOrDefault()) as Component
+				?? throw new ArgumentException("no live " + typeName + (on == null ? "" : " on or above " + PathOf(on.transform)));
+			if (Untouchable(on ?? target0.gameObject) is string why) return "ignored: " + why;
 			MethodInfo method = type.GetMethods(BindingFlags.Public | BindingFlags.Instance)
 				.FirstOrDefault(m => m.Name == methodName && m.GetParameters().Count(p => !p.IsOptional) <= args.Length && m.GetParameters().Length >= args.Length)
 				?? throw new ArgumentException("no method " + target + " for " + args.Length + " arguments");
