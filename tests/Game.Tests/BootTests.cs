@@ -217,10 +217,10 @@ public class BootTests
 	}
 
 	/// <summary>The shipped game info with the master values changed.</summary>
-	static string GameInfoWith(System.Action<JsonObject> change)
+	internal static string GameInfoWith(System.Action<JsonObject> change, bool whole = false)
 	{
 		JsonObject info = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"))).AsObject();
-		change(info["masterValues"].AsObject());
+		change(whole ? info : info["masterValues"].AsObject());
 		string path = Path.Combine(Path.GetTempPath(), "gameinfo-" + System.Guid.NewGuid().ToString("N") + ".json");
 		File.WriteAllText(path, info.ToJsonString());
 		return path;

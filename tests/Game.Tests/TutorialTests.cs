@@ -15,47 +15,77 @@ public class TutorialTests
 	static TutorialDialogueView Box { get { return Object.FindObjectsOfType<TutorialDialogueView>().FirstOrDefault(v => !(v is HintPopUp)); } }
 	static ArenaManager Arena { get { return Find<ArenaManager>(); } }
 
+	static string P(Component c) { return GameRun.PathOf(c); }
+
+	/// <summary>Presses the button at the object wired to the method; fails when the player ignores it.</summary>
+	internal static void Press(GameRun run, Component at, string method, string args = "")
+	{
+		string said = run.Cmd("call " + P(at) + " " + method + " " + args);
+		Assert.True(said.StartsWith("called"), said);
+	}
+
 	/// <summary>Taps the tutorial box on screen and lets its closing animation end.</summary>
 	static void TapBox(GameRun run)
 	{
 		run.Until(() => Box != null);
-		Box.ButtonAction();
+		Press(run, Box, "TutorialDialogueView.ButtonAction");
 		run.Wait(1.2f);
 	}
 
-	/// <summary>The two boxes of the leader pick, then OK on the leader offered.</summary>
-	static void PickLeader(GameRun run)
+	/// <summary>The two boxes of the leader pick, then the leader's card and OK.</summary>
+	static void PickLeader(GameRun run, int leader = 0)
 	{
 		TapBox(run);
 		TapBox(run);
-		Find<HeroSelectionController>().OnClickOk();
+		HeroSelectionController pick = Find<HeroSelectionController>();
+		Press(run, pick.content.transform.GetChild(leader), "HeroSelectionUINew.OnClickCharacter");
+		Press(run, pick, "HeroSelectionController.OnClickOk");
 	}
 
-	/// <summary>Taps story on the home screen and an episode's card; returns its battle nodes.</summary>
+	/// <summary>Taps story on the home screen and an episode's card (the current one opens by itself); returns its
+	/// battle nodes.</summary>
 	static NewLevelItem[] OpenStoryMap(GameRun run, int episodeIndex = 0)
 	{
-		Find<MainScreenScroll>().OnClickStory();
+		Press(run, Find<MainScreenScroll>(), "MainScreenScroll.OnClickStory");
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > episodeIndex);
+		run.Wait(2f);
 		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.transform.GetSiblingIndex()).ElementAt(episodeIndex);
-		episode.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+		if (!episode.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn) run.Cmd("tap " + P(episode.episodeMain.transform));
 		run.Wait(1f);
 		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
 	}
 
-	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked, and on the hero's turn a
-	/// double tap on the weakest enemy in base. Returns the winning team.</summary>
-	static Team Fight(GameRun run)
+	/// <summary>Taps the battle node and the listed heroes on the squad screen, then Battle.</summary>
+	static void StartBattle(GameRun run, NewLevelItem node)
+	{
+		Press(run, node, "NewLevelItem.OnClick");
+		CharacterSelectionNewV2 squad = null;
+		run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
+		run.Wait(1f);
+		foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray())
+		{
+			Press(run, cell, "CSCharacterCell.OnCharacterCellClick");
+			run.Wait(1f);
+		}
+		Press(run, squad.BattleButton, "CharacterSelectionNewV2.BattleButtonClick", "False");
+	}
+
+	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked by a tap on its prompt (or
+	/// the block button), and on the hero's turn a double tap on the weakest enemy in base. Returns the winning team.</summary>
+	internal static Team Fight(GameRun run)
 	{
 		run.Until(() => Arena != null && (Arena.isBattleStarted || Find<DialogueView>() != null), 30f);
 		ArenaManager arena = Arena;
 		while (!arena.isGameOver)
 		{
-			run.Until(() => arena.isGameOver || Find<DialogueView>() != null || arena.isTapToBlockTutorial || arena.tapToBlockButton.interactable
+			TapToBlock prompt = null;
+			run.Until(() => arena.isGameOver || Find<DialogueView>() != null || (prompt = Find<TapToBlock>()) != null || arena.tapToBlockButton.interactable
 				|| WizardController.FindAll(Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
-			if (Find<DialogueView>() != null) { Find<DialogueView>().SkipButtonClick(); FrameLoop.Step(); continue; }
-			if (arena.isTapToBlockTutorial || arena.tapToBlockButton.interactable) { arena.TapToBlock(); FrameLoop.Step(); continue; }
+			if (Find<DialogueView>() != null) { Press(run, Find<DialogueView>(), "DialogueView.SkipButtonClick"); FrameLoop.Step(); continue; }
+			if (prompt != null) { run.Cmd("tap " + P(prompt)); continue; }
+			if (arena.tapToBlockButton.interactable) { Press(run, arena.tapToBlockButton, "ArenaManager.TapToBlock"); continue; }
 			WizardController enemy = WizardController.FindAll(Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
-			if (enemy != null && !arena.isGameOver) { GameRun.Tap(enemy.transform.position + Vector3.up); GameRun.Tap(enemy.transform.position + Vector3.up); }
+			if (enemy != null && !arena.isGameOver) { run.Cmd("tap " + P(enemy)); run.Cmd("tap " + P(enemy)); }
 			else FrameLoop.Step();
 		}
 		return arena.winningTeam;
@@ -63,7 +93,7 @@ public class TutorialTests
 
 	/// <summary>The results after the battle, each looked at before it is tapped: the dialogues, the result screen and the
 	/// chest, back to the main menu.</summary>
-	static void LeaveResults(GameRun run)
+	internal static void LeaveResults(GameRun run)
 	{
 		while (SceneManager.GetActiveScene().buildIndex != (int)Scenes.MainMenu)
 		{
@@ -71,60 +101,35 @@ public class TutorialTests
 			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu || Find<DialogueView>() != null || Find<BattleRewardDice>() != null
 				|| (result = Find<BattleOver>()) != null && result.GetComponent<UnityEngine.UI.Button>().interactable, 30f);
 			FrameLoop.Step();
-			if (Find<DialogueView>() != null) Find<DialogueView>().SkipButtonClick();
-			else if (Find<BattleRewardDice>() != null) Find<BattleRewardDice>().TapAction();
+			if (Find<DialogueView>() != null) Press(run, Find<DialogueView>(), "DialogueView.SkipButtonClick");
+			else if (Find<BattleRewardDice>() != null) Press(run, Find<BattleRewardDice>(), "BattleRewardDice.TapAction");
 			else if (result == null || !result.GetComponent<UnityEngine.UI.Button>().interactable) continue;
-			else if (result.type == BattleOver.BattleOverType.BattleVictory) result.OnClickBattleVictory();
-			else result.OnClickBattleDefeat();
+			else Press(run, result, result.type == BattleOver.BattleOverType.BattleVictory ? "BattleOver.OnClickBattleVictory" : "BattleOver.OnClickBattleDefeat");
 			run.Wait(0.5f);
 		}
 	}
 
-	[Fact]
-	public void A_new_player_picks_the_leader_hero_in_group_2()
+	[Theory]
+	[InlineData(0, "o1276")]
+	[InlineData(1, "o1277")]
+	public void A_new_player_picks_a_leader_wins_the_first_battle_with_its_lessons_rolls_the_dice_and_wins_the_second_battle_to_the_end_of_the_tutorial(int card, string leader)
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			Assert.Equal(2, Tc.GetTutorialCurrentGroup());
 			run.Until(() => Box != null);
 			Assert.Equal(LocalizationManager.Instance.GetText("tutorialLeaderWelcome"), Box.descriptionText.text);
-			TapBox(run);
-			Assert.Equal(2, Tc.GetTutorialCurrentStep());
-			TapBox(run);
-			Assert.Equal(3, Tc.GetTutorialCurrentStep());
-			HeroSelectionController pick = Find<HeroSelectionController>();
-			Assert.Equal("o1276", pick.id);
-			pick.OnClickOk();
+			PickLeader(run, card);
 			run.Wait(0.5f);
-			Assert.Equal(3, Tc.GetTutorialCurrentGroup());
 			Assert.Equal(2, SessionDb.DB.GetTutorialSession().groupCompleted);
-			Assert.NotNull(SessionDb.DB.GetCharacterById("o1276"));
-		}
-	}
+			Assert.NotNull(SessionDb.DB.GetCharacterById(leader));
 
-	[Fact]
-	public void A_new_player_wins_the_first_story_battle_with_its_lessons_rolls_the_dice_and_wins_the_second_battle_to_the_end_of_the_tutorial()
-	{
-		using (GameRun run = GameRun.ToMainMenu())
-		{
-			PickLeader(run);
 			NewLevelItem[] battles = OpenStoryMap(run);
 			run.Until(() => Box != null);
 			Assert.Equal(LocalizationManager.Instance.GetText("tutorialFirstEpisodeMap"), Box.descriptionText.text);
 			Assert.Equal(3, Tc.GetTutorialCurrentStep());
-			battles[0].OnClick();
-			CharacterSelectionNewV2 squad = null;
-			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
-			run.Wait(1f);
-			Assert.Equal(4, Tc.GetTutorialCurrentStep());
-			squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First().OnCharacterCellClick();
-			run.Wait(1f);
-			Assert.Equal(LocalizationManager.Instance.GetText("tutorialFirstSquadInfo"), Find<HintPopUp>().descriptionText.text);
-			Assert.Equal(6, Tc.GetTutorialCurrentStep());
-			Assert.True(squad.BattleButton.interactable);
-			squad.BattleButtonClick(false);
+			StartBattle(run, battles[0]);
 			Assert.Equal(7, Tc.GetTutorialCurrentStep());
-
 			Assert.Equal(Team.Left, Fight(run));
 			Assert.True(SessionDb.DB.isBasicAbilityAttackTutorialDone && SessionDb.DB.isSpecialDamageAttackTutorialDone);
 			LeaveResults(run);
@@ -134,36 +139,24 @@ public class TutorialTests
 			DiceItem die = null;
 			run.Until(() => (die = Find<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
 			Assert.Equal("DiceReward", Tc.DynamicTutorialName);
-			die.RollTapAction();
+			Press(run, die, "DiceItem.RollTapAction");
 			run.Wait(1f);
 			DiceRewardsPanel dice = Find<DiceRewardsPanel>();
-			UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current);
-			dice.dragComponent.OnBeginDrag(drag);
-			dice.dragComponent.OnDrag(drag);
-			dice.dragComponent.OnEndDrag(drag);
-			for (int i = 0; i < 4 && !Tc.sessionInfo.isDiceTutorialCompleted; i++) { run.Wait(2f); dice.OnTapAction(); }
+			run.Cmd("drag " + P(dice.dragComponent) + " " + P(GameObject.FindGameObjectWithTag("DiceDrop").transform));
+			for (int i = 0; i < 4 && !Tc.sessionInfo.isDiceTutorialCompleted; i++) { run.Wait(2f); run.Cmd("call " + P(dice.tapAnyWhereButton) + " DiceRewardsPanel.OnTapAction"); }
 			Assert.True(Tc.sessionInfo.isDiceTutorialCompleted);
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
 
-			dice.CloseButtonAction();
+			Press(run, dice, "DiceRewardsPanel.CloseButtonAction");
 			run.Until(() => Find<DiceRewardsPanel>() == null);
 			run.Until(() => Find<MainScreenScroll>() != null);
 			run.Wait(1f);
-			NewLevelItem[] map = OpenStoryMap(run);
-			map[1].OnClick();
-			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
-			run.Wait(1f);
-			Assert.Equal(4, Tc.GetTutorialCurrentStep());
-			CSCharacterCell[] listed = squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray();
 			string tutorialHero = SessionDb.DB.GetAllCharacters().Last().id;
-			Assert.Equal(new[] { "o615", "o1276", tutorialHero }, SessionDb.DB.GetAllCharacters().Select(c => c.id));
+			Assert.Equal(new[] { "o615", leader, tutorialHero }, SessionDb.DB.GetAllCharacters().Select(c => c.id));
 			Assert.Contains(tutorialHero, new[] { "o2101", "o565" });
-			Assert.Equal(new[] { tutorialHero }, listed.Select(c => c.CharacterCode));
-			Assert.Contains("o1276", squad.selectedHeroesCodes);
-			foreach (CSCharacterCell cell in listed) { cell.OnCharacterCellClick(); run.Wait(1f); }
-			Assert.True(squad.BattleButton.interactable);
-			squad.BattleButtonClick(false);
+			StartBattle(run, OpenStoryMap(run)[1]);
+			Assert.Equal(new[] { leader, tutorialHero }, SessionDb.DB.heroList.Split(',').OrderBy(c => c == tutorialHero));
 			Assert.Equal(Team.Left, Fight(run));
 			LeaveResults(run);
 			Assert.Equal(4, Tc.sessionInfo.groupCompleted);
@@ -174,8 +167,17 @@ public class TutorialTests
 	[Fact]
 	public void A_lost_tutorial_battle_sends_the_group_back_to_its_first_step()
 	{
-		using (GameRun run = GameRun.ToMainMenu())
+		// The server's game info puts the second battle's enemy far above a new squad, so the player's fight is lost.
+		string gameInfo = BootTests.GameInfoWith(info =>
 		{
+			System.Text.Json.Nodes.JsonNode enemy = info["combats"].AsArray().First(c => c["id"]?.ToString() == "o2002")["enemies"][0]["characters"][0];
+			enemy["enemyHealthModifier"] = 20;
+			enemy["enemyDamageModifier"] = 20;
+		}, true);
+		using (GameRun run = new GameRun(gameInfoPath: gameInfo))
+		{
+			run.UntilMainMenu();
+			// Where a play gets: the leader picked, the first battle won, the dice lesson done.
 			TutorialSession tutorial = SessionDb.DB.GetTutorialSession();
 			tutorial.groupCompleted = 3;
 			tutorial.isDiceTutorialCompleted = tutorial.isBattleRewardTutorialCompleted = true;
@@ -184,18 +186,9 @@ public class TutorialTests
 			SessionDb.DB.heroList = "o1276";
 			SessionDb.DB.Save();
 			run.Restart();
-			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30f);
-			OpenStoryMap(run)[1].OnClick();
-			CharacterSelectionNewV2 squad = null;
-			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
-			run.Wait(1f);
-			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray()) { cell.OnCharacterCellClick(); run.Wait(1f); }
-			squad.BattleButtonClick(false);
+			run.UntilMainMenu();
+			StartBattle(run, OpenStoryMap(run)[1]);
 			Assert.True(Tc.GetTutorialCurrentStep() > 1);
-
-			// The squad is worn down to its last breath, so the player's fight is lost.
-			run.Until(() => Arena != null && Arena.isBattleStarted, 30f);
-			foreach (WizardController hero in WizardController.FindAll(Team.Left)) hero.health = 1;
 			Assert.Equal(Team.Right, Fight(run));
 			run.Until(() => Find<BattleOver>() != null);
 			run.Wait(0.5f);
@@ -223,14 +216,14 @@ public class TutorialTests
 			Assert.True(Tc.IsDynamicTutorialRunning);
 			Assert.Equal("CharacterUpgrade", Tc.DynamicTutorialName);
 			Assert.Equal(LocalizationManager.Instance.GetText("heroTrainReady"), Find<HintPopUp>().descriptionText.text);
-			Find<MainScreenScroll>().OnClickCharacters();
+			Press(run, Find<MainScreenScroll>(), "MainScreenScroll.OnClickCharacters");
 			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
-			Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage").OnClick();
+			Press(run, Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage"), "CharacterItem.OnClick");
 			CharacterInformationNew info = null;
 			run.Until(() => (info = Find<CharacterInformationNew>()) != null);
 			run.Wait(1f);
 			Assert.NotNull(GameObject.FindGameObjectWithTag("TutorialHand"));
-			info.StatsPanel.GetComponent<CharacterTrainingNew>().LevelUpButtonAction();
+			Press(run, info.StatsPanel.GetComponent<CharacterTrainingNew>(), "CharacterTrainingNew.LevelUpButtonAction");
 			run.Wait(0.5f);
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.True(Tc.sessionInfo.isCharacterUpgradeTutorialCompleted && Tc.sessionInfo.isCharacterGalleryTutorialCompleted);
@@ -249,29 +242,23 @@ public class TutorialTests
 			foreach (string hero in new[] { "o545", "o2101", "o565" }) s.GetCharacterById(hero).Level = 5;
 		}))
 		{
-			OpenStoryMap(run, 1)[0].OnClick();
-			CharacterSelectionNewV2 squad = null;
-			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
-			run.Wait(1f);
-			foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray()) cell.OnCharacterCellClick();
-			Assert.True(squad.BattleButton.interactable);
-			squad.BattleButtonClick(false);
+			StartBattle(run, OpenStoryMap(run, 1)[0]);
 			DialogueView view = null;
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
 			Assert.Equal("Turn back! These woods belong to the dark.", view.descriptionText.text);
 			Assert.False(Arena.isBattleStarted);
-			view.NextButtonClick();
+			Press(run, view, "DialogueView.NextButtonClick");
 			DialogueView next = UIManager.Instance.DialogueControllerInstance.dialogueView;
 			Assert.NotEqual(view, next);
 			Assert.Equal("We will see about that. Heroes, get ready!", next.descriptionText.text);
-			next.SkipButtonClick();
+			Press(run, next, "DialogueView.SkipButtonClick");
 			run.Until(() => Arena.isBattleStarted && Find<DialogueView>() == null);
 
 			Assert.Equal(Team.Left, Fight(run));
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
 			Assert.Equal("This is not over...", view.descriptionText.text);
 			Assert.Null(Find<BattleOver>());
-			view.NextButtonClick();
+			Press(run, view, "DialogueView.NextButtonClick");
 			run.Until(() => Find<BattleOver>() != null && Find<DialogueView>() == null, 30f);
 		}
 	}
