@@ -156,10 +156,17 @@ namespace Player
 			Effect = Resources.Prefab(() => new GameObject("Effect", typeof(SpriteEffect)));
 			Sprite frame = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.zero);
 			Wall = Resources.Prefab(() => new GameObject("Wall", typeof(SpriteEffect)).GetComponent<SpriteEffect>().Set("loopSpriteList", new[] { frame }, "loop", true, "duration", 1f).gameObject);
+			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
+			// The Shade character's prefab, with the inspector values of its character (id, type, first-level damage and
+			// health), as ReplaceWizardAttack instantiates it.
+			JsonElement o1251 = info.RootElement.GetProperty("characters").EnumerateArray().First(c => c.GetProperty("id").GetString() == "o1251");
 			Shade = Resources.Prefab(() =>
 			{
 				GameObject shade = Fighter("Shade", new List<string> { "o3001", "o3007" });
 				shade.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3001", "o3007" });
+				float health = o1251.GetProperty("healthValues")[0].GetSingle();
+				shade.GetComponent<WizardController>().Set("id", "o1251", "characterType", Enum.Parse<WizardController.CharacterType>(o1251.GetProperty("characterType").GetString()),
+					"characterDamage", o1251.GetProperty("damageValues")[0].GetSingle(), "health", health, "initialHealth", health, "level", 1, "rank", 1);
 				return shade;
 			});
 			Wolf = Resources.Prefab(() =>
@@ -169,7 +176,6 @@ namespace Player
 				wolf.GetComponent<WizardController>().Set("initialReadyTime", 1f);
 				return wolf;
 			});
-			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
 			foreach (JsonElement character in info.RootElement.GetProperty("characters").EnumerateArray())
 			{
 				string id = character.GetProperty("id").GetString(), name = character.GetProperty("name").GetString();

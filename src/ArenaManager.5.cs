@@ -199,7 +199,11 @@ public partial class ArenaManager : MonoBehaviour
                     combatAI.enabled = true;
                     combatAI.EnableCombatAI();
                     PauseTutorial();
-                    turnBasedHandler.ResumeAllWizardTimers(null);
+                    // A hero whose turn waits for the player (its OnAttackReady passed, the highlight
+                    // circle under it) is played by the AI; the timers stay paused until its attack ends.
+                    var circle = touchController.highlightedSelectionCircle;
+                    if (h.AttackReady && circle != null && circle.activeSelf && (Vector2)circle.transform.position == (Vector2)h.transform.position)
+                        combatAI.StartTimer();
                     // Clearing gesture targets stops the player's targeting while the AI drives
                     // the heroes.
                     gestureTargets.UpdateTargets(new List<WizardController>());

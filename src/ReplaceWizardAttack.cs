@@ -189,6 +189,9 @@ public class ReplaceWizardAttack : MonoBehaviour, IAttack {
 		// AI, selection and gesture triggers follow the caster, so the replacement is driven the
 		// same way.
 		replaceWizard.GetComponent<CombatAI>().enabled = parentWizard.GetComponent<CombatAI>().enabled;
+		// A hero's AI plays only once auto play has enabled it (AutoPlay enables the heroes it finds).
+		if(replaceWizard.team == WizardController.Team.Left && arena.IsAutoPlayEnabled)
+			replaceWizard.characterAI.EnableCombatAI();
 		replaceWizard.OnAttackMiss += CallAttackMiss;
 		SelectionTrigger st = replaceWizard.GetComponent<SelectionTrigger>();
 		st.enabled = parentWizard.GetComponent<SelectionTrigger>().enabled;

@@ -162,6 +162,45 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>Every fighter of the shipped game info, five to a squad, fights a battle on auto play pressed during a
+	/// hero's turn (as a player presses it): each acts, and the battle runs to its end.</summary>
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	public void Each_fighter_on_auto_play_acts_and_the_battle_runs_to_its_end(int squad)
+	{
+		GameRun run = GameRun.ToMainMenu();
+		string[] heroes = GameDb.DB.GetAllCharacters().Select(c => c.id).Where((c, i) => i % 5 == squad).ToArray();
+		using (run = Battle(run, "o962", "o2003", heroes))
+		{
+			System.Collections.Generic.HashSet<string> acted = new System.Collections.Generic.HashSet<string>();
+			foreach (WizardController hero in Fighters(Team.Left)) { WizardController h = hero; h.OnAttackBegin += () => acted.Add(h.id); }
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => Arena.isGameOver, 150f);
+			Assert.Equal(heroes.OrderBy(h => h), acted.OrderBy(h => h));
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void Auto_play_pressed_in_a_heros_turn_plays_that_turn()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1276", "o545"))
+		{
+			WizardController hero = null;
+			run.Until(() => (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 30f);
+			int attacks = 0;
+			hero.OnAttackBegin += () => attacks++;
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => attacks == 1, 2f);
+			run.Until(() => attacks == 2 || Arena.isGameOver, 30f);
+		}
+	}
+
 	[Fact]
 	public void A_rain_gives_each_enemy_under_it_the_whole_damage_of_its_ability_over_its_time()
 	{
