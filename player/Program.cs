@@ -8,6 +8,7 @@
 //   drag PATH PATH              drag the first object to where the second is seen
 //   set PATH VALUE              type into an input field, or move a slider
 //   pause / resume              the app goes to the background and comes back
+//   arena                       open the Combat scene as the editor does, with SKGameStarter off: the test arena
 //   quit                        end
 // A PATH is the object's path as show prints it; NAME#2 is the second of the siblings named NAME.
 using System;
@@ -84,9 +85,19 @@ namespace Player
 					if (paused) { FrameLoop.Broadcast("OnApplicationFocus", false); FrameLoop.Broadcast("OnApplicationPause", true); }
 					else { FrameLoop.Broadcast("OnApplicationPause", false); FrameLoop.Broadcast("OnApplicationFocus", true); }
 					return "";
+				case "arena":
+					UnityEngine.SceneManagement.SceneManager.sceneLoaded += StarterOff;
+					GameManager.Instance.LoadScene(Scenes.Combat);
+					return "";
 				default:
 					return "unknown command: " + parts[0] + "\n";
 			}
+		}
+
+		static void StarterOff(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= StarterOff;
+			UnityEngine.Object.FindObjectOfType<SKGameStarter>().enabled = false;
 		}
 
 		static string Join(string[] parts, int from, int to) { return string.Join(" ", parts, from, to - from); }

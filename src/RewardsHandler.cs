@@ -9,7 +9,7 @@ public class RewardsHandler
 	static RewardsHandler instance;
 
 	public string episodeCode = string.Empty;
-	public string battleCode = string.Empty;
+	public string battleCode;
 	public int episodeNo;
 	public string liveEventId = string.Empty;
 	/// <summary>The PvP battle a revenge or a PvP chest belongs to.</summary>

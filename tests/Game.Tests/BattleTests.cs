@@ -361,23 +361,23 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void With_its_usual_starter_off_the_battle_scene_starts_the_test_arena()
+	public void The_arena_command_opens_the_test_arena_as_the_editor_does_and_its_win_leads_home()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			SessionDb.DB.GamePlayTutorialFinish = true;
-			System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> starterOff = null;
-			starterOff = (scene, mode) =>
-			{
-				Object.FindObjectOfType<SKGameStarter>().enabled = false;
-				UnityEngine.SceneManagement.SceneManager.sceneLoaded -= starterOff;
-			};
-			UnityEngine.SceneManagement.SceneManager.sceneLoaded += starterOff;
-			GameManager.Instance.LoadScene(Scenes.Combat);
+			run.Cmd("arena");
 			run.Until(() => Arena != null && Arena.isBattleStarted);
 			Assert.Equal(new[] { "o545", "o545", "o545" }, Arena.heroWizards.Select(w => w.id));
 			Assert.Equal(new[] { "o1251,o1251,o1251", "o130,o565" }, Arena.enemyWizards.Select(wave => string.Join(",", wave.Value.Select(w => w.id).OrderBy(id => id))));
 			Assert.All(WizardController.FindAll(Team.Both), w => Assert.All(w.GetComponents<IAttack>(), a => Assert.Equal(8f, a.CooldownTime)));
+			run.Cmd("call ArenaManager.AutoPlay");
+			BattleOver over = null;
+			run.Until(() => (over = Object.FindObjectOfType<BattleOver>()) != null && over.GetComponent<UnityEngine.UI.Button>().interactable, 300f);
+			Assert.Equal(BattleOver.BattleOverType.BattleVictory, over.type);
+			run.Cmd("call BattleOver.OnClickBattleVictory");
+			run.UntilMainMenu();
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 
