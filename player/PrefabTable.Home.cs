@@ -32,7 +32,6 @@ namespace Player
 			});
 			Simple("Prefabs/UI/StoryModes/ChapterItem", typeof(ChapterItem));
 			Simple("Prefabs/UI/Inventory/InventoryNew");
-			Simple("Prefabs/UI/StoryModes/CCLevelUp");
 			Resources.RegisterPrefab("Prefabs/UI/StoryModes/NewLevelItem", () =>
 			{
 				GameObject root = new GameObject("NewLevelItem", typeof(NewLevelItem));

@@ -202,6 +202,38 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_win_that_levels_the_player_up_shows_the_level_reached_and_its_tap_goes_home_with_the_battle_saved()
+	{
+		GameRun run = GameRun.ToMainMenu();
+		// A player a few XP short of level 2, as a long play reaches it.
+		SessionDb.DB.GetCharacterById("o615").xp = Utility.GetCharacterLevelXp(2) - 1;
+		using (run = Battle(run, "o962", "o2001", "o1276", "o545"))
+		{
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			BattleOver victory = null;
+			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable, 120f);
+			run.Cmd("call BattleOver.OnClickBattleVictory");
+			CCLevelUp levelUp = null;
+			for (float t = 0; t < 60 && (levelUp = Object.FindObjectOfType<CCLevelUp>()) == null; t += 1)
+			{
+				if (Object.FindObjectOfType<BattleRewardDice>() is BattleRewardDice chest) run.Cmd("call " + GameRun.PathOf(chest) + " BattleRewardDice.TapAction");
+				run.Wait(1f);
+			}
+			Assert.NotNull(levelUp);
+			Assert.True(SessionDb.DB.isCCleveledUp);
+			Assert.Equal("2", levelUp.levelText.text);
+			run.Cmd("call " + GameRun.PathOf(levelUp) + " CCLevelUp.TapAction");
+			run.UntilMainMenu();
+			Assert.False(SessionDb.DB.isCCleveledUp);
+			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2001"));
+			run.Wait(3f);
+			Assert.Null(Object.FindObjectOfType<CCLevelUp>());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
 	public void A_rain_gives_each_enemy_under_it_the_whole_damage_of_its_ability_over_its_time()
 	{
 		using (GameRun run = Battle("o962", "o2003", "o2109"))
