@@ -253,7 +253,7 @@ public class ArenaTrophiesDetail : MonoBehaviour {
 					defenceBattleInfo [i].opponent.myTeamInfo = Utility.GetTeamFromProtocol (string.Join (",", defenceBattleInfo [i].opponent.myTeam));
 				}
 
-                SessionDb.DB.AddPvPDefenceStatusInfo(defenceBattleInfo[i].battleId, 0, defenceBattleInfo[i].playedTimeStamp);
+                SessionDb.DB.AddPvPDefenceStatusInfo(defenceBattleInfo[i].battleId, defenceBattleInfo[i].battleWinStatus == BattleStatus.Win ? 0 : 1, defenceBattleInfo[i].playedTimeStamp);
                 PvPBattleRewardStatus cl = null;
                 if (defenceBattleInfo[i].battleWinStatus == BattleStatus.Win) {
                     cl = SessionDb.DB.GetPVPDefenceStatusForBattleId(defenceBattleInfo[i].battleId);

@@ -54,8 +54,9 @@ public class GameManager : MonoBehaviour
 	public List<string> CharacterCodeWithVOs = new List<string>();
 
 	public PVPUser pvpUserDetails;
-	public PVPBattleInfo[] attackBattleInfo;
-	public PVPBattleInfo[] defenceBattleInfo;
+	/// <summary>The PvP attack and defence logs: null until the server sends them (so not serialized), as their callers check.</summary>
+	[NonSerialized] public PVPBattleInfo[] attackBattleInfo;
+	[NonSerialized] public PVPBattleInfo[] defenceBattleInfo;
 
 	public string currentGameVersion;
 	public bool ABTesting;

@@ -158,10 +158,11 @@ public class LiveEventBattleLogNotification : MonoBehaviour
                 // Decodes the opponent's raw team into CharacterInfo so that the row can draw it.
                 if (arenaBattleLogs[i].opponent.myTeam != null)
                     arenaBattleLogs[i].opponent.myTeamInfo = Utility.GetTeamFromProtocol(string.Join(",", arenaBattleLogs[i].opponent.myTeam));
-                // Registers every battle as unclaimed (0), presumably keeping any stored status.
-                // Only wins look their status up, so losses pass null and show the lost panel.
+                // Registers a won battle as unclaimed (0) and a lost one as claimed (1), keeping any
+                // stored status, so a revenge won later is not claimed again. Only wins look their
+                // status up, so losses pass null and show the lost panel.
                 SessionDb.DB.AddPvPDefenceStatusInfo(arenaBattleLogs[i].battleId,
-                                                     0, arenaBattleLogs[i].playedTimeStamp);
+                                                     arenaBattleLogs[i].battleWinStatus == BattleStatus.Win ? 0 : 1, arenaBattleLogs[i].playedTimeStamp);
                 PvPBattleRewardStatus statusInfo = null;
                 if (arenaBattleLogs[i].battleWinStatus == BattleStatus.Win)
                 {

@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Text.Json;
 
 namespace GameServer
 {
@@ -82,7 +83,10 @@ namespace GameServer
 			return Ok();
 		}
 
-		/// <summary>Keeps the sender's team, then lists up to userlimit other users of the event with a team, nearest event score (value) first.</summary>
+		/// <summary>
+		/// Keeps the sender's team, then lists up to userlimit other users of the event with a team, nearest event score (value)
+		/// first; when none has one, a bot made for this search.
+		/// </summary>
 		object MatchUser(Call c)
 		{
 			User u = Find(c["username"]);
@@ -93,7 +97,33 @@ namespace GameServer
 			List<object> list = users.Where(o => o != u && Stats(o, eventId) != null && Stats(o, eventId).team != "")
 				.OrderBy(o => Math.Abs(Stats(o, eventId).score - value)).Take(Math.Max(1, Int(c["userlimit"], 1)))
 				.Select(o => (object)Map("userDetails", UserDetails(o, null), "pvpDetails", Details(o, eventId), "isBot", "0")).ToList();
+			if (list.Count == 0)
+			{
+				User bot = Bot(c, eventId);
+				list.Add(Map("userDetails", UserDetails(bot, null), "pvpDetails", Details(bot, eventId), "isBot", "1"));
+			}
 			return Ok("list", list);
+		}
+
+		/// <summary>
+		/// A bot for a search: a PvP name of the name parts, the sender's level and event score (value), and a team of different
+		/// heroes of the served game info (base type Hero only), as many as the hero count range sent allows (else heroesCount),
+		/// each at the highest level in the sender's team. It is kept by its name, so the battles reported against it are its own,
+		/// but it is no user: no search or leaderboard lists it.
+		/// </summary>
+		User Bot(Call c, string eventId)
+		{
+			int min = Int(c["minHeroesCountRange"]), max = Int(c["maxHeroesCountRange"]);
+			int count = min != 0 && max != 0 ? Random.Shared.Next(min, max + 1) : Math.Max(1, Int(c["heroesCount"]));
+			int level = c["troopString"].Split(',', StringSplitOptions.RemoveEmptyEntries).Select(m => m.Split('|')).Select(p => p.Length > 1 ? Int(p[1], 1) : 1).DefaultIfEmpty(1).Max();
+			using JsonDocument info = JsonDocument.Parse(GameInfoBytes());
+			IEnumerable<string> heroes = info.RootElement.GetProperty("characters").EnumerateArray()
+				.Where(h => h.GetProperty("baseCharacterTypes").EnumerateArray().All(t => t.GetString() == "Hero"))
+				.Select(h => h.GetProperty("id").GetString()).OrderBy(h => Random.Shared.Next()).Take(count);
+			User bot = new User { uid = "bot" + Guid.NewGuid().ToString("N")[..12], name = Compose(nameParts.Select(p => Random.Shared.Next(p.Length) + 1).ToArray()) };
+			byName[bot.uid] = bot;
+			bot.events[eventId] = new Entry { level = Int(c["playerLevel"]), score = Int(c["value"]), team = string.Join(",", heroes.Select(h => h + "|" + level)) };
+			return bot;
 		}
 
 		/// <summary>
@@ -135,7 +165,8 @@ namespace GameServer
 
 		/// <summary>
 		/// The sender's battles, newest first: listCondition 1 their attacks, 2 the attacks on them; filtered by eventId,
-		/// arenaId and fromTS when sent; at most limit (0: all). battleStatus and latestPlayer are usernames.
+		/// arenaId and fromTS when sent; at most limit (0: all). battleStatus and latestPlayer are usernames; troop_string is
+		/// the other side's team in that battle, as its battleInfo sent it ("aT" the attacker's, "oT" the defender's).
 		/// </summary>
 		object MatchDetails(Call c)
 		{
@@ -154,12 +185,19 @@ namespace GameServer
 				User other = attacking ? b.defender : b.attacker;
 				Dictionary<string, object> details = Details(other, b.eventId);
 				foreach (KeyValuePair<string, object> p in Map("battleInfo", b.info, "eventId", b.eventId, "arenaId", b.arenaId, "battleId", b.id,
-					"playedTime", DateTimeOffset.FromUnixTimeSeconds(b.ts).ToString("yyyy-MM-dd HH:mm:ss"), "playedTimeStamp", b.ts.ToString(),
+					"troop_string", Team(b.info, attacking ? "oT" : "aT"), "playedTime", DateTimeOffset.FromUnixTimeSeconds(b.ts).ToString("yyyy-MM-dd HH:mm:ss"), "playedTimeStamp", b.ts.ToString(),
 					"battleStatus", b.attackerWon ? Who(b.attacker, null) : Who(b.defender, b.defenderName), "latestPlayer", b.attackerLatest ? Who(b.attacker, null) : Who(b.defender, b.defenderName)))
 					details[p.Key] = p.Value;
 				list.Add(Map("userDetails", UserDetails(other, attacking ? b.defenderName : null), "pvpDetails", details));
 			}
 			return arenaId != "" ? Ok("arenaId", arenaId, "list", list) : Ok("list", list);
+		}
+
+		/// <summary>One side's team in a battle's info ({"aT":team,"oT":team}); "" when it names none.</summary>
+		static string Team(string info, string side)
+		{
+			using JsonDocument teams = JsonDocument.Parse(info);
+			return teams.RootElement.TryGetProperty(side, out JsonElement team) ? team.GetString() : "";
 		}
 
 		/// <summary>The users of the event by score, page by page (page from 1; limit 0: all).</summary>

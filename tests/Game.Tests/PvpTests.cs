@@ -55,26 +55,62 @@ public sealed class PvpRun : IDisposable
 		Start();
 	}
 
+	/// <summary>The player's touch on a control that the editor wired to that public method of the component.</summary>
+	public string Call(Component on, string method, params string[] args)
+	{
+		return Run.Cmd(string.Join(" ", new[] { "call", GameRun.PathOf(on), on.GetType().Name + "." + method }.Concat(args)));
+	}
+
 	/// <summary>Opens the arena list from the home page, and the first arena's detail with its tap to start.</summary>
 	public ArenaLiveEventDetail OpenArena()
 	{
-		UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
+		Call(UnityEngine.Object.FindObjectOfType<MainScreenScroll>(), "OnClickLiveEvent");
 		Run.Wait(0.5f);
-		UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>().SetUI(true);
+		Call(UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>(), "SetUI", "True");
 		Run.Wait(1);
 		return UnityEngine.Object.FindObjectOfType<ArenaLiveEventDetail>();
+	}
+
+	/// <summary>The arena's defence log: its rows.</summary>
+	public DefenceBattleItem[] Defences()
+	{
+		Call(OpenArena(), "SetPanel", "Defence");
+		return UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>();
 	}
 
 	/// <summary>From the arena's defence log, the revenge on the rival's last win, with the squad of the Mage, to the battle's start.</summary>
 	public ArenaManager Revenge()
 	{
-		OpenArena().SetPanel("Defence");
-		UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().First(r => r.lostPanel.activeSelf).RevangeButtonClick();
+		Call(Defences().First(r => r.lostPanel.activeSelf), "RevangeButtonClick");
 		Run.Wait(1);
 		Pick("o545");
-		UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().ContinueButtonClick();
+		Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>(), "ContinueButtonClick");
 		Run.Wait(1);
-		UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>().OnClickFight();
+		return Fight(UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>());
+	}
+
+	/// <summary>A new attack from the arena's detail with that squad, to the opponent screen that the search opens.</summary>
+	public AsyncPVPOpponentSelect Search(params string[] squad)
+	{
+		Call(OpenArena(), "OnClickNextAction");
+		Run.Wait(1);
+		foreach (string hero in squad) Pick(hero);
+		Call(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>(), "ContinueButtonClick");
+		AsyncPVPOpponentSelect opponent = null;
+		Run.Until(() => (opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>()) != null);
+		return opponent;
+	}
+
+	/// <summary>The team a log row shows ("id|level" a cell, the id read from the cell's icon).</summary>
+	public static string Team(Component row)
+	{
+		return string.Join(",", row.GetComponentsInChildren<OpponentCharacterCell>().Where(c => c.gameObject.activeSelf).Select(c => c.characterIcon.sprite.name.Split('_')[0] + "|" + c.levelText.text));
+	}
+
+	/// <summary>The opponent screen's fight, to the battle's start.</summary>
+	public ArenaManager Fight(AsyncPVPOpponentSelect opponent)
+	{
+		Call(opponent, "OnClickFight");
 		ArenaManager arena = null;
 		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
 		return arena;
@@ -105,11 +141,11 @@ public sealed class PvpRun : IDisposable
 	public static AlertView Alert { get { return GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>(); } }
 
 	/// <summary>Taps the squad screen's hero card of that character, as the player does to put it in the squad.</summary>
-	public static void Pick(string code)
+	public void Pick(string code)
 	{
 		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().FirstOrDefault(c => c.CharacterCode == code && !c.HeroSquadCell);
-		if (cell != null) cell.OnCharacterCellClick();
-		else UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell).OnCharacterCellClick();
+		if (cell != null) Call(cell, "OnCharacterCellClick");
+		else Call(UnityEngine.Object.FindObjectsOfType<LiveEventCSCharacterCell>().First(c => c.CharacterCode == code && !c.HeroSquadCell), "OnCharacterCellClick");
 	}
 
 	/// <summary>The player's fight: on each hero's turn, a double tap on the weakest enemy in base; the block button when the
@@ -128,8 +164,8 @@ public sealed class PvpRun : IDisposable
 			if (enemy == null || arena.isGameOver) FrameLoop.Step();
 			else
 			{
-				Tap(enemy);
-				Tap(enemy);
+				Run.Cmd("tap " + GameRun.PathOf(enemy));
+				Run.Cmd("tap " + GameRun.PathOf(enemy));
 			}
 		}
 	}
@@ -142,12 +178,6 @@ public sealed class PvpRun : IDisposable
 		Run.Wait(0.5f);
 		Run.Until(() => over.GetComponent<UnityEngine.UI.Button>().interactable);
 		return over;
-	}
-
-	/// <summary>Touches the screen where the fighter is seen, for a frame.</summary>
-	public static void Tap(WizardController target)
-	{
-		GameRun.Tap(target.transform.position + Vector3.up);
 	}
 
 	public void Dispose()
@@ -181,13 +211,13 @@ public sealed class Rival
 		return Call("getPvPMatchUser", "username=" + Name + "&eventId=" + arena + "&range=50&value=0&userlimit=1&playerLevel=5&troopString=" + Uri.EscapeDataString(team));
 	}
 
-	/// <summary>Reports the rival's attack on the player in the arena with the arena's trophies, as the battle's end does.</summary>
-	public void Attack(string player, string arena, bool rivalWon)
+	/// <summary>Reports the rival's attack with that team on the player in the arena with the arena's trophies, as the battle's end does.</summary>
+	public void Attack(string player, string arena, bool rivalWon, string team = "o565|1,o130|1")
 	{
 		ArenaInfo info = GameDb.DB.GetArenaById(arena);
 		Call("updatePvPMatchStatusNew", "username=" + Name + "&opponentUsername=" + player + "&eventId=" + arena + "&arenaId=" + arena
 			+ "&userScore=" + (rivalWon ? info.attackWinTrophies : info.attackLostTrophies) + "&opponentScore=" + (rivalWon ? info.defenceLostTrophies : info.defenceWinTrophies)
-			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"o565|1,o130|1\",\"oT\":\"o545|1\"}"));
+			+ "&status=" + (rivalWon ? 1 : 2) + "&latestPlayer=" + Name + "&battleInfo=" + Uri.EscapeDataString("{\"aT\":\"" + team + "\",\"oT\":\"o545|1\"}"));
 	}
 }
 
@@ -232,6 +262,21 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void Each_defence_row_shows_the_team_that_attacked_in_that_battle_not_the_rivals_team_of_today()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true, "o565|1,o130|1,o2101|1");
+			pvp.Rival.Attack(pvp.Player, "o1601", false, "o1251|2");
+			pvp.Rival.Team("o1601", "o130|3");
+			pvp.Restart();
+			DefenceBattleItem[] rows = pvp.Defences();
+			Assert.Equal("o565|1,o130|1,o2101|1", PvpRun.Team(rows.Single(r => r.lostPanel.activeSelf)));
+			Assert.Equal("o1251|2", PvpRun.Team(rows.Single(r => !r.lostPanel.activeSelf)));
+		}
+	}
+
+	[Fact]
 	public void A_won_defence_is_claimed_once_for_the_arenas_revenge_rewards()
 	{
 		using (PvpRun pvp = new PvpRun())
@@ -254,29 +299,48 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void A_new_attack_searches_a_rival_of_the_arena_fights_its_team_and_reports_the_result_for_both_players()
+	public void A_new_attack_searches_a_rival_of_the_arena_fights_its_team_reports_the_result_for_both_players_and_logs_the_team_it_fought()
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
 			pvp.Rival.Team("o1601", "o130|1");
-			pvp.OpenArena().OnClickNextAction();
-			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().ContinueButtonClick();
-			AsyncPVPOpponentSelect opponent = null;
-			pvp.Run.Until(() => (opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>()) != null);
+			AsyncPVPOpponentSelect opponent = pvp.Search("o545");
 			Assert.Null(UnityEngine.Object.FindObjectOfType<PVPSearching>());
 			Assert.Equal("RIVAL", opponent.opponentName.text);
 			Assert.Equal(new[] { "o130" }, SessionDb.DB.enemies.Select(e => e.id));
-			opponent.OnClickFight();
-			ArenaManager arena = null;
-			pvp.Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
+			ArenaManager arena = pvp.Fight(opponent);
 			pvp.Fight(arena);
 			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
 			pvp.Result();
 			ArenaInfo info = GameDb.DB.GetArenaById("o1601");
 			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"0\",\"event_score\":\"" + info.attackWinTrophies + "\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
 			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"1\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
+			pvp.Rival.Team("o1601", "o565|2,o2101|2");
+			pvp.Restart();
+			pvp.Call(pvp.OpenArena(), "SetPanel", "Attack");
+			Assert.Equal("o130|1", PvpRun.Team(UnityEngine.Object.FindObjectOfType<AttackBattleItem>()));
+		}
+	}
+
+	[Fact]
+	public void A_lone_players_attack_finds_a_bot_made_for_its_search_fights_it_and_reports_the_battle()
+	{
+		// The rival stands in the Silver arena only: in Bronze the player is alone.
+		using (PvpRun pvp = new PvpRun("o1602"))
+		{
+			AsyncPVPOpponentSelect opponent = pvp.Search("o545");
+			CharacterInfo[] bot = SessionDb.DB.enemies;
+			Assert.InRange(bot.Length, 1, 2);
+			Assert.All(bot, h => Assert.False(h.IsCustomCharacter));
+			Assert.NotEqual("", opponent.opponentName.text);
+			ArenaManager arena = pvp.Fight(opponent);
+			pvp.Fight(arena);
+			pvp.Result();
+			bool won = arena.winningTeam == WizardController.Team.Left;
+			Assert.Contains("\"win_battles_cnt\":\"" + (won ? 1 : 0) + "\",\"loss_battles_cnt\":\"" + (won ? 0 : 1) + "\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
+			string log = pvp.Rival.Call("getPvPMatchDetails", "username=" + pvp.Player + "&listCondition=1");
+			Assert.Contains("\"name\":\"" + opponent.opponentName.text + "\"", log);
+			Assert.Contains("\"troop_string\":\"" + Utility.GetTeamProtocol(bot) + "\"", log);
 		}
 	}
 
@@ -297,24 +361,30 @@ public class PvpTests
 	}
 
 	[Fact]
-	public void A_revenge_won_is_tallied_reported_and_listed_at_the_next_start_as_a_won_defence_worth_the_attack_trophies()
+	public void A_revenge_won_is_tallied_reported_paid_once_and_listed_at_the_next_start_as_a_won_defence_already_claimed()
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
-			pvp.Rival.Team("o1601", "o130|1");
-			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Rival.Attack(pvp.Player, "o1601", true, "o130|1");
 			pvp.Restart();
+			ArenaInfo info = GameDb.DB.GetArenaById("o1601");
+			int paid = SessionDb.DB.currency.Get(CurrencyType.Coins) - info.entryCost + info.revengeRewards.Where(r => r.id == "o1070").Sum(r => r.rewardCount);
 			ArenaManager arena = pvp.Revenge();
 			pvp.Fight(arena);
 			Assert.Equal(WizardController.Team.Left, arena.winningTeam);
-			pvp.Result().OnClickBattleVictory();
+			pvp.Call(pvp.Result(), "OnClickBattleVictory");
 			PvPBattleOver tally = null;
 			pvp.Run.Until(() => (tally = UnityEngine.Object.FindObjectOfType<PvPBattleOver>()) != null && tally.tapButton.interactable);
 			Assert.Equal(("0", "+20", "20"), (tally.previousTrophyText.text, tally.addTrophyText.text, tally.totalTrophyText.text));
+			pvp.Call(tally, "AnimationOver");
+			pvp.Run.Until(() => SessionDb.DB.currency.Get(CurrencyType.Coins) == paid);
 			pvp.Restart();
 			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"1\",\"event_score\":\"30\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
 			PVPBattleInfo defence = GameManager.Instance.defenceBattleInfo.Single();
 			Assert.Equal((BattleStatus.Win, 30, pvp.Player), (defence.battleWinStatus, defence.trophies, defence.latestPlayer));
+			DefenceBattleItem row = pvp.Defences().Single();
+			Assert.True(row.claimedObj.activeSelf && !row.winPanel.activeSelf);
+			Assert.Equal(paid, SessionDb.DB.currency.Get(CurrencyType.Coins));
 		}
 	}
 
@@ -349,7 +419,7 @@ public class PvpTests
 		{
 			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
 			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
+			pvp.Pick("o545");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
@@ -384,7 +454,7 @@ public class PvpTests
 		{
 			pvp.OpenArena().OnClickNextAction();
 			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
+			pvp.Pick("o545");
 			UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().ContinueButtonClick();
 			pvp.Run.Wait(2);
 			Assert.Equal("You need more coins.", PvpRun.Alert.m_TextMessage.text);
@@ -416,7 +486,7 @@ public class PvpTests
 		{
 			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
 			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
+			pvp.Pick("o545");
 			pvp.Server.Dispose();
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
 			pvp.Run.Wait(2);
@@ -474,8 +544,8 @@ public class PvpTests
 		{
 			pvp.OpenLiveEvent("Trials").OnCLickNext();
 			pvp.Run.Wait(1);
-			PvpRun.Pick("o545");
-			PvpRun.Pick("o2101");
+			pvp.Pick("o545");
+			pvp.Pick("o2101");
 			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().OnNextButtonclick();
 			pvp.Run.Wait(1);
 			foreach (string stage in new[] { "o2021", "o2022" })
