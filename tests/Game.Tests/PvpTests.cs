@@ -23,14 +23,20 @@ public sealed class PvpRun : IDisposable
 	{
 		Server.Start();
 		Environment.SetEnvironmentVariable("GAME_SERVER_URL", Server.Url);
-		Run = HomeTests.Returning(db =>
+		Run = Returning(coins, setup);
+		Rival = new Rival(Server.Url, "rival");
+		Rival.Team(arena, "o565|1,o130|1");
+	}
+
+	/// <summary>A new player of the server (a data folder of its own), returning past the tutorial at the PvP unlock level with coins to spend.</summary>
+	public static GameRun Returning(int coins = 500, Action<SessionDb> setup = null)
+	{
+		return HomeTests.Returning(db =>
 		{
 			db.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
 			db.currency.Add(CurrencyType.Coins, coins);
 			setup?.Invoke(db);
 		});
-		Rival = new Rival(Server.Url, "rival");
-		Rival.Team(arena, "o565|1,o130|1");
 	}
 
 	public string Player { get { return SKApiHandler.Instance.Username; } }
@@ -273,6 +279,34 @@ public class PvpTests
 			DefenceBattleItem[] rows = pvp.Defences();
 			Assert.Equal("o565|1,o130|1,o2101|1", PvpRun.Team(rows.Single(r => r.lostPanel.activeSelf)));
 			Assert.Equal("o1251|2", PvpRun.Team(rows.Single(r => !r.lostPanel.activeSelf)));
+		}
+	}
+
+	[Fact(Skip = "waits for one time line of the server's clock and the players' wait (issue 17): A's quit time runs ahead of B's battles")]
+	public void The_defence_log_at_start_lists_the_attacks_another_player_of_the_game_made_since_the_quit()
+	{
+		// The rival stands in the Silver arena only: in Bronze player A meets a bot, and player B meets A.
+		using (PvpRun pvp = new PvpRun("o1602"))
+		{
+			GameRun a = pvp.Run;
+			pvp.Search("o545");
+			pvp.Quit();
+			pvp.Run = PvpRun.Returning();
+			string b = pvp.Player;
+			for (int attack = 0; attack < 2; attack++)
+			{
+				ArenaManager arena = pvp.Fight(pvp.Search("o545"));
+				pvp.Fight(arena);
+				pvp.Result();
+				pvp.Restart();
+			}
+			pvp.Quit();
+			pvp.Run = a;
+			pvp.Start();
+			DefenceBattleItem[] rows = UnityEngine.Object.FindObjectOfType<LiveEventBattleLogNotification>().GetComponentsInChildren<DefenceBattleItem>();
+			Assert.Equal(2, rows.Length);
+			Assert.All(GameManager.Instance.defenceBattleInfo, d => Assert.Equal(b, d.opponent.udid));
+			Assert.All(rows, r => Assert.Equal(GameManager.Instance.defenceBattleInfo[0].opponent.name, r.opponentText.text));
 		}
 	}
 
