@@ -12,7 +12,10 @@ namespace Player
 			GameObject reminders = GameObject.Find("LocalNotification");
 			reminders.AddComponent<AndroidHelper.AndroidNotification>();
 			reminders.AddComponent<PushNotificationController>();
-			Root("ABTestingPanel", typeof(ABTesting));
+			ABTesting ab = Root("ABTestingPanel", typeof(ABTesting)).GetComponent<ABTesting>();
+			// The code is typed into the panel's input field, whose text shows it.
+			ab.text = Child(ab.gameObject, "CodeField", typeof(UnityEngine.UI.InputField)).AddComponent<UnityEngine.UI.Text>();
+			ab.GetComponentInChildren<UnityEngine.UI.InputField>().textComponent = ab.text;
 		}
 
 		static partial void AddSplashServices()

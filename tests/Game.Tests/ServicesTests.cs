@@ -294,8 +294,8 @@ public class ServicesTests
 		{
 			run.Until(() => UnityEngine.Object.FindObjectOfType<ABTesting>() != null);
 			ABTesting panel = UnityEngine.Object.FindObjectOfType<ABTesting>();
-			panel.text.text = "b-7";
-			panel.Submit();
+			run.Cmd("set " + GameRun.PathOf(panel.GetComponentInChildren<UnityEngine.UI.InputField>()) + " b-7");
+			Assert.StartsWith("called", run.Cmd("call " + GameRun.PathOf(panel.btn) + " ABTesting.Submit"));
 			run.UntilMainMenu();
 			Assert.Equal("b-7", PlayerPrefs.GetString("ABGAMECODE"));
 			Assert.Empty(run.Boot.Server.GameInfoBuckets);
