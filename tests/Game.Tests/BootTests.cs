@@ -97,9 +97,10 @@ public class BootTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
+			// What a play earns: coins and a hero.
 			SessionDb.DB.currency.Add(CurrencyType.Coins, 120);
 			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2101"));
-			FrameLoop.Broadcast("OnApplicationPause", true);
+			run.Cmd("pause");
 			run.Restart(quit: false);
 			run.UntilMainMenu();
 			Assert.Equal(120, SessionDb.DB.currency.Get(CurrencyType.Coins));
