@@ -262,7 +262,8 @@ namespace Player
 				|| b is IBeginDragHandler || b is IDragHandler || b is IEndDragHandler)).ToArray();
 			if (handlers.Length > 0) return (handlers.Any(h => h is IBeginDragHandler) ? "drag" : "touch") + ": " + string.Join(", ", handlers.Select(h => h.GetType().Name));
 			if (go.GetComponent<WizardController>() is WizardController fighter && go.GetComponentInParent<Canvas>() == null)
-				return "fighter " + fighter.team + (fighter.IsDead ? ", dead" : "");
+				return "fighter " + fighter.team + (fighter.IsDead ? ", dead" : ", health " + fighter.health.ToString("0.#", CultureInfo.InvariantCulture)
+					+ (fighter.AttackReady && !fighter.attacking ? ", ready" : ""));
 			return null;
 		}
 
