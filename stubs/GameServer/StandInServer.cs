@@ -17,7 +17,7 @@ namespace GameServer
 {
 	/// <summary>
 	/// Answers the game's calls. A route is the last two parts of the path without ".json" (the prefix before them,
-	/// "/api/v1/v-1-3-3", may change). "/bundles/NAME" is an asset bundle file: here, the bundle's name. JSON answers are compact; numbers the parsers read with `as string` are strings.
+	/// "/api/v1/v-1-3-3", may change). "/bundles/NAME" is the file of a bundle the asset list names: here, the bundle's name. JSON answers are compact; numbers the parsers read with `as string` are strings.
 	/// </summary>
 	public partial class StandInServer : IDisposable
 	{
@@ -59,7 +59,8 @@ namespace GameServer
 		readonly List<IDictionary<string, string>> mails = new List<IDictionary<string, string>>();
 		readonly List<string> buckets = new List<string>();
 		int userCount;
-		long clockShift;
+		/// <summary>Seconds the server's clock is ahead of the wall clock (time the players' waits ran faster than real time).</summary>
+		double clockShift;
 		HttpListener listener;
 
 		/// <param name="gameInfoPath">The game info served by the download; default Resources/LocalGameInfo/GameInfo.json in the output folder.</param>
@@ -82,7 +83,7 @@ namespace GameServer
 				{ "users/edit-profile", EditProfile },
 				{ "users/start-session", StartSession },
 				{ "support/send", c => { mails.Add(new Dictionary<string, string>(c.query)); return Ok(); } },
-				{ "unityAssets/unityAssetsList", c => Ok("version", "1", "list", new List<object>()) },
+				{ "unityAssets/unityAssetsList", c => AssetList() },
 				{ "bulk/add", AddAnalytics },
 				{ "users/userPvPDetails", PvPDetails },
 				{ "users/updateBeforeBattle", BeforeBattle },
@@ -90,6 +91,7 @@ namespace GameServer
 				{ "users/updatePvPMatchStatusNew", MatchStatus },
 				{ "users/getPvPMatchDetails", MatchDetails },
 				{ "users/PvPLeaderBoard", LeaderBoard },
+				{ "clock/shift", c => { clockShift += double.Parse(c["seconds"], System.Globalization.CultureInfo.InvariantCulture); return Ok("ts", Now()); } },
 			};
 		}
 
@@ -112,16 +114,21 @@ namespace GameServer
 		/// <summary>Test hook: the store's record that this user paid the amount (US dollars), which the version check
 		/// reports as amountPurchased. Only a test's own call records a purchase.</summary>
 		public void RecordPurchase(string uid, float usd) { lock (gate) Find(uid).amountPurchased += usd; }
-		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would.</summary>
-		public void Shift(long seconds) { lock (gate) clockShift += seconds; }
+		/// <summary>Moves the server's clock by that many seconds, as time passing between two calls would (GET
+		/// /clock/shift?seconds=S does the same for a player in another process).</summary>
+		public void Shift(double seconds) { lock (gate) clockShift += seconds; }
 
-		public void Start()
+		/// <summary>Serves on 127.0.0.1 at the port, or at a free one when port is 0.</summary>
+		public void Start(int port = 0)
 		{
 			if (listener != null) return;
-			TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
-			probe.Start();
-			int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-			probe.Stop();
+			if (port == 0)
+			{
+				TcpListener probe = new TcpListener(IPAddress.Loopback, 0);
+				probe.Start();
+				port = ((IPEndPoint)probe.LocalEndpoint).Port;
+				probe.Stop();
+			}
 			Url = "http://127.0.0.1:" + port;
 			listener = new HttpListener();
 			listener.Prefixes.Add(Url + "/");
@@ -164,7 +171,7 @@ namespace GameServer
 			string raw = request.RawUrl ?? "";
 			Call call = new Call { query = Query(raw.Contains('?') ? raw[(raw.IndexOf('?') + 1)..] : ""), body = body.ToArray(), contentType = request.ContentType ?? "", gameCode = path.Length >= 3 ? path[^3] : "" };
 			object answer = null;
-			if (path.Length == 2 && path[0] == "bundles") answer = Encoding.UTF8.GetBytes(path[1]);
+			if (path.Length == 2 && path[0] == "bundles") answer = Assets().Any(a => Field(a, "unityAsset_HdUrl").EndsWith("/bundles/" + path[1])) ? Encoding.UTF8.GetBytes(path[1]) : null;
 			else if (routes.TryGetValue(route, out Func<Call, object> handler)) lock (gate) answer = handler(call);
 			if (answer == null) Send(context.Response, 404, "application/json", Json(Fail("not found")));
 			else if (answer is byte[] zip) Send(context.Response, 200, "application/zip", zip);
@@ -201,7 +208,7 @@ namespace GameServer
 		static Dictionary<string, object> Ok(params object[] pairs) { return Map(new object[] { "status", "success" }.Concat(pairs).ToArray()); }
 		static Dictionary<string, object> Fail(string why, params object[] pairs) { return Map(new object[] { "status", "failure", "errorDescription", why }.Concat(pairs).ToArray()); }
 		static int Int(string s, int fallback = 0) { return int.TryParse(s, out int v) ? v : fallback; }
-		long Now() { return DateTimeOffset.UtcNow.ToUnixTimeSeconds() + clockShift; }
+		long Now() { return (long)Math.Floor(DateTimeOffset.UtcNow.ToUnixTimeMilliseconds() / 1000.0 + clockShift); }
 
 		User Find(string name) { return !string.IsNullOrEmpty(name) && byName.TryGetValue(name, out User u) ? u : null; }
 		bool NameTaken(string name, User except) { return users.Any(o => o != except && string.Equals(o.name, name, StringComparison.OrdinalIgnoreCase)); }
@@ -226,6 +233,25 @@ namespace GameServer
 			using (ZipArchive zip = new ZipArchive(m, ZipArchiveMode.Create, true))
 			using (Stream s = zip.CreateEntry("GameInfo.json").Open()) s.Write(info);
 			return m.ToArray();
+		}
+
+		/// <summary>The unity assets the game info names.</summary>
+		JsonElement[] Assets()
+		{
+			byte[] info = GameInfoBytes();
+			return info != null && JsonDocument.Parse(info).RootElement.TryGetProperty("unityAssets", out JsonElement list) ? list.EnumerateArray().ToArray() : new JsonElement[0];
+		}
+
+		static string Field(JsonElement a, string name) { return a.TryGetProperty(name, out JsonElement v) ? v.GetString() : ""; }
+
+		/// <summary>The asset bundles to download: one for each unity asset of the game info, its version (ts) the asset's
+		/// lastReset, all needed before play; the list's version a digest of them, so a changed list is fetched again.</summary>
+		object AssetList()
+		{
+			JsonElement[] assets = Assets();
+			string version = Convert.ToHexString(SHA256.HashData(Encoding.UTF8.GetBytes(string.Join("\n", assets.Select(a => a.GetRawText())))), 0, 6).ToLowerInvariant();
+			return Ok("version", version, "list", assets.Select(a => (object)Map("id", Field(a, "unityAsset_Id"), "type", Field(a, "unityAsset_Type"), "ts", Field(a, "unityAsset_lastReset"),
+				"file_path", Field(a, "unityAsset_HdUrl"), "download_priority", Field(a, "unityAsset_DownloadPriority"), "force_download", "1", "cache_asset", "0")).ToList());
 		}
 
 		object LatestVersion(Call c)

@@ -246,32 +246,42 @@ public class ServicesTests
 		}
 	}
 
+	/// <summary>The version of the asset list the server answers.</summary>
+	static string AssetListVersion(GameRun run)
+	{
+		using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+			return (string)(MiniJSON.Json.Deserialize(http.GetStringAsync(run.Boot.Server.Url + "/api/v1/v-1-3-3/unityAssets/unityAssetsList.json?unity_asset_type=2").Result) as Dictionary<string, object>)["version"];
+	}
+
 	[Fact]
-	public void The_asset_list_is_fetched_and_saved_with_its_version()
+	public void The_boot_downloads_each_bundle_of_the_asset_list_and_saves_the_lists_version()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
-			Assert.Equal("1", PlayerPrefs.GetString("BundlesVersion"));
-			Assert.True(System.IO.File.Exists(Utility.DataPathWithDirectory("LocalDB") + "/AssetBundlesInfo" + SKConstants.FILE_FORMAT_YESGNO_ME));
-			Assert.Empty(AssetBundlesList.LoadFromFile().list);
+			Assert.Equal(AssetListVersion(run), PlayerPrefs.GetString("BundlesVersion"));
+			List<AssetBundleModel> saved = AssetBundlesList.LoadFromFile().list;
+			Assert.Equal(GameDb.DB.unityAssets.Select(a => (a.unityAsset_Id, a.unityAsset_lastReset)), saved.Select(b => (b.ID, b.timeStamp)));
+			Assert.All(saved, b => Assert.True(b.assetDownloaded && b.forceDownload, b.ID));
 		}
 	}
 
+	/// <summary>A saved list of the version the server answers is kept as it is; of another version, it is merged with the
+	/// server's: a bundle no longer listed is dropped, the listed ones are downloaded.</summary>
 	[Theory]
-	[InlineData("1", 1)]
-	[InlineData("0", 0)]
-	public void A_saved_bundle_the_server_no_longer_lists_is_dropped_when_the_list_version_changes(string savedVersion, int kept)
+	[InlineData(true)]
+	[InlineData(false)]
+	public void A_saved_bundle_the_server_no_longer_lists_is_dropped_when_the_list_version_changes(bool sameVersion)
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			AssetBundlesList saved = new AssetBundlesList();
 			saved.list.Add(new AssetBundleModel { ID = "7", bundleName = "o962", timeStamp = "5", path = "https://cdn.example/o962" });
 			AssetBundlesList.SaveToFile(saved);
-			PlayerPrefs.SetString("BundlesVersion", savedVersion);
+			PlayerPrefs.SetString("BundlesVersion", sameVersion ? AssetListVersion(run) : "0");
 			run.Restart();
 			run.Until(MenuOpen, 30f);
-			Assert.Equal(kept, AssetBundlesList.LoadFromFile().list.Count);
-			Assert.Equal("1", PlayerPrefs.GetString("BundlesVersion"));
+			Assert.Equal(sameVersion ? new[] { "7" } : GameDb.DB.unityAssets.Select(a => a.unityAsset_Id).ToArray(), AssetBundlesList.LoadFromFile().list.Select(b => b.ID));
+			Assert.Equal(AssetListVersion(run), PlayerPrefs.GetString("BundlesVersion"));
 		}
 	}
 
