@@ -1,7 +1,10 @@
 // The start of the stand-in player: what Unity's player does from the content that is not here (the scenes, the
 // prefabs, the build settings), and no more. Main and the tests start the game through Boot.Start.
 using System;
+using System.Diagnostics;
+using System.Globalization;
 using System.IO;
+using System.Net.Http;
 using System.Reflection;
 using System.Reflection.Emit;
 using UnityEngine;
@@ -11,7 +14,10 @@ namespace Player
 {
 	public sealed class Boot : IDisposable
 	{
+		static readonly HttpClient http = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
+		static Boot current;
 		GameServer.StandInServer server;
+		string serverUrl;
 		bool setServerUrl;
 
 		/// <summary>Starts the stand-in server (unless GAME_SERVER_URL is set), registers the tables and loads the
@@ -28,6 +34,8 @@ namespace Player
 				Environment.SetEnvironmentVariable("GAME_SERVER_URL", boot.server.Url);
 				boot.setServerUrl = true;
 			}
+			boot.serverUrl = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
+			current = boot;
 			FrameLoop.Reset();
 			ResetStatics();
 			PlayerPrefs.Reload();
@@ -59,6 +67,34 @@ namespace Player
 
 		public GameServer.StandInServer Server { get { return server; } }
 
+		/// <summary>Runs a wait's frames and keeps the world's clock, the server's, on the game's: the game's clock is the
+		/// server's time at login plus the frames' seconds, and frames run faster than real time, so as they run the
+		/// server's clock moves by their seconds beyond the real time they took (a server of another process over its
+		/// clock route, each quarter second of the game). A wait of that many seconds that runs no frames (the app in the
+		/// background) moves it by all of them.</summary>
+		public static void Pass(Action frames, double seconds = 0)
+		{
+			Stopwatch real = Stopwatch.StartNew();
+			int from = Time.frameCount;
+			double moved = 0;
+			double Owed(double least) { return Math.Max(least, (Time.frameCount - from) * (double)FrameLoop.FrameTime) - real.Elapsed.TotalSeconds - moved; }
+			Action catchUp = () => { if (current?.server != null || Owed(0) >= 0.25) moved += Move(Owed(0)); };
+			FrameLoop.OnFrame += catchUp;
+			try { frames(); }
+			finally { FrameLoop.OnFrame -= catchUp; }
+			Move(Owed(seconds));
+		}
+
+		/// <summary>Moves the server's clock; with no server answering there is no clock to move.</summary>
+		static double Move(double seconds)
+		{
+			if (current?.server != null) current.server.Shift(seconds);
+			else if (!string.IsNullOrEmpty(current?.serverUrl))
+				try { http.GetAsync(current.serverUrl + "/clock/shift?seconds=" + seconds.ToString("R", CultureInfo.InvariantCulture)).Result.Dispose(); }
+				catch (AggregateException) { }
+			return seconds;
+		}
+
 		/// <summary>Ends this start of the player and hands back its server, still running, for a next start.</summary>
 		public GameServer.StandInServer Stop()
 		{
@@ -73,6 +109,7 @@ namespace Player
 			FrameLoop.Reset();
 			if (setServerUrl) Environment.SetEnvironmentVariable("GAME_SERVER_URL", null);
 			server?.Dispose();
+			if (current == this) current = null;
 		}
 	}
 }

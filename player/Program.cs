@@ -1,6 +1,6 @@
 // The start of the stand-in player: starts the stand-in server (unless GAME_SERVER_URL is set), registers the
 // scene and prefab tables, loads the first scene, then runs the commands read from standard input:
-//   wait S                      run S seconds of frames
+//   wait S                      run S seconds of frames (none in the background); the server's clock passes S too
 //   call [PATH] Type.Method [args] call a public method of that type's component on the object at PATH, or else of
 //                               the first live one (as a button wired to it in the editor does)
 //   show                        print the live objects with the text they show and the controls to touch
@@ -8,6 +8,7 @@
 //   drag PATH PATH              drag the first object to where the second is seen
 //   set PATH VALUE              type into an input field, or move a slider
 //   pause / resume              the app goes to the background and comes back
+//   network off / network on    the device goes offline (no requests reach a server) and back online
 //   quit                        end
 // A PATH is the object's path as show prints it; NAME#2 is the second of the siblings named NAME.
 using System;
@@ -52,8 +53,11 @@ namespace Player
 			{
 				case "wait":
 					float seconds = float.Parse(parts[1], CultureInfo.InvariantCulture);
-					// In the background the app runs no frames.
-					if (!paused) FrameLoop.RunSeconds(seconds);
+					// In the background the app runs no frames; the time passes all the same.
+					Boot.Pass(() => { if (!paused) FrameLoop.RunSeconds(seconds); }, seconds);
+					return "";
+				case "network":
+					Application.NetworkOff = parts[1] == "off";
 					return "";
 				case "show":
 					return Show();

@@ -11,6 +11,9 @@ public sealed class GameRun : IDisposable
 	public readonly string DataDir;
 	public Player.Boot Boot { get; private set; }
 
+	/// <summary>Each start draws the same random numbers, so the tests repeat.</summary>
+	static GameRun() { Environment.SetEnvironmentVariable("GAME_RANDOM_SEED", "12345"); }
+
 	/// <param name="gameInfoPath">The game info the server hands out instead of the shipped one.</param>
 	public GameRun(string dataDir = null, string gameInfoPath = null)
 	{
@@ -40,19 +43,22 @@ public sealed class GameRun : IDisposable
 
 	public void UntilMainMenu() { Until(() => InMainMenu, 30f); }
 
-	/// <summary>The device's connection: off, the game reaches no server; on, the stand-in server again.</summary>
+	/// <summary>The device's connection (the player's network command): off, the game reaches no server; on, the server again.</summary>
 	public bool Online
 	{
-		set { Environment.SetEnvironmentVariable("GAME_SERVER_URL", value ? Boot.Server.Url : null); }
+		set { Cmd(value ? "network on" : "network off"); }
 	}
 
-	/// <summary>Runs frames until the condition holds; fails the test when the game seconds run out.</summary>
+	/// <summary>Runs frames until the condition holds; fails the test when the game seconds run out. The server's clock
+	/// passes the frames' seconds, as with the player's wait.</summary>
 	public void Until(Func<bool> condition, float seconds = 20f)
 	{
-		Assert.True(FrameLoop.RunUntil(condition, seconds), "the game did not get there in " + seconds + " s; errors: " + string.Join(" | ", FrameLoop.Errors));
+		bool held = false;
+		Player.Boot.Pass(() => held = FrameLoop.RunUntil(condition, seconds));
+		Assert.True(held, "the game did not get there in " + seconds + " s; errors: " + string.Join(" | ", FrameLoop.Errors));
 	}
 
-	public void Wait(float seconds) { FrameLoop.RunSeconds(seconds); }
+	public void Wait(float seconds) { Player.Boot.Pass(() => FrameLoop.RunSeconds(seconds)); }
 
 	/// <summary>Runs one of the player's commands (tap, drag, set, call, pause, ...) and returns what it prints.</summary>
 	public string Cmd(string line) { return Player.Program.Run(line); }

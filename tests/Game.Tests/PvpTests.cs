@@ -214,6 +214,8 @@ public class PvpTests
 		using (PvpRun pvp = new PvpRun())
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", false);
+			// The game's clock counts whole seconds from the server's at login: the quit comes a clear second later.
+			pvp.Run.Wait(2);
 			pvp.Quit();
 			pvp.Server.Shift(60);
 			pvp.Rival.Attack(pvp.Player, "o1601", true);

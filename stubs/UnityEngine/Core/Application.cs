@@ -41,10 +41,12 @@ namespace UnityEngine
 		public static SystemLanguage systemLanguage { get; set; } = SystemLanguage.English;
 		public static int targetFrameRate { get; set; } = 30;
 		public static bool runInBackground { get; set; }
-		/// <summary>Reachable when a game server is set (GAME_SERVER_URL), as the player reaches the stand-in server.</summary>
+		/// <summary>The device is offline (the player's `network off`): nothing is reachable and web requests fail.</summary>
+		public static bool NetworkOff { get; set; }
+		/// <summary>Reachable when a game server is set (GAME_SERVER_URL), as the player reaches the stand-in server, and the device is online.</summary>
 		public static NetworkReachability internetReachability
 		{
-			get { return string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")) ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+			get { return NetworkOff || string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_SERVER_URL")) ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
 		}
 		/// <summary>What the game opened with OpenURL, for the start and the tests to read.</summary>
 		public static readonly List<string> OpenedUrls = new List<string>();

@@ -49,9 +49,10 @@ namespace UnityEngine
 			pumps.Clear();
 			Errors.Clear();
 			Time.Reset();
-			// Each start of the headless player draws the same random numbers, so runs repeat.
-			Random.InitState(12345);
+			// Unity seeds the random numbers anew at each start: here from the clock, unless GAME_RANDOM_SEED gives the seed.
+			Random.InitState(int.TryParse(Environment.GetEnvironmentVariable("GAME_RANDOM_SEED"), out int seed) ? seed : Environment.TickCount);
 			Application.QuitRequested = false;
+			Application.NetworkOff = false;
 			Application.OpenedUrls.Clear();
 			SceneManagement.SceneManager.Reset();
 			Animator.ResetAll();

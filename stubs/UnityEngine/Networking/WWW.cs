@@ -70,7 +70,8 @@ namespace UnityEngine
 			return true;
 		}
 
-		/// <summary>The URL to reach: GAME_SERVER_URL's scheme, host and port over http(s) URLs; file URLs as they are.</summary>
+		/// <summary>The URL to reach: GAME_SERVER_URL's scheme, host and port over http(s) URLs (none while the device is
+		/// offline); file URLs as they are.</summary>
 		static Uri Target(string url, out string error)
 		{
 			error = null;
@@ -78,7 +79,7 @@ namespace UnityEngine
 			if (uri.IsFile) return uri;
 			if (uri.Scheme != Uri.UriSchemeHttp && uri.Scheme != Uri.UriSchemeHttps) { error = "Unsupported protocol"; return null; }
 			string server = Environment.GetEnvironmentVariable("GAME_SERVER_URL");
-			if (string.IsNullOrEmpty(server)) { error = "Cannot resolve destination host"; return null; }
+			if (Application.NetworkOff || string.IsNullOrEmpty(server)) { error = "Cannot resolve destination host"; return null; }
 			if (!Uri.TryCreate(server, UriKind.Absolute, out Uri s)) { error = "Cannot resolve destination host"; return null; }
 			return new UriBuilder(uri) { Scheme = s.Scheme, Host = s.Host, Port = s.Port }.Uri;
 		}
