@@ -81,6 +81,7 @@ public class AssetBundleHandler : MonoBehaviour
 		}
 		else
 		{
+			currentlyFailedRequest = BundleStatus.GETTING_BUNDLE_DETAILS_FAILED;
 			SKStatusCallback (BundleStatus.NO_INTERNET);
 
 		}
