@@ -41,9 +41,11 @@ public sealed class PvpRun : IDisposable
 
 	public string Player { get { return SKApiHandler.Instance.Username; } }
 
-	/// <summary>Quits the game; the rival may play before the player comes back.</summary>
+	/// <summary>Quits the game, two seconds on (the game's clock counts whole seconds from the server's at login, up to
+	/// two behind it: what came before is before the quit); the rival may play before the player comes back.</summary>
 	public void Quit()
 	{
+		Run.Wait(2);
 		Application.Quit();
 		Run.Dispose();
 	}
@@ -250,8 +252,6 @@ public class PvpTests
 		using (PvpRun pvp = new PvpRun())
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", false);
-			// The game's clock counts whole seconds from the server's at login: the quit comes a clear second later.
-			pvp.Run.Wait(2);
 			pvp.Quit();
 			pvp.Server.Shift(60);
 			pvp.Rival.Attack(pvp.Player, "o1601", true);
@@ -284,7 +284,7 @@ public class PvpTests
 		}
 	}
 
-	[Fact(Skip = "waits for one time line of the server's clock and the players' wait (issue 17): A's quit time runs ahead of B's battles")]
+	[Fact]
 	public void The_defence_log_at_start_lists_the_attacks_another_player_of_the_game_made_since_the_quit()
 	{
 		// The rival stands in the Silver arena only: in Bronze player A meets a bot, and player B meets A.

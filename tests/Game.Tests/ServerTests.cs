@@ -1,13 +1,12 @@
 using System;
 using System.IO;
-using System.Linq;
 using UnityEngine;
 using Xunit;
 
 /// <summary>
 /// The stand-in server as a program of its own (GAME_SERVER_URL at it; each start of the player a new GameRun on its
 /// data folder, as a new process), the one time line of the server's clock and the players' waits, and the device
-/// offline.
+/// offline. Two players on one server: PvpTests (player B's attacks on player A in A's defence log at A's next start).
 /// </summary>
 public class ServerTests
 {
@@ -63,57 +62,6 @@ public class ServerTests
 			Assert.Null(UnityEngine.Object.FindObjectOfType<HeroSelectionController>());
 			Assert.Equal(120, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(3, SessionDb.DB.GetAllEpisodes()[0].battles[0].stars);
-		}
-	}
-
-	/// <summary>A returning player at the PvP unlock level with coins for the arena's entry, at the main menu.</summary>
-	static GameRun ArenaPlayer()
-	{
-		return HomeTests.Returning(db =>
-		{
-			db.GetCharacterById("o615").Level = GameDb.DB.masterValues.pvpUnlockLevel;
-			db.currency.Add(CurrencyType.Coins, 500);
-		});
-	}
-
-	/// <summary>From the home page: the arena list, the first arena, its squad screen with that hero, and Continue, which
-	/// keeps the squad for the arena on the server and searches a rival.</summary>
-	static void ArenaSquad(GameRun run, string hero)
-	{
-		run.Cmd("call MainScreenScroll.OnClickLiveEvent");
-		run.Cmd("wait 0.5");
-		run.Cmd("call ArenaItemLiveEvent.SetUI True");
-		run.Cmd("wait 1");
-		run.Cmd("call ArenaLiveEventDetail.OnClickNextAction");
-		run.Cmd("wait 1");
-		CSCharacterCell cell = UnityEngine.Object.FindObjectsOfType<CSCharacterCell>().First(c => c.CharacterCode == hero && !c.HeroSquadCell);
-		run.Cmd("call " + GameRun.PathOf(cell) + " CSCharacterCell.OnCharacterCellClick");
-		run.Cmd("call CharacterselectionArenaLiveEvent.ContinueButtonClick");
-		run.Cmd("wait 2");
-	}
-
-	/// <summary>Two players, each with a data folder of their own, on one server: the second's arena search finds the
-	/// first, who saved a squad for that arena before quitting.</summary>
-	[Fact]
-	public void Two_players_on_one_server_meet_in_the_arena()
-	{
-		using (new ServerProgram())
-		{
-			string first;
-			using (GameRun run = ArenaPlayer())
-			{
-				first = SessionDb.DB.userInfo.udid;
-				ArenaSquad(run, "o545");
-				Application.Quit();
-			}
-			using (GameRun run = ArenaPlayer())
-			{
-				Assert.NotEqual(first, SessionDb.DB.userInfo.udid);
-				ArenaSquad(run, "o2101");
-				Find<AsyncPVPOpponentSelect>(run);
-				Assert.Equal(first, GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
-				Assert.Equal(new[] { "o545" }, SessionDb.DB.enemies.Select(e => e.id));
-			}
 		}
 	}
 
