@@ -14,7 +14,7 @@ namespace Player
 				SceneTable.Child(root, "Door", typeof(DoorManager));
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas(null).transform.parent.gameObject);
+			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas().transform.root.gameObject);
 			Simple("Prefabs/UI/Alerts/AlertView", typeof(AlertView));
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
 			{

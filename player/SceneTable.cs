@@ -2,6 +2,7 @@
 // up on them (by name, tag or type), with the inspector values it needs. Blank placeholders fill the other
 // serialized engine fields.
 using System;
+using System.Linq;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.SceneManagement;
@@ -93,22 +94,33 @@ namespace Player
 			Common();
 		}
 
-		/// <summary>HudCanvas (a canvas of its own: the HUD and the pop-ups opened over it) / Hud: the HudController,
-		/// with the top bar's counter icons that rewards fly to. In the main menu it lies in the main canvas (whose
-		/// scaler the HUD adjusts), over the screens; the prefab's is a root canvas. Returns the Hud object.</summary>
-		internal static GameObject HudCanvas(GameObject mainCanvas)
+		/// <summary>HudCanvas, a root canvas of its own as the prefab's (the store clears the main canvas) / Panel, where the
+		/// pop-ups opened over the HUD go (home clears it but for the HUD) / Hud: the HudController, whose parts lie in its
+		/// first three children (the top bar with its counters and buttons, the token bar, the blocker), as the store clears
+		/// the rest. Returns the Hud object.</summary>
+		internal static GameObject HudCanvas()
 		{
-			GameObject root = mainCanvas == null ? Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler)) : Child(mainCanvas, "HudCanvas", typeof(Canvas));
+			GameObject root = Root("HudCanvas", typeof(Canvas), typeof(CanvasScaler));
 			root.tag = "HudCanvas";
-			GameObject hud = Child(root, "Hud", typeof(HudController));
+			GameObject hud = Child(Child(root, "Panel"), "Hud", typeof(HudController));
 			HudController controller = hud.GetComponent<HudController>();
 			controller.topHud = Path(hud, "TopHUD");
+			controller.tokenTopHud = Child(hud, "TokenTopHUD");
+			controller._hudBloker = Child(hud, "HudBlocker");
 			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
 			controller.DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
 			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
 			foreach (string icon in new[] { "CoinsPanel/Panel/CoinsCircle/IconParent/Icon", "GemsPanel/Panel/GemsCircle/IconParent/Icon",
 				"LivesPanel/Panel/LivesCircle/IconParent/Icon", "LivesPanel/Panel/LivesCircle/IconParent/Lives", "XpPanel/Panel/IconCircle/Level/IconParent/XpIcon" })
 				Path(controller.topHud, icon);
+			// The other parts: the token counters in the token bar, the rest in the top bar.
+			foreach (System.Reflection.FieldInfo f in typeof(HudController).GetFields())
+				if (f.GetValue(controller) == null && !f.IsDefined(typeof(HideInInspector), false) && (f.FieldType == typeof(GameObject) || typeof(Component).IsAssignableFrom(f.FieldType)))
+				{
+					bool token = new[] { "token", "science", "fire", "dark", "might", "magic" }.Any(f.Name.StartsWith);
+					GameObject part = Child(token ? controller.tokenTopHud : controller.topHud, f.Name);
+					f.SetValue(controller, f.FieldType == typeof(GameObject) ? part : (object)(part.GetComponent(f.FieldType) ?? part.AddComponent(f.FieldType)));
+				}
 			return hud;
 		}
 
@@ -117,7 +129,7 @@ namespace Player
 			Common();
 			GameObject canvas = GameObject.Find("Canvas");
 			Root("MainMenu", typeof(Canvas), typeof(CanvasScaler), typeof(global::MainMenu)).tag = "MainMenu";
-			GameObject hud = HudCanvas(canvas);
+			GameObject hud = HudCanvas();
 			AddMainMenuHome(canvas, hud);
 			AddMainMenuStore(canvas, hud);
 			AddMainMenuPvp(canvas, hud);

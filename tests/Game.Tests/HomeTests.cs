@@ -88,6 +88,38 @@ public class HomeTests
 		FrameLoop.Step();
 	}
 
+	/// <summary>The store opened by the HUD's button, or by "Buy More" on the alert of a battle the player has no lives
+	/// for: the HUD's counters stay throughout, and Back leaves the store.</summary>
+	[Theory]
+	[InlineData(5)]
+	[InlineData(0)]
+	public void The_HUD_keeps_its_counters_in_the_store_and_its_back_button_leaves_it(int lives)
+	{
+		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, lives)))
+		{
+			if (lives == 0)
+			{
+				run.Cmd("call MainScreenScroll.OnClickStory");
+				run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+				run.Wait(2f);
+				run.Cmd("tap " + GameRun.PathOf(Object.FindObjectsOfType<EpisodeItem>()[0].episodeMain));
+				run.Wait(0.5f);
+				run.Cmd("call " + GameRun.PathOf(Object.FindObjectsOfType<NewLevelItem>().First()) + " NewLevelItem.OnClick");
+				run.Wait(1f);
+				run.Cmd("call AlertView.OnRightButtonClick");
+			}
+			else run.Cmd("call HudController.OpenStore Coins");
+			NavigationController navigation = UIManager.Instance.NavigationControllerInstance;
+			run.Until(() => navigation.GetCurrentScreenName() == "Store/StoreScreen");
+			run.Wait(0.5f);
+			Assert.Contains("HudCanvas/Panel/Hud/TopHUD/LivesText: " + lives + "/", run.Cmd("show"));
+			Assert.Equal("called HudController.BackClick\n", run.Cmd("call HudController.BackClick"));
+			run.Wait(0.5f);
+			Assert.NotEqual("Store/StoreScreen", navigation.GetCurrentScreenName());
+			Assert.Contains("HudCanvas/Panel/Hud/TopHUD/CoinText: 0", run.Cmd("show"));
+		}
+	}
+
 	[Fact]
 	public void The_story_map_locks_the_episodes_after_the_first_unfinished_and_the_battles_after_the_first_not_won()
 	{
