@@ -91,6 +91,8 @@ namespace Player
 			{
 				GameObject view = Child(root, name, typeof(ScrollRect));
 				content = Child(Child(view, "Viewport"), name.Replace("View", "Content"));
+				// The offers show until the tab chosen is opened (HudButtonClick hides them and shows that tab).
+				view.SetActive(name == "OffersView");
 				return view;
 			}
 			s.OffersView = View("OffersView", out s.offersContent);

@@ -55,6 +55,18 @@ public class StoreTests
 	}
 
 	[Fact]
+	public void The_store_shows_the_cells_of_the_tab_it_opens_on_alone()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Cmd("call HudController.OpenStore Gems");
+			run.Wait(0.5f);
+			StoreCell[] shown = Object.FindObjectsOfType<StoreCell>();
+			Assert.Equal(new[] { "Chest of Gems", "Handful of Gems" }, shown.Select(c => c.nameText.text).OrderBy(n => n));
+		}
+	}
+
+	[Fact]
 	public void A_real_money_item_is_given_only_when_the_store_reports_it_paid()
 	{
 		using (GameRun run = ReturningPlayer())
