@@ -147,14 +147,19 @@ namespace Player
 		}
 
 		/// <summary>The dice opening: the die to drag (three levels in, as the drag copy goes to the panel) onto the
-		/// drop area, the summary panel with its button, and the row of reward cells with its template first; it is removed
-		/// when it has slid back.</summary>
+		/// drop area, the die's spin, the summary panel with its button, and the row of reward cells with its template
+		/// first; it is removed when it has slid back.</summary>
 		static GameObject DiceRewardsPanel()
 		{
 			GameObject root = new GameObject("DiceRewardsPanel", typeof(global::DiceRewardsPanel), typeof(Animator)) { tag = "DiceRewardsPanel" };
 			global::DiceRewardsPanel p = root.GetComponent<global::DiceRewardsPanel>();
 			p.diceRewardAnimator = root.GetComponent<Animator>();
 			p.diceRewardAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
+			// The die's spin: its dragged copy goes as the glow starts, and the reward shows (its tap comes on) as the glow ends.
+			p.diceAnimator = Child(root, "DiceAnimation", typeof(Animator), typeof(DiceAnimation)).GetComponent<Animator>();
+			p.diceAnimator.GetComponent<DiceAnimation>().panel = root;
+			p.diceAnimator.runtimeAnimatorController = new RuntimeAnimatorController()
+				.OnTrigger("Rotate", Clip(0.5f, "StartGlowAnimation", null, 1.5f, "GlowAnimationCompletion", null));
 			p.dragComponent = Child(Child(Child(root, "DiceArea"), "DiceHolder"), "Drag", typeof(DiceDrag)).GetComponent<DiceDrag>();
 			p.dragComponent.rewardsPanel = p;
 			p.dragComponent.tagName = "DiceDrop";

@@ -136,10 +136,11 @@ public class StoreTests
 		}
 	}
 
-	/// <summary>The chest of a won battle on the knight, as the victory screen leaves it: a die opening in the given seconds.</summary>
-	static void HeroDie(int seconds)
+	/// <summary>The chest of a won battle on the knight, as the victory screen leaves it: a die opening in the given seconds
+	/// (its token first, if asked).</summary>
+	static void HeroDie(int seconds, bool tokenFirst = false)
 	{
-		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).ToList();
+		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).OrderBy(r => tokenFirst && r.categoryCode == "oc88" ? 0 : 1).ToList();
 		Utility.AddTreasureToCharacter("o1276", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
 	}
 
@@ -172,6 +173,33 @@ public class StoreTests
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
 			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+		}
+	}
+
+	[Fact]
+	public void A_die_holding_the_players_first_token_waits_on_its_hint_for_a_tap_and_opens()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			// A player who has not had a token yet: the first one shows the tokens' hint.
+			SessionDb.DB.GetTutorialSession().isTokenDialogueTutorialCompleted = false;
+			HeroDie(0, true);
+			run.Cmd("call HudController.DiceButtonClick");
+			DiceItem die = null;
+			run.Until(() => (die = Object.FindObjectOfType<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
+			run.Cmd("call " + GameRun.PathOf(die.claimButton) + " DiceItem.RollTapAction");
+			run.Wait(1);
+			DiceRewardsPanel panel = Object.FindObjectOfType<DiceRewardsPanel>();
+			run.Cmd("drag " + GameRun.PathOf(panel.dragComponent) + " " + GameRun.PathOf(GameObject.FindGameObjectWithTag("DiceDrop").transform));
+			run.Wait(15);
+			Assert.Equal(0, SessionDb.DB.GetTokenCount("o1441"));
+			Assert.Equal("called DiceRewardsPanel.OnTapAction\n", run.Cmd("call " + GameRun.PathOf(panel.tapAnyWhereButton) + " DiceRewardsPanel.OnTapAction"));
+			run.Until(() => SessionDb.DB.GetCharacterById("o1276").tresureChest.Count == 0, 30);
+			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+			run.Cmd("call DiceRewardsPanel.CloseButtonAction");
+			run.Until(() => Object.FindObjectOfType<DiceRewardsPanel>() == null);
+			run.Cmd("call HudController.OpenStore Coins");
+			Assert.Equal("Store/StoreScreen", UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
 		}
 	}
 

@@ -141,7 +141,7 @@ public class TutorialTests
 			dice.dragComponent.OnBeginDrag(drag);
 			dice.dragComponent.OnDrag(drag);
 			dice.dragComponent.OnEndDrag(drag);
-			for (int i = 0; i < 4 && !Tc.sessionInfo.isDiceTutorialCompleted; i++) { run.Wait(2f); dice.OnTapAction(); }
+			for (int i = 0; i < 4 && !Tc.sessionInfo.isDiceTutorialCompleted; i++) { run.Wait(2f); run.Cmd("call " + GameRun.PathOf(dice.tapAnyWhereButton) + " DiceRewardsPanel.OnTapAction"); }
 			Assert.True(Tc.sessionInfo.isDiceTutorialCompleted);
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
