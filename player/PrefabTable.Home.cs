@@ -144,6 +144,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/Characters/ArtifactsSelectPanel", () =>
 			{
 				GameObject root = new GameObject("ArtifactsSelectPanel", typeof(Animator), typeof(ArtifactsSelection));
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 				ArtifactsSelection panel = root.GetComponent<ArtifactsSelection>();
 				GameObject slots = Child(root, "Slots");
 				panel.lockedItem = Child(slots, "LockedItem");
@@ -156,6 +157,7 @@ namespace Player
 				GameObject root = new GameObject("PlayerInfoNew");
 				ProfileNameController profile = Child<ProfileNameController>(root, "Profile");
 				profile._animator = profile.gameObject.AddComponent<Animator>();
+				profile._animator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("out", Clip(0.5f, "Remove", null));
 				profile._selectAvatarObject = Child(Child(profile.gameObject, "Avatars"), "Avatar", typeof(Toggle), typeof(SelectAvatar));
 				profile._selectAvatarObject.GetComponent<SelectAvatar>().playerInfo = profile;
 				profile.firstNameSnap = Wheel(profile.gameObject, "PrefixWheel", out profile.firstName);

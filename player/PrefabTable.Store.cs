@@ -76,7 +76,8 @@ namespace Player
 				a.diamondImage = Child(root, "Diamond", typeof(Image));
 				return root;
 			});
-			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/LockedItem", () => new GameObject("LockedItem", typeof(LockedItemUI), typeof(Animator))
+				.With(go => go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("BackSlide", Clip(0.5f, "Remove", null))));
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy",
@@ -132,6 +133,7 @@ namespace Player
 		static GameObject DicePanel()
 		{
 			GameObject root = new GameObject("DicePanel", typeof(global::DicePanel), typeof(Animator)) { tag = "DicePanel" };
+			root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 			global::DicePanel p = root.GetComponent<global::DicePanel>();
 			p.scrollRect = Child(root, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
 			p.content = Child(p.scrollRect.gameObject, "Content").transform;
@@ -176,11 +178,13 @@ namespace Player
 		}
 
 		/// <summary>The spin wheel: the wheel that turns (its sectors are its children), and the pointer above its centre,
-		/// four levels in, whose trigger meets the sector it stops on.</summary>
+		/// four levels in, whose trigger meets the sector it stops on; it is removed when it has gone back.</summary>
 		static GameObject SpinWheelPanel()
 		{
-			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel));
+			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel), typeof(Animator));
 			SpinWheel w = root.GetComponent<SpinWheel>();
+			w.spinAnimator = root.GetComponent<Animator>();
+			w.spinAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("Back", Clip(0.5f, "Remove", null));
 			GameObject wheel = Child(root, "Wheel");
 			w.sectorParent = Child(wheel, "Sectors", typeof(WheelBase)).transform;
 			w.sectorParent.GetComponent<WheelBase>().wheel = w;

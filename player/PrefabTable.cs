@@ -1,6 +1,7 @@
 // The stand-in player's prefab table: for each Resources prefab path that a job opens, the root object and its
 // components with the inspector values the code needs. Blank placeholders fill the other serialized engine fields.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -22,7 +23,18 @@ namespace Player
 				root.GetComponent<ProfileNameAlert>()._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
 				return root;
 			});
-			Simple("Prefabs/UI/Settings/MainMenuSettings", typeof(PauseScreen));
+			Resources.RegisterPrefab("Prefabs/UI/Settings/MainMenuSettings", () =>
+			{
+				// The battle's pause screen in the menu: Continue keeps the volumes and hides the panel; there is no battle to quit.
+				GameObject root = new GameObject("MainMenuSettings", typeof(PauseScreen));
+				PauseScreen settings = root.GetComponent<PauseScreen>();
+				settings.continueButton = SceneTable.Child(root, "continueButton", typeof(Button));
+				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(settings, "ResumeAction");
+				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
+				settings.quitButton = SceneTable.Child(root, "quitButton", typeof(Button));
+				settings.quitButton.SetActive(false);
+				return root;
+			});
 			RegisterHome();
 			RegisterStore();
 			RegisterPvp();

@@ -120,6 +120,29 @@ public class HomeTests
 		}
 	}
 
+	[Theory]
+	[InlineData("call HudController.OpenPlayerInfo", "call ProfileNameController.closeButtonClick", typeof(ProfileNameController))]
+	[InlineData("call HudController.SettingsTap", "tap HudCanvas/Panel/MainMenuSettings(Clone)/continueButton", typeof(PauseScreen))]
+	[InlineData("call MainScreenScroll.OnClickArena", "call LockedItemUI.OclickClose", typeof(LockedItemUI))]
+	[InlineData("call MainPanelRewards.OnClickSpin False", "call SpinWheel.CloseAction", typeof(SpinWheel))]
+	[InlineData("call HudController.DiceButtonClick", "call DicePanel.CloseButtonAction", typeof(DicePanel))]
+	public void A_panel_over_the_home_closes_by_its_button(string open, string close, Type panel)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			Utility.AddTreasureToCharacter("o545", GameDb.DB.GetDiceById("o1470").diceRewards.ToList(), ServerTimer.Instance.ServerTimeStamp + 3600, 1f, "", 0);
+		}))
+		{
+			run.Cmd(open);
+			run.Wait(1f);
+			Assert.NotNull(Object.FindObjectOfType(panel));
+			run.Cmd(close);
+			run.Wait(2f);
+			Assert.Null(Object.FindObjectOfType(panel));
+		}
+	}
+
 	[Fact]
 	public void The_story_map_locks_the_episodes_after_the_first_unfinished_and_the_battles_after_the_first_not_won()
 	{

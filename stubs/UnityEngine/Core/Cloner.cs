@@ -89,7 +89,7 @@ namespace UnityEngine
 		{
 			if (value == null || value is string || value.GetType().IsPrimitive || value.GetType().IsEnum) return value;
 			if (value is Object o) return map.TryGetValue(o, out object m) ? m : o;
-			if (value is Events.UnityEventBase) return Activator.CreateInstance(value.GetType());
+			if (value is Events.UnityEventBase e) return e.CopyCalls(t => map.TryGetValue(t, out object m) ? (Object)m : t);
 			if (value is Array array)
 			{
 				Array copy = Array.CreateInstance(array.GetType().GetElementType(), array.Length);
