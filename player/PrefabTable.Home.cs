@@ -170,8 +170,15 @@ namespace Player
 			{
 				GameObject root = new GameObject("RatingPanel", typeof(RatingController));
 				RatingController rating = root.GetComponent<RatingController>();
-				rating._emailText = Child<Text>(Child(root, "Email", typeof(InputField)), "Text");
-				rating._commentText = Child<Text>(Child(root, "Comment", typeof(InputField)), "Text");
+				// Each field shows what is typed in its Text, which the screen reads; a change checks the Send button.
+				Text Field(string name)
+				{
+					InputField field = Child<InputField>(root, name);
+					field.onValueChanged.AddPersistentListener(rating, "OnValueChange");
+					return field.textComponent = Child<Text>(field.gameObject, "Text");
+				}
+				rating._emailText = Field("Email");
+				rating._commentText = Field("Comment");
 				rating.sendButton = Child<Button>(root, "SendButton");
 				rating.sendButton.gameObject.AddComponent<Animator>();
 				return root;

@@ -20,7 +20,12 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
 			{
 				GameObject root = new GameObject("ProfileNameAlert", typeof(ProfileNameAlert));
-				root.GetComponent<ProfileNameAlert>()._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				ProfileNameAlert alert = root.GetComponent<ProfileNameAlert>();
+				alert._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				// The name field shows what is typed in the name the alert reads, and its placeholder while empty.
+				alert.inputField = SceneTable.Child(root, "inputField", typeof(InputField)).GetComponent<InputField>();
+				alert.inputField.textComponent = alert.userName = SceneTable.Child(alert.inputField.gameObject, "userName", typeof(Text)).GetComponent<Text>();
+				alert.inputField.placeholder = alert.placeHolder = SceneTable.Child(alert.inputField.gameObject, "placeHolder", typeof(Text)).GetComponent<Text>();
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Settings/MainMenuSettings", () =>

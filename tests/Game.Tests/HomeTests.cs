@@ -374,11 +374,10 @@ public class HomeTests
 		using (GameRun run = Returning(s => { foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0); }))
 		{
 			RatingController rating = Find<RatingController>(run);
-			rating._emailText.text = email;
-			rating._commentText.text = "Great game";
-			rating.OnValueChange();
+			run.Cmd("set " + GameRun.PathOf(rating._emailText.transform.parent) + " " + email);
+			run.Cmd("set " + GameRun.PathOf(rating._commentText.transform.parent) + " Great game");
 			Assert.True(rating.sendButton.interactable);
-			rating.OnClickSend();
+			run.Cmd("call " + GameRun.PathOf(rating.sendButton) + " RatingController.OnClickSend");
 			run.Wait(2f);
 			Assert.Equal(mails, run.Boot.Server.SupportMails.Count(m => m["email"] == email && m["description"] == "Great game"));
 			Assert.Equal(mails == 1, SessionDb.DB.isRate);
