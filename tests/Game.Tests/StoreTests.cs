@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.UI;
 using Xunit;
 
 public class StoreTests
@@ -63,6 +64,41 @@ public class StoreTests
 			run.Wait(0.5f);
 			StoreCell[] shown = Object.FindObjectsOfType<StoreCell>();
 			Assert.Equal(new[] { "Chest of Gems", "Handful of Gems" }, shown.Select(c => c.nameText.text).OrderBy(n => n));
+		}
+	}
+
+	/// <summary>What a store item may give: coins, gems, lives, dice and the player's xp.</summary>
+	static int[] Holdings()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.currency.Get(CurrencyType.Lives),
+			SessionDb.DB.GetAllTreasureDice().Count, SessionDb.DB.GetCharacterById("o615").xp };
+	}
+
+	[Fact]
+	public void Each_item_the_store_sells_for_coins_or_gems_is_given_when_bought()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			foreach (string tab in new[] { "Offers", "Coins", "Gems", "Lives", "Dice" })
+				for (int n = 0; ; n++)
+				{
+					SessionDb.DB.currency.Set(CurrencyType.Coins, 1000);
+					SessionDb.DB.currency.Set(CurrencyType.Gems, 1000);
+					// Out of lives, the next one due in an hour.
+					SessionDb.DB.currency.Set(CurrencyType.Lives, 0);
+					SessionDb.DB.currency.LivesEndTime = ServerTimer.Instance.ServerTimeStamp + 3600;
+					run.Cmd("call HudController.OpenStore " + tab);
+					run.Wait(0.5f);
+					StoreCell[] cells = Object.FindObjectsOfType<StoreCell>().Where(c => GameDb.DB.stores.Single(i => i.title == c.nameText.text).productCostType != "")
+						.OrderBy(c => c.nameText.text).ToArray();
+					if (n == cells.Length) break;
+					int[] before = Holdings();
+					run.Cmd("call " + GameRun.PathOf(cells[n].buyButton) + " StoreCell.BuyButtonClick");
+					while (GameManager.Instance.alertController.CurrentAlert != null) run.Cmd("call AlertView.OnRightButtonClick");
+					run.Wait(0.2f);
+					int[] after = Holdings();
+					Assert.True(Enumerable.Range(0, before.Length).Any(i => after[i] > before[i]), cells[n].nameText.text + " gave nothing");
+				}
 		}
 	}
 
@@ -133,6 +169,24 @@ public class StoreTests
 			Assert.Null(Object.FindObjectOfType<StarterPack>());
 			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
 			Assert.False(Utility.IsValid(GameDb.DB.GetStoreById("o1920")));
+		}
+	}
+
+	[Fact]
+	public void An_offers_pop_up_names_its_rewards_and_the_offer_stays_in_its_tab()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Cmd("call HudController.OpenStore Offers");
+			run.Wait(0.5f);
+			run.Cmd("call " + GameRun.PathOf(Cell("Starter Pack")) + " StoreCell.ShowBanner");
+			run.Wait(0.5f);
+			Assert.Equal(new[] { "Coins", "Gems", "Token Pack" }, Object.FindObjectOfType<StarterPack>().rewardPanelTransform.GetComponentsInChildren<Text>()
+				.Where(t => t.transform.parent.name == "Name").Select(t => t.text));
+			run.Cmd("call StarterPack.CloseButtonAction");
+			run.Cmd("call HudController.OpenStore Offers");
+			run.Wait(0.5f);
+			Assert.Equal("$4.99", Cell("Starter Pack").costText.text);
 		}
 	}
 
