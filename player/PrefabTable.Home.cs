@@ -115,7 +115,12 @@ namespace Player
 				info.AbilityPanel.SetActive(false);
 				info.SynergyPanel.SetActive(false);
 				info.ArtifactTrans = Child(root, "Slots").transform;
-				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++) Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact));
+				// A tap on a slot opens its panel.
+				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++)
+				{
+					GameObject slot = Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact), typeof(Button));
+					slot.GetComponent<Button>().onClick.AddPersistentListener(info, "OnArtifactsClick", slot.GetComponent<CharacterInfoArtifact>());
+				}
 				info.synergyIcons = Many(3, i => Child<Image>(root, "SynergyIcon" + i));
 				info.StatsPanel = Child(root, "StatsPanel", typeof(CharacterTrainingNew));
 				CharacterTrainingNew training = info.StatsPanel.GetComponent<CharacterTrainingNew>();

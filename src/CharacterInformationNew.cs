@@ -648,8 +648,8 @@ public class CharacterInformationNew : MonoBehaviour
             }
 
             int unlockLevel = 0;
-            // Only artifact slots carry an unlock level. Other slot types pass 0.
-            if (slotType == CharacterInfo.AbilityType.Artifacts)
+            // A locked slot shows the level that opens it. Open slots pass 0.
+            if (slotType == CharacterInfo.AbilityType.None)
             {
                 unlockLevel = info.GetSlotUnlockLevel(i);
             }

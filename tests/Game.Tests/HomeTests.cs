@@ -350,6 +350,30 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void A_level_1_hero_holds_as_many_artifacts_as_its_open_slots_and_shows_the_levels_that_open_the_others()
+	{
+		using (GameRun run = Returning(s => { s.AddArtifact("o3201", 1, 2); s.AddArtifact("o3202", 1, 2); }))
+		{
+			run.Cmd("call MainScreenScroll.OnClickCharacters");
+			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
+			run.Cmd("call " + GameRun.PathOf(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage")) + " CharacterItem.OnClick");
+			CharacterInformationNew info = Find<CharacterInformationNew>(run);
+			run.Wait(0.5f);
+			CharacterInfoArtifact[] slots = info.ArtifactTrans.GetComponentsInChildren<CharacterInfoArtifact>();
+			Assert.Equal(new[] { "Artifact", "Unlocks at level 2", "Unlocks at level 4", "Unlocks at level 5" }, slots.Select(s => s.searchText.text));
+			run.Cmd("tap " + GameRun.PathOf(slots[0]));
+			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
+			foreach (ArtifactsItem item in panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>())
+				run.Cmd("call " + GameRun.PathOf(item.artifactButton.transform) + " ArtifactsItem.selectArtifact");
+			Assert.Single(SessionDb.DB.GetCharacterById("o545").artifacts, a => a != null);
+			run.Cmd("call ArtifactsSelection.OkButtonClick");
+			run.Wait(1f);
+			Assert.Null(Object.FindObjectOfType<ArtifactsSelection>());
+			Assert.Equal("Amulet", slots[0].searchText.text);
+		}
+	}
+
+	[Fact]
 	public void The_profile_saves_the_PvP_name_picked_from_the_servers_words()
 	{
 		using (GameRun run = Returning())

@@ -35,11 +35,13 @@ namespace UnityEngine.Events
 						.Invoke(call.Key, call.Value.Skip(1).ToArray());
 		}
 
-		/// <summary>A new event of the same kind with the inspector's calls, their targets mapped (Instantiate's copy).</summary>
+		/// <summary>A new event of the same kind with the inspector's calls, their targets and object arguments mapped
+		/// (Instantiate's copy).</summary>
 		internal UnityEventBase CopyCalls(Func<Object, Object> map)
 		{
 			UnityEventBase copy = (UnityEventBase)Activator.CreateInstance(GetType());
-			foreach (KeyValuePair<Object, object[]> call in calls) copy.calls.Add(new KeyValuePair<Object, object[]>(map(call.Key), call.Value));
+			foreach (KeyValuePair<Object, object[]> call in calls)
+				copy.calls.Add(new KeyValuePair<Object, object[]>(map(call.Key), call.Value.Select(a => a is Object o ? map(o) : a).ToArray()));
 			return copy;
 		}
 	}
