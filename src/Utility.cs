@@ -305,7 +305,7 @@ public static class Utility
 
 	/// <summary>
 	/// Adds xp to the character. levelUp: raise the level the xp now reaches; refreshHud: show the new xp on the
-	/// HUD at once (otherwise the caller's reward animation does).
+	/// HUD at once, if there is one (otherwise the caller's reward animation does; at quit the screens go with it).
 	/// </summary>
 	public static void UpdateCharacterXp(string id, int xp, bool levelUp = true, bool refreshHud = false)
 	{
@@ -324,7 +324,7 @@ public static class Utility
 				UpdateCharacterLevel(id, level, true);
 			}
 		}
-		if (refreshHud && UIManager.Instance.HudControllerInstance != null)
+		if (refreshHud && UIManager.Instance != null && UIManager.Instance.HudControllerInstance != null)
 		{
 			UIManager.Instance.HudControllerInstance.setDataForCC();
 		}

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -295,6 +296,28 @@ public class HomeTests
 			Assert.Equal(level, SessionDb.DB.GetCharacterById("o545").Level);
 			Assert.Equal(coinsLeft, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(coins == 50, AlertText() == LocalizationManager.Instance.GetText("moreCoins"));
+		}
+	}
+
+	[Fact]
+	public void Quitting_with_the_screen_of_a_hero_just_trained_open_logs_no_error()
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, 1000);
+			s.AddToken(s.GetCharacterById("o545").GetTokenID(), 10);
+		}))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			run.Cmd("call " + GameRun.PathOf(training.trainButton) + " CharacterTrainingNew.LevelUpButtonAction");
+			run.Wait(0.5f);
+			List<string> errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+			Application.logMessageReceived += log;
+			try { run.Restart(); }
+			finally { Application.logMessageReceived -= log; }
+			Assert.Empty(errors);
 		}
 	}
 
