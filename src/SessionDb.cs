@@ -1023,7 +1023,10 @@ public class SessionDb : MonoBehaviour
 		eventSession = new PvpLiveEventSession();
 		pvpAttackStatus = new PvPRewardStatusInfo();
 		pvpDefenceStatus = new PvPRewardStatusInfo();
+		// The version check sets the start time before the session is read (SKApiHandler); it is kept.
+		int startTime = gameStartTime;
 		ReadFields(newPlayerValues);
+		gameStartTime = startTime;
 		ArenaInfo firstArena = gameDb.GetAllArenaInfo().OrderBy(a => a.minTrophiesRange).FirstOrDefault();
 		defaultArenaCode = firstArena == null ? string.Empty : firstArena.id;
 		// The first episode is current, so a new player's story map opens its card (the tutorial has the cards' toggles off).

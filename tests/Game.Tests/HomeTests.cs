@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -429,6 +431,25 @@ public class HomeTests
 			Assert.Equal(mails, run.Boot.Server.SupportMails.Count(m => m["email"] == email && m["description"] == "Great game"));
 			Assert.Equal(mails == 1, SessionDb.DB.isRate);
 			Assert.Equal(mails == 0, rating != null);
+		}
+	}
+
+	[Fact]
+	public void An_event_that_lasts_a_day_from_the_start_is_listed_for_a_new_player()
+	{
+		JsonObject info = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"))).AsObject();
+		info["liveEvents"][0]["liveEventDuration"] = "86400";
+		string gameInfo = Path.Combine(Path.GetTempPath(), "gameinfo-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(gameInfo, info.ToJsonString());
+		using (GameRun run = new GameRun(gameInfoPath: gameInfo))
+		{
+			run.UntilMainMenu();
+			// The events open from the player's level 4.
+			SessionDb.DB.GetCharacterById("o615").Level = 4;
+			run.Cmd("call MainScreen_LiveEventItem.TestArenaTap");
+			run.Wait(3f);
+			LiveEventItemNew card = Object.FindObjectsOfType<LiveEventItemNew>().Single(c => c.Title.text == "Trials");
+			Assert.StartsWith("Ends in: 23h 59m", card.timerText.text);
 		}
 	}
 
