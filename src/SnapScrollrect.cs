@@ -104,6 +104,9 @@ public class SnapScrollrect : MonoBehaviour {
 		while((int)panel.anchoredPosition.y != currentIndex * 60)
 		{
 			float newY = Mathf.Lerp(panel.anchoredPosition.y, currentIndex * 60, Time.deltaTime * speed);
+			// Within a unit of its row the wheel rests on it: the ease alone never gets there, so from below the
+			// truncated position would never equal the target.
+			if (Mathf.Abs(newY - currentIndex * 60) < 1) newY = currentIndex * 60;
 			Vector2 newPosition = new Vector2(panel.anchoredPosition.x, newY);
 			panel.anchoredPosition = newPosition;
 

@@ -399,19 +399,21 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void The_profile_saves_the_PvP_name_picked_from_the_servers_words()
+	public void The_name_wheels_rest_on_the_words_they_turn_to_and_the_profile_saves_them()
 	{
-		using (GameRun run = Returning())
+		using (GameRun run = Returning(s => { s.pnID = 1; s.fnId = 2; s.lnId = 3; }))
 		{
-			UIManager.Instance.HudControllerInstance.OpenPlayerInfo();
+			run.Cmd("call HudController.OpenPlayerInfo");
 			ProfileNameController profile = Find<ProfileNameController>(run);
-			run.Until(() => profile.firstNameSnap.content.childCount > 1);
-			Assert.Contains("Brave", profile.firstNameSnap.content.GetComponentsInChildren<NameCell>().Select(c => c.namePrefix.text));
-			profile.SaveButtonAction();
-			run.Until(() => SessionDb.DB.profileName != null);
-			Assert.Equal(run.Boot.Server.Names[SKApiHandler.Instance.Username], SessionDb.DB.profileName);
-			Assert.Equal(profile.firstNameSnap.currentIndex, SessionDb.DB.pnID);
-			Assert.True(SessionDb.DB.isPvPNameShow);
+			SnapScrollrect[] wheels = { profile.firstNameSnap, profile.secondNameSnap, profile.thirdNameSnap };
+			Func<bool> resting = () => wheels.All(w => ((RectTransform)w.content).anchoredPosition.y == w.currentIndex * 60);
+			run.Until(() => profile.firstNameSnap.content.childCount > 1 && resting());
+			Assert.Equal(new[] { 1, 2, 3 }, wheels.Select(w => w.currentIndex));
+			run.Cmd("call ProfileNameController.RandomButtonAction");
+			run.Until(() => profile.saveButton.interactable && resting());
+			run.Cmd("call " + GameRun.PathOf(profile.saveButton) + " ProfileNameController.SaveButtonAction");
+			run.Until(() => SessionDb.DB.profileName == run.Boot.Server.Names[SKApiHandler.Instance.Username]);
+			Assert.Equal(wheels.Select(w => w.currentIndex), new[] { SessionDb.DB.pnID, SessionDb.DB.fnId, SessionDb.DB.lnId });
 		}
 	}
 
