@@ -1,6 +1,6 @@
 // The start of the stand-in player: starts the stand-in server (unless GAME_SERVER_URL is set), registers the
 // scene and prefab tables, loads the first scene, then runs the commands read from standard input:
-//   wait S                      run S seconds of frames
+//   wait S                      run S seconds of frames (none in the background); the server's clock passes S too
 //   call [PATH] Type.Method [args] call a public method of that type's component on the object at PATH (or up its
 //                               parents), or else of the first live one, as a button at PATH wired to it in the editor does
 //   show                        print the live objects with the text they show and the controls to touch
@@ -8,6 +8,8 @@
 //   drag PATH PATH              drag the first object to where the second is seen
 //   set PATH VALUE              type into an input field, or move a slider
 //   pause / resume              the app goes to the background and comes back
+//   arena                       open the Combat scene as the editor does, with SKGameStarter off: the test arena
+//   network off / network on    the device goes offline (no requests reach a server) and back online
 //   quit                        end
 // A PATH is the object's path as show prints it; NAME#2 is the second of the siblings named NAME.
 using System;
@@ -52,8 +54,11 @@ namespace Player
 			{
 				case "wait":
 					float seconds = float.Parse(parts[1], CultureInfo.InvariantCulture);
-					// In the background the app runs no frames.
-					if (!paused) FrameLoop.RunSeconds(seconds);
+					// In the background the app runs no frames; the time passes all the same.
+					Boot.Pass(() => { if (!paused) FrameLoop.RunSeconds(seconds); }, seconds);
+					return "";
+				case "network":
+					Application.NetworkOff = parts[1] == "off";
 					return "";
 				case "show":
 					return Show();
@@ -84,9 +89,19 @@ namespace Player
 					if (paused) { FrameLoop.Broadcast("OnApplicationFocus", false); FrameLoop.Broadcast("OnApplicationPause", true); }
 					else { FrameLoop.Broadcast("OnApplicationPause", false); FrameLoop.Broadcast("OnApplicationFocus", true); }
 					return "";
+				case "arena":
+					UnityEngine.SceneManagement.SceneManager.sceneLoaded += StarterOff;
+					GameManager.Instance.LoadScene(Scenes.Combat);
+					return "";
 				default:
 					return "unknown command: " + parts[0] + "\n";
 			}
+		}
+
+		static void StarterOff(UnityEngine.SceneManagement.Scene scene, UnityEngine.SceneManagement.LoadSceneMode mode)
+		{
+			UnityEngine.SceneManagement.SceneManager.sceneLoaded -= StarterOff;
+			UnityEngine.Object.FindObjectOfType<SKGameStarter>().enabled = false;
 		}
 
 		static string Join(string[] parts, int from, int to) { return string.Join(" ", parts, from, to - from); }
@@ -262,7 +277,8 @@ namespace Player
 				|| b is IBeginDragHandler || b is IDragHandler || b is IEndDragHandler)).ToArray();
 			if (handlers.Length > 0) return (handlers.Any(h => h is IBeginDragHandler) ? "drag" : "touch") + ": " + string.Join(", ", handlers.Select(h => h.GetType().Name));
 			if (go.GetComponent<WizardController>() is WizardController fighter && go.GetComponentInParent<Canvas>() == null)
-				return "fighter " + fighter.team + (fighter.IsDead ? ", dead" : "");
+				return "fighter " + fighter.team + (fighter.IsDead ? ", dead" : ", health " + fighter.health.ToString("0.#", CultureInfo.InvariantCulture)
+					+ (fighter.AttackReady && !fighter.attacking ? ", ready" : ""));
 			return null;
 		}
 

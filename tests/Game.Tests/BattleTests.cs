@@ -162,6 +162,77 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>Every fighter of the shipped game info, five to a squad, fights a battle on auto play pressed during a
+	/// hero's turn (as a player presses it): each acts, and the battle runs to its end.</summary>
+	[Theory]
+	[InlineData(0)]
+	[InlineData(1)]
+	[InlineData(2)]
+	[InlineData(3)]
+	[InlineData(4)]
+	public void Each_fighter_on_auto_play_acts_and_the_battle_runs_to_its_end(int squad)
+	{
+		GameRun run = GameRun.ToMainMenu();
+		string[] heroes = GameDb.DB.GetAllCharacters().Select(c => c.id).Where((c, i) => i % 5 == squad).ToArray();
+		using (run = Battle(run, "o962", "o2003", heroes))
+		{
+			System.Collections.Generic.HashSet<string> acted = new System.Collections.Generic.HashSet<string>();
+			foreach (WizardController hero in Fighters(Team.Left)) { WizardController h = hero; h.OnAttackBegin += () => acted.Add(h.id); }
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => Arena.isGameOver, 150f);
+			Assert.Equal(heroes.OrderBy(h => h), acted.OrderBy(h => h));
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void Auto_play_pressed_in_a_heros_turn_plays_that_turn()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1276", "o545"))
+		{
+			WizardController hero = null;
+			run.Until(() => (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 30f);
+			int attacks = 0;
+			hero.OnAttackBegin += () => attacks++;
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => attacks == 1, 2f);
+			run.Until(() => attacks == 2 || Arena.isGameOver, 30f);
+		}
+	}
+
+	[Fact]
+	public void A_win_that_levels_the_player_up_shows_the_level_reached_and_its_tap_goes_home_with_the_battle_saved()
+	{
+		GameRun run = GameRun.ToMainMenu();
+		// A player a few XP short of level 2, as a long play reaches it.
+		SessionDb.DB.GetCharacterById("o615").xp = Utility.GetCharacterLevelXp(2) - 1;
+		using (run = Battle(run, "o962", "o2001", "o1276", "o545"))
+		{
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			BattleOver victory = null;
+			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable, 120f);
+			run.Cmd("call BattleOver.OnClickBattleVictory");
+			CCLevelUp levelUp = null;
+			for (float t = 0; t < 60 && (levelUp = Object.FindObjectOfType<CCLevelUp>()) == null; t += 1)
+			{
+				if (Object.FindObjectOfType<BattleRewardDice>() is BattleRewardDice chest) run.Cmd("call " + GameRun.PathOf(chest) + " BattleRewardDice.TapAction");
+				run.Wait(1f);
+			}
+			Assert.NotNull(levelUp);
+			Assert.True(SessionDb.DB.isCCleveledUp);
+			Assert.Equal("2", levelUp.levelText.text);
+			run.Cmd("call " + GameRun.PathOf(levelUp) + " CCLevelUp.TapAction");
+			run.UntilMainMenu();
+			Assert.False(SessionDb.DB.isCCleveledUp);
+			Assert.True(Utility.IsStoryModeBattleCompleted("o962", "o2001"));
+			run.Wait(3f);
+			Assert.Null(Object.FindObjectOfType<CCLevelUp>());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
 	[Fact]
 	public void A_rain_gives_each_enemy_under_it_the_whole_damage_of_its_ability_over_its_time()
 	{
@@ -322,23 +393,23 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void With_its_usual_starter_off_the_battle_scene_starts_the_test_arena()
+	public void The_arena_command_opens_the_test_arena_as_the_editor_does_and_its_win_leads_home()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			SessionDb.DB.GamePlayTutorialFinish = true;
-			System.Action<UnityEngine.SceneManagement.Scene, UnityEngine.SceneManagement.LoadSceneMode> starterOff = null;
-			starterOff = (scene, mode) =>
-			{
-				Object.FindObjectOfType<SKGameStarter>().enabled = false;
-				UnityEngine.SceneManagement.SceneManager.sceneLoaded -= starterOff;
-			};
-			UnityEngine.SceneManagement.SceneManager.sceneLoaded += starterOff;
-			GameManager.Instance.LoadScene(Scenes.Combat);
+			run.Cmd("arena");
 			run.Until(() => Arena != null && Arena.isBattleStarted);
 			Assert.Equal(new[] { "o545", "o545", "o545" }, Arena.heroWizards.Select(w => w.id));
 			Assert.Equal(new[] { "o1251,o1251,o1251", "o130,o565" }, Arena.enemyWizards.Select(wave => string.Join(",", wave.Value.Select(w => w.id).OrderBy(id => id))));
 			Assert.All(WizardController.FindAll(Team.Both), w => Assert.All(w.GetComponents<IAttack>(), a => Assert.Equal(8f, a.CooldownTime)));
+			run.Cmd("call ArenaManager.AutoPlay");
+			BattleOver over = null;
+			run.Until(() => (over = Object.FindObjectOfType<BattleOver>()) != null && over.GetComponent<UnityEngine.UI.Button>().interactable, 300f);
+			Assert.Equal(BattleOver.BattleOverType.BattleVictory, over.type);
+			run.Cmd("call BattleOver.OnClickBattleVictory");
+			run.UntilMainMenu();
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 
