@@ -114,7 +114,12 @@ namespace Player
 				info.AbilityPanel.SetActive(false);
 				info.SynergyPanel.SetActive(false);
 				info.ArtifactTrans = Child(root, "Slots").transform;
-				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++) Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact));
+				// A tap on a slot opens its panel.
+				for (int i = 0; i < CharacterInfo.CharacterSlotsCount; i++)
+				{
+					GameObject slot = Child(info.ArtifactTrans.gameObject, "Slot" + i, typeof(CharacterInfoArtifact), typeof(Button));
+					slot.GetComponent<Button>().onClick.AddPersistentListener(info, "OnArtifactsClick", slot.GetComponent<CharacterInfoArtifact>());
+				}
 				info.synergyIcons = Many(3, i => Child<Image>(root, "SynergyIcon" + i));
 				info.StatsPanel = Child(root, "StatsPanel", typeof(CharacterTrainingNew));
 				CharacterTrainingNew training = info.StatsPanel.GetComponent<CharacterTrainingNew>();
@@ -143,6 +148,7 @@ namespace Player
 			Resources.RegisterPrefab("Prefabs/UI/Characters/ArtifactsSelectPanel", () =>
 			{
 				GameObject root = new GameObject("ArtifactsSelectPanel", typeof(Animator), typeof(ArtifactsSelection));
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 				ArtifactsSelection panel = root.GetComponent<ArtifactsSelection>();
 				GameObject slots = Child(root, "Slots");
 				panel.lockedItem = Child(slots, "LockedItem");
@@ -155,6 +161,7 @@ namespace Player
 				GameObject root = new GameObject("PlayerInfoNew");
 				ProfileNameController profile = Child<ProfileNameController>(root, "Profile");
 				profile._animator = profile.gameObject.AddComponent<Animator>();
+				profile._animator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("out", Clip(0.5f, "Remove", null));
 				profile._selectAvatarObject = Child(Child(profile.gameObject, "Avatars"), "Avatar", typeof(Toggle), typeof(SelectAvatar));
 				profile._selectAvatarObject.GetComponent<SelectAvatar>().playerInfo = profile;
 				profile.firstNameSnap = Wheel(profile.gameObject, "PrefixWheel", out profile.firstName);
@@ -167,8 +174,15 @@ namespace Player
 			{
 				GameObject root = new GameObject("RatingPanel", typeof(RatingController));
 				RatingController rating = root.GetComponent<RatingController>();
-				rating._emailText = Child<Text>(Child(root, "Email", typeof(InputField)), "Text");
-				rating._commentText = Child<Text>(Child(root, "Comment", typeof(InputField)), "Text");
+				// Each field shows what is typed in its Text, which the screen reads; a change checks the Send button.
+				Text Field(string name)
+				{
+					InputField field = Child<InputField>(root, name);
+					field.onValueChanged.AddPersistentListener(rating, "OnValueChange");
+					return field.textComponent = Child<Text>(field.gameObject, "Text");
+				}
+				rating._emailText = Field("Email");
+				rating._commentText = Field("Comment");
 				rating.sendButton = Child<Button>(root, "SendButton");
 				rating.sendButton.gameObject.AddComponent<Animator>();
 				return root;
