@@ -152,10 +152,10 @@ public class TutorialTests
 			run.Until(() => Find<DiceRewardsPanel>() == null);
 			run.Until(() => Find<MainScreenScroll>() != null);
 			run.Wait(1f);
+			StartBattle(run, OpenStoryMap(run)[1]);
 			string tutorialHero = SessionDb.DB.GetAllCharacters().Last().id;
 			Assert.Equal(new[] { "o615", leader, tutorialHero }, SessionDb.DB.GetAllCharacters().Select(c => c.id));
 			Assert.Contains(tutorialHero, new[] { "o2101", "o565" });
-			StartBattle(run, OpenStoryMap(run)[1]);
 			Assert.Equal(new[] { leader, tutorialHero }, SessionDb.DB.heroList.Split(',').OrderBy(c => c == tutorialHero));
 			Assert.Equal(Team.Left, Fight(run));
 			LeaveResults(run);
