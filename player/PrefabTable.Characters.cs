@@ -66,7 +66,7 @@ namespace Player
 			// Daze: a beam that stuns one enemy.
 			["o3007"] = new AttackKind
 			{
-				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Daze", "attackCode", "o3007", "triggerName", "Daze",
+				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Daze", "attackCode", "o3007", "triggerName", "Daze", "attackDuration", 3f,
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "Stun", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Daze", Clip(0.3f, "DispatchExecuteAttack", "Daze") },
 			},
