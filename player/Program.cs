@@ -13,6 +13,7 @@
 //   quit                        end
 // A PATH is the object's path as show prints it; NAME#2 is the second of the siblings named NAME.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
 using System.Reflection;
@@ -150,12 +151,14 @@ namespace Player
 		{
 			if (Untouchable(go) is string why) return "ignored: " + why;
 			PointerEventData data = Pointer(go, ScreenPoint(go));
+			// In the arena the pointer's events go to what the event system's raycast meets first there.
+			GameObject target = go.GetComponentInParent<Canvas>() != null ? go : FirstHit(data);
 			Press(data.position, true);
-			Send<IPointerDownHandler>(go, h => h.OnPointerDown(data));
+			Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
 			FrameLoop.Step();
 			Press(data.position, false);
-			Send<IPointerUpHandler>(go, h => h.OnPointerUp(data));
-			Send<IPointerClickHandler>(go, h => h.OnPointerClick(data));
+			Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
+			Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
 			FrameLoop.Step();
 			return "tapped " + PathOf(go.transform);
 		}
@@ -179,6 +182,7 @@ namespace Player
 				Input.mousePosition = next;
 				Send<IDragHandler>(from, h => h.OnDrag(data));
 			}
+			FrameLoop.Step();
 			Press(end, false);
 			Send<IPointerUpHandler>(from, h => h.OnPointerUp(data));
 			Send<IEndDragHandler>(from, h => h.OnEndDrag(data));
@@ -213,11 +217,18 @@ namespace Player
 			return new PointerEventData(EventSystem.current) { position = at, pressEventCamera = canvas == null ? null : canvas.worldCamera };
 		}
 
+		static GameObject FirstHit(PointerEventData data)
+		{
+			List<RaycastResult> hits = new List<RaycastResult>();
+			if (EventSystem.current != null) EventSystem.current.RaycastAll(data, hits);
+			return hits.Count > 0 ? hits[0].gameObject : null;
+		}
+
 		/// <summary>The first handler of the kind on the object or up its parents, live and enabled, as Unity's events
 		/// reach it.</summary>
 		static void Send<T>(GameObject go, Action<T> send) where T : class
 		{
-			for (Transform t = go.transform; t != null; t = t.parent)
+			for (Transform t = go == null ? null : go.transform; t != null; t = t.parent)
 			{
 				T[] handlers = t.GetComponents<Component>().OfType<T>().Where(h => !(h is Behaviour b) || b.isActiveAndEnabled).ToArray();
 				if (handlers.Length == 0) continue;

@@ -78,6 +78,12 @@ namespace Player
 			GameObject touch = Root("TouchController", typeof(TouchController), typeof(BoxCollider2D));
 			manager.touchController = touch.GetComponent<TouchController>();
 			touch.GetComponent<TouchController>().boxCollider2D = touch.GetComponent<BoxCollider2D>();
+			// The touch area lies over the whole arena, in front of the fighters, on the layer the gesture queries leave out;
+			// the camera's raycaster hands it the pointer's events.
+			touch.layer = Physics2D.IgnoreRaycastLayer;
+			touch.transform.position = new Vector3(0f, 0f, -1f);
+			touch.GetComponent<BoxCollider2D>().size = new Vector2(40f, 20f);
+			GameObject.Find("Main Camera").AddComponent<UnityEngine.EventSystems.Physics2DRaycaster>();
 			GameObject bg = Root("BGZoomIn", typeof(BGZoomIn), typeof(Animator), typeof(AudioSource));
 			bg.GetComponent<BGZoomIn>().bgNamesForPvp = new[] { "o122" };
 			AnimationClip intro = PrefabTable.Clip(0.5f, "ShowDialogue", null, 1.5f, "StartTheGame", null);

@@ -1,5 +1,5 @@
 // Stand-in for Unity's EventSystems: the event system with its input module, pointer data, raycasts over the live
-// UI graphics, and the pointer handler interfaces that the game's scripts implement.
+// UI graphics (and the 2-D colliders, with a Physics2DRaycaster), and the pointer handler interfaces that the game's scripts implement.
 using System.Collections.Generic;
 using UnityEngine.UI;
 
@@ -8,6 +8,10 @@ namespace UnityEngine.EventSystems
 	public class UIBehaviour : MonoBehaviour { }
 
 	public abstract class BaseInputModule : UIBehaviour { }
+
+	/// <summary>On a camera: the event system's raycasts also meet the 2-D colliders (every layer) under the point,
+	/// the nearest plane first, after the UI.</summary>
+	public class Physics2DRaycaster : UIBehaviour { }
 	public class StandaloneInputModule : BaseInputModule { }
 
 	public class EventSystem : UIBehaviour
@@ -41,6 +45,12 @@ namespace UnityEngine.EventSystems
 				if (go.transform.parent == null) Collect(go.transform, eventData.position, hits, ref index);
 			hits.Sort((a, b) => a.order != b.order ? b.order.CompareTo(a.order) : b.index.CompareTo(a.index));
 			foreach ((Graphic g, int, int) hit in hits) raycastResults.Add(new RaycastResult { gameObject = hit.g.gameObject });
+			foreach (Physics2DRaycaster raycaster in FindObjectsOfType<Physics2DRaycaster>())
+			{
+				Camera cam = raycaster.GetComponent<Camera>();
+				if (!raycaster.enabled || cam == null) continue;
+				foreach (Collider2D c in Physics2D.AllAt(cam.ScreenToWorldPoint(eventData.position))) raycastResults.Add(new RaycastResult { gameObject = c.gameObject });
+			}
 		}
 
 		static void Collect(Transform t, Vector2 point, List<(Graphic, int, int)> hits, ref int index)

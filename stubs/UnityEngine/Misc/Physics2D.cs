@@ -103,11 +103,21 @@ namespace UnityEngine
 			}
 		}
 
+		/// <summary>The layer that the default queries leave out, as Unity's DefaultRaycastLayers do.</summary>
+		public const int IgnoreRaycastLayer = 2;
+
+		/// <summary>The colliders of every layer whose bounds hold the point, the nearest plane (lowest z) first.</summary>
+		internal static List<Collider2D> AllAt(Vector2 point)
+		{
+			return LiveColliders().Where(c => c.bounds.min.x <= point.x && point.x <= c.bounds.max.x && c.bounds.min.y <= point.y && point.y <= c.bounds.max.y)
+				.OrderBy(c => c.transform.position.z).ToList();
+		}
+
 		/// <summary>The colliders whose bounds come within the radius of the point.</summary>
 		public static Collider2D[] OverlapCircleAll(Vector2 point, float radius)
 		{
 			List<Collider2D> hits = new List<Collider2D>();
-			foreach (Collider2D c in LiveColliders())
+			foreach (Collider2D c in LiveColliders().Where(c => c.gameObject.layer != IgnoreRaycastLayer))
 			{
 				Bounds b = c.bounds;
 				Vector2 nearest = new Vector2(Mathf.Clamp(point.x, b.min.x, b.max.x), Mathf.Clamp(point.y, b.min.y, b.max.y));
@@ -122,7 +132,7 @@ namespace UnityEngine
 			RaycastHit2D best = new RaycastHit2D();
 			float bestT = float.PositiveInfinity;
 			Vector3 d = ray.direction.normalized;
-			foreach (Collider2D c in LiveColliders())
+			foreach (Collider2D c in LiveColliders().Where(c => c.gameObject.layer != IgnoreRaycastLayer))
 			{
 				Bounds b = c.bounds;
 				float t = Mathf.Abs(d.z) < 1e-6f ? (Mathf.Abs(ray.origin.z - c.transform.position.z) < 1e-6f ? 0f : -1f) : (c.transform.position.z - ray.origin.z) / d.z;
