@@ -1302,7 +1302,6 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
             TutorialController.Instance.CheckAndSetUpTrickGesture(SessionDb.DB.SelectedTricksData);
             RewardsHandler.Instance.battleCode = _levelCode;
             RewardsHandler.Instance.episodeCode = _episodeCode;
-            RewardsHandler.Instance.BattleReward = battleInfo.rewards.ToList();
             if (TutorialController.Instance != null)
             {
                 TutorialController.Instance.RemoveUIHand();

@@ -27,11 +27,52 @@ public class BattleTests
 		SessionDb.DB.SelectedHeroesCodes = heroes;
 		RewardsHandler.Instance.battleCode = battle;
 		RewardsHandler.Instance.episodeCode = episode;
-		RewardsHandler.Instance.BattleReward = GameDb.DB.GetCombatById(battle).rewards.ToList();
+		// What the battle's node hands a first normal start: the rewards neither hard nor of a replay.
+		RewardsHandler.Instance.BattleReward = GameDb.DB.GetCombatById(battle).rewards.Where(r => r.hardModeReward == 0 && r.replayReward == 0).ToList();
 		GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 		GameManager.Instance.combatDifficulty = CombatDifficulty.Normal;
 		GameManager.Instance.LoadScene(Scenes.Combat);
 		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>A returning player's story battle as the player starts it: Story on the home screen, the first
+	/// episode's card, the battle's node, the heroes tapped on the squad screen, Battle; run until the battle has begun.</summary>
+	static GameRun FromTheMap(GameRun run, int node, params string[] heroes)
+	{
+		run.Cmd("call MainScreenScroll.OnClickStory");
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+		run.Wait(2f);
+		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>()[0];
+		run.Cmd("tap " + GameRun.PathOf(episode.episodeMain));
+		run.Wait(0.5f);
+		run.Cmd("call " + GameRun.PathOf(episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>()[node].ClickButton) + " NewLevelItem.OnClick");
+		CharacterSelectionNewV2 squad = null;
+		run.Until(() => (squad = Object.FindObjectOfType<CharacterSelectionNewV2>()) != null);
+		run.Wait(0.5f);
+		foreach (string hero in heroes)
+			run.Cmd("tap " + GameRun.PathOf(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero)));
+		run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>The battle won on auto play (pressed in a hero's turn) and its victory screen tapped.</summary>
+	static void Win(GameRun run)
+	{
+		run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+		run.Cmd("call ArenaManager.AutoPlay");
+		BattleOver victory = null;
+		run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null, 150f);
+		// Its button waits for the stars shown (from its first frame on).
+		run.Wait(0.1f);
+		run.Until(() => victory.GetComponent<UnityEngine.UI.Button>().interactable);
+		Assert.Equal(BattleOver.BattleOverType.BattleVictory, victory.type);
+		run.Cmd("call " + GameRun.PathOf(victory) + " BattleOver.OnClickBattleVictory");
+	}
+
+	/// <summary>What the player holds of the battles' rewards: coins, gems and the player's XP.</summary>
+	static int[] Held()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetCharacterById("o615").xp };
 	}
 
 	/// <summary>The battle being loaded, once its squad stands and it has begun (the story's words before it skipped).</summary>
@@ -543,6 +584,44 @@ public class BattleTests
 			run.Until(() => defeat.GetComponent<UnityEngine.UI.Button>().interactable);
 			defeat.OnClickBattleDefeat();
 			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu);
+		}
+	}
+
+	[Fact]
+	public void A_hard_start_from_its_node_pays_only_the_hard_first_clear_rewards()
+	{
+		// A player who won the first battle with three stars, as a play reaches it: its node starts it hard.
+		GameRun run = HomeTests.Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0));
+		int[] before = Held();
+		using (run = FromTheMap(run, 0, "o2101", "o545"))
+		{
+			Assert.Equal(CombatDifficulty.Hard, GameManager.Instance.combatDifficulty);
+			Win(run);
+			run.UntilMainMenu();
+			Assert.Equal(new[] { before[0], before[1] + 5, before[2] }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_replayed_win_spins_the_wheel_of_the_replay_rewards_which_pays_what_it_stops_on_and_the_replay_xp()
+	{
+		// A player who won the first battle, chest and all, as a play reaches it: its node starts a replay.
+		GameRun run = HomeTests.Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); s.SetChestGivenInBattle("o962", "o2001", true); });
+		using (run = FromTheMap(run, 0, "o2101", "o545"))
+		{
+			Win(run);
+			SpinWheel wheel = null;
+			run.Until(() => (wheel = Object.FindObjectOfType<SpinWheel>()) != null && wheel.spinButton.gameObject.activeInHierarchy && wheel.spinButton.interactable);
+			int[] before = Held();
+			run.Cmd("call " + GameRun.PathOf(wheel.spinButton) + " SpinWheel.SpinButtonAction");
+			run.Until(() => !wheel.isSpinning && wheel.closeButton.gameObject.activeInHierarchy, 15f);
+			int[] won = Held();
+			Assert.Contains(new[] { won[0] - before[0], won[1] - before[1], won[2] - before[2] }, new[] { new[] { 25, 0, 0 }, new[] { 0, 0, 10 } });
+			run.Cmd("call " + GameRun.PathOf(wheel.closeButton) + " SpinWheel.CloseAction");
+			run.UntilMainMenu();
+			Assert.Equal(new[] { won[0], won[1], won[2] + 10 }, Held());
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 }
