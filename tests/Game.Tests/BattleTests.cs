@@ -39,6 +39,13 @@ public class BattleTests
 	/// episode's card, the battle's node, the heroes tapped on the squad screen, Battle; run until the battle has begun.</summary>
 	static GameRun FromTheMap(GameRun run, int node, params string[] heroes)
 	{
+		run.Cmd("call " + GameRun.PathOf(Squad(run, node, heroes).BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>The squad screen of the first episode's battle node, opened from the home screen, the heroes tapped.</summary>
+	static CharacterSelectionNewV2 Squad(GameRun run, int node, params string[] heroes)
+	{
 		run.Cmd("call MainScreenScroll.OnClickStory");
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
 		run.Wait(2f);
@@ -51,8 +58,7 @@ public class BattleTests
 		run.Wait(0.5f);
 		foreach (string hero in heroes)
 			run.Cmd("tap " + GameRun.PathOf(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero)));
-		run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
-		return Joined(run, heroes.Length);
+		return squad;
 	}
 
 	/// <summary>The battle won on auto play (pressed in a hero's turn) and its victory screen tapped.</summary>
@@ -621,6 +627,64 @@ public class BattleTests
 			run.Cmd("call " + GameRun.PathOf(wheel.closeButton) + " SpinWheel.CloseAction");
 			run.UntilMainMenu();
 			Assert.Equal(new[] { won[0], won[1], won[2] + 10 }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_first_win_of_a_battle_without_a_chest_from_the_ads_level_on_offers_an_ad_which_refused_leads_to_the_map()
+	{
+		// A player who won the first two battles, as a play reaches it: the third is at the ads' start level.
+		GameRun run = HomeTests.Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0); });
+		int[] before = Held();
+		using (run = FromTheMap(run, 2, "o2101", "o545"))
+		{
+			Win(run);
+			AdAfterBattles offer = null;
+			run.Until(() => (offer = Object.FindObjectOfType<AdAfterBattles>()) != null, 30f);
+			Assert.Equal(new[] { before[0] + 80, before[1], before[2] + 30 }, Held());
+			run.Cmd("call " + GameRun.PathOf(offer) + " AdAfterBattles.FreeWheelAdButton");
+			AdRewardsAlert alert = null;
+			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
+			Assert.Equal(LocalizationManager.Instance.GetText("no_ads"), alert.Description.text);
+			run.Cmd("call " + GameRun.PathOf(alert) + " AdRewardsAlert.OnOkayButtonClick");
+			run.UntilMainMenu();
+			Assert.Equal(new[] { before[0] + 80, before[1], before[2] + 30 }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void Battle_pressed_again_with_the_lives_spent_offers_them_for_an_ad_which_watched_gives_them()
+	{
+		// A player with one life whose heroes each carry a die, past the ads' start level and the full dice lesson, as a
+		// play reaches it.
+		GameRun run = HomeTests.Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0);
+			foreach (string hero in new[] { "o2101", "o545" }) Utility.AddTreasureToCharacter(hero, GameDb.DB.GetCombatById("o2001").rewards.Where(r => r.instantReward == 0).ToList(), 0, 1, "", 0);
+			s.currency.Set(CurrencyType.Lives, 1);
+			s.GetTutorialSession().isDiceFullTutorialCompleted = true;
+		});
+		using (run)
+		{
+			CharacterSelectionNewV2 squad = Squad(run, 2, "o2101", "o545");
+			run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+			Assert.True(squad.ShowWarningPopUp.activeSelf);
+			run.Cmd("call " + GameRun.PathOf(squad.ShowWarningPopUp.transform) + " CharacterSelectionNewV2.RemoveWarning");
+			run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+			EnergyAlertPanel offer = Object.FindObjectOfType<EnergyAlertPanel>();
+			Assert.Equal("1", offer.energyCountText.text);
+			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Lives));
+			UnityEngine.Advertisements.Advertisement.TestFinishNext();
+			run.Cmd("call " + GameRun.PathOf(offer) + " EnergyAlertPanel.OnWatchAdClick");
+			AdRewardsAlert alert = null;
+			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
+			Assert.Equal(1, SessionDb.DB.currency.Get(CurrencyType.Lives));
+			run.Cmd("call " + GameRun.PathOf(alert) + " AdRewardsAlert.OnOkayButtonClick");
+			run.Wait(2f);
+			Assert.Null(Object.FindObjectOfType<EnergyAlertPanel>());
 			Assert.Empty(FrameLoop.Errors);
 		}
 	}
