@@ -158,7 +158,7 @@ namespace Player
 			Wall = Resources.Prefab(() => new GameObject("Wall", typeof(SpriteEffect)).GetComponent<SpriteEffect>().Set("loopSpriteList", new[] { frame }, "loop", true, "duration", 1f).gameObject);
 			JsonDocument info = JsonDocument.Parse(System.IO.File.ReadAllText(System.IO.Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json")));
 			// The Shade character's prefab, with the inspector values of its character (id, type, first-level damage and
-			// health), as ReplaceWizardAttack instantiates it.
+			// health) and its turn's time, as ReplaceWizardAttack instantiates it.
 			JsonElement o1251 = info.RootElement.GetProperty("characters").EnumerateArray().First(c => c.GetProperty("id").GetString() == "o1251");
 			Shade = Resources.Prefab(() =>
 			{
@@ -166,7 +166,8 @@ namespace Player
 				shade.GetComponent<Animator>().runtimeAnimatorController = Controller(new List<string> { "o3001", "o3007" });
 				float health = o1251.GetProperty("healthValues")[0].GetSingle();
 				shade.GetComponent<WizardController>().Set("id", "o1251", "characterType", Enum.Parse<WizardController.CharacterType>(o1251.GetProperty("characterType").GetString()),
-					"characterDamage", o1251.GetProperty("damageValues")[0].GetSingle(), "health", health, "initialHealth", health, "level", 1, "rank", 1);
+					"characterDamage", o1251.GetProperty("damageValues")[0].GetSingle(), "health", health, "initialHealth", health, "level", 1, "rank", 1,
+					"initialReadyTime", 1f);
 				return shade;
 			});
 			Wolf = Resources.Prefab(() =>

@@ -157,6 +157,7 @@ public class ReplaceWizardAttack : MonoBehaviour, IAttack {
 		// null here.
 		if(replaceGo == null) {
 			replaceGo = Instantiate(replacePrefab) as GameObject;
+			arena.LoadIAttack(replaceGo.GetComponent<WizardController>(), GameDb.DB.GetCharacterById(this.replaceWizardID));
 			replaceGo.transform.position = new Vector3(200, 0, 0);
 			replaceGo.SetActive(false);
 			replaceGo.transform.SetParent(parentWizard.transform.parent, false);

@@ -551,12 +551,12 @@ public partial class WizardController : MonoBehaviour
         renderers = GetComponentsInChildren<Renderer>();
         SetSortingLayer("Characters");
         AddDamageHandler();
-        // The UI's local position and scale are captured here so SetUIActive can restore them
-        // after the UI is detached from this object.
+        // The UI's local position is captured here so SetUIActive can restore it after the UI is
+        // detached from this object. Its scale is captured with its set-up, at InitAtStart or, for
+        // a fighter that joins later (a later wave, a summon, a replacement), at the first SetUIActive.
         if (gui != null)
         {
             localPosForUI = gui.transform.localPosition;
-            localScaleForUI = gui.transform.localScale;
         }
     }
 

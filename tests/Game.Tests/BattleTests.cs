@@ -116,6 +116,21 @@ public class BattleTests
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
 
+	/// <summary>Two taps of the player's on the fighter.</summary>
+	static void DoubleTap(GameRun run, WizardController target)
+	{
+		run.Cmd("tap " + GameRun.PathOf(target));
+		run.Cmd("tap " + GameRun.PathOf(target));
+	}
+
+	/// <summary>The hero's ability card, once dealt, dragged by the player onto the fighter.</summary>
+	static void Cast(GameRun run, WizardController hero, string code, WizardController target)
+	{
+		TrickItemUI card = null;
+		run.Until(() => (card = Arena.ArenaGameUI.abilities.FirstOrDefault(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code && c.gameObject.activeInHierarchy)) != null);
+		run.Cmd("drag " + GameRun.PathOf(card) + " " + GameRun.PathOf(target));
+	}
+
 	static void DoubleTap(WizardController target)
 	{
 		GameRun.Tap(target.transform.position + Vector3.up);
@@ -336,19 +351,49 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void A_replacement_takes_its_casters_place_with_the_abilities_of_its_character()
+	public void A_replacement_takes_its_casters_place_and_fights_with_the_stats_of_its_character()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o2116"))
 		{
-			WizardController hero = Fighters(Team.Left)[0];
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			Assert.True(TurnOf(run, hero));
-			Play(hero, "o3018", hero.transform.position + Vector3.up);
+			Cast(run, hero, "o3018", hero);
 			WizardController shade = null;
 			run.Until(() => (shade = Fighters(Team.Left).FirstOrDefault(w => w != hero && w.gameObject.activeInHierarchy)) != null && shade.InBase);
 			Assert.False(hero.enabled || hero.GetComponent<MeshRenderer>().enabled);
 			Assert.Equal(hero.CurrentBasePosition, (Vector2)shade.transform.position);
 			CharacterInfo character = GameDb.DB.GetCharacterById("o1251");
+			Assert.Equal(character.id, shade.id);
 			Assert.All(shade.GetComponents<IAttack>(), a => Assert.Equal(character.baseAttackInfo.First(i => i.id == a.AttackCode).Damages[0].damage, a.Damages[0].damage));
+			// It stands for its caster's share of health (one hit sends it off), and strikes as the Shade does.
+			Assert.Equal(hero.HealthPercentage, shade.HealthPercentage);
+			run.Until(() => shade.AttackReady && shade.selectionTrigger.selected && Arena.gestureRecognizer.IsGestureSystemEnabled);
+			float before = enemy.health;
+			DoubleTap(run, enemy);
+			run.Until(() => enemy.health < before);
+			Assert.Equal(before - character.baseAttackInfo.First(i => i.id == "o3001").Damages[0].damage * character.Damage, enemy.health, 3);
+			shade.OnAttackReady += () => turns[shade] = Time.time;
+			Fight(run);
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void On_auto_play_a_replacement_takes_its_turns_until_it_falls_and_each_shift_brings_a_fighting_one()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2116"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			System.Collections.Generic.List<WizardController> shades = new System.Collections.Generic.List<WizardController>();
+			run.Until(() => InTurn(hero), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() =>
+			{
+				shades.AddRange(Fighters(Team.Left).Where(w => w != hero && !shades.Contains(w)));
+				return Arena.isGameOver;
+			}, 120f);
+			Assert.True(shades.Count > 1, "the Shift was cast again");
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 
