@@ -40,20 +40,16 @@ namespace Player
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "afterImpactDelay", 0.2f, "attackEffect", Projectile(go)), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Shot", Clip(0.3f, "DispatchExecuteAttack", "Shot") },
 			},
-			// Fury: a volley, one projectile at each enemy slashed.
+			// Fury: a volley, one projectile at each enemy slashed (its card: the enemy it is dropped on and the nearest other).
 			["o3003"] = new AttackKind
 			{
 				add = go => Trigger(go, go.AddComponent<MultiProjectileAttack>().Set("attackId", "Fury", "attackCode", "o3003", "triggerName", "Fury",
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackType", AttackType.Multi, "attackEffect", Projectile(go)), Gesture.Slash, Target.Enemy),
 				clips = new object[] { "Fury", Clip(0.3f, "DispatchExecuteAttack", "Fury", 1.0f, "DispatchExecuteAttack", "Fury", 1.7f, "DispatchExecuteAttack", "Fury", 2.4f, "DispatchEndAttack", "Fury") },
 			},
-			// Mend: a ranged shot at a friend that heals (circle the friend).
-			["o3004"] = new AttackKind
-			{
-				add = go => Trigger(go, go.AddComponent<SingleShotRangeAttack>().Set("attackId", "Mend", "attackCode", "o3004", "triggerName", "Mend",
-					"targetBoneName", "ImpactChestFx", "reactTriggerName", "", "attackEffect", Projectile(go)), Gesture.Circle, Target.Friend),
-				clips = new object[] { "Mend", Clip(0.3f, "DispatchExecuteAttack", "Mend") },
-			},
+			// Mend: a heal of the friend it is played on. A non-gesture active ability (2), as Provoke: a TrickAttack heals
+			// the target (an attack's heal is its caster's sap of health).
+			["o3004"] = new AttackKind { add = go => { }, clips = new object[0] },
 			// Guard: a shield on the fighter itself (double tap on it).
 			["o3005"] = new AttackKind
 			{
@@ -85,11 +81,11 @@ namespace Player
 					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Projectile(go)), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Bolt", Clip(0.3f, "DispatchExecuteAttack", "Bolt") },
 			},
-			// Ray: a beam swept across the enemies.
+			// Ray: a beam swept across the enemies slashed.
 			["o3010"] = new AttackKind
 			{
 				add = go => Trigger(go, go.AddComponent<BeamAttack>().Set("attackId", "Ray", "attackCode", "o3010", "triggerName", "Ray", "attackDuration", 2f,
-					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Beam(go)), Gesture.DoubleTap, Target.Enemy),
+					"targetBoneName", "ImpactChestFx", "reactTriggerName", "ReactMajor", "attackEffect", Beam(go)), Gesture.Slash, Target.Enemy),
 				clips = new object[] { "Ray", Clip(0.3f, "DispatchExecuteAttack", "Ray") },
 			},
 			// Hail: a rain on a spot that hits every enemy around it for the attack's time.
@@ -113,7 +109,8 @@ namespace Player
 					"finalOffset", new Vector2(0.5f, 0f), "summonPrefab", Wolf), Gesture.DoubleTap, Target.Enemy),
 				clips = new object[] { "Howl", Clip(0.3f, "DispatchExecuteAttack", "Howl") },
 			},
-			// Volley: a shot at each enemy slashed, one per cast event.
+			// Volley: a shot at each enemy slashed (its card: the enemy it is dropped on and the nearest other), one per cast
+			// event.
 			["o3014"] = new AttackKind
 			{
 				add = go => Trigger(go, go.AddComponent<MultipleProjectileAttack>().Set("attackId", "Volley", "attackCode", "o3014", "triggerName", "Volley",

@@ -163,9 +163,10 @@ public class TrickItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 	}
 
 	/// <summary>
-	/// Enemy and Friend cards need a living fighter in base of that side under the drop point, Self cards act on
-	/// the hero, and area cards on the opponents within 2 units of the point (the circle the tutorials mark).
-	/// Null when the drop does not fit the card.
+	/// Enemy and Friend cards need a living fighter in base of that side under the drop point (a multi-target
+	/// ability also takes the nearest other enemy, as CombatAILevel2 aims it), Self cards act on the hero, and area
+	/// cards on the opponents within 2 units of the point (the circle the tutorials mark). Null when the drop does not
+	/// fit the card.
 	/// </summary>
 	WizardController[] GetTargets(Vector3 attackPoint)
 	{
@@ -177,7 +178,11 @@ public class TrickItemUI : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndD
 				WizardController wizard = GestureRecognizer.GetWizardAtPosition(attackPoint);
 				if (wizard == null || (wizard.team == team) != (trickData.triggerType == AttackTrigger.TriggerType.Friend))
 					return null;
-				return new WizardController[] { wizard };
+				WizardController[] others = Array.FindAll(WizardController.FindAll(wizard.team), w => w != wizard && !w.IsDead && w.InBase);
+				if ((trickData as AttackInfo)?.attackType != AttackType.Multi || others.Length == 0)
+					return new WizardController[] { wizard };
+				Array.Sort(others, (a, b) => Vector2.Distance(a.CurrentBasePosition, wizard.CurrentBasePosition).CompareTo(Vector2.Distance(b.CurrentBasePosition, wizard.CurrentBasePosition)));
+				return new WizardController[] { wizard, others[0] };
 			case AttackTrigger.TriggerType.Self:
 				return new WizardController[] { draggableWizard };
 			default:

@@ -199,7 +199,6 @@ public class BattleTests
 	[InlineData("o3003", "o545", "o2001", true)]
 	[InlineData("o3008", "o1277", "o2003", true)]
 	[InlineData("o3009", "o2107", "o2001", false)]
-	[InlineData("o3010", "o2108", "o2001", false)]
 	[InlineData("o3014", "o2112", "o2001", true)]
 	[InlineData("o3015", "o2113", "o2003", true)]
 	[InlineData("o3016", "o2114", "o2003", true)]
@@ -524,21 +523,18 @@ public class BattleTests
 	[Fact]
 	public void A_taunt_draws_the_enemies_hits_away_from_the_weakest_hero()
 	{
-		using (GameRun run = Battle("o962", "o2003", "o1276", "o2106", "o545"))
+		using (GameRun run = Battle("o962", "o2003", "o2106", "o545", "o1276"))
 		{
-			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276"), mage = Fighters(Team.Left).First(w => w.id == "o545");
-			Assert.True(mage.HealthPercentage < knight.HealthPercentage, "the enemies' aim: the weakest hero");
-			bool taunted = false;
+			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276");
+			WizardController[] others = Fighters(Team.Left).Where(w => w != knight).ToArray();
+			// The enemies' aim is the weakest hero: the fight goes on until that is another than the knight, on his turn.
+			Fight(run, () => others.Min(w => w.HealthPercentage) < knight.HealthPercentage && InTurn(knight));
+			Cast(run, knight, "o3006", knight);
 			var knightHits = Hits(knight);
-			var mageHits = Hits(mage);
-			Fight(run, () => taunted && knightHits.Count + mageHits.Count > 0, hero =>
-			{
-				if (hero == knight && !taunted) Play(knight, "o3006", knight.transform.position + Vector3.up);
-				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
-				taunted |= hero == knight;
-			});
+			var otherHits = others.Select(Hits).ToArray();
+			Fight(run, () => knightHits.Count + otherHits.Sum(h => h.Count) > 0);
 			Assert.Single(knightHits);
-			Assert.Empty(mageHits);
+			Assert.All(otherHits, Assert.Empty);
 		}
 	}
 
@@ -561,17 +557,64 @@ public class BattleTests
 		}
 	}
 
-	[Fact]
-	public void A_heal_gives_back_its_share_of_the_healers_health()
+	/// <summary>A multi-target ability reaches two enemies from the player as from the AI: its card dropped on one
+	/// enemy takes the nearest other too, and a slash across the enemies each one it crosses.</summary>
+	[Theory]
+	[InlineData("o3003", "o545", true)]
+	[InlineData("o3014", "o2112", true)]
+	[InlineData("o3010", "o2108", false)]
+	public void A_multi_target_ability_dropped_on_an_enemy_or_slashed_across_two_hits_both(string code, string heroId, bool card)
 	{
-		using (GameRun run = Battle("o962", "o2001", "o615"))
+		using (GameRun run = Battle("o962", "o2003", heroId))
 		{
 			WizardController hero = Fighters(Team.Left)[0];
-			Fight(run, () => hero.health < hero.initialHealth * 0.7f && InTurn(hero));
-			float before = hero.health;
-			Play(hero, "o3004", hero.transform.position + Vector3.up);
-			run.Until(() => hero.health > before);
-			Assert.Equal(before + hero.initialHealth * 0.25f, hero.health, 3);
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			if (card) Cast(run, hero, code, enemies[0]);
+			else run.Cmd("drag " + GameRun.PathOf(enemies[0]) + " " + GameRun.PathOf(enemies[1]));
+			run.Until(() => Enumerable.Range(0, enemies.Length).All(i => enemies[i].health < before[i]));
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_mend_dropped_on_a_friend_gives_back_its_share_of_the_friends_health()
+	{
+		using (GameRun run = Battle("o962", "o2002", "o2106", "o1276"))
+		{
+			WizardController sage = Fighters(Team.Left).First(w => w.id == "o2106"), knight = Fighters(Team.Left).First(w => w.id == "o1276");
+			// The knight draws the enemies' hits (Provoke) until hurt.
+			bool taunted = false;
+			Fight(run, () => knight.health < knight.initialHealth * 0.75f && InTurn(sage), hero =>
+			{
+				if (hero == knight && !taunted) Cast(run, knight, "o3006", knight);
+				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
+				taunted |= hero == knight;
+			});
+			float before = knight.health, own = sage.health;
+			Cast(run, sage, "o3004", knight);
+			run.Until(() => knight.health > before);
+			Assert.Equal(before + knight.initialHealth * 0.25f, knight.health, 3);
+			Assert.Equal(own, sage.health);
+		}
+	}
+
+	[Fact]
+	public void A_heal_keeps_the_health_a_synergy_added()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2106", "o615"))
+		{
+			WizardController sage = Fighters(Team.Left).First(w => w.id == "o2106"), friend = Fighters(Team.Left).First(w => w.id == "o615");
+			// Both carry Vigour, whose first level adds 5 % to their health.
+			float health = GameDb.DB.GetCharacterById("o615").Health * 1.05f;
+			Assert.Equal(health, friend.health, 3);
+			bool healed = false;
+			friend.OnTakeDamage += (damage, blocked, combo, type, extra) => healed |= type == AttackDamage.DamageType.Heal;
+			Assert.True(TurnOf(run, sage));
+			Cast(run, sage, "o3004", friend);
+			run.Until(() => healed);
+			Assert.Equal(health, friend.health, 3);
 		}
 	}
 
