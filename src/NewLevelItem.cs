@@ -82,6 +82,11 @@ public class NewLevelItem : MonoBehaviour
 	/// </summary>
 	private List<CombatReward> battleRewards;
 
+	/// <summary>
+	/// Whether this card is in replay mode; every card built sets GameManager.isReplayMode, so a start takes it back.
+	/// </summary>
+	private bool isReplayMode;
+
 	private Dictionary<CSEnemyCell, int> enemiesObjects = new Dictionary<CSEnemyCell, int>();
 
 	public void SetData(bool isLocked, bool canPlay, int numberOfStars, EpisodeItem refObject, string objCode, string episodeCode, bool isGiven, bool isHardChestGiven, int hardStarCount, EpisodeInfo info = null, int chapter = 0, int CurrentIndex = 0, int EpisodeLevelsCount = 0)
@@ -288,13 +293,13 @@ public class NewLevelItem : MonoBehaviour
 				NormalModeStars[k].gameObject.SetActive(true);
 			}
 		}
-		GameManager.Instance.isReplayMode = false;
+		GameManager.Instance.isReplayMode = isReplayMode = false;
 		// Once the chest for the current difficulty has been given, the card turns into replay
 		// mode and shows the chance-based rewards in place of the first-clear ones.
 		if ((GameManager.Instance.combatDifficulty == CombatDifficulty.Normal && flag && chestGivenInBattle) || (GameManager.Instance.combatDifficulty == CombatDifficulty.Hard && flag2 && hardChestGivenInBattle))
 		{
 			RewardsText.text = LocalizationManager.Instance.GetText("possible_rewards");
-			GameManager.Instance.isReplayMode = true;
+			GameManager.Instance.isReplayMode = isReplayMode = true;
 			for (int l = 0; l < array3.Length; l++)
 			{
 				// Items in this category show the token already awarded for this battle, if one is
@@ -458,6 +463,7 @@ public class NewLevelItem : MonoBehaviour
 			if (SessionDb.DB.currency.Get(CurrencyType.Lives) >= battleInfo.cost || SessionDb.DB.isLivesOfferPurchased)
 			{
 				RewardsHandler.Instance.BattleReward = battleRewards;
+				GameManager.Instance.isReplayMode = isReplayMode;
 				ClickButton.interactable = false;
 				// The delay lets the button sound play before the detail view opens. The button
 				// stays non-interactable until EnableButton runs, one second after

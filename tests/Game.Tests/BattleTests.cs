@@ -698,10 +698,16 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void A_replayed_win_spins_the_wheel_of_the_replay_rewards_which_pays_what_it_stops_on_and_the_replay_xp()
+	public void A_replayed_win_spins_the_wheel_of_the_replay_rewards_which_pays_what_it_stops_on_and_the_replay_xp_then_the_map_with_no_ad()
 	{
-		// A player who won the first battle, chest and all, as a play reaches it: its node starts a replay.
-		GameRun run = HomeTests.Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); s.SetChestGivenInBattle("o962", "o2001", true); });
+		// A player who won the first two battles, the first one's chest and all, as a play reaches it: its node starts a
+		// replay, from the ads' start level on (a replay offers no ad).
+		GameRun run = HomeTests.Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			s.SetChestGivenInBattle("o962", "o2001", true);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0);
+		});
 		using (run = FromTheMap(run, 0, "o2101", "o545"))
 		{
 			Win(run);
@@ -731,7 +737,7 @@ public class BattleTests
 			AdAfterBattles offer = null;
 			run.Until(() => (offer = Object.FindObjectOfType<AdAfterBattles>()) != null, 30f);
 			Assert.Equal(new[] { before[0] + 80, before[1], before[2] + 30 }, Held());
-			run.Cmd("call " + GameRun.PathOf(offer) + " AdAfterBattles.FreeWheelAdButton");
+			run.Cmd("call " + GameRun.PathOf(offer.transform.Find("AdButton")) + " AdAfterBattles.FreeWheelAdButton");
 			AdRewardsAlert alert = null;
 			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
 			Assert.Equal(LocalizationManager.Instance.GetText("no_ads"), alert.Description.text);
@@ -766,7 +772,7 @@ public class BattleTests
 			Assert.Equal("1", offer.energyCountText.text);
 			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Lives));
 			UnityEngine.Advertisements.Advertisement.TestFinishNext();
-			run.Cmd("call " + GameRun.PathOf(offer) + " EnergyAlertPanel.OnWatchAdClick");
+			run.Cmd("call " + GameRun.PathOf(offer.transform.Find("WatchAdButton")) + " EnergyAlertPanel.OnWatchAdClick");
 			AdRewardsAlert alert = null;
 			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
 			Assert.Equal(1, SessionDb.DB.currency.Get(CurrencyType.Lives));
