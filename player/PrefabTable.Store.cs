@@ -76,7 +76,8 @@ namespace Player
 				a.diamondImage = Child(root, "Diamond", typeof(Image));
 				return root;
 			});
-			Simple("Prefabs/UI/Alerts/LockedItem", typeof(LockedItemUI), typeof(Animator));
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/LockedItem", () => new GameObject("LockedItem", typeof(LockedItemUI), typeof(Animator))
+				.With(go => go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("BackSlide", Clip(0.5f, "Remove", null))));
 			// The offer banners' downloaded art: the default background and the reward pictures the pop-up names.
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerbg", "0");
 			Resources.RegisterArtFolder("OfferPackBanner/offerbannerrewards", "Offercoins", "Offergems", "OfferXp", "OfferEnergy",
@@ -91,6 +92,8 @@ namespace Player
 			{
 				GameObject view = Child(root, name, typeof(ScrollRect));
 				content = Child(Child(view, "Viewport"), name.Replace("View", "Content"));
+				// The offers show until the tab chosen is opened (HudButtonClick hides them and shows that tab).
+				view.SetActive(name == "OffersView");
 				return view;
 			}
 			s.OffersView = View("OffersView", out s.offersContent);
@@ -130,6 +133,7 @@ namespace Player
 		static GameObject DicePanel()
 		{
 			GameObject root = new GameObject("DicePanel", typeof(global::DicePanel), typeof(Animator)) { tag = "DicePanel" };
+			root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 			global::DicePanel p = root.GetComponent<global::DicePanel>();
 			p.scrollRect = Child(root, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
 			p.content = Child(p.scrollRect.gameObject, "Content").transform;
@@ -145,14 +149,19 @@ namespace Player
 		}
 
 		/// <summary>The dice opening: the die to drag (three levels in, as the drag copy goes to the panel) onto the
-		/// drop area, the summary panel with its button, and the row of reward cells with its template first; it is removed
-		/// when it has slid back.</summary>
+		/// drop area, the die's spin, the summary panel with its button, and the row of reward cells with its template
+		/// first; it is removed when it has slid back.</summary>
 		static GameObject DiceRewardsPanel()
 		{
 			GameObject root = new GameObject("DiceRewardsPanel", typeof(global::DiceRewardsPanel), typeof(Animator)) { tag = "DiceRewardsPanel" };
 			global::DiceRewardsPanel p = root.GetComponent<global::DiceRewardsPanel>();
 			p.diceRewardAnimator = root.GetComponent<Animator>();
 			p.diceRewardAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
+			// The die's spin: its dragged copy goes as the glow starts, and the reward shows (its tap comes on) as the glow ends.
+			p.diceAnimator = Child(root, "DiceAnimation", typeof(Animator), typeof(DiceAnimation)).GetComponent<Animator>();
+			p.diceAnimator.GetComponent<DiceAnimation>().panel = root;
+			p.diceAnimator.runtimeAnimatorController = new RuntimeAnimatorController()
+				.OnTrigger("Rotate", Clip(0.5f, "StartGlowAnimation", null, 1.5f, "GlowAnimationCompletion", null));
 			p.dragComponent = Child(Child(Child(root, "DiceArea"), "DiceHolder"), "Drag", typeof(DiceDrag)).GetComponent<DiceDrag>();
 			p.dragComponent.rewardsPanel = p;
 			p.dragComponent.tagName = "DiceDrop";
@@ -169,11 +178,13 @@ namespace Player
 		}
 
 		/// <summary>The spin wheel: the wheel that turns (its sectors are its children), and the pointer above its centre,
-		/// four levels in, whose trigger meets the sector it stops on.</summary>
+		/// four levels in, whose trigger meets the sector it stops on; it is removed when it has gone back.</summary>
 		static GameObject SpinWheelPanel()
 		{
-			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel));
+			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel), typeof(Animator));
 			SpinWheel w = root.GetComponent<SpinWheel>();
+			w.spinAnimator = root.GetComponent<Animator>();
+			w.spinAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("Back", Clip(0.5f, "Remove", null));
 			GameObject wheel = Child(root, "Wheel");
 			w.sectorParent = Child(wheel, "Sectors", typeof(WheelBase)).transform;
 			w.sectorParent.GetComponent<WheelBase>().wheel = w;

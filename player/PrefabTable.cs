@@ -1,6 +1,7 @@
 // The stand-in player's prefab table: for each Resources prefab path that a job opens, the root object and its
 // components with the inspector values the code needs. Blank placeholders fill the other serialized engine fields.
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Player
 {
@@ -14,15 +15,31 @@ namespace Player
 				SceneTable.Child(root, "Door", typeof(DoorManager));
 				return root;
 			});
-			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas(null).transform.parent.gameObject);
+			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas().transform.root.gameObject);
 			Simple("Prefabs/UI/Alerts/AlertView", typeof(AlertView));
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
 			{
 				GameObject root = new GameObject("ProfileNameAlert", typeof(ProfileNameAlert));
-				root.GetComponent<ProfileNameAlert>()._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				ProfileNameAlert alert = root.GetComponent<ProfileNameAlert>();
+				alert._selectAvatarObject = SceneTable.Child(SceneTable.Child(root, "Content"), "SelectAvatar", typeof(SelectAvatar));
+				// The name field shows what is typed in the name the alert reads, and its placeholder while empty.
+				alert.inputField = SceneTable.Child(root, "inputField", typeof(InputField)).GetComponent<InputField>();
+				alert.inputField.textComponent = alert.userName = SceneTable.Child(alert.inputField.gameObject, "userName", typeof(Text)).GetComponent<Text>();
+				alert.inputField.placeholder = alert.placeHolder = SceneTable.Child(alert.inputField.gameObject, "placeHolder", typeof(Text)).GetComponent<Text>();
 				return root;
 			});
-			Simple("Prefabs/UI/Settings/MainMenuSettings", typeof(PauseScreen));
+			Resources.RegisterPrefab("Prefabs/UI/Settings/MainMenuSettings", () =>
+			{
+				// The battle's pause screen in the menu: Continue keeps the volumes and hides the panel; there is no battle to quit.
+				GameObject root = new GameObject("MainMenuSettings", typeof(PauseScreen));
+				PauseScreen settings = root.GetComponent<PauseScreen>();
+				settings.continueButton = SceneTable.Child(root, "continueButton", typeof(Button));
+				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(settings, "ResumeAction");
+				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
+				settings.quitButton = SceneTable.Child(root, "quitButton", typeof(Button));
+				settings.quitButton.SetActive(false);
+				return root;
+			});
 			RegisterHome();
 			RegisterStore();
 			RegisterPvp();

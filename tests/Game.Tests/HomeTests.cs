@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
@@ -86,6 +89,61 @@ public class HomeTests
 	{
 		squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero).OnCharacterCellClick();
 		FrameLoop.Step();
+	}
+
+	/// <summary>The store opened by the HUD's button, or by "Buy More" on the alert of a battle the player has no lives
+	/// for: the HUD's counters stay throughout, and Back leaves the store.</summary>
+	[Theory]
+	[InlineData(5)]
+	[InlineData(0)]
+	public void The_HUD_keeps_its_counters_in_the_store_and_its_back_button_leaves_it(int lives)
+	{
+		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, lives)))
+		{
+			if (lives == 0)
+			{
+				run.Cmd("call MainScreenScroll.OnClickStory");
+				run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+				run.Wait(2f);
+				run.Cmd("tap " + GameRun.PathOf(Object.FindObjectsOfType<EpisodeItem>()[0].episodeMain));
+				run.Wait(0.5f);
+				run.Cmd("call " + GameRun.PathOf(Object.FindObjectsOfType<NewLevelItem>().First()) + " NewLevelItem.OnClick");
+				run.Wait(1f);
+				run.Cmd("call AlertView.OnRightButtonClick");
+			}
+			else run.Cmd("call HudController.OpenStore Coins");
+			NavigationController navigation = UIManager.Instance.NavigationControllerInstance;
+			run.Until(() => navigation.GetCurrentScreenName() == "Store/StoreScreen");
+			run.Wait(0.5f);
+			Assert.Contains("HudCanvas/Panel/Hud/TopHUD/LivesText: " + lives + "/", run.Cmd("show"));
+			Assert.Equal("called HudController.BackClick\n", run.Cmd("call HudController.BackClick"));
+			run.Wait(0.5f);
+			Assert.NotEqual("Store/StoreScreen", navigation.GetCurrentScreenName());
+			Assert.Contains("HudCanvas/Panel/Hud/TopHUD/CoinText: 0", run.Cmd("show"));
+		}
+	}
+
+	[Theory]
+	[InlineData("call HudController.OpenPlayerInfo", "call ProfileNameController.closeButtonClick", typeof(ProfileNameController))]
+	[InlineData("call HudController.SettingsTap", "tap HudCanvas/Panel/MainMenuSettings(Clone)/continueButton", typeof(PauseScreen))]
+	[InlineData("call MainScreenScroll.OnClickArena", "call LockedItemUI.OclickClose", typeof(LockedItemUI))]
+	[InlineData("call MainPanelRewards.OnClickSpin False", "call SpinWheel.CloseAction", typeof(SpinWheel))]
+	[InlineData("call HudController.DiceButtonClick", "call DicePanel.CloseButtonAction", typeof(DicePanel))]
+	public void A_panel_over_the_home_closes_by_its_button(string open, string close, Type panel)
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			Utility.AddTreasureToCharacter("o545", GameDb.DB.GetDiceById("o1470").diceRewards.ToList(), ServerTimer.Instance.ServerTimeStamp + 3600, 1f, "", 0);
+		}))
+		{
+			run.Cmd(open);
+			run.Wait(1f);
+			Assert.NotNull(Object.FindObjectOfType(panel));
+			run.Cmd(close);
+			run.Wait(2f);
+			Assert.Null(Object.FindObjectOfType(panel));
+		}
 	}
 
 	[Fact]
@@ -244,6 +302,28 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void Quitting_with_the_screen_of_a_hero_just_trained_open_logs_no_error()
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, 1000);
+			s.AddToken(s.GetCharacterById("o545").GetTokenID(), 10);
+		}))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			run.Cmd("call " + GameRun.PathOf(training.trainButton) + " CharacterTrainingNew.LevelUpButtonAction");
+			run.Wait(0.5f);
+			List<string> errors = new List<string>();
+			Application.LogCallback log = (text, trace, type) => { if (type == LogType.Exception) errors.Add(text); };
+			Application.logMessageReceived += log;
+			try { run.Restart(); }
+			finally { Application.logMessageReceived -= log; }
+			Assert.Empty(errors);
+		}
+	}
+
+	[Fact]
 	public void Ranking_a_hero_up_takes_its_ranks_coins_and_levels_up_the_abilities_of_the_new_rank()
 	{
 		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 100); s.GetCharacterById("o545").rank = 2; }))
@@ -295,19 +375,45 @@ public class HomeTests
 	}
 
 	[Fact]
-	public void The_profile_saves_the_PvP_name_picked_from_the_servers_words()
+	public void A_level_1_hero_holds_as_many_artifacts_as_its_open_slots_and_shows_the_levels_that_open_the_others()
 	{
-		using (GameRun run = Returning())
+		using (GameRun run = Returning(s => { s.AddArtifact("o3201", 1, 2); s.AddArtifact("o3202", 1, 2); }))
 		{
-			UIManager.Instance.HudControllerInstance.OpenPlayerInfo();
+			run.Cmd("call MainScreenScroll.OnClickCharacters");
+			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
+			run.Cmd("call " + GameRun.PathOf(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage")) + " CharacterItem.OnClick");
+			CharacterInformationNew info = Find<CharacterInformationNew>(run);
+			run.Wait(0.5f);
+			CharacterInfoArtifact[] slots = info.ArtifactTrans.GetComponentsInChildren<CharacterInfoArtifact>();
+			Assert.Equal(new[] { "Artifact", "Unlocks at level 2", "Unlocks at level 4", "Unlocks at level 5" }, slots.Select(s => s.searchText.text));
+			run.Cmd("tap " + GameRun.PathOf(slots[0]));
+			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
+			foreach (ArtifactsItem item in panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>())
+				run.Cmd("call " + GameRun.PathOf(item.artifactButton.transform) + " ArtifactsItem.selectArtifact");
+			Assert.Single(SessionDb.DB.GetCharacterById("o545").artifacts, a => a != null);
+			run.Cmd("call ArtifactsSelection.OkButtonClick");
+			run.Wait(1f);
+			Assert.Null(Object.FindObjectOfType<ArtifactsSelection>());
+			Assert.Equal("Amulet", slots[0].searchText.text);
+		}
+	}
+
+	[Fact]
+	public void The_name_wheels_rest_on_the_words_they_turn_to_and_the_profile_saves_them()
+	{
+		using (GameRun run = Returning(s => { s.pnID = 1; s.fnId = 2; s.lnId = 3; }))
+		{
+			run.Cmd("call HudController.OpenPlayerInfo");
 			ProfileNameController profile = Find<ProfileNameController>(run);
-			run.Until(() => profile.firstNameSnap.content.childCount > 1);
-			Assert.Contains("Brave", profile.firstNameSnap.content.GetComponentsInChildren<NameCell>().Select(c => c.namePrefix.text));
-			profile.SaveButtonAction();
-			run.Until(() => SessionDb.DB.profileName != null);
-			Assert.Equal(run.Boot.Server.Names[SKApiHandler.Instance.Username], SessionDb.DB.profileName);
-			Assert.Equal(profile.firstNameSnap.currentIndex, SessionDb.DB.pnID);
-			Assert.True(SessionDb.DB.isPvPNameShow);
+			SnapScrollrect[] wheels = { profile.firstNameSnap, profile.secondNameSnap, profile.thirdNameSnap };
+			Func<bool> resting = () => wheels.All(w => ((RectTransform)w.content).anchoredPosition.y == w.currentIndex * 60);
+			run.Until(() => profile.firstNameSnap.content.childCount > 1 && resting());
+			Assert.Equal(new[] { 1, 2, 3 }, wheels.Select(w => w.currentIndex));
+			run.Cmd("call ProfileNameController.RandomButtonAction");
+			run.Until(() => profile.saveButton.interactable && resting());
+			run.Cmd("call " + GameRun.PathOf(profile.saveButton) + " ProfileNameController.SaveButtonAction");
+			run.Until(() => SessionDb.DB.profileName == run.Boot.Server.Names[SKApiHandler.Instance.Username]);
+			Assert.Equal(wheels.Select(w => w.currentIndex), new[] { SessionDb.DB.pnID, SessionDb.DB.fnId, SessionDb.DB.lnId });
 		}
 	}
 
@@ -319,15 +425,33 @@ public class HomeTests
 		using (GameRun run = Returning(s => { foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0); }))
 		{
 			RatingController rating = Find<RatingController>(run);
-			rating._emailText.text = email;
-			rating._commentText.text = "Great game";
-			rating.OnValueChange();
+			run.Cmd("set " + GameRun.PathOf(rating._emailText.transform.parent) + " " + email);
+			run.Cmd("set " + GameRun.PathOf(rating._commentText.transform.parent) + " Great game");
 			Assert.True(rating.sendButton.interactable);
-			rating.OnClickSend();
+			run.Cmd("call " + GameRun.PathOf(rating.sendButton) + " RatingController.OnClickSend");
 			run.Wait(2f);
 			Assert.Equal(mails, run.Boot.Server.SupportMails.Count(m => m["email"] == email && m["description"] == "Great game"));
 			Assert.Equal(mails == 1, SessionDb.DB.isRate);
 			Assert.Equal(mails == 0, rating != null);
+		}
+	}
+
+	[Fact]
+	public void An_event_that_lasts_a_day_from_the_start_is_listed_for_a_new_player()
+	{
+		JsonObject info = JsonNode.Parse(File.ReadAllText(Path.Combine(Resources.Folder, "LocalGameInfo", "GameInfo.json"))).AsObject();
+		info["liveEvents"][0]["liveEventDuration"] = "86400";
+		string gameInfo = Path.Combine(Path.GetTempPath(), "gameinfo-" + Guid.NewGuid().ToString("N") + ".json");
+		File.WriteAllText(gameInfo, info.ToJsonString());
+		using (GameRun run = new GameRun(gameInfoPath: gameInfo))
+		{
+			run.UntilMainMenu();
+			// The events open from the player's level 4.
+			SessionDb.DB.GetCharacterById("o615").Level = 4;
+			run.Cmd("call MainScreen_LiveEventItem.TestArenaTap");
+			run.Wait(3f);
+			LiveEventItemNew card = Object.FindObjectsOfType<LiveEventItemNew>().Single(c => c.Title.text == "Trials");
+			Assert.StartsWith("Ends in: 23h 59m", card.timerText.text);
 		}
 	}
 

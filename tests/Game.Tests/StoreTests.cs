@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using UnityEngine.Advertisements;
+using UnityEngine.UI;
 using Xunit;
 
 public class StoreTests
@@ -51,6 +52,53 @@ public class StoreTests
 			Assert.Equal(gemsAfter, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(coinsAfter, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(dice, SessionDb.DB.GetAllTreasureDice().Count);
+		}
+	}
+
+	[Fact]
+	public void The_store_shows_the_cells_of_the_tab_it_opens_on_alone()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Cmd("call HudController.OpenStore Gems");
+			run.Wait(0.5f);
+			StoreCell[] shown = Object.FindObjectsOfType<StoreCell>();
+			Assert.Equal(new[] { "Chest of Gems", "Handful of Gems" }, shown.Select(c => c.nameText.text).OrderBy(n => n));
+		}
+	}
+
+	/// <summary>What a store item may give: coins, gems, lives, dice and the player's xp.</summary>
+	static int[] Holdings()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.currency.Get(CurrencyType.Lives),
+			SessionDb.DB.GetAllTreasureDice().Count, SessionDb.DB.GetCharacterById("o615").xp };
+	}
+
+	[Fact]
+	public void Each_item_the_store_sells_for_coins_or_gems_is_given_when_bought()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			foreach (string tab in new[] { "Offers", "Coins", "Gems", "Lives", "Dice" })
+				for (int n = 0; ; n++)
+				{
+					SessionDb.DB.currency.Set(CurrencyType.Coins, 1000);
+					SessionDb.DB.currency.Set(CurrencyType.Gems, 1000);
+					// Out of lives, the next one due in an hour.
+					SessionDb.DB.currency.Set(CurrencyType.Lives, 0);
+					SessionDb.DB.currency.LivesEndTime = ServerTimer.Instance.ServerTimeStamp + 3600;
+					run.Cmd("call HudController.OpenStore " + tab);
+					run.Wait(0.5f);
+					StoreCell[] cells = Object.FindObjectsOfType<StoreCell>().Where(c => GameDb.DB.stores.Single(i => i.title == c.nameText.text).productCostType != "")
+						.OrderBy(c => c.nameText.text).ToArray();
+					if (n == cells.Length) break;
+					int[] before = Holdings();
+					run.Cmd("call " + GameRun.PathOf(cells[n].buyButton) + " StoreCell.BuyButtonClick");
+					while (GameManager.Instance.alertController.CurrentAlert != null) run.Cmd("call AlertView.OnRightButtonClick");
+					run.Wait(0.2f);
+					int[] after = Holdings();
+					Assert.True(Enumerable.Range(0, before.Length).Any(i => after[i] > before[i]), cells[n].nameText.text + " gave nothing");
+				}
 		}
 	}
 
@@ -124,10 +172,29 @@ public class StoreTests
 		}
 	}
 
-	/// <summary>The chest of a won battle on the knight, as the victory screen leaves it: a die opening in the given seconds.</summary>
-	static void HeroDie(int seconds)
+	[Fact]
+	public void An_offers_pop_up_names_its_rewards_and_the_offer_stays_in_its_tab()
 	{
-		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).ToList();
+		using (GameRun run = ReturningPlayer())
+		{
+			run.Cmd("call HudController.OpenStore Offers");
+			run.Wait(0.5f);
+			run.Cmd("call " + GameRun.PathOf(Cell("Starter Pack")) + " StoreCell.ShowBanner");
+			run.Wait(0.5f);
+			Assert.Equal(new[] { "Coins", "Gems", "Token Pack" }, Object.FindObjectOfType<StarterPack>().rewardPanelTransform.GetComponentsInChildren<Text>()
+				.Where(t => t.transform.parent.name == "Name").Select(t => t.text));
+			run.Cmd("call StarterPack.CloseButtonAction");
+			run.Cmd("call HudController.OpenStore Offers");
+			run.Wait(0.5f);
+			Assert.Equal("$4.99", Cell("Starter Pack").costText.text);
+		}
+	}
+
+	/// <summary>The chest of a won battle on the knight, as the victory screen leaves it: a die opening in the given seconds
+	/// (its token first, if asked).</summary>
+	static void HeroDie(int seconds, bool tokenFirst = false)
+	{
+		List<CombatReward> chest = GameDb.DB.GetDiceById("o1470").diceRewards.Select(r => r.Duplicate()).OrderBy(r => tokenFirst && r.categoryCode == "oc88" ? 0 : 1).ToList();
 		Utility.AddTreasureToCharacter("o1276", chest, ServerTimer.Instance.ServerTimeStamp + seconds, GameDb.DB.masterValues.GemsFactor, "", 0);
 	}
 
@@ -160,6 +227,33 @@ public class StoreTests
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
 			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+		}
+	}
+
+	[Fact]
+	public void A_die_holding_the_players_first_token_waits_on_its_hint_for_a_tap_and_opens()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			// A player who has not had a token yet: the first one shows the tokens' hint.
+			SessionDb.DB.GetTutorialSession().isTokenDialogueTutorialCompleted = false;
+			HeroDie(0, true);
+			run.Cmd("call HudController.DiceButtonClick");
+			DiceItem die = null;
+			run.Until(() => (die = Object.FindObjectOfType<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
+			run.Cmd("call " + GameRun.PathOf(die.claimButton) + " DiceItem.RollTapAction");
+			run.Wait(1);
+			DiceRewardsPanel panel = Object.FindObjectOfType<DiceRewardsPanel>();
+			run.Cmd("drag " + GameRun.PathOf(panel.dragComponent) + " " + GameRun.PathOf(GameObject.FindGameObjectWithTag("DiceDrop").transform));
+			run.Wait(15);
+			Assert.Equal(0, SessionDb.DB.GetTokenCount("o1441"));
+			Assert.Equal("called DiceRewardsPanel.OnTapAction\n", run.Cmd("call " + GameRun.PathOf(panel.tapAnyWhereButton) + " DiceRewardsPanel.OnTapAction"));
+			run.Until(() => SessionDb.DB.GetCharacterById("o1276").tresureChest.Count == 0, 30);
+			Assert.InRange(SessionDb.DB.GetTokenCount("o1441"), 1, 2);
+			run.Cmd("call DiceRewardsPanel.CloseButtonAction");
+			run.Until(() => Object.FindObjectOfType<DiceRewardsPanel>() == null);
+			run.Cmd("call HudController.OpenStore Coins");
+			Assert.Equal("Store/StoreScreen", UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
 		}
 	}
 
