@@ -27,11 +27,58 @@ public class BattleTests
 		SessionDb.DB.SelectedHeroesCodes = heroes;
 		RewardsHandler.Instance.battleCode = battle;
 		RewardsHandler.Instance.episodeCode = episode;
-		RewardsHandler.Instance.BattleReward = GameDb.DB.GetCombatById(battle).rewards.ToList();
+		// What the battle's node hands a first normal start: the rewards neither hard nor of a replay.
+		RewardsHandler.Instance.BattleReward = GameDb.DB.GetCombatById(battle).rewards.Where(r => r.hardModeReward == 0 && r.replayReward == 0).ToList();
 		GameManager.Instance.CombatType = CombatGamePlayType.NormalCombat;
 		GameManager.Instance.combatDifficulty = CombatDifficulty.Normal;
 		GameManager.Instance.LoadScene(Scenes.Combat);
 		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>A returning player's story battle as the player starts it: Story on the home screen, the first
+	/// episode's card, the battle's node, the heroes tapped on the squad screen, Battle; run until the battle has begun.</summary>
+	static GameRun FromTheMap(GameRun run, int node, params string[] heroes)
+	{
+		run.Cmd("call " + GameRun.PathOf(Squad(run, node, heroes).BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+		return Joined(run, heroes.Length);
+	}
+
+	/// <summary>The squad screen of the first episode's battle node, opened from the home screen, the heroes tapped.</summary>
+	static CharacterSelectionNewV2 Squad(GameRun run, int node, params string[] heroes)
+	{
+		run.Cmd("call MainScreenScroll.OnClickStory");
+		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
+		run.Wait(2f);
+		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>()[0];
+		run.Cmd("tap " + GameRun.PathOf(episode.episodeMain));
+		run.Wait(0.5f);
+		run.Cmd("call " + GameRun.PathOf(episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>()[node].ClickButton) + " NewLevelItem.OnClick");
+		CharacterSelectionNewV2 squad = null;
+		run.Until(() => (squad = Object.FindObjectOfType<CharacterSelectionNewV2>()) != null);
+		run.Wait(0.5f);
+		foreach (string hero in heroes)
+			run.Cmd("tap " + GameRun.PathOf(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero)));
+		return squad;
+	}
+
+	/// <summary>The battle won on auto play (pressed in a hero's turn) and its victory screen tapped.</summary>
+	static void Win(GameRun run)
+	{
+		run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+		run.Cmd("call ArenaManager.AutoPlay");
+		BattleOver victory = null;
+		run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null, 150f);
+		// Its button waits for the stars shown (from its first frame on).
+		run.Wait(0.1f);
+		run.Until(() => victory.GetComponent<UnityEngine.UI.Button>().interactable);
+		Assert.Equal(BattleOver.BattleOverType.BattleVictory, victory.type);
+		run.Cmd("call " + GameRun.PathOf(victory) + " BattleOver.OnClickBattleVictory");
+	}
+
+	/// <summary>What the player holds of the battles' rewards: coins, gems and the player's XP.</summary>
+	static int[] Held()
+	{
+		return new[] { SessionDb.DB.currency.Get(CurrencyType.Coins), SessionDb.DB.currency.Get(CurrencyType.Gems), SessionDb.DB.GetCharacterById("o615").xp };
 	}
 
 	/// <summary>The battle being loaded, once its squad stands and it has begun (the story's words before it skipped).</summary>
@@ -68,6 +115,21 @@ public class BattleTests
 	}
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
+
+	/// <summary>Two taps of the player's on the fighter.</summary>
+	static void DoubleTap(GameRun run, WizardController target)
+	{
+		run.Cmd("tap " + GameRun.PathOf(target));
+		run.Cmd("tap " + GameRun.PathOf(target));
+	}
+
+	/// <summary>The hero's ability card, once dealt, dragged by the player onto the fighter.</summary>
+	static void Cast(GameRun run, WizardController hero, string code, WizardController target)
+	{
+		TrickItemUI card = null;
+		run.Until(() => (card = Arena.ArenaGameUI.abilities.FirstOrDefault(c => c.draggableWizard == hero && c.trickData != null && c.trickData.id == code && c.gameObject.activeInHierarchy)) != null);
+		run.Cmd("drag " + GameRun.PathOf(card) + " " + GameRun.PathOf(target));
+	}
 
 	static void DoubleTap(WizardController target)
 	{
@@ -137,7 +199,6 @@ public class BattleTests
 	[InlineData("o3003", "o545", "o2001", true)]
 	[InlineData("o3008", "o1277", "o2003", true)]
 	[InlineData("o3009", "o2107", "o2001", false)]
-	[InlineData("o3010", "o2108", "o2001", false)]
 	[InlineData("o3014", "o2112", "o2001", true)]
 	[InlineData("o3015", "o2113", "o2003", true)]
 	[InlineData("o3016", "o2114", "o2003", true)]
@@ -289,19 +350,49 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void A_replacement_takes_its_casters_place_with_the_abilities_of_its_character()
+	public void A_replacement_takes_its_casters_place_and_fights_with_the_stats_of_its_character()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o2116"))
 		{
-			WizardController hero = Fighters(Team.Left)[0];
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			Assert.True(TurnOf(run, hero));
-			Play(hero, "o3018", hero.transform.position + Vector3.up);
+			Cast(run, hero, "o3018", hero);
 			WizardController shade = null;
 			run.Until(() => (shade = Fighters(Team.Left).FirstOrDefault(w => w != hero && w.gameObject.activeInHierarchy)) != null && shade.InBase);
 			Assert.False(hero.enabled || hero.GetComponent<MeshRenderer>().enabled);
 			Assert.Equal(hero.CurrentBasePosition, (Vector2)shade.transform.position);
 			CharacterInfo character = GameDb.DB.GetCharacterById("o1251");
+			Assert.Equal(character.id, shade.id);
 			Assert.All(shade.GetComponents<IAttack>(), a => Assert.Equal(character.baseAttackInfo.First(i => i.id == a.AttackCode).Damages[0].damage, a.Damages[0].damage));
+			// It stands for its caster's share of health (one hit sends it off), and strikes as the Shade does.
+			Assert.Equal(hero.HealthPercentage, shade.HealthPercentage);
+			run.Until(() => shade.AttackReady && shade.selectionTrigger.selected && Arena.gestureRecognizer.IsGestureSystemEnabled);
+			float before = enemy.health;
+			DoubleTap(run, enemy);
+			run.Until(() => enemy.health < before);
+			Assert.Equal(before - character.baseAttackInfo.First(i => i.id == "o3001").Damages[0].damage * character.Damage, enemy.health, 3);
+			shade.OnAttackReady += () => turns[shade] = Time.time;
+			Fight(run);
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void On_auto_play_a_replacement_takes_its_turns_until_it_falls_and_each_shift_brings_a_fighting_one()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2116"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			System.Collections.Generic.List<WizardController> shades = new System.Collections.Generic.List<WizardController>();
+			run.Until(() => InTurn(hero), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() =>
+			{
+				shades.AddRange(Fighters(Team.Left).Where(w => w != hero && !shades.Contains(w)));
+				return Arena.isGameOver;
+			}, 120f);
+			Assert.True(shades.Count > 1, "the Shift was cast again");
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 
@@ -432,21 +523,18 @@ public class BattleTests
 	[Fact]
 	public void A_taunt_draws_the_enemies_hits_away_from_the_weakest_hero()
 	{
-		using (GameRun run = Battle("o962", "o2003", "o1276", "o2106", "o545"))
+		using (GameRun run = Battle("o962", "o2003", "o2106", "o545", "o1276"))
 		{
-			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276"), mage = Fighters(Team.Left).First(w => w.id == "o545");
-			Assert.True(mage.HealthPercentage < knight.HealthPercentage, "the enemies' aim: the weakest hero");
-			bool taunted = false;
+			WizardController knight = Fighters(Team.Left).First(w => w.id == "o1276");
+			WizardController[] others = Fighters(Team.Left).Where(w => w != knight).ToArray();
+			// The enemies' aim is the weakest hero: the fight goes on until that is another than the knight, on his turn.
+			Fight(run, () => others.Min(w => w.HealthPercentage) < knight.HealthPercentage && InTurn(knight));
+			Cast(run, knight, "o3006", knight);
 			var knightHits = Hits(knight);
-			var mageHits = Hits(mage);
-			Fight(run, () => taunted && knightHits.Count + mageHits.Count > 0, hero =>
-			{
-				if (hero == knight && !taunted) Play(knight, "o3006", knight.transform.position + Vector3.up);
-				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
-				taunted |= hero == knight;
-			});
+			var otherHits = others.Select(Hits).ToArray();
+			Fight(run, () => knightHits.Count + otherHits.Sum(h => h.Count) > 0);
 			Assert.Single(knightHits);
-			Assert.Empty(mageHits);
+			Assert.All(otherHits, Assert.Empty);
 		}
 	}
 
@@ -469,17 +557,64 @@ public class BattleTests
 		}
 	}
 
-	[Fact]
-	public void A_heal_gives_back_its_share_of_the_healers_health()
+	/// <summary>A multi-target ability reaches two enemies from the player as from the AI: its card dropped on one
+	/// enemy takes the nearest other too, and a slash across the enemies each one it crosses.</summary>
+	[Theory]
+	[InlineData("o3003", "o545", true)]
+	[InlineData("o3014", "o2112", true)]
+	[InlineData("o3010", "o2108", false)]
+	public void A_multi_target_ability_dropped_on_an_enemy_or_slashed_across_two_hits_both(string code, string heroId, bool card)
 	{
-		using (GameRun run = Battle("o962", "o2001", "o615"))
+		using (GameRun run = Battle("o962", "o2003", heroId))
 		{
 			WizardController hero = Fighters(Team.Left)[0];
-			Fight(run, () => hero.health < hero.initialHealth * 0.7f && InTurn(hero));
-			float before = hero.health;
-			Play(hero, "o3004", hero.transform.position + Vector3.up);
-			run.Until(() => hero.health > before);
-			Assert.Equal(before + hero.initialHealth * 0.25f, hero.health, 3);
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			if (card) Cast(run, hero, code, enemies[0]);
+			else run.Cmd("drag " + GameRun.PathOf(enemies[0]) + " " + GameRun.PathOf(enemies[1]));
+			run.Until(() => Enumerable.Range(0, enemies.Length).All(i => enemies[i].health < before[i]));
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_mend_dropped_on_a_friend_gives_back_its_share_of_the_friends_health()
+	{
+		using (GameRun run = Battle("o962", "o2002", "o2106", "o1276"))
+		{
+			WizardController sage = Fighters(Team.Left).First(w => w.id == "o2106"), knight = Fighters(Team.Left).First(w => w.id == "o1276");
+			// The knight draws the enemies' hits (Provoke) until hurt.
+			bool taunted = false;
+			Fight(run, () => knight.health < knight.initialHealth * 0.75f && InTurn(sage), hero =>
+			{
+				if (hero == knight && !taunted) Cast(run, knight, "o3006", knight);
+				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
+				taunted |= hero == knight;
+			});
+			float before = knight.health, own = sage.health;
+			Cast(run, sage, "o3004", knight);
+			run.Until(() => knight.health > before);
+			Assert.Equal(before + knight.initialHealth * 0.25f, knight.health, 3);
+			Assert.Equal(own, sage.health);
+		}
+	}
+
+	[Fact]
+	public void A_heal_keeps_the_health_a_synergy_added()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o2106", "o615"))
+		{
+			WizardController sage = Fighters(Team.Left).First(w => w.id == "o2106"), friend = Fighters(Team.Left).First(w => w.id == "o615");
+			// Both carry Vigour, whose first level adds 5 % to their health.
+			float health = GameDb.DB.GetCharacterById("o615").Health * 1.05f;
+			Assert.Equal(health, friend.health, 3);
+			bool healed = false;
+			friend.OnTakeDamage += (damage, blocked, combo, type, extra) => healed |= type == AttackDamage.DamageType.Heal;
+			Assert.True(TurnOf(run, sage));
+			Cast(run, sage, "o3004", friend);
+			run.Until(() => healed);
+			Assert.Equal(health, friend.health, 3);
 		}
 	}
 
@@ -543,6 +678,108 @@ public class BattleTests
 			run.Until(() => defeat.GetComponent<UnityEngine.UI.Button>().interactable);
 			defeat.OnClickBattleDefeat();
 			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu);
+		}
+	}
+
+	[Fact]
+	public void A_hard_start_from_its_node_pays_only_the_hard_first_clear_rewards()
+	{
+		// A player who won the first battle with three stars, as a play reaches it: its node starts it hard.
+		GameRun run = HomeTests.Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0));
+		int[] before = Held();
+		using (run = FromTheMap(run, 0, "o2101", "o545"))
+		{
+			Assert.Equal(CombatDifficulty.Hard, GameManager.Instance.combatDifficulty);
+			Win(run);
+			run.UntilMainMenu();
+			Assert.Equal(new[] { before[0], before[1] + 5, before[2] }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_replayed_win_spins_the_wheel_of_the_replay_rewards_which_pays_what_it_stops_on_and_the_replay_xp_then_the_map_with_no_ad()
+	{
+		// A player who won the first two battles, the first one's chest and all, as a play reaches it: its node starts a
+		// replay, from the ads' start level on (a replay offers no ad).
+		GameRun run = HomeTests.Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			s.SetChestGivenInBattle("o962", "o2001", true);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0);
+		});
+		using (run = FromTheMap(run, 0, "o2101", "o545"))
+		{
+			Win(run);
+			SpinWheel wheel = null;
+			run.Until(() => (wheel = Object.FindObjectOfType<SpinWheel>()) != null && wheel.spinButton.gameObject.activeInHierarchy && wheel.spinButton.interactable);
+			int[] before = Held();
+			run.Cmd("call " + GameRun.PathOf(wheel.spinButton) + " SpinWheel.SpinButtonAction");
+			run.Until(() => !wheel.isSpinning && wheel.closeButton.gameObject.activeInHierarchy, 15f);
+			int[] won = Held();
+			Assert.Contains(new[] { won[0] - before[0], won[1] - before[1], won[2] - before[2] }, new[] { new[] { 25, 0, 0 }, new[] { 0, 0, 10 } });
+			run.Cmd("call " + GameRun.PathOf(wheel.closeButton) + " SpinWheel.CloseAction");
+			run.UntilMainMenu();
+			Assert.Equal(new[] { won[0], won[1], won[2] + 10 }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_first_win_of_a_battle_without_a_chest_from_the_ads_level_on_offers_an_ad_which_refused_leads_to_the_map()
+	{
+		// A player who won the first two battles, as a play reaches it: the third is at the ads' start level.
+		GameRun run = HomeTests.Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0); });
+		int[] before = Held();
+		using (run = FromTheMap(run, 2, "o2101", "o545"))
+		{
+			Win(run);
+			AdAfterBattles offer = null;
+			run.Until(() => (offer = Object.FindObjectOfType<AdAfterBattles>()) != null, 30f);
+			Assert.Equal(new[] { before[0] + 80, before[1], before[2] + 30 }, Held());
+			run.Cmd("call " + GameRun.PathOf(offer.transform.Find("AdButton")) + " AdAfterBattles.FreeWheelAdButton");
+			AdRewardsAlert alert = null;
+			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
+			Assert.Equal(LocalizationManager.Instance.GetText("no_ads"), alert.Description.text);
+			run.Cmd("call " + GameRun.PathOf(alert) + " AdRewardsAlert.OnOkayButtonClick");
+			run.UntilMainMenu();
+			Assert.Equal(new[] { before[0] + 80, before[1], before[2] + 30 }, Held());
+			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void Battle_pressed_again_with_the_lives_spent_offers_them_for_an_ad_which_watched_gives_them()
+	{
+		// A player with one life whose heroes each carry a die, past the ads' start level and the full dice lesson, as a
+		// play reaches it.
+		GameRun run = HomeTests.Returning(s =>
+		{
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
+			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0);
+			foreach (string hero in new[] { "o2101", "o545" }) Utility.AddTreasureToCharacter(hero, GameDb.DB.GetCombatById("o2001").rewards.Where(r => r.instantReward == 0).ToList(), 0, 1, "", 0);
+			s.currency.Set(CurrencyType.Lives, 1);
+			s.GetTutorialSession().isDiceFullTutorialCompleted = true;
+		});
+		using (run)
+		{
+			CharacterSelectionNewV2 squad = Squad(run, 2, "o2101", "o545");
+			run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+			Assert.True(squad.ShowWarningPopUp.activeSelf);
+			run.Cmd("call " + GameRun.PathOf(squad.ShowWarningPopUp.transform) + " CharacterSelectionNewV2.RemoveWarning");
+			run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionNewV2.BattleButtonClick False");
+			EnergyAlertPanel offer = Object.FindObjectOfType<EnergyAlertPanel>();
+			Assert.Equal("1", offer.energyCountText.text);
+			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Lives));
+			UnityEngine.Advertisements.Advertisement.TestFinishNext();
+			run.Cmd("call " + GameRun.PathOf(offer.transform.Find("WatchAdButton")) + " EnergyAlertPanel.OnWatchAdClick");
+			AdRewardsAlert alert = null;
+			run.Until(() => (alert = Object.FindObjectOfType<AdRewardsAlert>()) != null);
+			Assert.Equal(1, SessionDb.DB.currency.Get(CurrencyType.Lives));
+			run.Cmd("call " + GameRun.PathOf(alert) + " AdRewardsAlert.OnOkayButtonClick");
+			run.Wait(2f);
+			Assert.Null(Object.FindObjectOfType<EnergyAlertPanel>());
+			Assert.Empty(FrameLoop.Errors);
 		}
 	}
 }
