@@ -38,6 +38,11 @@ namespace Player
 				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
 				settings.quitButton = SceneTable.Child(root, "quitButton", typeof(Button));
 				settings.quitButton.SetActive(false);
+				// A slider's move sets its volume, as the editor wired them.
+				settings.soundSlider = SceneTable.Child(root, "soundSlider", typeof(Slider)).GetComponent<Slider>();
+				settings.soundSlider.onValueChanged.AddPersistentListener(settings, "ChangeSoundVolume");
+				settings.musicSlider = SceneTable.Child(root, "musicSlider", typeof(Slider)).GetComponent<Slider>();
+				settings.musicSlider.onValueChanged.AddPersistentListener(settings, "ChangeMusicVolume");
 				return root;
 			});
 			RegisterHome();
