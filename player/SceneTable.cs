@@ -107,6 +107,9 @@ namespace Player
 			controller.topHud = Path(hud, "TopHUD");
 			controller.tokenTopHud = Child(hud, "TokenTopHUD");
 			controller._hudBloker = Child(hud, "HudBlocker");
+			// The back and settings buttons (wired in the editor to BackClick and SettingsTap).
+			controller.BackButton = Child(controller.topHud, "BackButton", typeof(Button));
+			controller.SettingButton = Child(controller.topHud, "SettingButton", typeof(Button));
 			GameObject dice = Path(hud, "TopHUD/DicePanel/Panel/DiceCircle");
 			controller.DiceText = Child(dice, "DiceText", typeof(Text)).GetComponent<Text>();
 			Child(Child(dice, "IconParent"), "Icon", typeof(Animator));
