@@ -193,6 +193,11 @@ namespace Player
 			pointer.transform.localPosition = new Vector3(0, 300, 0);
 			pointer.GetComponent<BoxCollider2D>().isTrigger = true;
 			w.spinButton = Child(root, "SpinButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			// The buttons the wheel shows and hides (wired in the editor): spin, buy a spin, the ad's free spin.
+			w.spinButtonObject = w.spinButton.gameObject;
+			w.buySpinButtonObject = Child(root, "BuySpinButton", typeof(Button));
+			w.spinAdRewards = Child(root, "SpinAdRewards");
+			Child(w.spinAdRewards, "AdButton", typeof(Button));
 			w.rewardImage = Child(root, "RewardImage", typeof(Image)).GetComponent<Image>();
 			Child(w.rewardImage.gameObject, "Icon", typeof(Image));
 			return root;
