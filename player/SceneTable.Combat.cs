@@ -81,7 +81,7 @@ namespace Player
 			// The touch area lies over the whole arena, in front of the fighters, on the layer the gesture queries leave out;
 			// the camera's raycaster hands it the pointer's events.
 			touch.layer = Physics2D.IgnoreRaycastLayer;
-			touch.transform.position = new Vector3(0f, 0f, -1f);
+			touch.transform.position = new Vector3(0f, 0f, -2f);
 			touch.GetComponent<BoxCollider2D>().size = new Vector2(40f, 20f);
 			GameObject.Find("Main Camera").AddComponent<UnityEngine.EventSystems.Physics2DRaycaster>();
 			GameObject bg = Root("BGZoomIn", typeof(BGZoomIn), typeof(Animator), typeof(AudioSource));

@@ -199,6 +199,28 @@ public class TutorialTests
 	}
 
 	[Fact]
+	public void In_a_battle_with_two_enemies_the_target_lesson_goes_on_by_a_tap_on_the_enemy_not_targeted()
+	{
+		using (GameRun run = HomeTests.Returning(s =>
+		{
+			// Where the tutorial's battles leave a player: the first two battles won, their lessons done.
+			foreach (string battle in new[] { "o2001", "o2002" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0);
+			s.isBasicAbilityAttackTutorialDone = s.isSpecialDamageAttackTutorialDone = true;
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
+		}))
+		{
+			StartBattle(run, OpenStoryMap(run)[2]);
+			string lesson = LocalizationManager.Instance.GetText("character_switching");
+			run.Until(() => Find<HintPopUp>() != null && Find<HintPopUp>().descriptionText.text == lesson, 30f);
+			Assert.False(SessionDb.DB.isTargetSelectionTutorialDone);
+			WizardController other = WizardController.FindAll(Team.Right).First(w => !w.isSelected);
+			run.Cmd("tap " + P(other));
+			Assert.True(SessionDb.DB.isTargetSelectionTutorialDone);
+			Assert.True(other.isSelected);
+		}
+	}
+
+	[Fact]
 	public void The_hero_upgrade_tutorial_starts_when_a_hero_can_train_and_ends_with_the_training()
 	{
 		using (GameRun run = HomeTests.Returning(s =>
