@@ -242,7 +242,8 @@ namespace Player
 		static Vector2 ScreenPoint(GameObject go)
 		{
 			Canvas canvas = go.GetComponentInParent<Canvas>();
-			if (canvas != null) return canvas.renderMode == RenderMode.ScreenSpaceOverlay || canvas.worldCamera == null ? (Vector2)go.transform.position : (Vector2)canvas.worldCamera.WorldToScreenPoint(go.transform.position);
+			Camera seen = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera ?? (canvas.renderMode == RenderMode.WorldSpace ? Camera.main : null);
+			if (canvas != null) return seen == null ? (Vector2)go.transform.position : (Vector2)seen.WorldToScreenPoint(go.transform.position);
 			Collider2D collider = go.GetComponents<Collider2D>().FirstOrDefault(c => c.enabled);
 			Vector3 world = collider != null ? collider.bounds.center : go.transform.position;
 			return Camera.main == null ? (Vector2)world : (Vector2)Camera.main.WorldToScreenPoint(world);

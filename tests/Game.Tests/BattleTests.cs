@@ -131,12 +131,6 @@ public class BattleTests
 		run.Cmd("drag " + GameRun.PathOf(card) + " " + GameRun.PathOf(target));
 	}
 
-	static void DoubleTap(WizardController target)
-	{
-		GameRun.Tap(target.transform.position + Vector3.up);
-		GameRun.Tap(target.transform.position + Vector3.up);
-	}
-
 	/// <summary>Waits for the hero's turn (or the end of the battle); the turn is then the test's to play.</summary>
 	static bool TurnOf(GameRun run, WizardController hero)
 	{
@@ -159,13 +153,13 @@ public class BattleTests
 			run.Until(() => Arena.isGameOver || done() || Arena.isTapToBlockTutorial || (block() && prompt() != null)
 				|| (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 60f);
 			if (Arena.isTapToBlockTutorial || (block() && prompt() != null))
-				prompt().GetComponent<TapToBlock>().OnPointerDown(null);
+				{ string said = run.Cmd("tap " + GameRun.PathOf(prompt().transform)); Assert.StartsWith("tapped", said); }
 			else if (hero != null && !Arena.isGameOver && !done())
 			{
 				turns.Remove(hero);
 				WizardController enemy = Fighters(Team.Right).Where(w => w.InBase).OrderBy(w => w.health).FirstOrDefault();
 				if (play != null) play(hero);
-				else if (enemy != null) DoubleTap(enemy);
+				else if (enemy != null) DoubleTap(run, enemy);
 				run.Until(() => Arena.isGameOver || !hero.AttackReady);
 			}
 		}
@@ -213,7 +207,7 @@ public class BattleTests
 			Assert.True(TurnOf(run, hero));
 			Vector3 at = enemies.Aggregate(Vector3.zero, (sum, e) => sum + e.transform.position) / enemies.Length + Vector3.up;
 			if (card) Play(hero, code, at);
-			else DoubleTap(enemies[0]);
+			else DoubleTap(run, enemies[0]);
 			run.Until(() => hero.attacking);
 			run.Until(() => !hero.attacking);
 			AttackInfo ability = hero.abilitesInfo.First(a => a.id == code);
@@ -323,7 +317,7 @@ public class BattleTests
 			WizardController hero = Fighters(Team.Left)[0];
 			Assert.True(TurnOf(run, hero));
 			float timeout = hero.TurnTimer.Timeout;
-			Play(hero, "o3012", hero.transform.position + Vector3.up);
+			Cast(run, hero, "o3012", hero);
 			BuffAttack rally = hero.GetComponents<BuffAttack>().First(b => b.AttackCode == "o3012");
 			run.Until(() => rally.IsActive);
 			run.Until(() => hero.TurnTimer.Timeout != timeout);
@@ -339,7 +333,7 @@ public class BattleTests
 			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			Assert.True(TurnOf(run, hero));
 			float before = enemy.health;
-			Play(hero, "o3013", enemy.transform.position + Vector3.up);
+			Cast(run, hero, "o3013", enemy);
 			WizardController wolf = null;
 			run.Until(() => (wolf = Fighters(Team.Left).FirstOrDefault(w => w.summonParent == hero)) != null);
 			run.Until(() => enemy.health < before);
@@ -421,7 +415,7 @@ public class BattleTests
 			TrickInfo fireball = GameDb.DB.GetTrickById("o3101");
 			Assert.True(TurnOf(run, hero));
 			float before = enemy.health, played = Time.time;
-			Play(Arena.ArenaGameUI.trickManager.trickUIItems.Single(c => c.trickData.id == "o3101"), enemy.transform.position + Vector3.up);
+			run.Cmd("drag " + GameRun.PathOf(Arena.ArenaGameUI.trickManager.trickUIItems.Single(c => c.trickData.id == "o3101")) + " " + GameRun.PathOf(enemy));
 			Assert.Equal(0, SessionDb.DB.GetAllTricks().Single(t => t.id == "o3101").count);
 			run.Until(() => enemy.health < before);
 			Assert.True(Time.time - played >= fireball.cooldownTime);
@@ -436,14 +430,14 @@ public class BattleTests
 		{
 			MeleeAttack strike = Fighters(Team.Left)[0].GetComponent<MeleeAttack>();
 			float speed = strike.velocity;
-			Arena.PauseGame();
+			run.Cmd("call ArenaManager.PauseGame");
 			PauseScreen pause = Object.FindObjectOfType<PauseScreen>();
 			float now = Time.time;
 			run.Wait(1f);
 			Assert.Equal(now, Time.time);
-			Arena.IncreaseTimeScaleValue();
+			run.Cmd("call ArenaManager.IncreaseTimeScaleValue");
 			Assert.Equal(speed, strike.velocity);
-			pause.ResumeAction();
+			run.Cmd("call " + GameRun.PathOf(pause) + " PauseScreen.ResumeAction");
 			Assert.Equal(1f, Time.timeScale);
 			Assert.False(pause.gameObject.activeSelf);
 			run.Wait(0.1f);
@@ -457,9 +451,9 @@ public class BattleTests
 		using (GameRun run = Battle("o962", "o2001", "o1251"))
 		{
 			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
-			Arena.PauseGame();
+			run.Cmd("call ArenaManager.PauseGame");
 			run.Wait(0.1f);
-			Object.FindObjectOfType<PauseScreen>().QuitAction();
+			run.Cmd("call " + GameRun.PathOf(Object.FindObjectOfType<PauseScreen>()) + " PauseScreen.QuitAction");
 			Assert.Equal(1f, Time.timeScale);
 			run.Until(() => run.InMainMenu);
 			Assert.False(Utility.IsStoryModeBattleCompleted("o962", "o2001"));
@@ -476,7 +470,7 @@ public class BattleTests
 			float[] steps = new float[3];
 			for (int i = 0; i < steps.Length; i++)
 			{
-				Arena.IncreaseTimeScaleValue();
+				run.Cmd("call ArenaManager.IncreaseTimeScaleValue");
 				steps[i] = strike.velocity;
 			}
 			Assert.Equal(new[] { speed * 2.5f, speed * 6f, speed }, steps);
@@ -511,7 +505,7 @@ public class BattleTests
 		{
 			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			Assert.True(TurnOf(run, hero));
-			Play(hero, "o3005", hero.transform.position + Vector3.up);
+			Cast(run, hero, "o3005", hero);
 			Shield shield = hero.GetComponents<Shield>().First(s => s.AttackCode == "o3005");
 			run.Until(() => shield.IsActive);
 			var hits = Hits(hero);
@@ -545,7 +539,7 @@ public class BattleTests
 		{
 			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[0];
 			Assert.True(TurnOf(run, hero));
-			Play(hero, "o3007", enemy.transform.position + Vector3.up);
+			Cast(run, hero, "o3007", enemy);
 			run.Until(() => enemy.IsStunning);
 			run.Until(() => !hero.attacking);
 			float held = enemy.TurnTimer.CurrentTime, heroTime = hero.TurnTimer.CurrentTime;
@@ -589,7 +583,7 @@ public class BattleTests
 			Fight(run, () => knight.health < knight.initialHealth * 0.75f && InTurn(sage), hero =>
 			{
 				if (hero == knight && !taunted) Cast(run, knight, "o3006", knight);
-				else DoubleTap(Fighters(Team.Right).OrderBy(w => w.health).First());
+				else DoubleTap(run, Fighters(Team.Right).OrderBy(w => w.health).First());
 				taunted |= hero == knight;
 			});
 			float before = knight.health, own = sage.health;
@@ -636,7 +630,7 @@ public class BattleTests
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
 			Fight(run, () => Arena.currentWaveID == 1);
-			Arena.AutoPlay();
+			run.Cmd("call ArenaManager.AutoPlay");
 			run.Until(() => winner != Team.None, 60f);
 			Assert.Equal(Team.Left, winner);
 			Assert.Equal(1, Arena.currentWaveID);

@@ -66,16 +66,6 @@ public sealed class GameRun : IDisposable
 	/// <summary>The object's path as the player's show prints it, for a command.</summary>
 	public static string PathOf(Component c) { return Player.Program.PathOf(c.transform); }
 
-	/// <summary>Touches the screen where the point of the arena is seen, for a frame.</summary>
-	public static void Tap(Vector3 world)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-		Input.SetMouseButton(0, true);
-		FrameLoop.Step();
-		Input.SetMouseButton(0, false);
-		FrameLoop.Step();
-	}
-
 	/// <summary>Ends this run of the game and starts the next: quits (unless the system ends it in the background
 	/// without telling it), then drops the world; the data folder and the server (with its users) stay.</summary>
 	public void Restart(bool quit = true)

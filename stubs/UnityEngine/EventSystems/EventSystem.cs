@@ -61,7 +61,9 @@ namespace UnityEngine.EventSystems
 				index++;
 				if (!g.enabled || !g.raycastTarget || !(t is RectTransform rt)) continue;
 				Canvas canvas = t.GetComponentInParent<Canvas>();
-				Camera cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera;
+				// A world-space canvas without an event camera is seen by the main camera, as Unity's raycaster takes it.
+				Camera cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null
+					: canvas.worldCamera != null || canvas.renderMode != RenderMode.WorldSpace ? canvas.worldCamera : Camera.main;
 				if (!RectTransformUtility.Contains(rt, point, cam)) continue;
 				bool valid = true;
 				foreach (ICanvasRaycastFilter f in t.GetComponents<ICanvasRaycastFilter>()) if (!(f is Behaviour b) || b.enabled) valid &= f.IsRaycastLocationValid(point, cam);
