@@ -331,10 +331,12 @@ public class DamageHandler : MonoBehaviour
             if (QuestController.Instance.CheckQuestActivity(QuestActivity.Heal, "oc24", string.Empty)) {
                 QuestController.Instance.AddCountForType (QuestActivity.Heal, 1, "oc24", string.Empty);
             }
+            // A heal stops at full health; health a synergy lifted above it stays.
+            float healthBefore = wizardController.health;
             if (takeDamage)
                 wizardController.health += wizardController.initialHealth * (totalDamage / 100);
             if (wizardController.health > wizardController.initialHealth)
-                wizardController.health = wizardController.initialHealth;
+                wizardController.health = Mathf.Max(wizardController.initialHealth, healthBefore);
         }
         else if (damageType == AttackDamage.DamageType.Stun)
         {

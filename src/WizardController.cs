@@ -829,10 +829,9 @@ public partial class WizardController : MonoBehaviour
                     damageHandler.criticalChance += damageHandler.criticalChance * effectValue;
                     break;
                 case SynergyInfo.SynergyEffects.Health:
-                    // The health bonus is based on initialHealth and raises it too, so a heal's cap
-                    // keeps the bonus.
+                    // The health bonus is based on initialHealth and is not capped, so health can
+                    // go above initialHealth.
                     health += initialHealth * effectValue;
-                    initialHealth += initialHealth * effectValue;
                     break;
             }
         });
