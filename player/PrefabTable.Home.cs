@@ -94,6 +94,30 @@ namespace Player
 				item.levelBGObject = Child(root, "LevelBG", typeof(Image));
 				return root;
 			});
+			Resources.RegisterPrefab("Prefabs/UI/CharacterGallery/CharacterRankUpCards", () =>
+			{
+				// The cards won of a hero, up to ten shown: each slot holds its frame, level badge, level and art.
+				GameObject root = new GameObject("CharacterRankUpCards", typeof(Animator), typeof(CharacterCardAnimation));
+				CharacterCardAnimation cards = root.GetComponent<CharacterCardAnimation>();
+				GameObject holder = Child(root, "Cards");
+				GameObject[] slots = Many(10, i => Child(holder, "Card" + i));
+				cards.BGs = Many(10, i => Child<Image>(slots[i], "BG"));
+				cards.levelIcons = Many(10, i => Child<Image>(slots[i], "LevelIcon"));
+				cards.levelTexts = Many(10, i => Child<Text>(slots[i], "LevelText"));
+				cards.icons = Many(10, i => Child<Image>(slots[i], "Icon"));
+				return root;
+			});
+			Resources.RegisterPrefab("Prefabs/UI/CharacterGallery/CharacterUnlockV2", () =>
+			{
+				// The card of a hero the cards unlock: its tap zooms it (the rewards screens add that to the first button in it),
+				// and the zoom shows the share and collect buttons.
+				GameObject root = new GameObject("CharacterUnlockV2", typeof(Animator), typeof(CharacterUnlockAnimation));
+				CharacterUnlockAnimation card = root.GetComponent<CharacterUnlockAnimation>();
+				Child(root, "Card", typeof(Button));
+				(card.Collect = Child(root, "Collect", typeof(Button))).SetActive(false);
+				(card.Share = Child(root, "Share", typeof(Button))).SetActive(false);
+				return root;
+			});
 			Resources.RegisterPrefab("Prefabs/UI/Characters/CharacterInfoNew", () =>
 			{
 				GameObject root = new GameObject("CharacterInfoNew", typeof(Animator), typeof(CharacterInformationNew));
