@@ -152,6 +152,12 @@ namespace Player
 				training.LevelUpBlock.SetActive(false);
 				return root;
 			});
+			// A reward's info, over the HUD: its close slides it back and removes it.
+			Resources.RegisterPrefab("Prefabs/UI/Characters/RewardInfo", () => new GameObject("RewardInfo", typeof(RewardsInfo), typeof(Animator)).With(go =>
+			{
+				go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("BackSlide", Clip(0.5f, "Remove", null));
+				Child(go, "CloseButton", typeof(Button));
+			}));
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/LevelUpDialogueAlert", () => new GameObject("LevelUpDialogueAlert", typeof(LevelUpAlertView)));
 			Popup("Prefabs/UI/Characters/CharacterLevelUp", typeof(CharacterLevelUpAnimation));
 			Popup("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(CharacterLevelUpAnimation));

@@ -13,7 +13,7 @@ public class ControlsTests
 	[Theory]
 	[InlineData("o2101", 5, false)]
 	[InlineData("o565", 50, true)]
-	public void A_die_of_hero_cards_opens_by_the_players_commands_and_credits_the_cards(string hero, int cards, bool unlocks)
+	public void A_die_of_hero_cards_opens_by_the_players_commands_credits_the_cards_and_names_them_on_a_tap(string hero, int cards, bool unlocks)
 	{
 		using (GameRun run = HomeTests.Returning())
 		{
@@ -38,6 +38,14 @@ public class ControlsTests
 				Assert.StartsWith("called", run.Cmd("call " + GameRun.PathOf(card.Collect.transform) + " CharacterUnlockAnimation.CollectAction"));
 			}
 			run.Until(() => panel.consolidateRewardPanel.GetComponent<Button>().IsInteractable(), 15);
+			// The summary's card reward tells what it is, and its info closes.
+			TSRewardCell reward = panel.content.GetComponentsInChildren<TSRewardCell>().Last();
+			run.Cmd("call " + GameRun.PathOf(reward.infoButton) + " TSRewardCell.OnRewardClick");
+			RewardsInfo info = Object.FindObjectOfType<RewardsInfo>();
+			Assert.Equal("Cards", info.rewardTitle.text);
+			run.Cmd("call " + GameRun.PathOf(info.transform.Find("CloseButton")) + " RewardsInfo.OnClose");
+			run.Wait(1);
+			Assert.Null(Object.FindObjectOfType<RewardsInfo>());
 			Assert.StartsWith("called", run.Cmd("call " + GameRun.PathOf(panel.consolidateRewardPanel.transform) + " DiceRewardsPanel.CloseButtonAction"));
 			run.Until(() => Object.FindObjectOfType<DiceRewardsPanel>() == null);
 			Assert.Null(Object.FindObjectOfType<CharacterCardAnimation>());
