@@ -193,6 +193,8 @@ namespace Player
 			GameObject root = new GameObject(name, typeof(T));
 			T screen = root.GetComponent<T>();
 			screen.BattleButton = Go(root, "BattleButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			// Off until a hero is in the squad (the screen shows its state from it as it opens).
+			screen.BattleButton.interactable = false;
 			screen.AvailableCharacterCellCache = HeroCell(Go(root, "Available"), "AvailableCharacterCellCache");
 			screen.SelectedHeroCellCache = HeroCell(Go(root, "Squad"), "SelectedHeroCellCache");
 			screen.RewardCellCache = Go(Go(root, "Rewards"), "RewardCellCache", typeof(TSRewardCell));

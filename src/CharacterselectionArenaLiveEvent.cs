@@ -358,7 +358,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
         // GetCharacterById is called for every slot, including empty ones. Empty slots are dropped
         // here before the type count.
         charInfo = charInfo.FindAll(obj => obj != null);
-        if (charInfo.FindAll(obj => obj.characterType == reqType).Count >= removeAnyTypeReqs)
+        if (charInfo.Count > 0 && charInfo.FindAll(obj => obj.characterType == reqType).Count >= removeAnyTypeReqs)
         {
             BattleButton.interactable = true;
             BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
@@ -865,7 +865,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
         for (int i = 0; i < selectedHeroesCodes.Length; i++)
             charInfo.Add(SessionDb.DB.GetCharacterById(selectedHeroesCodes[i]));
         charInfo = charInfo.FindAll(obj => obj != null);
-        if (charInfo.FindAll(obj => obj.characterType == reqType).Count >= removeAnyTypeReqs)
+        if (charInfo.Count > 0 && charInfo.FindAll(obj => obj.characterType == reqType).Count >= removeAnyTypeReqs)
         {
             BattleButton.interactable = true;
             BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");

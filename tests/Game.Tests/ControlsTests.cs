@@ -55,4 +55,24 @@ public class ControlsTests
 			Assert.Equal(unlocks ? 0 : before + cards, owned.collectedCardCount);
 		}
 	}
+
+	[Fact]
+	public void An_arena_battle_cannot_start_with_an_empty_squad()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Call(pvp.OpenArena(), "OnClickNextAction");
+			pvp.Run.Wait(1);
+			CharacterselectionArenaLiveEvent squad = Object.FindObjectOfType<CharacterselectionArenaLiveEvent>();
+			string battle = "call " + GameRun.PathOf(squad.BattleButton) + " CharacterselectionArenaLiveEvent.ContinueButtonClick";
+			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
+			Assert.StartsWith("ignored", pvp.Run.Cmd(battle));
+			// A hero put in the squad and taken out again.
+			pvp.Pick("o545");
+			Assert.True(squad.BattleButton.IsInteractable());
+			pvp.Call(Object.FindObjectsOfType<CSCharacterCell>().First(c => c.HeroSquadCell && c.CharacterCode == "o545"), "OnCharacterCellClick");
+			Assert.StartsWith("ignored", pvp.Run.Cmd(battle));
+			Assert.Equal(coins, SessionDb.DB.currency.Get(CurrencyType.Coins));
+		}
+	}
 }
