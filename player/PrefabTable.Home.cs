@@ -88,7 +88,8 @@ namespace Player
 			});
 			Resources.RegisterPrefab("Prefabs/UI/CharacterGallery/CharacterItem", () =>
 			{
-				GameObject root = new GameObject("CharacterItem", typeof(CharacterItem));
+				// The card is a button (wired in the editor to OnClick).
+				GameObject root = new GameObject("CharacterItem", typeof(CharacterItem), typeof(Button));
 				CharacterItem item = root.GetComponent<CharacterItem>();
 				item.starImages = Stars(Child(root, "Stars"), 5);
 				item.levelBGObject = Child(root, "LevelBG", typeof(Image));
@@ -145,6 +146,8 @@ namespace Player
 					slot.GetComponent<Button>().onClick.AddPersistentListener(info, "OnArtifactsClick", slot.GetComponent<CharacterInfoArtifact>());
 				}
 				info.synergyIcons = Many(3, i => Child<Image>(root, "SynergyIcon" + i));
+				// Its close (wired in the editor to DestroyScreen).
+				Child(root, "CloseButton", typeof(Button));
 				info.StatsPanel = Child(root, "StatsPanel", typeof(CharacterTrainingNew));
 				CharacterTrainingNew training = info.StatsPanel.GetComponent<CharacterTrainingNew>();
 				training.characterInfo = info;
@@ -184,6 +187,8 @@ namespace Player
 				panel.lockedItem = Child(slots, "LockedItem");
 				panel.selectedItem = ArtifactCell(slots, "SelectedItem", true);
 				panel.availableItem = ArtifactCell(Child(root, "Available"), "AvailableItem", false);
+				// Its OK (wired in the editor to OkButtonClick).
+				Child(root, "OkButton", typeof(Button));
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Statisctics/PlayerInfoNew", () =>
@@ -192,7 +197,14 @@ namespace Player
 				ProfileNameController profile = Child<ProfileNameController>(root, "Profile");
 				profile._animator = profile.gameObject.AddComponent<Animator>();
 				profile._animator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("out", Clip(0.5f, "Remove", null));
-				profile._selectAvatarObject = Child(Child(profile.gameObject, "Avatars"), "Avatar", typeof(Toggle), typeof(SelectAvatar));
+				// One avatar on at a time.
+				GameObject avatars = Child(profile.gameObject, "Avatars", typeof(ToggleGroup));
+				profile._selectAvatarObject = Child(avatars, "Avatar", typeof(Toggle), typeof(SelectAvatar));
+				profile._selectAvatarObject.GetComponent<Toggle>().group = avatars.GetComponent<ToggleGroup>();
+				// Its close, hidden while the name is edited, and the edit button (wired in the editor to closeButtonClick and
+				// EditButtonAction).
+				profile.closeButtonObj = Child(profile.gameObject, "closeButtonObj", typeof(Button));
+				profile.editObject = Child(profile.gameObject, "editObject", typeof(Button));
 				profile._selectAvatarObject.GetComponent<SelectAvatar>().playerInfo = profile;
 				profile.firstNameSnap = Wheel(profile.gameObject, "PrefixWheel", out profile.firstName);
 				profile.secondNameSnap = Wheel(profile.gameObject, "FirstNameWheel", out profile.secondName);
@@ -254,10 +266,10 @@ namespace Player
 			return go;
 		}
 
-		/// <summary>A tab of hero info: an image with its "Text" label.</summary>
+		/// <summary>A tab of hero info: a button's image with its "Text" label.</summary>
 		static Transform Tab(GameObject parent, string name)
 		{
-			GameObject tab = Child(parent, name, typeof(Image));
+			GameObject tab = Child(parent, name, typeof(Image), typeof(Button));
 			Child(tab, "Text", typeof(Text));
 			return tab.transform;
 		}

@@ -88,7 +88,7 @@ namespace Player
 				card.claimObject = Go(root, "claimObject", typeof(Button));
 				card.BattleScreen = Go(root, "BattleScreen");
 				card.chapterItems = Go(Go(card.BattleScreen, "Chapters"), "chapterItems", typeof(ChapterCell));
-				card.chapterItems.GetComponent<ChapterCell>().battleCell = Go(Go(card.chapterItems, "Battles"), "battleCell", typeof(BattleCell));
+				card.chapterItems.GetComponent<ChapterCell>().battleCell = StageCell(Go(card.chapterItems, "Battles"));
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/LiveEvents/NewLiveEvent/ResetInfo", () => new GameObject("ResetInfo", typeof(ResetLiveEvent)));
@@ -125,6 +125,18 @@ namespace Player
 			return cell;
 		}
 
+		/// <summary>A stage of a live event's chapter: its locked, open and completed faces, each with the stage's number, the
+		/// open and completed ones the buttons that open its squad (wired in the editor to OnClickSelectionScreen).</summary>
+		static GameObject StageCell(GameObject list)
+		{
+			GameObject go = Go(list, "battleCell", typeof(BattleCell));
+			BattleCell cell = go.GetComponent<BattleCell>();
+			cell.numberLock = Go(cell.locked = Go(go, "locked"), "numberLock", typeof(Text)).GetComponent<Text>();
+			cell.numberUnlock = Go(cell.unlocked = Go(go, "unlocked", typeof(Button)), "numberUnlock", typeof(Text)).GetComponent<Text>();
+			cell.numberCompleted = Go(cell.completed = Go(go, "completed", typeof(Button)), "numberCompleted", typeof(Text)).GetComponent<Text>();
+			return go;
+		}
+
 		/// <summary>A child object with the given components.</summary>
 		static GameObject Go(GameObject parent, string name, params Type[] components) { return SceneTable.Child(parent, name, components); }
 
@@ -146,7 +158,8 @@ namespace Player
 			return root;
 		}
 
-		/// <summary>An arena detail: info, attack and defence tabs, with row, reward and reward hero templates in their lists.</summary>
+		/// <summary>An arena detail: info, attack and defence panels with their tabs (buttons wired in the editor to SetPanel
+		/// "info", "Attack", "Defence"), with row, reward and reward hero templates in their lists.</summary>
 		static GameObject ArenaDetail<T>(string name) where T : Component
 		{
 			GameObject root = new GameObject(name, typeof(T));
@@ -155,6 +168,8 @@ namespace Player
 			detail.Set("InfoPanel", info, "AttackPanel", attack, "DefencePanel", defence, "AttackCell", AttackRow(Go(attack, "Content")),
 				"DefenceCell", DefenceRow(Go(defence, "Content")), "rewardCell", Go(rewards, "rewardCell", typeof(TSRewardCell)),
 				"characterCell", Go(rewards, "characterCell", typeof(ArenaCharacterCell)));
+			foreach (string tab in new[] { "InfoTabColor", "AttackTabColor", "DefenceTabColor" })
+				detail.Set(tab, Go(root, tab, typeof(Image), typeof(Button)).GetComponent<Image>());
 			return root;
 		}
 
@@ -169,7 +184,8 @@ namespace Player
 			return row;
 		}
 
-		/// <summary>A defence log row template: as the attack row, plus the reward item with its icon and count.</summary>
+		/// <summary>A defence log row template: as the attack row, plus the reward item with its icon and count, and the lost row's
+		/// revenge button (wired in the editor to RevangeButtonClick).</summary>
 		static GameObject DefenceRow(GameObject list)
 		{
 			GameObject row = Go(list, "DefenceCell", typeof(DefenceBattleItem));
@@ -180,6 +196,7 @@ namespace Player
 			Go(reward, "Icon", typeof(Image));
 			Go(reward, "Count", typeof(Text));
 			item.rewardItemCache = reward.transform;
+			Go(item.lostPanel = Go(row, "lostPanel"), "RevengeButton", typeof(Button));
 			return row;
 		}
 

@@ -29,6 +29,8 @@ namespace Player
 			{
 				GameObject root = new GameObject("DailyRewardsPanel", typeof(DailyRewards), typeof(Animator));
 				root.GetComponent<DailyRewards>().contentTransform = Child(root, "Content", typeof(GridLayoutGroup)).transform;
+				// Its close (wired in the editor to CloseButtonAction).
+				root.GetComponent<DailyRewards>().CloseButtonObj = Child(root, "CloseButtonObj", typeof(Button));
 				return root;
 			});
 			Simple("Prefabs/UI/DailyReward/DailyRewardItems", typeof(DailyRewardItem));
@@ -44,14 +46,20 @@ namespace Player
 				v.itemPanel = Child(root, "Items").transform;
 				v.contentTrans = Child(v.itemPanel.gameObject, "Content").transform;
 				v.allQuestObj = Child(root, "AllQuests", typeof(QuestItem));
+				// Its close (wired in the editor to BackButtonAction).
+				Child(root, "BackButton", typeof(Button));
 				return root;
 			});
 			Simple("Prefabs/UI/Quest/QuestItem", typeof(QuestItem));
-			Simple("Prefabs/UI/Quest/QuestNotification", typeof(QuestItemNotification), typeof(Animator));
+			// A quest's progress note: its end clip, five seconds on, removes it.
+			Resources.RegisterPrefab("Prefabs/UI/Quest/QuestNotification", () => new GameObject("QuestNotification", typeof(QuestItemNotification), typeof(Animator))
+				.With(go => go.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("end", Clip(0.5f, "RemoveNotification", null))));
 			Resources.RegisterPrefab("Prefabs/UI/Achievements/AchievementPanel", () =>
 			{
 				GameObject root = new GameObject("AchievementPanel", typeof(AchievementView));
 				root.GetComponent<AchievementView>().contentTrans = Child(root, "Content").transform;
+				// Its close (wired in the editor to BackButtonAction).
+				Child(root, "BackButton", typeof(Button));
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Achievements/AchievementItem", () =>
@@ -62,7 +70,9 @@ namespace Player
 				item.claimButton = item.claimButtonObj.GetComponent<Button>();
 				return root;
 			});
-			Simple("Prefabs/UI/Alerts/AdRewardAlertPanel", typeof(AdRewardsAlert));
+			// The ad's alert, with its Okay (wired in the editor to OnOkayButtonClick).
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/AdRewardAlertPanel", () => new GameObject("AdRewardAlertPanel", typeof(AdRewardsAlert))
+				.With(go => Child(go, "OkayButton", typeof(Button))));
 			foreach (System.Type hud in new[] { typeof(RewardsBottom), typeof(RewardTop), typeof(RewardTopXp) })
 				Resources.RegisterPrefab("Prefabs/UI/RewardHUD/" + hud.Name,
 					() => new GameObject(hud.Name, hud, typeof(Animator)) { tag = hud.Name });
@@ -114,8 +124,19 @@ namespace Player
 			s.DiceView = View("DiceView", out s.diceContent);
 			s.DiceCellCache = StoreCell(s.diceContent, "itemCell", Constants.Store_Type.Dice);
 			s.DiceOfferCache = StoreCell(s.diceContent, "offerItemCell", Constants.Store_Type.Dice);
-			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }
-				.Select(t => Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>()).ToArray();
+			// The tabs, one on at a time: a tab turned on (or off, as another turns on) opens its view, as the editor wired them.
+			ToggleGroup tabs = root.AddComponent<ToggleGroup>();
+			s.allTabs = new[] { "Offers", "Coins", "Gems", "Dice", "Lives" }.Select(t =>
+			{
+				Toggle tab = Child(root, t + "Tab", typeof(Toggle)).GetComponent<Toggle>();
+				tab.onValueChanged.AddPersistentListener(s, "StoreTabButtonClick", t);
+				tab.group = tabs;
+				return tab;
+			}).ToArray();
+			// The ads' view, hidden until its tab opens it.
+			s.WatchAdsView = Child(root, "WatchAdsView");
+			s.WatchAdsButton = Child(s.WatchAdsView, "WatchAdsButton", typeof(Button)).GetComponent<Button>();
+			s.WatchAdsView.SetActive(false);
 			return root;
 		}
 
@@ -127,6 +148,8 @@ namespace Player
 			p.horizontalLayoutGroup = p.rewardPanelTransform.GetComponent<HorizontalLayoutGroup>();
 			p.rewardItem = RewardTile(root);
 			p.rewardItem.SetActive(false);
+			// Its close (wired in the editor to CloseButtonAction).
+			Child(root, "CloseButton", typeof(Button));
 			return root;
 		}
 
@@ -145,6 +168,8 @@ namespace Player
 			free.timerText = Child(Child(p.freeDiceItem, "Timer"), "TimerText", typeof(Text)).GetComponent<Text>();
 			p.freeHeroDice = Child(p.content.gameObject, "FreeCharacterDice", typeof(FreeHeroDiceItem));
 			p.freeHeroDice.GetComponent<FreeHeroDiceItem>()._dicePanel = p;
+			// Its close (wired in the editor to CloseButtonAction).
+			Child(root, "CloseButton", typeof(Button));
 			return root;
 		}
 

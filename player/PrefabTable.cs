@@ -16,7 +16,17 @@ namespace Player
 				return root;
 			});
 			Resources.RegisterPrefab("Prefabs/HudCanvas", () => SceneTable.HudCanvas().transform.root.gameObject);
-			Simple("Prefabs/UI/Alerts/AlertView", typeof(AlertView));
+			Resources.RegisterPrefab("Prefabs/UI/Alerts/AlertView", () =>
+			{
+				// The left and right buttons (wired in the editor to OnLeftButtonClick and OnRightButtonClick), each with its label.
+				GameObject root = new GameObject("AlertView", typeof(AlertView));
+				AlertView alert = root.GetComponent<AlertView>();
+				alert.leftButtonObject = SceneTable.Child(root, "leftButtonObject", typeof(Button));
+				alert.m_TextLeftButtonl = SceneTable.Child(alert.leftButtonObject, "m_TextLeftButtonl", typeof(Text)).GetComponent<Text>();
+				alert.rightButtonObject = SceneTable.Child(root, "rightButtonObject", typeof(Button));
+				alert.m_TextRightButtonl = SceneTable.Child(alert.rightButtonObject, "m_TextRightButtonl", typeof(Text)).GetComponent<Text>();
+				return root;
+			});
 			Resources.RegisterPrefab("Prefabs/UI/Alerts/ProfileNameAlert", () =>
 			{
 				GameObject root = new GameObject("ProfileNameAlert", typeof(ProfileNameAlert));
@@ -38,12 +48,7 @@ namespace Player
 				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
 				settings.quitButton = SceneTable.Child(root, "quitButton", typeof(Button));
 				settings.quitButton.SetActive(false);
-				// A slider's move sets its volume, as the editor wired them.
-				settings.soundSlider = SceneTable.Child(root, "soundSlider", typeof(Slider)).GetComponent<Slider>();
-				settings.soundSlider.onValueChanged.AddPersistentListener(settings, "ChangeSoundVolume");
-				settings.musicSlider = SceneTable.Child(root, "musicSlider", typeof(Slider)).GetComponent<Slider>();
-				settings.musicSlider.onValueChanged.AddPersistentListener(settings, "ChangeMusicVolume");
-				return root;
+				return Volumes(settings);
 			});
 			RegisterHome();
 			RegisterStore();
@@ -62,6 +67,22 @@ namespace Player
 		static partial void RegisterCharacters();
 		static partial void RegisterTutorial();
 		static partial void RegisterServices();
+
+		/// <summary>The volumes of the pause screen and the menu settings: each slider's move sets its volume, as the editor
+		/// wired them; each mute button (wired in the editor to MuteSoundAction and MuteMusicAction) shows its label.</summary>
+		internal static GameObject Volumes(PauseScreen settings)
+		{
+			GameObject root = settings.gameObject;
+			settings.soundSlider = SceneTable.Child(root, "soundSlider", typeof(Slider)).GetComponent<Slider>();
+			settings.soundSlider.onValueChanged.AddPersistentListener(settings, "ChangeSoundVolume");
+			settings.musicSlider = SceneTable.Child(root, "musicSlider", typeof(Slider)).GetComponent<Slider>();
+			settings.musicSlider.onValueChanged.AddPersistentListener(settings, "ChangeMusicVolume");
+			settings.soundBG = SceneTable.Child(root, "soundBG", typeof(Image), typeof(Button)).GetComponent<Image>();
+			settings.soundMuteText = SceneTable.Child(settings.soundBG.gameObject, "soundMuteText", typeof(Text)).GetComponent<Text>();
+			settings.musicBG = SceneTable.Child(root, "musicBG", typeof(Image), typeof(Button)).GetComponent<Image>();
+			settings.musicMuteText = SceneTable.Child(settings.musicBG.gameObject, "musicMuteText", typeof(Text)).GetComponent<Text>();
+			return root;
+		}
 
 		/// <summary>A prefab of one root object with the given components.</summary>
 		internal static void Simple(string path, params System.Type[] components)

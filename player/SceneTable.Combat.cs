@@ -40,7 +40,11 @@ namespace Player
 
 			GameObject canvas = GameObject.Find("Canvas");
 			Child(canvas, "Level");
-			Child(canvas, "PauseScreen", typeof(PauseScreen)).SetActive(false);
+			// The pause screen: its volumes, and Continue and Quit (wired in the editor to ResumeAction and QuitAction).
+			PauseScreen pause = Child(canvas, "PauseScreen", typeof(PauseScreen)).GetComponent<PauseScreen>();
+			pause.continueButton = Child(pause.gameObject, "continueButton", typeof(Button));
+			pause.quitButton = Child(pause.gameObject, "quitButton", typeof(Button));
+			PrefabTable.Volumes(pause).SetActive(false);
 
 			HintPopUp hint = Root("HintPopUp", typeof(HintPopUp)).GetComponent<HintPopUp>();
 			PrefabTable.Animate(hint);

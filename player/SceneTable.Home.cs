@@ -1,5 +1,6 @@
 // The home screen of the main menu: the pager MainScreenScroll (tag "MainScreenScroll") with its five pages, the
-// badges it finds by their "Text" child, the rewards page, the free dice and spin items, and the bottom bar.
+// badges it finds by their "Text" child, the rewards page, the free dice and spin items, and the bottom bar with its tabs.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -14,15 +15,19 @@ namespace Player
 			go.tag = "MainScreenScroll";
 			MainScreenScroll home = go.GetComponent<MainScreenScroll>();
 			home.bottomHUD = Child(menu, "BottomHUD", typeof(BottomHUD)).GetComponent<BottomHUD>();
+			// The bottom bar's tabs, in page order (buttons wired in the editor to SelectView with their page).
+			home.bottomHUD.tabsAnimator = new[] { "StoreTab", "RewardsTab", "StoryTab", "HeroesTab", "InventoryTab" }
+				.Select(t => Child(home.bottomHUD.gameObject, t, typeof(Button), typeof(Animator)).GetComponent<Animator>()).ToArray();
 			home.panel = (RectTransform)Child(go, "Panel").transform;
 			home.panel.anchoredPosition = new Vector2(-4720, 0);
 			home.diceItems = Child(home.panel.gameObject, "Dice", typeof(MainScreen_Dice)).GetComponent<MainScreen_Dice>();
 			home.spinWheelItems = Child(home.panel.gameObject, "SpinWheel", typeof(MainScreen_SpinWheel)).GetComponent<MainScreen_SpinWheel>();
 			home._mainPanelRewards = Child(home.panel.gameObject, "Rewards", typeof(MainPanelRewards)).GetComponent<MainPanelRewards>();
 			home._mainPanelRewards.mainPanel = home;
-			home._StoryView = Child(home.panel.gameObject, "StoryView");
+			// The two faces of the Story/Arena card (buttons wired in the editor to OnClickStory and OnClickArena).
+			home._StoryView = Child(home.panel.gameObject, "StoryView", typeof(Button));
 			Child(home._StoryView, "Art");
-			home._ArenaView = Child(home.panel.gameObject, "ArenaView");
+			home._ArenaView = Child(home.panel.gameObject, "ArenaView", typeof(Button));
 			Child(home._ArenaView, "Art");
 			home.liveEvent = Child(Child(home.panel.gameObject, "Events", typeof(GridLayoutGroup)), "LiveEvent");
 			home.homeScreenDailyRewardsObject = Badge(Child(Child(home.panel.gameObject, "DailyRewardsShortcut"), "Circle"), "Count");

@@ -776,4 +776,33 @@ public class BattleTests
 			Assert.Empty(FrameLoop.Errors);
 		}
 	}
+
+	[Fact]
+	public void The_pause_screens_sliders_set_the_volumes_which_its_continue_keeps()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1251"))
+		{
+			run.Cmd("call ArenaManager.PauseGame");
+			PauseScreen pause = Object.FindObjectOfType<PauseScreen>();
+			run.Cmd("set " + GameRun.PathOf(pause.musicSlider) + " 0.25");
+			run.Cmd("set " + GameRun.PathOf(pause.soundSlider) + " 0.5");
+			Assert.Equal((0.25f, 0.5f), (ATSoundManager.Instance.MusicVol, ATSoundManager.Instance.SoundVol));
+			run.Cmd("call " + GameRun.PathOf(pause.continueButton.transform) + " PauseScreen.ResumeAction");
+			Assert.False(pause.gameObject.activeSelf);
+			Assert.Equal((0.25f, 0.5f), (PlayerPrefs.GetFloat("MusicVol"), PlayerPrefs.GetFloat("SoundVol")));
+		}
+	}
+
+	[Fact]
+	public void The_quest_note_of_a_won_battle_leaves_the_screen()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1251"))
+		{
+			Win(run);
+			// The daily quest's note: "Win 3 battles" 1/3.
+			run.Until(() => Object.FindObjectOfType<QuestItemNotification>() != null, 10);
+			run.Wait(6);
+			Assert.Null(Object.FindObjectOfType<QuestItemNotification>());
+		}
+	}
 }

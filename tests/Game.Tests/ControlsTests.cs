@@ -75,4 +75,85 @@ public class ControlsTests
 			Assert.Equal(coins, SessionDb.DB.currency.Get(CurrencyType.Coins));
 		}
 	}
+
+	[Fact]
+	public void The_home_panels_list_their_close_buttons_and_close_by_them()
+	{
+		using (GameRun run = HomeTests.Returning(db => db.GetCharacterById("o615").Level = 3))
+		{
+			const string rewards = "call MainMenu/MainScreenScroll/Panel/Rewards/";
+			foreach ((string open, System.Type panel, string close, string method) in new[]
+			{
+				// The daily reward opens by itself at the first start of the day.
+				("wait 1", typeof(DailyRewards), "CloseButtonObj", "DailyRewards.CloseButtonAction"),
+				(rewards + "dailyQuestButton MainPanelRewards.OnClickDailyQuest False", typeof(QuestView), "BackButton", "QuestView.BackButtonAction"),
+				(rewards + "achievementButton MainPanelRewards.OnClickAchievement", typeof(AchievementView), "BackButton", "AchievementView.BackButtonAction"),
+				// A player with no name yet meets the profile with its name open to edit, whose close comes once the edit is done.
+				("call HudController.OpenPlayerInfo|wait 1|call HudCanvas/Panel/PlayerInfoNew(Clone)/Profile/editObject ProfileNameController.EditButtonAction",
+					typeof(ProfileNameController), "closeButtonObj", "ProfileNameController.closeButtonClick"),
+			})
+			{
+				foreach (string command in open.Split('|')) run.Cmd(command);
+				run.Wait(1);
+				string path = GameRun.PathOf((Component)Object.FindObjectOfType(panel)) + "/" + close;
+				Assert.Contains(path + " [button", run.Cmd("show"));
+				Assert.StartsWith("called", run.Cmd("call " + path + " " + method));
+				run.Wait(2);
+				Assert.Null(Object.FindObjectOfType(panel));
+			}
+		}
+	}
+
+	[Fact]
+	public void A_tap_on_a_store_tab_opens_its_view_alone()
+	{
+		using (GameRun run = HomeTests.Returning())
+		{
+			run.Cmd("call HudController.OpenStore Coins");
+			run.Wait(0.5f);
+			StoreScreen store = Object.FindObjectOfType<StoreScreen>();
+			GameObject[] views = { store.OffersView, store.CoinsView, store.GemsView, store.DiceView, store.LivesView, store.WatchAdsView };
+			foreach (Toggle tab in new[] { store.allTabs[2], store.allTabs[0] })
+			{
+				Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(tab)));
+				Assert.Equal(new[] { tab.name.Replace("Tab", "View") }, views.Where(v => v.activeSelf).Select(v => v.name));
+				Assert.Equal(new[] { tab }, store.allTabs.Where(t => t.isOn));
+			}
+		}
+	}
+
+	[Fact]
+	public void One_avatar_of_the_profile_is_chosen_at_a_time()
+	{
+		using (GameRun run = HomeTests.Returning())
+		{
+			run.Cmd("call HudController.OpenPlayerInfo");
+			run.Wait(1);
+			SelectAvatar[] avatars = Object.FindObjectsOfType<SelectAvatar>().Where(a => a.gameObject.activeInHierarchy).ToArray();
+			SelectAvatar other = avatars.First(a => !a.GetComponent<Toggle>().isOn);
+			run.Cmd("tap " + GameRun.PathOf(other));
+			Assert.Equal(new[] { other }, avatars.Where(a => a.GetComponent<Toggle>().isOn));
+			Assert.Equal(other.id + "_1", Object.FindObjectOfType<ProfileNameController>().profileName);
+		}
+	}
+
+	[Fact]
+	public void A_live_event_shows_each_stage_once_and_opens_the_open_one_alone()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Call(pvp.OpenLiveEvent("Trials"), "OnCLickNext");
+			pvp.Run.Wait(1);
+			pvp.Pick("o545");
+			pvp.Run.Cmd("call " + GameRun.PathOf(Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton) + " CharacterSelectionLiveEventNew.OnNextButtonclick");
+			pvp.Run.Wait(1);
+			BattleCell[] stages = Object.FindObjectsOfType<BattleCell>();
+			Assert.Equal(new[] { "1", "2" }, stages.SelectMany(s => s.GetComponentsInChildren<Text>()).Select(t => t.text).OrderBy(t => t));
+			BattleCell open = stages.Single(s => s.unlocked.activeSelf), locked = stages.Single(s => s.locked.activeSelf);
+			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(locked.unlocked.transform) + " BattleCell.OnClickSelectionScreen"));
+			Assert.StartsWith("called", pvp.Run.Cmd("call " + GameRun.PathOf(open.unlocked.transform) + " BattleCell.OnClickSelectionScreen"));
+			pvp.Run.Wait(1);
+			Assert.Equal("LiveEvents/NewLiveEvent/LiveEventCharacterSelection2", UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
+		}
+	}
 }
