@@ -17,7 +17,8 @@ public class ControlsTests
 	{
 		using (GameRun run = HomeTests.Returning())
 		{
-			// A won arena battle's chest on the knight, whose rewards are a hero's cards (as the Silver arena's are), ready.
+			// A chest on the knight, ready, holding a hero's cards: what a won battle leaves whose chest rewards (those not
+			// instant) list cards (none of the shipped battles does).
 			Utility.AddTreasureToCharacter("o1276", new List<CombatReward> { new CombatReward { categoryCode = "oc24", id = hero, rewardCount = cards } },
 				ServerTimer.Instance.ServerTimeStamp, 1f, "", 0);
 			run.Cmd("call HudController.DiceButtonClick");
