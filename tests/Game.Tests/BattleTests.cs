@@ -622,7 +622,7 @@ public class BattleTests
 			s.GamePlayTutorialFinish = true;
 		});
 		CharacterSelectionNewV2 squad = HomeTests.OpenSquad(run, HomeTests.Expand(run, HomeTests.OpenStory(run)[0])[1]);
-		foreach (string hero in new[] { "o2101", "o545", "o565" }) HomeTests.Tap(squad, hero);
+		foreach (string hero in new[] { "o2101", "o545", "o565" }) HomeTests.Tap(run, squad, hero);
 		int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
 		squad.BattleButtonClick(false);
 		using (run = Joined(run, 3))

@@ -16,6 +16,9 @@ public class BootTests
 
 	static HudController Hud { get { return UIManager.Instance.HudControllerInstance; } }
 
+	/// <summary>The player presses the right button (OK, Reconnect, ...) of the alert on screen.</summary>
+	static void PressAlert(GameRun run) { run.Press(CurrentAlert.rightButtonObject.transform, "AlertView.OnRightButtonClick"); }
+
 	[Fact]
 	public void The_boot_reaches_the_main_menu_with_the_new_players_HUD()
 	{
@@ -38,7 +41,7 @@ public class BootTests
 			Assert.Equal("No Internet", CurrentAlert.m_TextAlertTitle.text);
 			Assert.Equal("Reconnect", CurrentAlert.m_TextRightButtonl.text);
 			run.Online = true;
-			CurrentAlert.OnRightButtonClick();
+			PressAlert(run);
 			run.UntilMainMenu();
 			Assert.Null(GameManager.Instance.alertController.CurrentAlert);
 		}
@@ -49,23 +52,25 @@ public class BootTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
+			// A player past the tutorial.
 			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
 			NavigationController navigation = UIManager.Instance.NavigationControllerInstance;
 			GameObject menu = GameObject.FindGameObjectWithTag("MainMenu");
-			Hud.OpenStore("Coins");
+			run.Press(Hud, "HudController.OpenStore", "Coins");
+			// The inventory by its path, over the store, as the "show inventory" alert opens it.
 			UIManager.Instance.CreateScreen("Inventory/InventoryNew", false);
 			run.Wait(0.5f);
 			Assert.Equal("Inventory/InventoryNew", navigation.GetCurrentScreenName());
 			Assert.False(menu.activeSelf);
 			Assert.True(Hud.BackButton.activeSelf);
 
-			Hud.BackClick();
+			run.Press(Hud.BackButton.transform, "HudController.BackClick");
 			run.Wait(0.5f);
 			Assert.Equal("Store/StoreScreen", navigation.GetCurrentScreenName());
 			Assert.NotNull(UIManager.Instance.CanvasInstance.transform.Find("StoreScreen"));
 			Assert.Null(UIManager.Instance.CanvasInstance.transform.Find("InventoryNew"));
 
-			Hud.BackClick();
+			run.Press(Hud.BackButton.transform, "HudController.BackClick");
 			run.Wait(0.5f);
 			Assert.Equal(string.Empty, navigation.GetCurrentScreenName());
 			Assert.Null(UIManager.Instance.CanvasInstance.transform.Find("StoreScreen"));
@@ -82,10 +87,12 @@ public class BootTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
+			// The xp a longer play earns.
 			Utility.UpdateCharacterXp("o615", 700);
 			run.Restart();
 			run.UntilMainMenu();
 			Assert.NotNull(GameManager.Instance.pvpUserDetails);
+			// Back to the menu, as a battle's end goes.
 			GameManager.Instance.LoadScene(Scenes.MainMenu);
 			run.Wait(1.5f);
 			run.UntilMainMenu();
@@ -116,6 +123,7 @@ public class BootTests
 		{
 			Currency currency = SessionDb.DB.currency;
 			LevelData lives = GameDb.DB.livesValues.GetLevelLivesData(1);
+			// Two battles' cost.
 			currency.Deduct(CurrencyType.Lives, 2, "battle");
 			Assert.Equal(lives.maxLives - 2 + "/" + lives.maxLives, Hud.LivesText.text);
 			run.Wait(lives.resetTime - 2);
@@ -142,6 +150,7 @@ public class BootTests
 			int now = ServerTimer.Instance.ServerTimeStamp;
 			currency.Set(CurrencyType.Lives, livesBefore);
 			currency.LivesEndTime = now + (int)(deadline * resetTime);
+			// The HUD's load, as at a start.
 			Hud.Init();
 			Assert.Equal(livesAfter, currency.Get(CurrencyType.Lives));
 			Assert.Equal(nextLife == 0 ? 0 : now + (int)(nextLife * resetTime), currency.LivesEndTime);
@@ -153,14 +162,16 @@ public class BootTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
+			// A player past the tutorial.
 			SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
-			Hud.SettingsTap();
+			run.Press(Hud.SettingButton.transform, "HudController.SettingsTap");
 			run.Wait(0.1f);
 			PauseScreen settings = Object.FindObjectOfType<PauseScreen>();
-			settings.MuteMusicAction();
-			settings.soundSlider.value = 0.25f;
-			settings.ChangeSoundVolume();
-			settings.ResumeAction();
+			run.Press(settings, "PauseScreen.MuteMusicAction");
+			Assert.StartsWith("set", run.Cmd("set " + GameRun.PathOf(settings.soundSlider) + " 0.25"));
+			// The slider's change, wired in the editor.
+			run.Press(settings.soundSlider, "PauseScreen.ChangeSoundVolume");
+			Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(settings.continueButton.transform)));
 			run.Restart();
 			run.UntilMainMenu();
 			Assert.True(ATSoundManager.Instance.MusicMute);
@@ -183,7 +194,7 @@ public class BootTests
 			run.Until(() => CurrentAlert != null);
 			MasterValuesInfo master = GameDb.DB.masterValues;
 			Assert.Equal(serverDown ? master.serverDownMsg : master.forceUpdateMsg, CurrentAlert.m_TextNormalMessage.text);
-			CurrentAlert.OnRightButtonClick();
+			PressAlert(run);
 			run.Wait(3);
 			Assert.False(run.InMainMenu);
 			Assert.NotNull(CurrentAlert);
@@ -203,10 +214,11 @@ public class BootTests
 			GameResetUpdate reset = null;
 			run.Until(() => (reset = Object.FindObjectOfType<GameResetUpdate>()) != null);
 			Assert.Equal("$ 5", reset.iapText.text);
-			reset.ToggleStateChanged(true);
-			reset.Accept();
+			// The toggle's change, wired in the editor.
+			run.Press(reset.toggleObj.transform, "GameResetUpdate.ToggleStateChanged", "True");
+			run.Press(reset.AcceptObj.transform, "GameResetUpdate.Accept");
 			run.Until(() => CurrentAlert != null);
-			CurrentAlert.OnRightButtonClick();
+			PressAlert(run);
 			Assert.True(Application.QuitRequested);
 			run.Restart();
 			run.UntilMainMenu();

@@ -63,6 +63,14 @@ public sealed class GameRun : IDisposable
 	/// <summary>Runs one of the player's commands (tap, drag, set, call, pause, ...) and returns what it prints.</summary>
 	public string Cmd(string line) { return Player.Program.Run(line); }
 
+	/// <summary>The player's press on the object of a button wired in the editor to that public method ("Type.Method") of
+	/// the component on the object or up its parents; fails the test when the player ignores it.</summary>
+	public void Press(Component on, string method, params string[] args)
+	{
+		string said = Cmd("call " + PathOf(on) + " " + method + (args.Length == 0 ? "" : " " + string.Join(" ", args)));
+		Assert.True(said.StartsWith("called"), said);
+	}
+
 	/// <summary>The object's path as the player's show prints it, for a command.</summary>
 	public static string PathOf(Component c) { return Player.Program.PathOf(c.transform); }
 

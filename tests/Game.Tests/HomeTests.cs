@@ -11,7 +11,8 @@ using Object = UnityEngine.Object;
 public class HomeTests
 {
 	/// <summary>A player back after the tutorial: the first start leaves the saved game as the tutorial does (leader
-	/// and tutorial hero picked, the mage won, every tutorial done), then the game starts again on that data.</summary>
+	/// and tutorial hero picked, the mage won, every tutorial done), then the game starts again on that data. The setup
+	/// puts in the saved game what a longer play reaches (stars, heroes, levels, coins, items).</summary>
 	public static GameRun Returning(Action<SessionDb> setup = null)
 	{
 		GameRun run = GameRun.ToMainMenu();
@@ -51,7 +52,7 @@ public class HomeTests
 	/// <summary>Opens the story map from the home screen; returns the episode cards once they show.</summary>
 	internal static EpisodeItem[] OpenStory(GameRun run)
 	{
-		Home.OnClickStory();
+		run.Press(Home, "MainScreenScroll.OnClickStory");
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length == 2);
 		run.Wait(2f);
 		return Object.FindObjectsOfType<EpisodeItem>();
@@ -60,7 +61,7 @@ public class HomeTests
 	/// <summary>Taps an episode card; returns its battle nodes.</summary>
 	internal static NewLevelItem[] Expand(GameRun run, EpisodeItem episode)
 	{
-		episode.episodeMain.GetComponent<Toggle>().isOn = true;
+		if (!episode.episodeMain.GetComponent<Toggle>().isOn) Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(episode.episodeMain)));
 		run.Wait(0.5f);
 		return episode.levelPanelTrans.GetComponentsInChildren<NewLevelItem>();
 	}
@@ -68,10 +69,10 @@ public class HomeTests
 	/// <summary>Opens the heroes page and taps the hero's card; returns the hero info screen.</summary>
 	static CharacterInformationNew OpenHero(GameRun run, string name)
 	{
-		Home.OnClickCharacters();
+		run.Press(Home, "MainScreenScroll.OnClickCharacters");
 		Find<CharacterGallery>(run);
 		run.Wait(0.5f);
-		Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == name).OnClick();
+		run.Press(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == name), "CharacterItem.OnClick");
 		CharacterInformationNew info = Find<CharacterInformationNew>(run);
 		run.Wait(0.5f);
 		return info;
@@ -79,15 +80,15 @@ public class HomeTests
 
 	internal static CharacterSelectionNewV2 OpenSquad(GameRun run, NewLevelItem node)
 	{
-		node.OnClick();
+		run.Press(node.ClickButton, "NewLevelItem.OnClick");
 		CharacterSelectionNewV2 squad = Find<CharacterSelectionNewV2>(run);
 		run.Wait(0.5f);
 		return squad;
 	}
 
-	internal static void Tap(CharacterSelectionNewV2 squad, string hero)
+	internal static void Tap(GameRun run, CharacterSelectionNewV2 squad, string hero)
 	{
-		squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero).OnCharacterCellClick();
+		run.Press(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero), "CSCharacterCell.OnCharacterCellClick");
 		FrameLoop.Step();
 	}
 
@@ -107,7 +108,7 @@ public class HomeTests
 				run.Wait(2f);
 				run.Cmd("tap " + GameRun.PathOf(Object.FindObjectsOfType<EpisodeItem>()[0].episodeMain));
 				run.Wait(0.5f);
-				run.Cmd("call " + GameRun.PathOf(Object.FindObjectsOfType<NewLevelItem>().First()) + " NewLevelItem.OnClick");
+				run.Press(Object.FindObjectsOfType<NewLevelItem>().First().ClickButton, "NewLevelItem.OnClick");
 				run.Wait(1f);
 				run.Cmd("call AlertView.OnRightButtonClick");
 			}
@@ -169,14 +170,14 @@ public class HomeTests
 		}))
 		{
 			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
-			squad.tricksPanel.loadedTricks[0].GetComponent<CSTrickCell>().OnTricksClick();
-			Tap(squad, "o2101");
-			Tap(squad, "o545");
+			run.Press(squad.tricksPanel.loadedTricks[0].GetComponent<CSTrickCell>(), "CSTrickCell.OnTricksClick");
+			Tap(run, squad, "o2101");
+			Tap(run, squad, "o545");
 			Assert.False(squad.BattleButton.interactable);
-			Tap(squad, "o565");
+			Tap(run, squad, "o565");
 			Assert.True(squad.BattleButton.interactable);
 			int lives = Lives;
-			squad.BattleButtonClick(false);
+			run.Press(squad.BattleButton, "CharacterSelectionNewV2.BattleButtonClick", "False");
 			run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.Combat);
 			Assert.Equal(lives - 1, Lives);
 			Assert.Equal("o545,o2101,o565", SessionDb.DB.heroList);
@@ -213,8 +214,9 @@ public class HomeTests
 		{
 			NewLevelItem node = Expand(run, OpenStory(run)[0])[0];
 			int lives = Lives;
-			node.ToggleAutoWin();
-			node.OnClick();
+			// The auto-win toggle shows only where auto-win may be taken.
+			Assert.Equal(autoWin, run.Cmd("call " + GameRun.PathOf(node.autoWinTickMark.transform.parent) + " NewLevelItem.ToggleAutoWin").StartsWith("called"));
+			run.Press(node.ClickButton, "NewLevelItem.OnClick");
 			run.Wait(2f);
 			Assert.Equal(autoWin, GameManager.Instance.isAutoWin);
 			Assert.Equal(autoWin, GameObject.Find("Canvas").transform.Find("BattleVictory") != null);
@@ -228,7 +230,7 @@ public class HomeTests
 	{
 		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, 0)))
 		{
-			Expand(run, OpenStory(run)[0])[0].OnClick();
+			run.Press(Expand(run, OpenStory(run)[0])[0].ClickButton, "NewLevelItem.OnClick");
 			run.Wait(1f);
 			Assert.Equal(LocalizationManager.Instance.GetText("moreEnergy"), AlertText());
 			Assert.Null(Object.FindObjectOfType<CharacterSelectionNewV2>());
@@ -243,8 +245,8 @@ public class HomeTests
 		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 3, 0); }))
 		{
 			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[node]);
-			Tap(squad, "o2101");
-			Tap(squad, "o545");
+			Tap(run, squad, "o2101");
+			Tap(run, squad, "o545");
 			Assert.Equal(slots, squad.selectedHeroesCodes);
 			Assert.Equal(battle, squad.BattleButton.interactable);
 		}
@@ -269,10 +271,10 @@ public class HomeTests
 			CharacterInformationNew info = OpenHero(run, "Mage");
 			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
 			Assert.Equal(new[] { "1", "1", "100", "20", mage.Power.ToString() }, new[] { info.LevelText, info.RankText, info.HealthText, info.DamageText, info.PowerValueText }.Select(t => t.text));
-			info.AbilityTabClick(false);
+			run.Press(info.abilityTab, "CharacterInformationNew.AbilityTabClick", "False");
 			Assert.True(info.AbilityPanel.activeSelf);
 			Assert.Equal(new[] { "Level 1", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
-			info.SynergyTabClick();
+			run.Press(info.synergyTab, "CharacterInformationNew.SynergyTabClick");
 			Assert.True(info.SynergyPanel.activeSelf);
 			Assert.Equal(new[] { "Might" }, info.SynergyCellCache.transform.parent.GetComponentsInChildren<SynergyCell>().Select(c => c.synergyNameText.text));
 		}
@@ -293,7 +295,7 @@ public class HomeTests
 		{
 			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
 			Assert.Equal(tokens >= 5, training.trainButton.interactable);
-			if (training.trainButton.interactable) training.LevelUpButtonAction();
+			if (training.trainButton.interactable) run.Press(training.trainButton, "CharacterTrainingNew.LevelUpButtonAction");
 			run.Wait(0.5f);
 			Assert.Equal(level, SessionDb.DB.GetCharacterById("o545").Level);
 			Assert.Equal(coinsLeft, SessionDb.DB.currency.Get(CurrencyType.Coins));
@@ -329,7 +331,7 @@ public class HomeTests
 		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 100); s.GetCharacterById("o545").rank = 2; }))
 		{
 			CharacterInformationNew info = OpenHero(run, "Mage");
-			info.StatsPanel.GetComponent<CharacterTrainingNew>().RankUpButtonAction();
+			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>().upgradeButton, "CharacterTrainingNew.RankUpButtonAction");
 			Assert.Equal(3, SessionDb.DB.GetCharacterById("o545").rank);
 			Assert.Equal(90, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Find<AbilityCellAnimation>(run);
@@ -344,7 +346,7 @@ public class HomeTests
 	{
 		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 2500); s.GetCharacterById("o545").collectedCardCount = 120; }))
 		{
-			OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>().TierUpButtonAction();
+			run.Press(OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>().tierUpButton, "CharacterTrainingNew.TierUpButtonAction");
 			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
 			Assert.Equal("oc71-o1013", mage.tier);
 			Assert.Equal(20, mage.collectedCardCount);
@@ -359,16 +361,16 @@ public class HomeTests
 		{
 			CharacterInformationNew info = OpenHero(run, "Mage");
 			CharacterInfoArtifact slot = info.ArtifactTrans.GetChild(0).GetComponent<CharacterInfoArtifact>();
-			info.OnArtifactsClick(slot);
+			Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(slot)));
 			ArtifactsSelection panel = Find<ArtifactsSelection>(run);
 			ArtifactsItem amulet = panel.availableItem.transform.parent.GetComponentsInChildren<ArtifactsItem>().First();
-			amulet.selectArtifact();
-			panel.OkButtonClick();
+			run.Press(amulet.artifactButton.transform, "ArtifactsItem.selectArtifact");
+			run.Press(panel, "ArtifactsSelection.OkButtonClick");
 			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
 			Assert.Equal("o3201", mage.artifacts[0].id);
 			Assert.Equal(1, SessionDb.DB.GetArtifact("o3201", 1).count);
 			Assert.Equal("Amulet", slot.searchText.text);
-			amulet.closeAction();
+			run.Press(amulet.closeButton.transform, "ArtifactsItem.closeAction");
 			Assert.Null(mage.artifacts[0]);
 			Assert.Equal(2, SessionDb.DB.GetArtifact("o3201", 1).count);
 		}
@@ -412,7 +414,7 @@ public class HomeTests
 			run.Cmd("call ProfileNameController.RandomButtonAction");
 			run.Until(() => profile.saveButton.interactable && resting());
 			run.Cmd("call " + GameRun.PathOf(profile.saveButton) + " ProfileNameController.SaveButtonAction");
-			run.Until(() => SessionDb.DB.profileName == run.Boot.Server.Names[SKApiHandler.Instance.Username]);
+			run.Until(() => run.Boot.Server.Names.TryGetValue(SKApiHandler.Instance.Username, out string name) && SessionDb.DB.profileName == name);
 			Assert.Equal(wheels.Select(w => w.currentIndex), new[] { SessionDb.DB.pnID, SessionDb.DB.fnId, SessionDb.DB.lnId });
 		}
 	}
@@ -463,7 +465,7 @@ public class HomeTests
 	{
 		using (GameRun run = Returning())
 		{
-			Home.bottomHUD.SelectView(page);
+			run.Press(Home.bottomHUD, "BottomHUD.SelectView", page.ToString());
 			run.Until(() => UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName() == screen);
 			Assert.Null(GameObject.FindGameObjectWithTag("MainMenu"));
 		}
@@ -478,10 +480,12 @@ public class HomeTests
 		using (GameRun run = Returning())
 		{
 			MainScreenScroll home = Home;
-			home.StartDrag();
+			// The pager's drag events (StartDrag, EndDrag) are wired in the editor; the ScrollRect stand-in moves no content,
+			// so the finger's move is the panel set where the drag takes it.
+			run.Press(home, "MainScreenScroll.StartDrag");
 			home.panel.anchoredPosition = new Vector2(-4720 + drag, 0);
 			FrameLoop.Step();
-			home.EndDrag();
+			run.Press(home, "MainScreenScroll.EndDrag");
 			run.Wait(3f);
 			Assert.Equal(-2360 * page, home.panel.anchoredPosition.x);
 		}
@@ -492,7 +496,7 @@ public class HomeTests
 	{
 		using (GameRun run = Returning())
 		{
-			Home.OnClickArena();
+			run.Press(Home, "MainScreenScroll.OnClickArena");
 			LockedItemUI locked = Find<LockedItemUI>(run);
 			Assert.EndsWith(" 5", locked.description.text);
 			Assert.Equal(string.Empty, UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
@@ -507,12 +511,12 @@ public class HomeTests
 			HeroSelectionController pick = Find<HeroSelectionController>(run);
 			while (TutorialController.Instance.GetTutorialCurrentStep() < 3)
 			{
-				Find<TutorialDialogueView>(run).ButtonAction();
+				run.Press(Find<TutorialDialogueView>(run), "TutorialDialogueView.ButtonAction");
 				run.Wait(1.2f);
 			}
 			HeroSelectionUINew pyro = pick.content.GetComponentsInChildren<HeroSelectionUINew>().First(h => h.heroName.text == "Pyro");
-			pyro.OnClickCharacter();
-			pick.OnClickOk();
+			run.Press(pyro, "HeroSelectionUINew.OnClickCharacter");
+			run.Press(pick, "HeroSelectionController.OnClickOk");
 			Assert.NotNull(SessionDb.DB.GetCharacterById("o1277"));
 			Assert.Null(SessionDb.DB.GetCharacterById("o1276"));
 			Assert.Equal("o1277_1", SessionDb.DB.profilePic);
@@ -527,10 +531,10 @@ public class HomeTests
 	{
 		using (GameRun run = Returning())
 		{
-			Home.OnClickCharacters();
+			run.Press(Home, "MainScreenScroll.OnClickCharacters");
 			CharacterGallery gallery = Find<CharacterGallery>(run);
 			run.Wait(0.5f);
-			typeof(CharacterGallery).GetMethod(tab).Invoke(gallery, null);
+			run.Press(gallery, "CharacterGallery." + tab);
 			Assert.Equal(heroes, string.Join(",", gallery.coverFlow.GetComponentsInChildren<CharacterItem>().Select(c => c.CharacterName.text).OrderBy(n => n)));
 		}
 	}

@@ -64,10 +64,7 @@ public sealed class PvpRun : IDisposable
 	}
 
 	/// <summary>The player's touch on a control that the editor wired to that public method of the component.</summary>
-	public string Call(Component on, string method, params string[] args)
-	{
-		return Run.Cmd(string.Join(" ", new[] { "call", GameRun.PathOf(on), on.GetType().Name + "." + method }.Concat(args)));
-	}
+	public void Call(Component on, string method, params string[] args) { Run.Press(on, on.GetType().Name + "." + method, args); }
 
 	/// <summary>Opens the arena list from the home page, and the first arena's detail with its tap to start.</summary>
 	public ArenaLiveEventDetail OpenArena()
@@ -100,7 +97,7 @@ public sealed class PvpRun : IDisposable
 	/// <summary>A new attack from the arena's detail with that squad, to the opponent screen that the search opens.</summary>
 	public AsyncPVPOpponentSelect Search(params string[] squad)
 	{
-		Call(OpenArena(), "OnClickNextAction");
+		Run.Press(OpenArena().nextButton, "ArenaLiveEventDetail.OnClickNextAction");
 		Run.Wait(1);
 		foreach (string hero in squad) Pick(hero);
 		Call(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>(), "ContinueButtonClick");
@@ -118,7 +115,7 @@ public sealed class PvpRun : IDisposable
 	/// <summary>The opponent screen's fight, to the battle's start.</summary>
 	public ArenaManager Fight(AsyncPVPOpponentSelect opponent)
 	{
-		Call(opponent, "OnClickFight");
+		Run.Press(opponent.fightButton, "AsyncPVPOpponentSelect.OnClickFight");
 		ArenaManager arena = null;
 		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
 		return arena;
@@ -127,7 +124,7 @@ public sealed class PvpRun : IDisposable
 	/// <summary>The live-event list from the home page's tile, and the card of that event.</summary>
 	public LiveEventItemNew OpenLiveEvent(string name)
 	{
-		UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>().TestArenaTap();
+		Call(UnityEngine.Object.FindObjectOfType<MainScreen_LiveEventItem>(), "TestArenaTap");
 		Run.Wait(1);
 		return UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == name);
 	}
@@ -135,10 +132,10 @@ public sealed class PvpRun : IDisposable
 	/// <summary>From the event's chapter, the open stage with the given squad, fought to its result.</summary>
 	public BattleOver PlayStage(params string[] squad)
 	{
-		UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).OnClickSelectionScreen();
+		Run.Press(UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).unlocked.transform, "BattleCell.OnClickSelectionScreen");
 		Run.Wait(1);
 		foreach (string hero in squad) Pick(hero);
-		UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButtonClick(false);
+		Run.Press(UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButton, "LiveCharacterSelectionNewV2.BattleButtonClick", "False");
 		ArenaManager arena = null;
 		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
 		Fight(arena);
@@ -165,7 +162,7 @@ public sealed class PvpRun : IDisposable
 			Run.Until(() => arena.isGameOver || arena.isTapToBlockTutorial || WizardController.FindAll(WizardController.Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
 			if (arena.isTapToBlockTutorial)
 			{
-				arena.TapToBlock();
+				Run.Press(arena.tapToBlockButton, "ArenaManager.TapToBlock");
 				continue;
 			}
 			WizardController enemy = WizardController.FindAll(WizardController.Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
@@ -262,7 +259,7 @@ public class PvpTests
 			DefenceBattleItem row = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().Single();
 			Assert.Equal("RIVAL", row.opponentText.text);
 			Assert.True(row.winPanel.activeSelf);
-			tabs[1].aToggle.isOn = true;
+			Assert.StartsWith("tapped", pvp.Run.Cmd("tap " + GameRun.PathOf(tabs[1].aToggle)));
 			pvp.Run.Wait(0.1f);
 			row = UnityEngine.Object.FindObjectsOfType<DefenceBattleItem>().Single();
 			Assert.True(row.lostPanel.activeSelf);
@@ -319,16 +316,16 @@ public class PvpTests
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Restart();
-			pvp.OpenArena().SetPanel("Defence");
+			pvp.Call(pvp.OpenArena(), "SetPanel", "Defence");
 			DefenceBattleItem row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
 			Assert.True(row.winPanel.activeSelf);
 			int coins = SessionDb.DB.currency.Get(CurrencyType.Coins);
-			row.OnClickClaim();
+			pvp.Call(row, "OnClickClaim");
 			pvp.Run.Wait(1);
 			Assert.Equal(coins + 50, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.True(row.claimedObj.activeSelf && !row.winPanel.activeSelf);
 			pvp.Restart();
-			pvp.OpenArena().SetPanel("Defence");
+			pvp.Call(pvp.OpenArena(), "SetPanel", "Defence");
 			row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
 			Assert.True(row.claimedObj.activeSelf && !row.winPanel.activeSelf);
 		}
@@ -412,7 +409,7 @@ public class PvpTests
 			PvPBattleOver tally = null;
 			pvp.Run.Until(() => (tally = UnityEngine.Object.FindObjectOfType<PvPBattleOver>()) != null && tally.tapButton.interactable);
 			Assert.Equal(("0", "+20", "20"), (tally.previousTrophyText.text, tally.addTrophyText.text, tally.totalTrophyText.text));
-			pvp.Call(tally, "AnimationOver");
+			pvp.Run.Press(tally.tapButton, "PvPBattleOver.AnimationOver");
 			pvp.Run.Until(() => SessionDb.DB.currency.Get(CurrencyType.Coins) == paid);
 			pvp.Restart();
 			Assert.Contains("\"win_battles_cnt\":\"1\",\"loss_battles_cnt\":\"1\",\"event_score\":\"30\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
@@ -437,12 +434,12 @@ public class PvpTests
 			Assert.Equal(WizardController.Team.Right, arena.winningTeam);
 			Assert.Contains("\"win_battles_cnt\":\"0\",\"loss_battles_cnt\":\"2\"", pvp.Rival.Call("userPvPDetails", "username=" + pvp.Player + "&eventId=o1601"));
 			Assert.Contains("\"win_battles_cnt\":\"2\",\"loss_battles_cnt\":\"0\"", pvp.Rival.Call("userPvPDetails", "username=rival&eventId=o1601"));
-			defeat.OnClickBattleDefeat();
+			pvp.Call(defeat, "OnClickBattleDefeat");
 			pvp.Run.Until(() => UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu && UIManager.Instance.DoorManagerInstance.IsDoorOpened, 30);
 			pvp.Run.Wait(1);
 			Assert.Equal(pvp.Player, GameManager.Instance.defenceBattleInfo[0].latestPlayer);
-			pvp.OpenArena().SetPanel("Defence");
-			UnityEngine.Object.FindObjectOfType<DefenceBattleItem>().RevangeButtonClick();
+			pvp.Call(pvp.OpenArena(), "SetPanel", "Defence");
+			pvp.Call(UnityEngine.Object.FindObjectOfType<DefenceBattleItem>(), "RevangeButtonClick");
 			Assert.Equal("Revenge Cooldown", PvpRun.Alert.m_TextAlertTitle.text);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>());
 		}
@@ -453,10 +450,10 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
+			pvp.Run.Press(pvp.OpenLiveEvent("Arena Cup").nextObject.transform, "LiveEventItemNew.OnCLickNext");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
+			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "SaveCharacters");
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
 			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o565|1"));
@@ -470,9 +467,10 @@ public class PvpTests
 		{
 			pvp.Rival.Attack(pvp.Player, "o1601", true);
 			AsyncPVPController panel = GameManager.Instance.AsyncPVPControllerInstance;
+			// The PvP test panel's inspector values: whose leaderboard, of which arena.
 			panel.attackerUdid = pvp.Player;
 			panel.eventId = "o1601";
-			panel.OnLeaderboardAction();
+			pvp.Run.Press(panel.transform.Find("getPvPLeaderboard"), "AsyncPVPController.OnLeaderboardAction");
 			pvp.Run.Wait(1);
 			string[] rows = panel.transform.Find("logsView/Content").GetComponentsInChildren<UnityEngine.UI.Text>().Skip(1).Select(t => t.text).ToArray();
 			Assert.Equal(2, rows.Length);
@@ -488,10 +486,10 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun(coins: 20))
 		{
-			pvp.OpenArena().OnClickNextAction();
+			pvp.Run.Press(pvp.OpenArena().nextButton, "ArenaLiveEventDetail.OnClickNextAction");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
-			UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().ContinueButtonClick();
+			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>(), "ContinueButtonClick");
 			pvp.Run.Wait(2);
 			Assert.Equal("You need more coins.", PvpRun.Alert.m_TextMessage.text);
 			Assert.Null(GameObject.Find("PVPSearching(Clone)"));
@@ -508,7 +506,7 @@ public class PvpTests
 			pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Server.Shift(90000);
 			pvp.Restart();
-			pvp.OpenArena().SetPanel("Defence");
+			pvp.Call(pvp.OpenArena(), "SetPanel", "Defence");
 			DefenceBattleItem row = UnityEngine.Object.FindObjectOfType<DefenceBattleItem>();
 			Assert.True(row.Expired.activeSelf && !row.winPanel.activeSelf);
 			Assert.Equal(2, SessionDb.DB.GetPVPDefenceStatusForBattleId(GameManager.Instance.defenceBattleInfo[0].battleId).status);
@@ -520,11 +518,11 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			pvp.OpenLiveEvent("Arena Cup").OnCLickNext();
+			pvp.Run.Press(pvp.OpenLiveEvent("Arena Cup").nextObject.transform, "LiveEventItemNew.OnCLickNext");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
 			pvp.Server.Dispose();
-			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().SaveCharacters();
+			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "SaveCharacters");
 			pvp.Run.Wait(2);
 			Assert.Equal("No Internet", PvpRun.Alert.m_TextAlertTitle.text);
 			Assert.Null(GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
@@ -540,10 +538,11 @@ public class PvpTests
 		{
 			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Restart();
-			UnityEngine.Object.FindObjectOfType<MainScreenScroll>().OnClickLiveEvent();
+			pvp.Call(UnityEngine.Object.FindObjectOfType<MainScreenScroll>(), "OnClickLiveEvent");
 			pvp.Run.Wait(0.5f);
 			ArenaItem silver = UnityEngine.Object.FindObjectOfType<ArenaItem>();
-			silver.episodeMain.GetComponent<UnityEngine.UI.Toggle>().isOn = true;
+			// A locked arena's tile takes no tap.
+			Assert.Equal(open, pvp.Run.Cmd("tap " + GameRun.PathOf(silver.episodeMain)).StartsWith("tapped"));
 			pvp.Run.Wait(1);
 			Assert.Equal(!open, silver.Locked.activeSelf);
 			Assert.Equal(open, UnityEngine.Object.FindObjectOfType<ArenaTrophiesDetail>() != null);
@@ -560,6 +559,7 @@ public class PvpTests
 		{
 			for (int i = 0; i < defencesWon; i++) pvp.Rival.Attack(pvp.Player, "o1601", false);
 			pvp.Restart();
+			// The tally as the end of a PvP battle in the Bronze arena opens it.
 			RewardsHandler.Instance.episodeCode = "o1601";
 			PvPBattleOver tally = ((GameObject)UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/PvPBattleVictory"))).GetComponent<PvPBattleOver>();
 			tally.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
@@ -568,7 +568,7 @@ public class PvpTests
 			pvp.Run.Until(() => tally.tapButton.interactable);
 			Assert.Equal(trophies, GameManager.Instance.pvpUserDetails.eventScore);
 			Assert.Equal(silverOpen, SessionDb.DB.GetArenaById("o1602")?.isUnlocked == true);
-			tally.AnimationOver();
+			pvp.Run.Press(tally.tapButton, "PvPBattleOver.AnimationOver");
 			Assert.True(closed);
 		}
 	}
@@ -578,11 +578,11 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun(setup: db => db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4))
 		{
-			pvp.OpenLiveEvent("Trials").OnCLickNext();
+			pvp.Run.Press(pvp.OpenLiveEvent("Trials").nextObject.transform, "LiveEventItemNew.OnCLickNext");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
 			pvp.Pick("o2101");
-			UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().OnNextButtonclick();
+			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "OnNextButtonclick");
 			pvp.Run.Wait(1);
 			foreach (string stage in new[] { "o2021", "o2022" })
 			{
@@ -596,7 +596,7 @@ public class PvpTests
 				Assert.Equal(stage == "o2022", card.claimObject.activeSelf);
 			}
 			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
-			pvp.OpenLiveEvent("Trials").ClaimReward();
+			pvp.Run.Press(pvp.OpenLiveEvent("Trials").claimObject.transform, "LiveEventItemNew.ClaimReward");
 			pvp.Run.Wait(2);
 			Assert.Equal(gems + 10, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.True(Utility.IsLiveEventRewardCollected("o1701"));

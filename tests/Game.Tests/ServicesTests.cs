@@ -26,7 +26,7 @@ public class ServicesTests
 		return UnityEngine.Object.FindObjectOfType<PushNotificationAlert>();
 	}
 
-	/// <summary>The player wins the first episode's battles, then starts the game again.</summary>
+	/// <summary>The player wins the first episode's battles (a set-up a long play reaches), then starts the game again.</summary>
 	static void WinFirstEpisode(GameRun run)
 	{
 		foreach (CombatStat battle in SessionDb.DB.GetAllEpisodes()[0].battles) battle.stars = 3;
@@ -34,13 +34,14 @@ public class ServicesTests
 		run.Until(MenuOpen, 30f);
 	}
 
-	/// <summary>The settings' social panel, opened as the rewards panel's social button does.</summary>
-	static SocialController OpenSocial()
+	/// <summary>The settings' social panel, opened by the rewards panel's social button (which opens past the tutorial,
+	/// where a longer play takes the player).</summary>
+	static SocialController OpenSocial(GameRun run)
 	{
-		GameObject panel = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Settings/SocialPanel")) as GameObject;
-		panel.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
-		FrameLoop.Step();
-		return panel.GetComponent<SocialController>();
+		SessionDb.DB.GetTutorialSession().IsTutorialCompleted = true;
+		run.Press(UnityEngine.Object.FindObjectOfType<MainPanelRewards>().socialButton, "MainPanelRewards.OnCLickSocial");
+		run.Wait(0.5f);
+		return UnityEngine.Object.FindObjectOfType<SocialController>();
 	}
 
 	static string[] Records(GameRun run) { return run.Boot.Server.AnalyticsBatches.SelectMany(b => b).ToArray(); }
@@ -51,7 +52,7 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			WinFirstEpisode(run);
-			OptInAlert().OnOkayButtonClicked();
+			run.Press(OptInAlert(), "PushNotificationAlert.OnOkayButtonClicked");
 			FirebaseMessaging.TestSendToken("token-1");
 			run.Until(() => run.Boot.Server.DeviceTokens.ContainsKey(SKApiHandler.Instance.Username), 5f);
 			FirebaseMessaging.TestSendToken("token-2");
@@ -77,9 +78,10 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			WinFirstEpisode(run);
-			OptInAlert().OnAskMeLaterButtonClicked();
+			run.Press(OptInAlert(), "PushNotificationAlert.OnAskMeLaterButtonClicked");
 			run.Wait(0.1f);
 			Assert.Equal(6, SessionDb.DB.notificationBarrier);
+			// The check the main screen makes when it opens again.
 			NotificationManager.Instance.CheckAndShowNotificationAlert();
 			FirebaseMessaging.TestSendToken("token-1");
 			run.Wait(1f);
@@ -93,6 +95,7 @@ public class ServicesTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
+			// A player who opted in and has spent the free spin and die.
 			SessionDb.DB.isNotificationEnabled = true;
 			SessionDb.DB.GetDailySpinInfo().freeSpinCount = 0;
 			SessionDb.DB.GetDailySpinInfo().freeDiceCount = 0;
@@ -135,9 +138,9 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			int coins = Coins;
-			SocialController social = OpenSocial();
-			social.FBButtonClick();
-			social.AppInvitation();
+			SocialController social = OpenSocial(run);
+			run.Press(social, "SocialController.FBButtonClick");
+			run.Press(social, "SocialController.AppInvitation");
 			run.Wait(0.5f);
 			Assert.False(FB.IsLoggedIn);
 			Assert.Equal(LocalizationManager.Instance.GetText("connect"), social.facebookConnectText.text);
@@ -153,11 +156,11 @@ public class ServicesTests
 		{
 			int coins = Coins;
 			FB.TestLogIn("fb-1");
-			SocialController social = OpenSocial();
+			SocialController social = OpenSocial(run);
 			Assert.Equal(LocalizationManager.Instance.GetText("connected"), social.facebookConnectText.text);
-			social.Close();
+			run.Press(social, "SocialController.Close");
 			run.Wait(1f);
-			OpenSocial();
+			OpenSocial(run);
 			Assert.Equal(coins + 500, Coins);
 			Assert.True(SessionDb.DB.isFBConnectedReward);
 		}
@@ -169,18 +172,18 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			FB.TestLogIn("fb-1");
-			SocialController social = OpenSocial();
+			SocialController social = OpenSocial(run);
 			int coins = Coins;
-			social.AppInvitation();
+			run.Press(social, "SocialController.AppInvitation");
+			Assert.Equal("01:00", social.timerText.text);
 			run.Wait(0.1f);
 			Assert.Equal(coins + 50, Coins);
-			Assert.Equal("01:00", social.timerText.text);
-			social.AppInvitation();
+			run.Press(social, "SocialController.AppInvitation");
 			run.Wait(30f);
 			Assert.Equal(coins + 50, Coins);
 			run.Wait(31f);
 			Assert.Equal("50", social.timerText.text);
-			social.AppInvitation();
+			run.Press(social, "SocialController.AppInvitation");
 			Assert.Equal(coins + 100, Coins);
 		}
 	}
@@ -196,7 +199,7 @@ public class ServicesTests
 			using (GameRun run = GameRun.ToMainMenu())
 			{
 				FB.TestLogIn("fb-1");
-				OpenSocial().OnShareButtonClicked();
+				run.Press(OpenSocial(run), "SocialController.OnShareButtonClicked");
 				run.Wait(0.5f);
 				Assert.Contains(logged, l => l.StartsWith("Analytics Facebook_Share") && l.Contains("Status=0"));
 			}
@@ -209,7 +212,7 @@ public class ServicesTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
-			OpenSocial().FBLikeAction();
+			run.Press(OpenSocial(run), "SocialController.FBLikeAction");
 			Assert.Equal(new[] { "https://facebook.example/champions" }, Application.OpenedUrls);
 		}
 	}
@@ -219,8 +222,8 @@ public class ServicesTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
-			SocialController social = OpenSocial();
-			for (int i = 0; i < 20; i++) social.FBLikeAction();
+			SocialController social = OpenSocial(run);
+			for (int i = 0; i < 20; i++) run.Press(social, "SocialController.FBLikeAction");
 			run.Until(() => run.Boot.Server.AnalyticsBatches.Count == 1, 5f);
 			string[] batch = run.Boot.Server.AnalyticsBatches[0];
 			Assert.Equal(20, batch.Length);
@@ -234,13 +237,13 @@ public class ServicesTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
-			SocialController social = OpenSocial();
+			SocialController social = OpenSocial(run);
 			run.Boot.Server.Dispose();
-			for (int i = 0; i < 20; i++) social.FBLikeAction();
+			for (int i = 0; i < 20; i++) run.Press(social, "SocialController.FBLikeAction");
 			run.Wait(2f);
 			run.Boot.Server.Start();
 			Environment.SetEnvironmentVariable("GAME_SERVER_URL", run.Boot.Server.Url);
-			social.FBLikeAction();
+			run.Press(social, "SocialController.FBLikeAction");
 			run.Until(() => run.Boot.Server.AnalyticsBatches.Count == 1, 5f);
 			Assert.Equal(21, run.Boot.Server.AnalyticsBatches[0].Length);
 		}
@@ -323,6 +326,7 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			NativeHandler.OnVideoFinished += v => raised.Add(v);
+			// The game's plays of its videos, and the native player's message that one was closed (skipped): no touch of the UI.
 			NativeHandler native = new NativeHandler();
 			native.PlayVideo("Native", "ATMOOIntro", "intro.mp4", true);
 			native.PlayVideo("Native", "BrandVideo", "brand.mp4");

@@ -31,6 +31,14 @@ public class StoreTests
 	/// <summary>The store's cell showing that item.</summary>
 	static StoreCell Cell(string title) { return Object.FindObjectsOfType<StoreCell>().Single(c => c.nameText.text == title); }
 
+	static HudController Hud { get { return UIManager.Instance.HudControllerInstance; } }
+
+	/// <summary>The player presses the right button (OK, Buy, ...) of the alert on screen.</summary>
+	static void PressAlert(GameRun run)
+	{
+		run.Press(GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>().rightButtonObject.transform, "AlertView.OnRightButtonClick");
+	}
+
 	[Theory]
 	[InlineData("Coins", "Pile of Coins", 25, 0, 15, 500, 0)]
 	[InlineData("Dice", "Loot Dice", 0, 150, 0, 50, 1)]
@@ -39,15 +47,14 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
+			// What a play has earned.
 			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
 			SessionDb.DB.currency.Set(CurrencyType.Coins, coins);
-			UIManager.Instance.HudControllerInstance.OpenStore(tab);
+			run.Press(Hud, "HudController.OpenStore", tab);
 			run.Wait(0.5f);
-			Cell(item).BuyButtonClick();
+			run.Press(Cell(item).buyButton, "StoreCell.BuyButtonClick");
 			// The player confirms and closes the note of the purchase (a dice cell confirms by itself).
-			AlertView alert = GameManager.Instance.alertController.CurrentAlert?.GetComponent<AlertView>();
-			alert?.OnRightButtonClick();
-			if (GameManager.Instance.alertController.CurrentAlert != null) alert.OnRightButtonClick();
+			for (int i = 0; i < 2 && GameManager.Instance.alertController.CurrentAlert != null; i++) PressAlert(run);
 			run.Wait(0.2f);
 			Assert.Equal(gemsAfter, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(coinsAfter, SessionDb.DB.currency.Get(CurrencyType.Coins));
@@ -82,6 +89,7 @@ public class StoreTests
 			foreach (string tab in new[] { "Offers", "Coins", "Gems", "Lives", "Dice" })
 				for (int n = 0; ; n++)
 				{
+					// What a play has earned, and spent.
 					SessionDb.DB.currency.Set(CurrencyType.Coins, 1000);
 					SessionDb.DB.currency.Set(CurrencyType.Gems, 1000);
 					// Out of lives, the next one due in an hour.
@@ -93,8 +101,8 @@ public class StoreTests
 						.OrderBy(c => c.nameText.text).ToArray();
 					if (n == cells.Length) break;
 					int[] before = Holdings();
-					run.Cmd("call " + GameRun.PathOf(cells[n].buyButton) + " StoreCell.BuyButtonClick");
-					while (GameManager.Instance.alertController.CurrentAlert != null) run.Cmd("call AlertView.OnRightButtonClick");
+					run.Press(cells[n].buyButton, "StoreCell.BuyButtonClick");
+					while (GameManager.Instance.alertController.CurrentAlert != null) PressAlert(run);
 					run.Wait(0.2f);
 					int[] after = Holdings();
 					Assert.True(Enumerable.Range(0, before.Length).Any(i => after[i] > before[i]), cells[n].nameText.text + " gave nothing");
@@ -107,16 +115,16 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Press(Hud, "HudController.OpenStore", "Gems");
 			run.Wait(0.2f);
 			StoreCell gems = Cell("Handful of Gems");
-			gems.BuyButtonClick();
+			run.Press(gems.buyButton, "StoreCell.BuyButtonClick");
 			run.Wait(0.2f);
 			Assert.Equal(0, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			for (int i = 1; i <= 2; i++)
 			{
 				Billing.BillingService.TestCompleteNext("com.example.champions.gems100");
-				gems.BuyButtonClick();
+				run.Press(gems.buyButton, "StoreCell.BuyButtonClick");
 				run.Wait(0.2f);
 				Assert.Equal(100 * i, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			}
@@ -137,16 +145,16 @@ public class StoreTests
 		using (GameRun run = ReturningPlayer(dir))
 		{
 			Assert.Equal(5, SessionDb.DB.IapCredits);
-			UIManager.Instance.HudControllerInstance.OpenStore("Gems");
+			run.Press(Hud, "HudController.OpenStore", "Gems");
 			run.Wait(0.2f);
 			Assert.Equal("1", Cell("Handful of Gems").costText.text);
 			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
-			Cell("Chest of Gems").BuyButtonClick();
+			run.Press(Cell("Chest of Gems").buyButton, "StoreCell.BuyButtonClick");
 			run.Wait(0.2f);
 			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal(0, SessionDb.DB.IapCredits);
 			Assert.False(SessionDb.DB.isIAPConversion);
-			Cell("Handful of Gems").BuyButtonClick();
+			run.Press(Cell("Handful of Gems").buyButton, "StoreCell.BuyButtonClick");
 			run.Wait(0.2f);
 			Assert.Equal(gems + 550, SessionDb.DB.currency.Get(CurrencyType.Gems));
 		}
@@ -157,14 +165,14 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			UIManager.Instance.HudControllerInstance.OpenStore("Offers");
+			run.Press(Hud, "HudController.OpenStore", "Offers");
 			run.Wait(0.2f);
-			Cell("Starter Pack").ShowBanner();
+			run.Press(Cell("Starter Pack").bannerButton.transform, "StoreCell.ShowBanner");
 			run.Wait(0.2f);
 			StarterPack pack = Object.FindObjectOfType<StarterPack>();
 			Assert.Equal("$4.99", pack.cost.text);
 			Billing.BillingService.TestCompleteNext("com.example.champions.starterpack");
-			pack.BuyButonClick();
+			run.Press(pack.costButton, "StarterPack.BuyButonClick");
 			run.Wait(0.2f);
 			Assert.Null(Object.FindObjectOfType<StarterPack>());
 			Assert.Equal(3, SessionDb.DB.GetAllTreasureDice().Count(d => d.tresureCode == "o1470"));
@@ -179,7 +187,7 @@ public class StoreTests
 		{
 			run.Cmd("call HudController.OpenStore Offers");
 			run.Wait(0.5f);
-			run.Cmd("call " + GameRun.PathOf(Cell("Starter Pack")) + " StoreCell.ShowBanner");
+			run.Press(Cell("Starter Pack").bannerButton.transform, "StoreCell.ShowBanner");
 			run.Wait(0.5f);
 			Assert.Equal(new[] { "Coins", "Gems", "Token Pack" }, Object.FindObjectOfType<StarterPack>().rewardPanelTransform.GetComponentsInChildren<Text>()
 				.Where(t => t.transform.parent.name == "Name").Select(t => t.text));
@@ -199,12 +207,9 @@ public class StoreTests
 	}
 
 	/// <summary>Drags the die of the rewards panel onto its drop area.</summary>
-	static void DragDie(DiceRewardsPanel panel)
+	static void DragDie(GameRun run, DiceRewardsPanel panel)
 	{
-		UnityEngine.EventSystems.PointerEventData drag = new UnityEngine.EventSystems.PointerEventData(UnityEngine.EventSystems.EventSystem.current) { position = Vector2.zero };
-		panel.dragComponent.OnBeginDrag(drag);
-		panel.dragComponent.OnDrag(drag);
-		panel.dragComponent.OnEndDrag(drag);
+		Assert.StartsWith("dragged", run.Cmd("drag " + GameRun.PathOf(panel.dragComponent) + " " + GameRun.PathOf(GameObject.FindGameObjectWithTag("DiceDrop").transform)));
 	}
 
 	[Fact]
@@ -213,16 +218,16 @@ public class StoreTests
 		using (GameRun run = ReturningPlayer())
 		{
 			HeroDie(10);
-			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Press(Hud, "HudController.DiceButtonClick");
 			run.Wait(0.5f);
 			DiceItem die = Object.FindObjectOfType<DiceItem>();
 			Assert.Equal(DiceState.Timer_State, die.diceState);
 			Assert.Equal("00:10", die.timerText.text);
 			run.Wait(11);
 			Assert.Equal(DiceState.Claim_State, die.diceState);
-			die.RollTapAction();
+			run.Press(die.claimButton, "DiceItem.RollTapAction");
 			run.Wait(1);
-			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			DragDie(run, Object.FindObjectOfType<DiceRewardsPanel>());
 			run.Until(() => SessionDb.DB.GetCharacterById("o1276").tresureChest.Count == 0, 30);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Coins), 50, 99);
 			Assert.InRange(SessionDb.DB.currency.Get(CurrencyType.Gems), 2, 4);
@@ -244,7 +249,7 @@ public class StoreTests
 			run.Cmd("call " + GameRun.PathOf(die.claimButton) + " DiceItem.RollTapAction");
 			run.Wait(1);
 			DiceRewardsPanel panel = Object.FindObjectOfType<DiceRewardsPanel>();
-			run.Cmd("drag " + GameRun.PathOf(panel.dragComponent) + " " + GameRun.PathOf(GameObject.FindGameObjectWithTag("DiceDrop").transform));
+			DragDie(run, panel);
 			run.Wait(15);
 			Assert.Equal(0, SessionDb.DB.GetTokenCount("o1441"));
 			Assert.Equal("called DiceRewardsPanel.OnTapAction\n", run.Cmd("call " + GameRun.PathOf(panel.tapAnyWhereButton) + " DiceRewardsPanel.OnTapAction"));
@@ -266,11 +271,11 @@ public class StoreTests
 		{
 			HeroDie(3600);
 			SessionDb.DB.currency.Set(CurrencyType.Gems, gems);
-			UIManager.Instance.HudControllerInstance.DiceButtonClick();
+			run.Press(Hud, "HudController.DiceButtonClick");
 			run.Wait(0.5f);
 			DiceItem die = Object.FindObjectOfType<DiceItem>();
-			die.RollTapAction();
-			GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>().OnRightButtonClick();
+			run.Press(die.claimButton, "DiceItem.RollTapAction");
+			PressAlert(run);
 			run.Wait(0.2f);
 			Assert.Equal(opened ? DiceState.Claim_State : DiceState.Timer_State, die.diceState);
 			Assert.Equal(opened ? gems - 10 : gems, SessionDb.DB.currency.Get(CurrencyType.Gems));
@@ -286,13 +291,14 @@ public class StoreTests
 			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
 			DailyRewards panel = Object.FindObjectOfType<DailyRewards>();
 			Assert.Equal("100", panel.rewardCountText.text);
-			panel.ClaimButtonAction();
+			run.Press(panel.claimButton, "DailyRewards.ClaimButtonAction");
 			run.Wait(3);
 			Assert.Equal(100, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(DailyRewardItem.DailyRewardStatus.Claimed, DailyRewardCalculation.GetTodayStatus());
 			Assert.False(panel.claimButton.interactable);
-			panel.CloseButtonAction();
+			run.Press(panel.CloseButtonObj.transform, "DailyRewards.CloseButtonAction");
 			run.Wait(1);
+			// What the menu does each time its doors open.
 			GameManager.Instance.ShowDailyRewards();
 			run.Wait(1);
 			Assert.Null(Object.FindObjectOfType<DailyRewards>());
@@ -310,7 +316,7 @@ public class StoreTests
 	static (int, int) Spin(GameRun run, SpinWheel wheel)
 	{
 		int[] before = Prizes();
-		wheel.SpinButtonAction();
+		run.Press(wheel.spinButton, "SpinWheel.SpinButtonAction");
 		run.Wait(1);
 		run.Until(() => !wheel.isSpinning, 10);
 		int[] after = Prizes();
@@ -324,8 +330,9 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
+			// What a play has earned.
 			SessionDb.DB.currency.Set(CurrencyType.Gems, 10);
-			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Press(Object.FindObjectOfType<MainPanelRewards>().spinButton, "MainPanelRewards.OnClickSpin", "False");
 			run.Wait(1);
 			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
 			int[] counts = { 200, 80, 8, 4 };
@@ -333,10 +340,9 @@ public class StoreTests
 			Assert.Equal(counts[prize], count);
 			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
-			wheel.BuySpinButtonAction();
-			AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
-			alert.OnRightButtonClick();
-			alert.OnRightButtonClick();
+			run.Press(wheel.buySpinButtonObject.transform, "SpinWheel.BuySpinButtonAction");
+			PressAlert(run);
+			PressAlert(run);
 			Assert.Equal(gems - 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			(prize, count) = Spin(run, wheel);
 			Assert.Equal(counts[prize], count);
@@ -349,17 +355,17 @@ public class StoreTests
 		using (GameRun run = ReturningPlayer())
 		{
 			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
-			rewards.OnClickSpin(false);
+			run.Press(rewards.spinButton, "MainPanelRewards.OnClickSpin", "False");
 			run.Wait(1);
 			Spin(run, Object.FindObjectOfType<SpinWheel>());
 			DailyQuestActivity quest = SessionDb.DB.GetDailyQuestInfo().questActivityList.Single(q => q.questActivity == QuestActivity.Spin);
 			Assert.True(quest.isCompleted);
-			rewards.OnClickDailyQuest(false);
+			run.Press(rewards.dailyQuestButton, "MainPanelRewards.OnClickDailyQuest", "False");
 			run.Wait(1);
 			QuestItem[] items = Object.FindObjectsOfType<QuestItem>().Where(i => i.titleText.text != "").ToArray();
 			Assert.Equal(new[] { "Spin the wheel" }, items.Where(i => i.claimButton.interactable).Select(i => i.titleText.text));
 			int xp = SessionDb.DB.GetCharacterById("o615").xp;
-			items.Single(i => i.claimButton.interactable).ClaimButtonAction();
+			run.Press(items.Single(i => i.claimButton.interactable).claimButton, "QuestItem.ClaimButtonAction");
 			Assert.Equal(xp + 30, SessionDb.DB.GetCharacterById("o615").xp);
 			Assert.True(quest.isRewardCollected);
 		}
@@ -371,18 +377,18 @@ public class StoreTests
 		using (GameRun run = ReturningPlayer())
 		{
 			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
-			rewards.OnClickTreasures(true);
+			run.Press(rewards.treasureButton, "MainPanelRewards.OnClickTreasures", "True");
 			run.Wait(1);
-			DragDie(Object.FindObjectOfType<DiceRewardsPanel>());
+			DragDie(run, Object.FindObjectOfType<DiceRewardsPanel>());
 			run.Until(() => SessionDb.DB.GetDailySpinInfo().freeDiceCount == 0, 30);
 			AchievementInfo dice = SessionDb.DB.GetAchievementById("o3504");
 			Assert.Equal(1, dice.starCollected);
-			rewards.OnClickAchievement();
+			run.Press(rewards.achievementButton, "MainPanelRewards.OnClickAchievement");
 			run.Wait(3);
 			AchievementItem item = Object.FindObjectsOfType<AchievementItem>().Single(i => i.titleText.text == "Open # dice");
 			Assert.True(item.claimButtonObj.activeSelf && item.claimButton.interactable);
 			int gems = SessionDb.DB.currency.Get(CurrencyType.Gems);
-			item.ClaimButtonAction();
+			run.Press(item.claimButton, "AchievementItem.ClaimButtonAction");
 			Assert.Equal(gems + 5, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.Equal("1,0,0", dice.status);
 			Assert.False(item.claimButtonObj.activeSelf);
@@ -394,17 +400,17 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			Object.FindObjectOfType<MainPanelRewards>().OnClickSpin(false);
+			run.Press(Object.FindObjectOfType<MainPanelRewards>().spinButton, "MainPanelRewards.OnClickSpin", "False");
 			run.Wait(1);
 			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
 			Spin(run, wheel);
 			Assert.True(wheel.spinAdRewards.activeSelf);
-			wheel.FreeWheelAdButton();
+			run.Press(wheel.spinAdRewards.transform, "SpinWheel.FreeWheelAdButton");
 			run.Wait(0.5f);
 			Assert.NotNull(Object.FindObjectOfType<AdRewardsAlert>());
 			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			Advertisement.TestFinishNext();
-			wheel.FreeWheelAdButton();
+			run.Press(wheel.spinAdRewards.transform, "SpinWheel.FreeWheelAdButton");
 			run.Wait(0.5f);
 			Assert.Equal(1, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			Assert.True(wheel.spinButtonObject.activeSelf);
@@ -420,10 +426,13 @@ public class StoreTests
 		using (GameRun run = ReturningPlayer())
 		{
 			run.Until(() => Object.FindObjectOfType<DailyRewards>() != null, 2);
-			if (claimed) Object.FindObjectOfType<DailyRewards>().ClaimButtonAction();
+			if (claimed) run.Press(Object.FindObjectOfType<DailyRewards>().claimButton, "DailyRewards.ClaimButtonAction");
 			DailyRewardSession days = SessionDb.DB.GetDailyRewardInfo();
 			Assert.Equal(claimed ? DailyRewardItem.DailyRewardStatus.Claimed : DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
-			days.startTime -= 86401;
+			run.Cmd("pause");
+			run.Cmd("wait 86401");
+			run.Cmd("resume");
+			run.Wait(1);
 			Assert.Equal(DailyRewardItem.DailyRewardStatus.ReadyToClaim, DailyRewardCalculation.GetTodayStatus());
 			Assert.Equal(2, days.today);
 			Assert.Equal((int)firstDay, days.dayStatusList[0].status);

@@ -17,18 +17,11 @@ public class TutorialTests
 
 	static string P(Component c) { return GameRun.PathOf(c); }
 
-	/// <summary>Presses the button at the object wired to the method; fails when the player ignores it.</summary>
-	internal static void Press(GameRun run, Component at, string method, string args = "")
-	{
-		string said = run.Cmd("call " + P(at) + " " + method + " " + args);
-		Assert.True(said.StartsWith("called"), said);
-	}
-
 	/// <summary>Taps the tutorial box on screen and lets its closing animation end.</summary>
 	static void TapBox(GameRun run)
 	{
 		run.Until(() => Box != null);
-		Press(run, Box, "TutorialDialogueView.ButtonAction");
+		run.Press(Box, "TutorialDialogueView.ButtonAction");
 		run.Wait(1.2f);
 	}
 
@@ -38,15 +31,15 @@ public class TutorialTests
 		TapBox(run);
 		TapBox(run);
 		HeroSelectionController pick = Find<HeroSelectionController>();
-		Press(run, pick.content.transform.GetChild(leader), "HeroSelectionUINew.OnClickCharacter");
-		Press(run, pick, "HeroSelectionController.OnClickOk");
+		run.Press(pick.content.transform.GetChild(leader), "HeroSelectionUINew.OnClickCharacter");
+		run.Press(pick, "HeroSelectionController.OnClickOk");
 	}
 
 	/// <summary>Taps story on the home screen and an episode's card (the current one opens by itself); returns its
 	/// battle nodes.</summary>
 	static NewLevelItem[] OpenStoryMap(GameRun run, int episodeIndex = 0)
 	{
-		Press(run, Find<MainScreenScroll>(), "MainScreenScroll.OnClickStory");
+		run.Press(Find<MainScreenScroll>(), "MainScreenScroll.OnClickStory");
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > episodeIndex);
 		run.Wait(2f);
 		EpisodeItem episode = Object.FindObjectsOfType<EpisodeItem>().OrderBy(e => e.transform.GetSiblingIndex()).ElementAt(episodeIndex);
@@ -58,16 +51,16 @@ public class TutorialTests
 	/// <summary>Taps the battle node and the listed heroes on the squad screen, then Battle.</summary>
 	static void StartBattle(GameRun run, NewLevelItem node)
 	{
-		Press(run, node, "NewLevelItem.OnClick");
+		run.Press(node, "NewLevelItem.OnClick");
 		CharacterSelectionNewV2 squad = null;
 		run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
 		run.Wait(1f);
 		foreach (CSCharacterCell cell in squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().ToArray())
 		{
-			Press(run, cell, "CSCharacterCell.OnCharacterCellClick");
+			run.Press(cell, "CSCharacterCell.OnCharacterCellClick");
 			run.Wait(1f);
 		}
-		Press(run, squad.BattleButton, "CharacterSelectionNewV2.BattleButtonClick", "False");
+		run.Press(squad.BattleButton, "CharacterSelectionNewV2.BattleButtonClick", "False");
 	}
 
 	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked by a tap on its prompt (or
@@ -81,9 +74,9 @@ public class TutorialTests
 			TapToBlock prompt = null;
 			run.Until(() => arena.isGameOver || Find<DialogueView>() != null || (prompt = Find<TapToBlock>()) != null || arena.tapToBlockButton.interactable
 				|| WizardController.FindAll(Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
-			if (Find<DialogueView>() != null) { Press(run, Find<DialogueView>(), "DialogueView.SkipButtonClick"); FrameLoop.Step(); continue; }
+			if (Find<DialogueView>() != null) { run.Press(Find<DialogueView>(), "DialogueView.SkipButtonClick"); FrameLoop.Step(); continue; }
 			if (prompt != null) { run.Cmd("tap " + P(prompt)); continue; }
-			if (arena.tapToBlockButton.interactable) { Press(run, arena.tapToBlockButton, "ArenaManager.TapToBlock"); continue; }
+			if (arena.tapToBlockButton.interactable) { run.Press(arena.tapToBlockButton, "ArenaManager.TapToBlock"); continue; }
 			WizardController enemy = WizardController.FindAll(Team.Right).Where(w => !w.IsDead && w.InBase).OrderBy(w => w.health).FirstOrDefault();
 			if (enemy != null && !arena.isGameOver) { run.Cmd("tap " + P(enemy)); run.Cmd("tap " + P(enemy)); }
 			else FrameLoop.Step();
@@ -101,10 +94,10 @@ public class TutorialTests
 			run.Until(() => SceneManager.GetActiveScene().buildIndex == (int)Scenes.MainMenu || Find<DialogueView>() != null || Find<BattleRewardDice>() != null
 				|| (result = Find<BattleOver>()) != null && result.GetComponent<UnityEngine.UI.Button>().interactable, 30f);
 			FrameLoop.Step();
-			if (Find<DialogueView>() != null) Press(run, Find<DialogueView>(), "DialogueView.SkipButtonClick");
-			else if (Find<BattleRewardDice>() != null) Press(run, Find<BattleRewardDice>(), "BattleRewardDice.TapAction");
+			if (Find<DialogueView>() != null) run.Press(Find<DialogueView>(), "DialogueView.SkipButtonClick");
+			else if (Find<BattleRewardDice>() != null) run.Press(Find<BattleRewardDice>(), "BattleRewardDice.TapAction");
 			else if (result == null || !result.GetComponent<UnityEngine.UI.Button>().interactable) continue;
-			else Press(run, result, result.type == BattleOver.BattleOverType.BattleVictory ? "BattleOver.OnClickBattleVictory" : "BattleOver.OnClickBattleDefeat");
+			else run.Press(result, result.type == BattleOver.BattleOverType.BattleVictory ? "BattleOver.OnClickBattleVictory" : "BattleOver.OnClickBattleDefeat");
 			run.Wait(0.5f);
 		}
 	}
@@ -139,7 +132,7 @@ public class TutorialTests
 			DiceItem die = null;
 			run.Until(() => (die = Find<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
 			Assert.Equal("DiceReward", Tc.DynamicTutorialName);
-			Press(run, die, "DiceItem.RollTapAction");
+			run.Press(die, "DiceItem.RollTapAction");
 			run.Wait(1f);
 			DiceRewardsPanel dice = Find<DiceRewardsPanel>();
 			run.Cmd("drag " + P(dice.dragComponent) + " " + P(GameObject.FindGameObjectWithTag("DiceDrop").transform));
@@ -148,7 +141,7 @@ public class TutorialTests
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.Equal(4, Tc.GetTutorialCurrentGroup());
 
-			Press(run, dice, "DiceRewardsPanel.CloseButtonAction");
+			run.Press(dice, "DiceRewardsPanel.CloseButtonAction");
 			run.Until(() => Find<DiceRewardsPanel>() == null);
 			run.Until(() => Find<MainScreenScroll>() != null);
 			run.Wait(1f);
@@ -238,14 +231,14 @@ public class TutorialTests
 			Assert.True(Tc.IsDynamicTutorialRunning);
 			Assert.Equal("CharacterUpgrade", Tc.DynamicTutorialName);
 			Assert.Equal(LocalizationManager.Instance.GetText("heroTrainReady"), Find<HintPopUp>().descriptionText.text);
-			Press(run, Find<MainScreenScroll>(), "MainScreenScroll.OnClickCharacters");
+			run.Press(Find<MainScreenScroll>(), "MainScreenScroll.OnClickCharacters");
 			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
-			Press(run, Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage"), "CharacterItem.OnClick");
+			run.Press(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage"), "CharacterItem.OnClick");
 			CharacterInformationNew info = null;
 			run.Until(() => (info = Find<CharacterInformationNew>()) != null);
 			run.Wait(1f);
 			Assert.NotNull(GameObject.FindGameObjectWithTag("TutorialHand"));
-			Press(run, info.StatsPanel.GetComponent<CharacterTrainingNew>(), "CharacterTrainingNew.LevelUpButtonAction");
+			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>(), "CharacterTrainingNew.LevelUpButtonAction");
 			run.Wait(0.5f);
 			Assert.False(Tc.IsDynamicTutorialRunning);
 			Assert.True(Tc.sessionInfo.isCharacterUpgradeTutorialCompleted && Tc.sessionInfo.isCharacterGalleryTutorialCompleted);
@@ -269,18 +262,18 @@ public class TutorialTests
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
 			Assert.Equal("Turn back! These woods belong to the dark.", view.descriptionText.text);
 			Assert.False(Arena.isBattleStarted);
-			Press(run, view, "DialogueView.NextButtonClick");
+			run.Press(view, "DialogueView.NextButtonClick");
 			DialogueView next = UIManager.Instance.DialogueControllerInstance.dialogueView;
 			Assert.NotEqual(view, next);
 			Assert.Equal("We will see about that. Heroes, get ready!", next.descriptionText.text);
-			Press(run, next, "DialogueView.SkipButtonClick");
+			run.Press(next, "DialogueView.SkipButtonClick");
 			run.Until(() => Arena.isBattleStarted && Find<DialogueView>() == null);
 
 			Assert.Equal(Team.Left, Fight(run));
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
 			Assert.Equal("This is not over...", view.descriptionText.text);
 			Assert.Null(Find<BattleOver>());
-			Press(run, view, "DialogueView.NextButtonClick");
+			run.Press(view, "DialogueView.NextButtonClick");
 			run.Until(() => Find<BattleOver>() != null && Find<DialogueView>() == null, 30f);
 		}
 	}
