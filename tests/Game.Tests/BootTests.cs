@@ -169,8 +169,6 @@ public class BootTests
 			PauseScreen settings = Object.FindObjectOfType<PauseScreen>();
 			run.Press(settings, "PauseScreen.MuteMusicAction");
 			Assert.StartsWith("set", run.Cmd("set " + GameRun.PathOf(settings.soundSlider) + " 0.25"));
-			// The slider's change, wired in the editor.
-			run.Press(settings.soundSlider, "PauseScreen.ChangeSoundVolume");
 			Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(settings.continueButton.transform)));
 			run.Restart();
 			run.UntilMainMenu();

@@ -89,7 +89,7 @@ public sealed class PvpRun : IDisposable
 		Call(Defences().First(r => r.lostPanel.activeSelf), "RevangeButtonClick");
 		Run.Wait(1);
 		Pick("o545");
-		Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>(), "ContinueButtonClick");
+		Run.Press(UnityEngine.Object.FindObjectOfType<CharacterSelectionArena>().BattleButton, "CharacterSelectionArena.ContinueButtonClick");
 		Run.Wait(1);
 		return Fight(UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>());
 	}
@@ -100,7 +100,7 @@ public sealed class PvpRun : IDisposable
 		Run.Press(OpenArena().nextButton, "ArenaLiveEventDetail.OnClickNextAction");
 		Run.Wait(1);
 		foreach (string hero in squad) Pick(hero);
-		Call(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>(), "ContinueButtonClick");
+		Run.Press(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().BattleButton, "CharacterselectionArenaLiveEvent.ContinueButtonClick");
 		AsyncPVPOpponentSelect opponent = null;
 		Run.Until(() => (opponent = UnityEngine.Object.FindObjectOfType<AsyncPVPOpponentSelect>()) != null);
 		return opponent;
@@ -489,7 +489,7 @@ public class PvpTests
 			pvp.Run.Press(pvp.OpenArena().nextButton, "ArenaLiveEventDetail.OnClickNextAction");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
-			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>(), "ContinueButtonClick");
+			pvp.Run.Press(UnityEngine.Object.FindObjectOfType<CharacterselectionArenaLiveEvent>().BattleButton, "CharacterselectionArenaLiveEvent.ContinueButtonClick");
 			pvp.Run.Wait(2);
 			Assert.Equal("You need more coins.", PvpRun.Alert.m_TextMessage.text);
 			Assert.Null(GameObject.Find("PVPSearching(Clone)"));
@@ -582,7 +582,7 @@ public class PvpTests
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
 			pvp.Pick("o2101");
-			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "OnNextButtonclick");
+			pvp.Run.Press(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
 			pvp.Run.Wait(1);
 			foreach (string stage in new[] { "o2021", "o2022" })
 			{

@@ -405,12 +405,12 @@ public class StoreTests
 			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
 			Spin(run, wheel);
 			Assert.True(wheel.spinAdRewards.activeSelf);
-			run.Press(wheel.spinAdRewards.transform, "SpinWheel.FreeWheelAdButton");
+			run.Press(wheel.spinAdRewards.transform.Find("AdButton"), "SpinWheel.FreeWheelAdButton");
 			run.Wait(0.5f);
 			Assert.NotNull(Object.FindObjectOfType<AdRewardsAlert>());
 			Assert.Equal(0, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			Advertisement.TestFinishNext();
-			run.Press(wheel.spinAdRewards.transform, "SpinWheel.FreeWheelAdButton");
+			run.Press(wheel.spinAdRewards.transform.Find("AdButton"), "SpinWheel.FreeWheelAdButton");
 			run.Wait(0.5f);
 			Assert.Equal(1, SessionDb.DB.GetDailySpinInfo().freeSpinCount);
 			Assert.True(wheel.spinButtonObject.activeSelf);
