@@ -787,7 +787,7 @@ public class BattleTests
 			run.Cmd("set " + GameRun.PathOf(pause.musicSlider) + " 0.25");
 			run.Cmd("set " + GameRun.PathOf(pause.soundSlider) + " 0.5");
 			Assert.Equal((0.25f, 0.5f), (ATSoundManager.Instance.MusicVol, ATSoundManager.Instance.SoundVol));
-			run.Cmd("call " + GameRun.PathOf(pause.continueButton.transform) + " PauseScreen.ResumeAction");
+			run.Press(pause.continueButton.transform, "PauseScreen.ResumeAction");
 			Assert.False(pause.gameObject.activeSelf);
 			Assert.Equal((0.25f, 0.5f), (PlayerPrefs.GetFloat("MusicVol"), PlayerPrefs.GetFloat("SoundVol")));
 		}

@@ -24,7 +24,7 @@ public class ControlsTests
 			run.Cmd("call HudController.DiceButtonClick");
 			DiceItem die = null;
 			run.Until(() => (die = Object.FindObjectOfType<DiceItem>()) != null && die.diceState == DiceState.Claim_State);
-			run.Cmd("call " + GameRun.PathOf(die.claimButton) + " DiceItem.RollTapAction");
+			run.Press(die.claimButton, "DiceItem.RollTapAction");
 			run.Wait(1);
 			DiceRewardsPanel panel = Object.FindObjectOfType<DiceRewardsPanel>();
 			int before = unlocks ? 0 : SessionDb.DB.GetCharacterById(hero).collectedCardCount;
@@ -36,18 +36,18 @@ public class ControlsTests
 				CharacterUnlockAnimation card = Object.FindObjectOfType<CharacterUnlockAnimation>();
 				Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(card.transform.Find("Card"))));
 				run.Wait(1);
-				Assert.StartsWith("called", run.Cmd("call " + GameRun.PathOf(card.Collect.transform) + " CharacterUnlockAnimation.CollectAction"));
+				run.Press(card.Collect.transform, "CharacterUnlockAnimation.CollectAction");
 			}
 			run.Until(() => panel.consolidateRewardPanel.GetComponent<Button>().IsInteractable(), 15);
 			// The summary's card reward tells what it is, and its info closes.
 			TSRewardCell reward = panel.content.GetComponentsInChildren<TSRewardCell>().Last();
-			run.Cmd("call " + GameRun.PathOf(reward.infoButton) + " TSRewardCell.OnRewardClick");
+			run.Press(reward.infoButton, "TSRewardCell.OnRewardClick");
 			RewardsInfo info = Object.FindObjectOfType<RewardsInfo>();
 			Assert.Equal("Cards", info.rewardTitle.text);
-			run.Cmd("call " + GameRun.PathOf(info.transform.Find("CloseButton")) + " RewardsInfo.OnClose");
+			run.Press(info.transform.Find("CloseButton"), "RewardsInfo.OnClose");
 			run.Wait(1);
 			Assert.Null(Object.FindObjectOfType<RewardsInfo>());
-			Assert.StartsWith("called", run.Cmd("call " + GameRun.PathOf(panel.consolidateRewardPanel.transform) + " DiceRewardsPanel.CloseButtonAction"));
+			run.Press(panel.consolidateRewardPanel.transform, "DiceRewardsPanel.CloseButtonAction");
 			run.Until(() => Object.FindObjectOfType<DiceRewardsPanel>() == null);
 			Assert.Null(Object.FindObjectOfType<CharacterCardAnimation>());
 			Assert.Null(Object.FindObjectOfType<CharacterUnlockAnimation>());
@@ -146,13 +146,13 @@ public class ControlsTests
 			pvp.Call(pvp.OpenLiveEvent("Trials"), "OnCLickNext");
 			pvp.Run.Wait(1);
 			pvp.Pick("o545");
-			pvp.Run.Cmd("call " + GameRun.PathOf(Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton) + " CharacterSelectionLiveEventNew.OnNextButtonclick");
+			pvp.Run.Press(Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
 			pvp.Run.Wait(1);
 			BattleCell[] stages = Object.FindObjectsOfType<BattleCell>();
 			Assert.Equal(new[] { "1", "2" }, stages.SelectMany(s => s.GetComponentsInChildren<Text>()).Select(t => t.text).OrderBy(t => t));
 			BattleCell open = stages.Single(s => s.unlocked.activeSelf), locked = stages.Single(s => s.locked.activeSelf);
 			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(locked.unlocked.transform) + " BattleCell.OnClickSelectionScreen"));
-			Assert.StartsWith("called", pvp.Run.Cmd("call " + GameRun.PathOf(open.unlocked.transform) + " BattleCell.OnClickSelectionScreen"));
+			pvp.Run.Press(open.unlocked.transform, "BattleCell.OnClickSelectionScreen");
 			pvp.Run.Wait(1);
 			Assert.Equal("LiveEvents/NewLiveEvent/LiveEventCharacterSelection2", UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
 		}
