@@ -242,7 +242,7 @@ namespace Player
 		static Vector2 ScreenPoint(GameObject go)
 		{
 			Canvas canvas = go.GetComponentInParent<Canvas>();
-			Camera seen = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null : canvas.worldCamera ?? (canvas.renderMode == RenderMode.WorldSpace ? Camera.main : null);
+			Camera seen = EventSystem.EventCamera(canvas);
 			if (canvas != null) return seen == null ? (Vector2)go.transform.position : (Vector2)seen.WorldToScreenPoint(go.transform.position);
 			Collider2D collider = go.GetComponents<Collider2D>().FirstOrDefault(c => c.enabled);
 			Vector3 world = collider != null ? collider.bounds.center : go.transform.position;

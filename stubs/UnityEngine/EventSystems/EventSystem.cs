@@ -53,6 +53,15 @@ namespace UnityEngine.EventSystems
 			}
 		}
 
+		/// <summary>The camera through which a raycast sees the canvas's graphics: none for an overlay (screen pixels are
+		/// its units), else its world camera; a world-space canvas without one is seen by the main camera, as Unity's
+		/// raycaster takes it.</summary>
+		public static Camera EventCamera(Canvas canvas)
+		{
+			if (canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay) return null;
+			return canvas.worldCamera != null || canvas.renderMode != RenderMode.WorldSpace ? canvas.worldCamera : Camera.main;
+		}
+
 		static void Collect(Transform t, Vector2 point, List<(Graphic, int, int)> hits, ref int index)
 		{
 			if (!t.gameObject.activeInHierarchy) return;
@@ -61,9 +70,7 @@ namespace UnityEngine.EventSystems
 				index++;
 				if (!g.enabled || !g.raycastTarget || !(t is RectTransform rt)) continue;
 				Canvas canvas = t.GetComponentInParent<Canvas>();
-				// A world-space canvas without an event camera is seen by the main camera, as Unity's raycaster takes it.
-				Camera cam = canvas == null || canvas.renderMode == RenderMode.ScreenSpaceOverlay ? null
-					: canvas.worldCamera != null || canvas.renderMode != RenderMode.WorldSpace ? canvas.worldCamera : Camera.main;
+				Camera cam = EventCamera(canvas);
 				if (!RectTransformUtility.Contains(rt, point, cam)) continue;
 				bool valid = true;
 				foreach (ICanvasRaycastFilter f in t.GetComponents<ICanvasRaycastFilter>()) if (!(f is Behaviour b) || b.enabled) valid &= f.IsRaycastLocationValid(point, cam);

@@ -109,7 +109,7 @@ namespace UnityEngine
 		/// <summary>The colliders of every layer whose bounds hold the point, the nearest plane (lowest z) first.</summary>
 		internal static List<Collider2D> AllAt(Vector2 point)
 		{
-			return LiveColliders().Where(c => c.bounds.min.x <= point.x && point.x <= c.bounds.max.x && c.bounds.min.y <= point.y && point.y <= c.bounds.max.y)
+			return LiveColliders().Where(c => { Bounds b = c.bounds; return b.min.x <= point.x && point.x <= b.max.x && b.min.y <= point.y && point.y <= b.max.y; })
 				.OrderBy(c => c.transform.position.z).ToList();
 		}
 
