@@ -213,17 +213,18 @@ public class StoreTests
 	}
 
 	[Fact]
-	public void A_hero_die_counts_down_then_opens_for_its_rewards()
+	public void A_hero_die_counts_down_then_opens_for_its_rewards_at_any_time_of_a_run()
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			HeroDie(10);
+			// Five minutes into the run, where a clock summed in floats once ran the panel's slide-back before its Invoke.
+			HeroDie(300);
 			run.Press(Hud, "HudController.DiceButtonClick");
 			run.Wait(0.5f);
 			DiceItem die = Object.FindObjectOfType<DiceItem>();
 			Assert.Equal(DiceState.Timer_State, die.diceState);
-			Assert.Equal("00:10", die.timerText.text);
-			run.Wait(11);
+			Assert.Equal("05:00", die.timerText.text);
+			run.Wait(301);
 			Assert.Equal(DiceState.Claim_State, die.diceState);
 			run.Press(die.claimButton, "DiceItem.RollTapAction");
 			run.Wait(1);
@@ -362,6 +363,11 @@ public class StoreTests
 			Assert.True(quest.isCompleted);
 			run.Press(rewards.dailyQuestButton, "MainPanelRewards.OnClickDailyQuest", "False");
 			run.Wait(1);
+			// The quest day's timer counts down while the panel is open.
+			Text timer = Object.FindObjectOfType<QuestView>().timerText;
+			string shown = timer.text;
+			run.Wait(3);
+			Assert.NotEqual(shown, timer.text);
 			QuestItem[] items = Object.FindObjectsOfType<QuestItem>().Where(i => i.titleText.text != "").ToArray();
 			Assert.Equal(new[] { "Spin the wheel" }, items.Where(i => i.claimButton.interactable).Select(i => i.titleText.text));
 			int xp = SessionDb.DB.GetCharacterById("o615").xp;

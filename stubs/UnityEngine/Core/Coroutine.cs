@@ -24,10 +24,10 @@ namespace UnityEngine
 	}
 	public sealed class WaitForSecondsRealtime : CustomYieldInstruction
 	{
-		readonly float until;
+		readonly double until;
 		public float waitTime { get; set; }
-		public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup + 1e-4f < until; } }
+		public WaitForSecondsRealtime(float time) { waitTime = time; until = Time.realtimeSinceStartupAsDouble + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartupAsDouble + 1e-4 < until; } }
 	}
 	public sealed class WaitUntil : CustomYieldInstruction
 	{
@@ -66,7 +66,7 @@ namespace UnityEngine
 		readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
 		object waitingOn;
 		int yieldFrame;
-		float resumeTime;
+		double resumeTime;
 		internal bool done;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
@@ -93,7 +93,7 @@ namespace UnityEngine
 			switch (waitingOn)
 			{
 				case null: return true;
-				case WaitForSeconds _: return Time.time + 1e-4f >= resumeTime;
+				case WaitForSeconds _: return Time.timeAsDouble + 1e-4 >= resumeTime;
 				case Coroutine c: return c.done;
 				case AsyncOperation op: return op.isDone;
 				case CustomYieldInstruction y: return !y.keepWaiting;
@@ -126,7 +126,7 @@ namespace UnityEngine
 				if (y is IEnumerator nested && !(y is CustomYieldInstruction)) { stack.Push(nested); continue; }
 				waitingOn = y;
 				yieldFrame = Time.frameCount;
-				if (y is WaitForSeconds w) resumeTime = Time.time + w.seconds;
+				if (y is WaitForSeconds w) resumeTime = Time.timeAsDouble + w.seconds;
 				return;
 			}
 		}

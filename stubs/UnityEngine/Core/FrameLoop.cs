@@ -1,5 +1,6 @@
 // Stand-in for the Unity player's frame loop. The start (player/) and the tests drive it: each Step is one frame of
-// 1/30 s (scaled by Time.timeScale): scene loads, Start, trigger contacts, Update, Invoke, coroutines, LateUpdate,
+// 1/30 s (scaled by Time.timeScale): scene loads, Start, FixedUpdate at each fixed step the frame passes, trigger
+// contacts, Update, Invoke, coroutines, LateUpdate,
 // end of frame, destroys, then web requests that have finished are marked done for the next frame.
 using System;
 using System.Collections.Generic;
@@ -14,10 +15,11 @@ namespace UnityEngine
 		internal sealed class Invocation
 		{
 			public string method;
-			public float due, repeat;
+			public double due;
+			public float repeat;
 		}
 
-		struct PendingDestroy { public Object target; public float due; }
+		struct PendingDestroy { public Object target; public double due; }
 		static readonly List<PendingDestroy> destroys = new List<PendingDestroy>();
 		/// <summary>Work polled at the end of each frame until it returns true (web requests finishing).</summary>
 		public static readonly List<Func<bool>> pumps = new List<Func<bool>>();
@@ -84,6 +86,7 @@ namespace UnityEngine
 				mb.started = true;
 				Lifecycle.Message(mb, "Start");
 			}
+			FixedSteps();
 			Physics2D.Step();
 			all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
@@ -95,6 +98,20 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Behaviours()) RunCoroutines(mb, true);
 			RunDestroys();
 			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
+		}
+
+		/// <summary>FixedUpdate for each fixed step (Time.fixedDeltaTime of the scaled clock) that the frame has passed;
+		/// in it, deltaTime is the fixed step, as in Unity.</summary>
+		static void FixedSteps()
+		{
+			float frameDelta = Time.deltaTime;
+			while (Time.fixedTimeAsDouble + Time.fixedDeltaTime <= Time.timeAsDouble + 1e-6)
+			{
+				Time.fixedTimeAsDouble += Time.fixedDeltaTime;
+				Time.deltaTime = Time.fixedDeltaTime;
+				foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "FixedUpdate");
+			}
+			Time.deltaTime = frameDelta;
 		}
 
 		/// <summary>The live behaviours on active objects; with inactive, also those on inactive objects (Invoke calls
@@ -116,7 +133,7 @@ namespace UnityEngine
 
 		internal static void AddInvoke(MonoBehaviour mb, string method, float time, float repeat)
 		{
-			mb.invokes.Add(new Invocation { method = method, due = Time.time + time, repeat = repeat });
+			mb.invokes.Add(new Invocation { method = method, due = Time.timeAsDouble + time, repeat = repeat });
 		}
 
 		static void RunInvokes(MonoBehaviour[] all)
@@ -124,7 +141,7 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in all)
 				foreach (Invocation inv in mb.invokes.ToArray())
 				{
-					if (mb.IsDead() || Time.time + 1e-4f < inv.due || !mb.invokes.Contains(inv)) continue;
+					if (mb.IsDead() || Time.timeAsDouble + 1e-4 < inv.due || !mb.invokes.Contains(inv)) continue;
 					if (inv.repeat > 0) inv.due += inv.repeat;
 					else mb.invokes.Remove(inv);
 					if (!Lifecycle.Methods(mb.GetType(), inv.method).Any(m => m.GetParameters().Length == 0))
@@ -138,14 +155,14 @@ namespace UnityEngine
 
 		internal static void ScheduleDestroy(Object target, float t)
 		{
-			destroys.Add(new PendingDestroy { target = target, due = Time.time + t });
+			destroys.Add(new PendingDestroy { target = target, due = Time.timeAsDouble + t });
 		}
 
 		static void RunDestroys()
 		{
 			foreach (PendingDestroy d in destroys.ToArray())
 			{
-				if (d.due > Time.time + 1e-4f) continue;
+				if (d.due > Time.timeAsDouble + 1e-4) continue;
 				destroys.Remove(d);
 				DestroyNow(d.target);
 			}
