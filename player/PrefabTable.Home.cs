@@ -170,8 +170,10 @@ namespace Player
 			{
 				GameObject root = new GameObject("abilityLevelUp", typeof(Animator), typeof(AbilityCellAnimation));
 				AbilityCellAnimation anim = root.GetComponent<AbilityCellAnimation>();
-				anim.endAnimator = root.GetComponent<Animator>();
-				anim.endAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("end", Clip(0.5f, "AnimationOver", null));
+				// One animator plays the level's rise, which shows the level reached, and the end.
+				anim.Levelanimator = anim.endAnimator = root.GetComponent<Animator>();
+				anim.endAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("end", Clip(0.5f, "AnimationOver", null))
+					.OnTrigger("levelUp", Clip(1f, "SetLevelValue", null));
 				anim.countText = Child<Text>(Child(root, "Count"), "countText");
 				GameObject damage = Child(root, "Damage");
 				anim.DamageText = Child<Text>(damage, "DamageText");
@@ -227,6 +229,10 @@ namespace Player
 				rating._commentText = Field("Comment");
 				rating.sendButton = Child<Button>(root, "SendButton");
 				rating.sendButton.gameObject.AddComponent<Animator>();
+				// Its back, its "not now" and its five stars.
+				Child<Button>(root, "BackButton").onClick.AddPersistentListener(rating, "BackButton");
+				Child<Button>(root, "StarRatingButton").onClick.AddPersistentListener(rating, "OnclickStarRating");
+				Child<Button>(root, "FiveStarButton").onClick.AddPersistentListener(rating, "OnclickFiveStarRating");
 				return root;
 			});
 			Simple("Prefabs/UI/Alerts/SendEmailPanel");

@@ -16,7 +16,15 @@ namespace Player
 				Animate(popUp.GetComponent<HintPopUp>());
 				return popUp;
 			});
-			for (int size = 1; size <= 3; size++) Simple("Prefabs/UI/Dialogue/DialogueView-" + size, typeof(DialogueView));
+			// A story dialogue's box, with its Next and Skip.
+			foreach (string name in new[] { "DialogueView-1", "DialogueView-2", "DialogueView-3" })
+				Resources.RegisterPrefab("Prefabs/UI/Dialogue/" + name, () =>
+				{
+					DialogueView view = new GameObject(name, typeof(DialogueView)).GetComponent<DialogueView>();
+					Child<UnityEngine.UI.Button>(view.gameObject, "NextButton").onClick.AddPersistentListener(view, "NextButtonClick");
+					Child<UnityEngine.UI.Button>(view.gameObject, "SkipButton").onClick.AddPersistentListener(view, "SkipButtonClick");
+					return view.gameObject;
+				});
 			Resources.RegisterPrefab("Prefabs/GamePlay/Tutorial", () =>
 			{
 				GameObject tutorial = Tutorial(new GameObject("Tutorial", typeof(TutorialManager)));

@@ -40,12 +40,16 @@ namespace Player
 			});
 			Resources.RegisterPrefab("Prefabs/UI/Settings/MainMenuSettings", () =>
 			{
-				// The battle's pause screen in the menu: Continue keeps the volumes and hides the panel; there is no battle to quit.
-				GameObject root = new GameObject("MainMenuSettings", typeof(PauseScreen));
+				// The battle's pause screen in the menu: Continue keeps the volumes and closes the panel (it turns on the
+				// panel's Destroy, which removes it at once); there is no battle to quit.
+				GameObject root = new GameObject("MainMenuSettings", typeof(PauseScreen), typeof(Destroy));
 				PauseScreen settings = root.GetComponent<PauseScreen>();
+				Destroy close = root.GetComponent<Destroy>();
+				close.destructionTime = 0f;
+				close.enabled = false;
 				settings.continueButton = SceneTable.Child(root, "continueButton", typeof(Button));
 				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(settings, "ResumeAction");
-				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(root, "SetActive", false);
+				settings.continueButton.GetComponent<Button>().onClick.AddPersistentListener(close, "set_enabled", true);
 				settings.quitButton = SceneTable.Child(root, "quitButton", typeof(Button));
 				settings.quitButton.SetActive(false);
 				return Volumes(settings);

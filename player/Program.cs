@@ -5,6 +5,7 @@
 //                               parents), or else of the first live one, as a button at PATH wired to it in the editor does
 //   show                        print the live objects with the text they show and the controls to touch
 //   tap PATH                    touch the object and let go (a button, a toggle, pointer handlers, or the arena)
+//   hold PATH S                 touch the object, keep it still for S seconds of frames, and let go
 //   drag PATH PATH              drag the first object to where the second is seen
 //   set PATH VALUE              type into an input field, or move a slider
 //   pause / resume              the app goes to the background and comes back
@@ -69,6 +70,12 @@ namespace Player
 					return Call(at == 1 ? null : Find(Join(parts, 1, at)), parts[at], parts.Skip(at + 1).ToArray()) + "\n";
 				case "tap":
 					return Tap(Find(Join(parts, 1, parts.Length))) + "\n";
+				case "hold":
+					float held = float.Parse(parts[parts.Length - 1], CultureInfo.InvariantCulture);
+					GameObject pressed = Find(Join(parts, 1, parts.Length - 1));
+					string said = null;
+					Boot.Pass(() => said = Tap(pressed, held));
+					return said + "\n";
 				case "drag":
 					for (int k = 2; k < parts.Length; k++)
 					{
@@ -146,8 +153,8 @@ namespace Player
 
 		/// <summary>A touch on the object and its release: in the UI, the pointer handlers up from it get down, up and
 		/// click (a button clicks, a toggle flips); in the arena, the screen is pressed where the main camera sees it,
-		/// for a frame.</summary>
-		public static string Tap(GameObject go)
+		/// for a frame, or held still there for the seconds of a hold.</summary>
+		public static string Tap(GameObject go, float hold = 0f)
 		{
 			if (Untouchable(go) is string why) return "ignored: " + why;
 			PointerEventData data = Pointer(go, ScreenPoint(go));
@@ -155,12 +162,12 @@ namespace Player
 			GameObject target = go.GetComponentInParent<Canvas>() != null ? go : FirstHit(data);
 			Press(data.position, true);
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-			FrameLoop.Step();
+			FrameLoop.RunFrames(Math.Max(1, Mathf.CeilToInt(hold / FrameLoop.FrameTime - 0.001f)));
 			Press(data.position, false);
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));
 			FrameLoop.Step();
-			return "tapped " + PathOf(go.transform);
+			return (hold > 0f ? "held " : "tapped ") + PathOf(go.transform);
 		}
 
 		/// <summary>Presses the first object, drags it over the frames to where the second is seen and lets go there.</summary>

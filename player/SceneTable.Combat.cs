@@ -63,7 +63,14 @@ namespace Player
 			GameObject helpScreen = Child(hud, "HelpScreen", typeof(HelpScreenUI));
 			helpScreen.GetComponent<HelpScreenUI>().hintPopUpView = hint;
 			manager.helpScreenUI = helpScreen.GetComponent<HelpScreenUI>();
-			Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel));
+			// A fighter's abilities, shown over it on a hold: a row for each, copied from the template the panel keeps.
+			CharacterInfoPanel info = Child(hud, "CharacterInfoPanel", typeof(CharacterInfoPanel)).GetComponent<CharacterInfoPanel>();
+			info.AbilityInfoPopUp = Child(info.gameObject, "AbilityInfoPopUp");
+			info.ContentParent = Child(info.AbilityInfoPopUp, "Content");
+			info.AbilityPrefab = Child(info.ContentParent, "AbilityInfo", typeof(AbilityItem));
+			AbilityItem row = info.AbilityPrefab.GetComponent<AbilityItem>();
+			row.unlockText = Child(row.lockObject = Child(info.AbilityPrefab, "lockObject"), "unlockText", typeof(Text)).GetComponent<Text>();
+			info.AbilityPrefab.SetActive(false);
 
 			GameObject gameplay = Child(canvas, "GameplayUI", typeof(Canvas), typeof(CanvasScaler), typeof(GameplayUI));
 			// The floating texts are copies of these, placed among their siblings.

@@ -99,8 +99,7 @@ public class BattleTests
 		{
 			run.Until(() => condition() || (talk = Object.FindObjectOfType<DialogueView>()) != null, 30f);
 			if (condition()) return;
-			talk.SkipButtonClick();
-			FrameLoop.Step();
+			run.Cmd("tap " + GameRun.PathOf(talk.transform.Find("SkipButton")));
 		}
 	}
 
@@ -238,6 +237,21 @@ public class BattleTests
 			run.Until(() => Arena.isGameOver, 150f);
 			Assert.Equal(heroes.OrderBy(h => h), acted.OrderBy(h => h));
 			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void A_fighter_held_shows_its_abilities_until_the_next_touch()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1276"))
+		{
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			GameObject shown = Object.FindObjectOfType<CharacterInfoPanel>().AbilityInfoPopUp;
+			Assert.StartsWith("held", run.Cmd("hold " + GameRun.PathOf(Fighters(Team.Right)[0]) + " 1"));
+			Assert.True(shown.activeSelf);
+			Assert.Equal(new[] { "Tap Tap", "Stun" }, shown.GetComponentsInChildren<AbilityItem>().Select(a => a.abilityName.text));
+			run.Cmd("tap " + GameRun.PathOf(Fighters(Team.Right)[0]));
+			Assert.False(shown.activeSelf);
 		}
 	}
 

@@ -170,10 +170,14 @@ public class BootTests
 			run.Press(settings, "PauseScreen.MuteMusicAction");
 			Assert.StartsWith("set", run.Cmd("set " + GameRun.PathOf(settings.soundSlider) + " 0.25"));
 			Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(settings.continueButton.transform)));
+			// Opened again, the settings stand alone at their path.
+			run.Press(Hud.SettingButton.transform, "HudController.SettingsTap");
+			run.Wait(0.1f);
+			Assert.StartsWith("called", run.Cmd("call HudCanvas/Panel/MainMenuSettings(Clone)/soundBG PauseScreen.MuteSoundAction"));
 			run.Restart();
 			run.UntilMainMenu();
 			Assert.True(ATSoundManager.Instance.MusicMute);
-			Assert.False(ATSoundManager.Instance.SoundMute);
+			Assert.True(ATSoundManager.Instance.SoundMute);
 			Assert.Equal(0.25f, ATSoundManager.Instance.SoundVol);
 			Assert.True(PlaySoundManager.Instance.bgAudioSource.isPlaying && PlaySoundManager.Instance.bgAudioSource.mute);
 		}

@@ -106,6 +106,20 @@ public class ControlsTests
 	}
 
 	[Fact]
+	public void The_rating_prompt_closes_by_its_back_button_unrated()
+	{
+		using (GameRun run = HomeTests.Returning(s => { foreach (string battle in new[] { "o2001", "o2002", "o2003" }) Utility.AddUpdateCompletedStoryModeBattle("o962", battle, 3, 0); }))
+		{
+			run.Until(() => Object.FindObjectOfType<RatingController>() != null);
+			const string back = "TopMostCanvas/AlertLayer/RatingPanel(Clone)/BackButton";
+			Assert.Contains(back + " [button]", run.Cmd("show"));
+			Assert.StartsWith("tapped", run.Cmd("tap " + back));
+			Assert.Null(Object.FindObjectOfType<RatingController>());
+			Assert.False(SessionDb.DB.isRate);
+		}
+	}
+
+	[Fact]
 	public void A_tap_on_a_store_tab_opens_its_view_alone()
 	{
 		using (GameRun run = HomeTests.Returning())

@@ -334,7 +334,11 @@ public class HomeTests
 			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>().upgradeButton, "CharacterTrainingNew.RankUpButtonAction");
 			Assert.Equal(3, SessionDb.DB.GetCharacterById("o545").rank);
 			Assert.Equal(90, SessionDb.DB.currency.Get(CurrencyType.Coins));
-			Find<AbilityCellAnimation>(run);
+			// The pop-up shows the level the ability rises from, then the level reached.
+			AbilityCellAnimation popUp = Find<AbilityCellAnimation>(run);
+			Assert.Equal("Level 1", popUp.UnlockLevelText.text);
+			run.Wait(1.5f);
+			Assert.Equal("Level 2", popUp.UnlockLevelText.text);
 			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null, 10f);
 			Assert.True(info.AbilityPanel.activeSelf);
 			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));

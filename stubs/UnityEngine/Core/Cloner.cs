@@ -64,6 +64,8 @@ namespace UnityEngine
 				if (c is Transform || c.destroyed) continue;
 				Component n = (Component)Activator.CreateInstance(c.GetType(), true);
 				n.AttachTo(go);
+				// A component switched off stays off in the copy, as Unity serializes it.
+				if (c is Behaviour b) ((Behaviour)n).enabledValue = b.enabledValue;
 				go.components.Add(n);
 				map[c] = n;
 			}

@@ -51,7 +51,7 @@ namespace UnityEngine
 
 	public class Behaviour : Component
 	{
-		bool enabledValue = true;
+		internal bool enabledValue = true;
 		public bool enabled
 		{
 			get { return enabledValue; }
