@@ -526,7 +526,7 @@ public class HomeTests
 	[Theory]
 	[InlineData("MightCharactersTab", "Brute,Knight,Rock")]
 	[InlineData("UnLockedCharactersTab", "Brute,Knight,Mage")]
-	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Pyro,Rock,Sage,Shade,Tinker,Wraith")]
+	[InlineData("LockedCharactersTab", "Blaze,Ember,Gizmo,Pyro,Rock,Sage,Shade,Shifter,Tinker,Wraith")]
 	public void Gallery_tabs_show_their_heroes(string tab, string heroes)
 	{
 		using (GameRun run = Returning())

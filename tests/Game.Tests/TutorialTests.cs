@@ -37,7 +37,7 @@ public class TutorialTests
 
 	/// <summary>Taps story on the home screen and an episode's card (the current one opens by itself); returns its
 	/// battle nodes.</summary>
-	static NewLevelItem[] OpenStoryMap(GameRun run, int episodeIndex = 0)
+	internal static NewLevelItem[] OpenStoryMap(GameRun run, int episodeIndex = 0)
 	{
 		run.Press(Find<MainScreenScroll>(), "MainScreenScroll.OnClickStory");
 		run.Until(() => Object.FindObjectsOfType<EpisodeItem>().Length > episodeIndex);
@@ -49,7 +49,7 @@ public class TutorialTests
 	}
 
 	/// <summary>Taps the battle node and the listed heroes on the squad screen, then Battle.</summary>
-	static void StartBattle(GameRun run, NewLevelItem node)
+	internal static void StartBattle(GameRun run, NewLevelItem node)
 	{
 		run.Press(node, "NewLevelItem.OnClick");
 		CharacterSelectionNewV2 squad = null;
@@ -64,16 +64,19 @@ public class TutorialTests
 	}
 
 	/// <summary>The player's fight: the story dialogues skipped, every enemy attack blocked by a tap on its prompt (or
-	/// the block button), and on the hero's turn a double tap on the weakest enemy in base. Returns the winning team.</summary>
-	internal static Team Fight(GameRun run)
+	/// the block button), and on the hero's turn a double tap on the weakest enemy in base, until the battle ends (or the
+	/// condition given holds). Returns the winning team.</summary>
+	internal static Team Fight(GameRun run, System.Func<bool> until = null)
 	{
+		until = until ?? (() => false);
 		run.Until(() => Arena != null && (Arena.isBattleStarted || Find<DialogueView>() != null), 30f);
 		ArenaManager arena = Arena;
 		while (!arena.isGameOver)
 		{
 			TapToBlock prompt = null;
-			run.Until(() => arena.isGameOver || Find<DialogueView>() != null || (prompt = Find<TapToBlock>()) != null || arena.tapToBlockButton.interactable
+			run.Until(() => arena.isGameOver || until() || Find<DialogueView>() != null || (prompt = Find<TapToBlock>()) != null || arena.tapToBlockButton.interactable
 				|| WizardController.FindAll(Team.Left).Any(w => !w.IsDead && w.AttackReady && !w.attacking), 60f);
+			if (until()) break;
 			if (Find<DialogueView>() != null) { run.Press(Find<DialogueView>(), "DialogueView.SkipButtonClick"); FrameLoop.Step(); continue; }
 			if (prompt != null) { run.Cmd("tap " + P(prompt)); continue; }
 			if (arena.tapToBlockButton.interactable) { run.Press(arena.tapToBlockButton, "ArenaManager.TapToBlock"); continue; }
@@ -100,6 +103,18 @@ public class TutorialTests
 			else run.Press(result, result.type == BattleOver.BattleOverType.BattleVictory ? "BattleOver.OnClickBattleVictory" : "BattleOver.OnClickBattleDefeat");
 			run.Wait(0.5f);
 		}
+	}
+
+	/// <summary>The heroes from the home screen and the hero's card tapped: its info screen.</summary>
+	internal static CharacterInformationNew OpenHero(GameRun run, string name)
+	{
+		run.Press(Find<MainScreenScroll>(), "MainScreenScroll.OnClickCharacters");
+		run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == name));
+		run.Press(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == name), "CharacterItem.OnClick");
+		CharacterInformationNew info = null;
+		run.Until(() => (info = Find<CharacterInformationNew>()) != null);
+		run.Wait(1f);
+		return info;
 	}
 
 	[Theory]
@@ -231,12 +246,7 @@ public class TutorialTests
 			Assert.True(Tc.IsDynamicTutorialRunning);
 			Assert.Equal("CharacterUpgrade", Tc.DynamicTutorialName);
 			Assert.Equal(LocalizationManager.Instance.GetText("heroTrainReady"), Find<HintPopUp>().descriptionText.text);
-			run.Press(Find<MainScreenScroll>(), "MainScreenScroll.OnClickCharacters");
-			run.Until(() => Object.FindObjectsOfType<CharacterItem>().Any(c => c.CharacterName.text == "Mage"));
-			run.Press(Object.FindObjectsOfType<CharacterItem>().First(c => c.CharacterName.text == "Mage"), "CharacterItem.OnClick");
-			CharacterInformationNew info = null;
-			run.Until(() => (info = Find<CharacterInformationNew>()) != null);
-			run.Wait(1f);
+			CharacterInformationNew info = OpenHero(run, "Mage");
 			Assert.NotNull(GameObject.FindGameObjectWithTag("TutorialHand"));
 			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>(), "CharacterTrainingNew.LevelUpButtonAction");
 			run.Wait(0.5f);
