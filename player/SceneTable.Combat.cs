@@ -56,6 +56,9 @@ namespace Player
 			gameUI.ArenaCounterText = Child(hud, "ArenaCounterText", typeof(Text), typeof(Animator)).GetComponent<Text>();
 			gameUI.abilities = new TrickItemUI[5];
 			for (int i = 0; i < gameUI.abilities.Length; i++) gameUI.abilities[i] = Child(abilityBars, "Ability" + i, typeof(RectTransform), typeof(TrickItemUI)).GetComponent<TrickItemUI>();
+			// The auto button (wired in the editor to the arena's AutoPlay), which a battle shows once the heal lesson is done.
+			gameUI.autoGame = Child(hud, "autoGame", typeof(Button));
+			gameUI.autoGame.GetComponent<Button>().onClick.AddPersistentListener(manager, "AutoPlay");
 			gameUI.leftCharacterDetails = Child(hud, "LeftCharacterDetails", typeof(DisplayCharacterDetails));
 			gameUI.rightCharacterDetails = Child(hud, "RightCharacterDetails", typeof(DisplayCharacterDetails));
 			GameObject tricks = Child(hud, "Tricks", typeof(TrickManager));

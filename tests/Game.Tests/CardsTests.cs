@@ -70,12 +70,15 @@ public class CardsTests
 			string lesson = LocalizationManager.Instance.GetText("heal_tutorial");
 			TutorialTests.Fight(run, () => Find<HintPopUp>() != null && Find<HintPopUp>().descriptionText.text == lesson);
 			ArenaManager arena = Find<ArenaManager>();
-			Assert.False(arena.ArenaGameUI.autoGame.activeSelf || arena.animSpeedUpButton.gameObject.activeSelf);
+			Assert.StartsWith("ignored", run.Cmd("tap GameUI/autoGame"));
+			Assert.False(arena.animSpeedUpButton.gameObject.activeSelf);
 			WizardController friend = WizardController.FindAll(Team.Left).First(w => w.HealthPercentage <= 80);
 			TrickItemUI mend = arena.ArenaGameUI.abilities.First(c => c.draggableWizard != null && c.draggableWizard.id == "o2106" && c.trickData.id == "o3004");
 			run.Cmd("drag " + GameRun.PathOf(mend) + " " + GameRun.PathOf(friend));
 			run.Until(() => SessionDb.DB.isHealTutorialDone && arena.ArenaGameUI.autoGame.activeSelf);
 			Assert.True(arena.animSpeedUpButton.gameObject.activeSelf);
+			Assert.StartsWith("tapped", run.Cmd("tap GameUI/autoGame"));
+			Assert.True(arena.IsAutoPlayEnabled);
 		}
 	}
 
