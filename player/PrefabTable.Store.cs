@@ -156,9 +156,7 @@ namespace Player
 		static GameObject DicePanel()
 		{
 			GameObject root = new GameObject("DicePanel", typeof(global::DicePanel), typeof(Animator)) { tag = "DicePanel" };
-			// Its slide back ends in Remove after the half second at which a claim or a store die's info, sliding it back
-			// too, opens the next screen (an Invoke of 0.5 s), so that one opens first at any clock.
-			root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.6f, "Remove", null));
+			root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("SlideBack", Clip(0.5f, "Remove", null));
 			global::DicePanel p = root.GetComponent<global::DicePanel>();
 			p.scrollRect = Child(root, "Scroll", typeof(ScrollRect)).GetComponent<ScrollRect>();
 			p.content = Child(p.scrollRect.gameObject, "Content").transform;

@@ -21,7 +21,7 @@ public class BattleTests
 
 	static GameRun Battle(GameRun run, string episode, string battle, params string[] heroes)
 	{
-		SessionDb.DB.GamePlayTutorialFinish = true;
+		SessionDb.DB.GamePlayTutorialFinish = SessionDb.DB.isHealTutorialDone = true;
 		foreach (string hero in heroes)
 			if (SessionDb.DB.GetCharacterById(hero) == null) Utility.UnlockCharacter(GameDb.DB.GetCharacterById(hero));
 		SessionDb.DB.SelectedHeroesCodes = heroes;
@@ -65,7 +65,7 @@ public class BattleTests
 	static void Win(GameRun run)
 	{
 		run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
-		run.Cmd("call ArenaManager.AutoPlay");
+		Auto(run);
 		BattleOver victory = null;
 		run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null, 150f);
 		// Its button waits for the stars shown (from its first frame on).
@@ -114,6 +114,16 @@ public class BattleTests
 	}
 
 	static WizardController[] Fighters(Team team) { return WizardController.FindAll(team).Where(w => !w.IsDead).ToArray(); }
+
+	/// <summary>A player back after the tutorial (HomeTests.Returning) who is also past the heal lesson, as a long play
+	/// reaches it: the battles show the auto and speed buttons.</summary>
+	static GameRun PastTheLessons(System.Action<SessionDb> setup = null)
+	{
+		return HomeTests.Returning(s => { s.isHealTutorialDone = true; setup?.Invoke(s); });
+	}
+
+	/// <summary>The player's tap on the auto button, which a battle shows once the heal lesson is done.</summary>
+	static void Auto(GameRun run) { Assert.StartsWith("tapped", run.Cmd("tap GameUI/autoGame")); }
 
 	/// <summary>Two taps of the player's on the fighter.</summary>
 	static void DoubleTap(GameRun run, WizardController target)
@@ -233,7 +243,7 @@ public class BattleTests
 			System.Collections.Generic.HashSet<string> acted = new System.Collections.Generic.HashSet<string>();
 			foreach (WizardController hero in Fighters(Team.Left)) { WizardController h = hero; h.OnAttackBegin += () => acted.Add(h.id); }
 			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
-			run.Cmd("call ArenaManager.AutoPlay");
+			Auto(run);
 			run.Until(() => Arena.isGameOver, 150f);
 			Assert.Equal(heroes.OrderBy(h => h), acted.OrderBy(h => h));
 			Assert.Empty(FrameLoop.Errors);
@@ -264,7 +274,7 @@ public class BattleTests
 			run.Until(() => (hero = Fighters(Team.Left).FirstOrDefault(InTurn)) != null, 30f);
 			int attacks = 0;
 			hero.OnAttackBegin += () => attacks++;
-			run.Cmd("call ArenaManager.AutoPlay");
+			Auto(run);
 			run.Until(() => attacks == 1, 2f);
 			run.Until(() => attacks == 2 || Arena.isGameOver, 30f);
 		}
@@ -279,7 +289,7 @@ public class BattleTests
 		using (run = Battle(run, "o962", "o2001", "o1276", "o545"))
 		{
 			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
-			run.Cmd("call ArenaManager.AutoPlay");
+			Auto(run);
 			BattleOver victory = null;
 			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable, 120f);
 			run.Cmd("call BattleOver.OnClickBattleVictory");
@@ -393,7 +403,7 @@ public class BattleTests
 			WizardController hero = Fighters(Team.Left)[0];
 			System.Collections.Generic.List<WizardController> shades = new System.Collections.Generic.List<WizardController>();
 			run.Until(() => InTurn(hero), 30f);
-			run.Cmd("call ArenaManager.AutoPlay");
+			Auto(run);
 			run.Until(() =>
 			{
 				shades.AddRange(Fighters(Team.Left).Where(w => w != hero && !shades.Contains(w)));
@@ -449,7 +459,7 @@ public class BattleTests
 			float now = Time.time;
 			run.Wait(1f);
 			Assert.Equal(now, Time.time);
-			run.Cmd("call ArenaManager.IncreaseTimeScaleValue");
+			Assert.StartsWith("called", run.Cmd("call BattleArena/animSpeedUpButton ArenaManager.IncreaseTimeScaleValue"));
 			Assert.Equal(speed, strike.velocity);
 			run.Cmd("call " + GameRun.PathOf(pause) + " PauseScreen.ResumeAction");
 			Assert.Equal(1f, Time.timeScale);
@@ -484,7 +494,7 @@ public class BattleTests
 			float[] steps = new float[3];
 			for (int i = 0; i < steps.Length; i++)
 			{
-				run.Cmd("call ArenaManager.IncreaseTimeScaleValue");
+				Assert.StartsWith("called", run.Cmd("call BattleArena/animSpeedUpButton ArenaManager.IncreaseTimeScaleValue"));
 				steps[i] = strike.velocity;
 			}
 			Assert.Equal(new[] { speed * 2.5f, speed * 6f, speed }, steps);
@@ -496,13 +506,14 @@ public class BattleTests
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
-			SessionDb.DB.GamePlayTutorialFinish = true;
+			SessionDb.DB.GamePlayTutorialFinish = SessionDb.DB.isHealTutorialDone = true;
 			run.Cmd("arena");
 			run.Until(() => Arena != null && Arena.isBattleStarted);
 			Assert.Equal(new[] { "o545", "o545", "o545" }, Arena.heroWizards.Select(w => w.id));
 			Assert.Equal(new[] { "o1251,o1251,o1251", "o130,o565" }, Arena.enemyWizards.Select(wave => string.Join(",", wave.Value.Select(w => w.id).OrderBy(id => id))));
 			Assert.All(WizardController.FindAll(Team.Both), w => Assert.All(w.GetComponents<IAttack>(), a => Assert.Equal(8f, a.CooldownTime)));
-			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => Arena.ArenaGameUI.autoGame.activeInHierarchy, 30f);
+			Auto(run);
 			BattleOver over = null;
 			run.Until(() => (over = Object.FindObjectOfType<BattleOver>()) != null && over.GetComponent<UnityEngine.UI.Button>().interactable, 300f);
 			Assert.Equal(BattleOver.BattleOverType.BattleVictory, over.type);
@@ -629,7 +640,7 @@ public class BattleTests
 	[Fact]
 	public void A_story_battle_from_the_squad_screen_is_won_wave_by_wave_and_its_stars_progress_and_rewards_are_saved()
 	{
-		GameRun run = HomeTests.Returning(s =>
+		GameRun run = PastTheLessons(s =>
 		{
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0);
 			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o565"));
@@ -644,7 +655,8 @@ public class BattleTests
 			Team winner = Team.None;
 			Arena.OnGameOver += team => winner = team;
 			Fight(run, () => Arena.currentWaveID == 1);
-			run.Cmd("call ArenaManager.AutoPlay");
+			run.Until(() => Arena.ArenaGameUI.autoGame.activeInHierarchy, 30f);
+			Auto(run);
 			run.Until(() => winner != Team.None, 60f);
 			Assert.Equal(Team.Left, winner);
 			Assert.Equal(1, Arena.currentWaveID);
@@ -693,7 +705,7 @@ public class BattleTests
 	public void A_hard_start_from_its_node_pays_only_the_hard_first_clear_rewards()
 	{
 		// A player who won the first battle with three stars, as a play reaches it: its node starts it hard.
-		GameRun run = HomeTests.Returning(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0));
+		GameRun run = PastTheLessons(s => Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 3, 0));
 		int[] before = Held();
 		using (run = FromTheMap(run, 0, "o2101", "o545"))
 		{
@@ -710,7 +722,7 @@ public class BattleTests
 	{
 		// A player who won the first two battles, the first one's chest and all, as a play reaches it: its node starts a
 		// replay, from the ads' start level on (a replay offers no ad).
-		GameRun run = HomeTests.Returning(s =>
+		GameRun run = PastTheLessons(s =>
 		{
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
 			s.SetChestGivenInBattle("o962", "o2001", true);
@@ -737,7 +749,7 @@ public class BattleTests
 	public void A_first_win_of_a_battle_without_a_chest_from_the_ads_level_on_offers_an_ad_which_refused_leads_to_the_map()
 	{
 		// A player who won the first two battles, as a play reaches it: the third is at the ads' start level.
-		GameRun run = HomeTests.Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0); });
+		GameRun run = PastTheLessons(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0); });
 		int[] before = Held();
 		using (run = FromTheMap(run, 2, "o2101", "o545"))
 		{
@@ -761,7 +773,7 @@ public class BattleTests
 	{
 		// A player with one life whose heroes each carry a die, past the ads' start level and the full dice lesson, as a
 		// play reaches it.
-		GameRun run = HomeTests.Returning(s =>
+		GameRun run = PastTheLessons(s =>
 		{
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0);
 			Utility.AddUpdateCompletedStoryModeBattle("o962", "o2002", 2, 0);
