@@ -61,6 +61,7 @@ public class QuestController
         try
         {
         if (SessionDb.DB != null) {
+            UpdateQuest();
             DailyQuestInfo questInfo = SessionDb.DB.GetDailyQuestInfo ();
             DailyQuestActivity activity = null;
             if (questInfo != null) {
@@ -212,6 +213,7 @@ public class QuestController
     /// </summary>
     public bool CheckQuestActivity(QuestActivity type,string objectGroup,string objectCode)
     {
+        UpdateQuest();
         DailyQuestInfo questInfo = SessionDb.DB.GetDailyQuestInfo();
         DailyQuestActivity activity = null;
         if (questInfo != null) {

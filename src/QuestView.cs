@@ -22,6 +22,7 @@ public class QuestView : MonoBehaviour
     private void Start()
     {
         questItem = Resources.Load("Prefabs/UI/Quest/QuestItem") as GameObject;
+        QuestController.Instance.UpdateQuest();
         remainingTime = QuestController.Instance.GetRemainingTime();
         // Stores an absolute end time so the countdown follows server time rather than the frame
         // clock.

@@ -457,6 +457,47 @@ public class HomeTests
 		}
 	}
 
+	/// <summary>Each day of one run brings new daily quests: the day's spin counts for the new day's quest, and the panel
+	/// opened once a day is over shows the new quests and their timer.</summary>
+	[Fact]
+	public void A_day_later_in_the_same_run_the_quest_panel_shows_the_new_days_quests()
+	{
+		// A player of the spin wheel's level, which rank-ups after the tutorial reach.
+		using (GameRun run = Returning(db => db.GetCharacterById("o615").Level = 4))
+		{
+			MainPanelRewards rewards = Find<MainPanelRewards>(run);
+			void Day() { run.Cmd("pause"); run.Cmd("wait 86400"); run.Cmd("resume"); run.Wait(1); }
+			void Spin()
+			{
+				run.Press(rewards.spinButton, "MainPanelRewards.OnClickSpin", "False");
+				SpinWheel wheel = Find<SpinWheel>(run);
+				run.Wait(1);
+				run.Press(wheel.spinButton, "SpinWheel.SpinButtonAction");
+				run.Until(() => !wheel.isSpinning);
+				run.Press(wheel.closeButton, "SpinWheel.CloseAction");
+				run.Wait(1);
+			}
+			// The quests' counts and claim texts, as the panel opened shows them with its timer.
+			string[] Quests()
+			{
+				run.Press(rewards.dailyQuestButton, "MainPanelRewards.OnClickDailyQuest", "False");
+				QuestView view = Find<QuestView>(run);
+				run.Wait(1);
+				Assert.DoesNotContain("-", view.timerText.text);
+				string[] quests = view.GetComponentsInChildren<QuestItem>().Where(i => i.titleText.text != "").Select(i => i.countText.text + " " + i.claimButtonText.text).ToArray();
+				run.Press(view.transform.Find("BackButton"), "QuestView.BackButtonAction");
+				run.Wait(1);
+				return quests;
+			}
+			Spin();
+			Day();
+			Spin();
+			Assert.Equal(new[] { "1/1 Claim" }, Quests().Where(q => !q.StartsWith("0/")));
+			Day();
+			Assert.All(Quests(), q => Assert.StartsWith("0/", q));
+		}
+	}
+
 	[Theory]
 	[InlineData(0, "Store/StoreScreen")]
 	[InlineData(3, "CharacterGallery/CharacterGalleryNewPanel")]
