@@ -98,7 +98,7 @@ public class BattleRewardDice : MonoBehaviour
     }
 
     /// <summary>
-    /// The level-up screen when the player levelled up, else the map (on the screen of the battle's mode), with the game saved.
+    /// The level-up screen when the player levelled up (its tap comes back here), else the map (on the screen of the battle's mode), with the game saved.
     /// </summary>
     static void ContinueTheFlow()
     {
@@ -108,6 +108,7 @@ public class BattleRewardDice : MonoBehaviour
             Transform canvasTransform = UIManager.Instance.HudControllerInstance == null ? MainCanvas.MainCanvasInstance.transform : UIManager.Instance.HudControllerInstance.transform.parent;
             GameObject levelUp = Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
             levelUp.transform.SetParent(canvasTransform, false);
+            levelUp.GetComponent<CCLevelUp>().next = ContinueTheFlow;
         }
         else
         {

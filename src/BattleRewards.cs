@@ -929,6 +929,7 @@ public class BattleRewards : MonoBehaviour{
             }
             GameObject levelUpPrefab = Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
             levelUpPrefab.transform.SetParent(canvasTransform, false);
+            levelUpPrefab.GetComponent<CCLevelUp>().next = ContinueTheFlow;
         }
         else
         {

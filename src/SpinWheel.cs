@@ -165,35 +165,11 @@ public class SpinWheel : MonoBehaviour
 				}
 				GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
 				obj.transform.SetParent(parent, false);
+				obj.GetComponent<CCLevelUp>().next = GoOnAfterBattle;
 			}
 			else
 			{
-				GameManager.Instance.SaveGame(GameSavingStates.BattleFinish);
-				if (replayXPReward != null && replayXPReward.Count > 0)
-				{
-					RewardsHandler.Instance.BattleReward = replayXPReward;
-					GameObject obj2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/BattleOver/BattleVictoryRewards")) as GameObject;
-					// The "Level" child is used as parent only when the canvas has children, and
-					// it is then moved on top.
-					if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
-					{
-						GameObject gameObject = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-						obj2.transform.SetParent(gameObject.transform, false);
-						gameObject.transform.SetAsLastSibling();
-					}
-					else
-					{
-						obj2.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
-					}
-					obj2.transform.localScale = Vector3.one;
-					obj2.transform.localPosition = Vector3.zero;
-					obj2.transform.GetComponent<BattleRewards>().SetData(false);
-				}
-				else
-				{
-					UIManager.Instance.SwitchToMap();
-					UILocalStatus.SetScreenPath("StoryModes/EpisodePanel");
-				}
+				GoOnAfterBattle();
 			}
 		}
 		else if (SessionDb.DB.isCCleveledUp)
@@ -209,6 +185,39 @@ public class SpinWheel : MonoBehaviour
 			}
 			GameObject obj3 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
 			obj3.transform.SetParent(parent2, false);
+		}
+	}
+
+	/// <summary>
+	/// After a battle's wheel (or its level-up screen): saves, then shows the replay XP rewards or returns to the map.
+	/// </summary>
+	void GoOnAfterBattle()
+	{
+		GameManager.Instance.SaveGame(GameSavingStates.BattleFinish);
+		if (replayXPReward != null && replayXPReward.Count > 0)
+		{
+			RewardsHandler.Instance.BattleReward = replayXPReward;
+			GameObject obj2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/BattleOver/BattleVictoryRewards")) as GameObject;
+			// The "Level" child is used as parent only when the canvas has children, and
+			// it is then moved on top.
+			if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
+			{
+				GameObject gameObject = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
+				obj2.transform.SetParent(gameObject.transform, false);
+				gameObject.transform.SetAsLastSibling();
+			}
+			else
+			{
+				obj2.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+			}
+			obj2.transform.localScale = Vector3.one;
+			obj2.transform.localPosition = Vector3.zero;
+			obj2.transform.GetComponent<BattleRewards>().SetData(false);
+		}
+		else
+		{
+			UIManager.Instance.SwitchToMap();
+			UILocalStatus.SetScreenPath("StoryModes/EpisodePanel");
 		}
 	}
 

@@ -129,6 +129,16 @@ public sealed class PvpRun : IDisposable
 		return UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == name);
 	}
 
+	/// <summary>The squad of the event's card saved with those heroes, which opens the card's chapter.</summary>
+	public void SaveSquad(string name, params string[] squad)
+	{
+		Run.Press(OpenLiveEvent(name).nextObject.transform, "LiveEventItemNew.OnCLickNext");
+		Run.Wait(1);
+		foreach (string hero in squad) Pick(hero);
+		Run.Press(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
+		Run.Wait(1);
+	}
+
 	/// <summary>From the event's chapter, the open stage with the given squad, fought to its result.</summary>
 	public BattleOver PlayStage(params string[] squad)
 	{
@@ -574,16 +584,31 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void The_level_up_after_a_live_event_stage_goes_back_to_the_events_card()
+	{
+		// A player an XP short of the next level, with heroes trained for the stage, as a long play reaches them.
+		using (PvpRun pvp = new PvpRun(setup: db => { db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4; CharacterInfo player = db.GetCharacterById("o615"); player.Level = 4; player.xp = Utility.GetCharacterLevelXp(5) - 1; }))
+		{
+			pvp.SaveSquad("Trials", "o545", "o2101");
+			pvp.Run.Press(pvp.PlayStage("o545", "o2101"), "BattleOver.OnClickBattleVictory");
+			BattleRewardDice chest = null;
+			pvp.Run.Until(() => (chest = UnityEngine.Object.FindObjectOfType<BattleRewardDice>()) != null);
+			pvp.Run.Press(chest, "BattleRewardDice.TapAction");
+			CCLevelUp levelUp = null;
+			pvp.Run.Until(() => (levelUp = UnityEngine.Object.FindObjectOfType<CCLevelUp>()) != null);
+			pvp.Run.Press(levelUp, "CCLevelUp.TapAction");
+			pvp.Run.UntilMainMenu();
+			pvp.Run.Wait(3);
+			Assert.Equal("LiveEvents/NewLiveEvent/LiveEventsPanelNew", UIManager.Instance.NavigationControllerInstance.GetCurrentScreenName());
+		}
+	}
+
+	[Fact]
 	public void A_live_events_stages_are_paid_won_with_the_squad_saved_for_it_and_its_reward_claimed_once_all_are_won()
 	{
 		using (PvpRun pvp = new PvpRun(setup: db => db.GetCharacterById("o545").Level = db.GetCharacterById("o2101").Level = 4))
 		{
-			pvp.Run.Press(pvp.OpenLiveEvent("Trials").nextObject.transform, "LiveEventItemNew.OnCLickNext");
-			pvp.Run.Wait(1);
-			pvp.Pick("o545");
-			pvp.Pick("o2101");
-			pvp.Run.Press(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
-			pvp.Run.Wait(1);
+			pvp.SaveSquad("Trials", "o545", "o2101");
 			foreach (string stage in new[] { "o2021", "o2022" })
 			{
 				int lives = SessionDb.DB.currency.Get(CurrencyType.Lives);
