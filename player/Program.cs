@@ -51,6 +51,8 @@ namespace Player
 		public static string Run(string line)
 		{
 			string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+			// A touch reaches the screen in the next frame, after the Start of what the last frame made.
+			if (parts[0] == "call" || parts[0] == "tap" || parts[0] == "drag" || parts[0] == "set") FrameLoop.RunStarts();
 			switch (parts[0])
 			{
 				case "wait":

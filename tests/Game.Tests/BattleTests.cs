@@ -264,11 +264,7 @@ public class BattleTests
 		SessionDb.DB.GetCharacterById("o615").xp = Utility.GetCharacterLevelXp(2) - 1;
 		using (run = Battle(run, "o962", "o2001", "o1276", "o545"))
 		{
-			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
-			run.Cmd("call ArenaManager.AutoPlay");
-			BattleOver victory = null;
-			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null && victory.GetComponent<UnityEngine.UI.Button>().interactable, 120f);
-			run.Cmd("call BattleOver.OnClickBattleVictory");
+			Win(run);
 			CCLevelUp levelUp = null;
 			for (float t = 0; t < 60 && (levelUp = Object.FindObjectOfType<CCLevelUp>()) == null; t += 1)
 			{
@@ -285,6 +281,19 @@ public class BattleTests
 			run.Wait(3f);
 			Assert.Null(Object.FindObjectOfType<CCLevelUp>());
 			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	[Fact]
+	public void The_victory_screen_takes_no_tap_in_the_frame_it_opens_as_its_start_waits_for_the_stars()
+	{
+		using (GameRun run = Battle("o962", "o2001", "o1276"))
+		{
+			run.Until(() => Fighters(Team.Left).Any(InTurn), 30f);
+			run.Cmd("call ArenaManager.AutoPlay");
+			BattleOver victory = null;
+			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null, 150f);
+			Assert.StartsWith("ignored", run.Cmd("call " + GameRun.PathOf(victory) + " BattleOver.OnClickBattleVictory"));
 		}
 	}
 
@@ -490,7 +499,9 @@ public class BattleTests
 			Assert.All(WizardController.FindAll(Team.Both), w => Assert.All(w.GetComponents<IAttack>(), a => Assert.Equal(8f, a.CooldownTime)));
 			run.Cmd("call ArenaManager.AutoPlay");
 			BattleOver over = null;
-			run.Until(() => (over = Object.FindObjectOfType<BattleOver>()) != null && over.GetComponent<UnityEngine.UI.Button>().interactable, 300f);
+			run.Until(() => (over = Object.FindObjectOfType<BattleOver>()) != null, 300f);
+			run.Wait(0.1f);
+			run.Until(() => over.GetComponent<UnityEngine.UI.Button>().interactable);
 			Assert.Equal(BattleOver.BattleOverType.BattleVictory, over.type);
 			run.Cmd("call BattleOver.OnClickBattleVictory");
 			run.UntilMainMenu();

@@ -77,15 +77,9 @@ namespace UnityEngine
 		{
 			Time.Advance(FrameTime);
 			SceneManagement.SceneManager.ProcessPending();
-			MonoBehaviour[] all = Behaviours();
-			foreach (MonoBehaviour mb in all)
-			{
-				if (mb.started || !mb.onEnableCalled || !mb.isActiveAndEnabled) continue;
-				mb.started = true;
-				Lifecycle.Message(mb, "Start");
-			}
+			RunStarts();
 			Physics2D.Step();
-			all = Behaviours();
+			MonoBehaviour[] all = Behaviours();
 			foreach (MonoBehaviour mb in all) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "Update");
 			OnFrame?.Invoke();
 			Animator.Advance();
@@ -95,6 +89,18 @@ namespace UnityEngine
 			foreach (MonoBehaviour mb in Behaviours()) RunCoroutines(mb, true);
 			RunDestroys();
 			foreach (Func<bool> pump in pumps.ToArray()) if (pump()) pumps.Remove(pump);
+		}
+
+		/// <summary>Start of each live behaviour that has not had it, as Unity runs it before the next frame's updates (and so
+		/// before a touch reaches what was made since the last frame).</summary>
+		public static void RunStarts()
+		{
+			foreach (MonoBehaviour mb in Behaviours())
+			{
+				if (mb.started || !mb.onEnableCalled || !mb.isActiveAndEnabled) continue;
+				mb.started = true;
+				Lifecycle.Message(mb, "Start");
+			}
 		}
 
 		/// <summary>The live behaviours on active objects; with inactive, also those on inactive objects (Invoke calls
