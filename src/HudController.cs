@@ -248,9 +248,9 @@ public class HudController : MonoBehaviour
     }
 
     /// <summary>
-    /// Counts down to the lives deadline and, when it passes, adds one life unless that would
-    /// exceed the level-0 maximum. Adding a life fires the currency update again, which starts the
-    /// next period.
+    /// Counts down to the lives deadline and, when it passes, credits the lives due since (one, or
+    /// more after time in the background) as checkLivesOnLoad does. Adding lives fires the currency
+    /// update again, which starts the next period.
     /// </summary>
     IEnumerator RunTimerForLives(){
         int diff = SessionDb.DB.currency.LivesEndTime - ServerTimer.Instance.ServerTimeStamp;
@@ -263,17 +263,7 @@ public class HudController : MonoBehaviour
             }
             yield return wait;
         }
-        OnUpdateCurrency(CurrencyType.Lives);
-		int livesCurrentCount = SessionDb.DB.currency.Get(CurrencyType.Lives);
-		int maxLives = GameDb.DB.livesValues.GetLevelLivesData(0).maxLives;
-        if (livesCurrentCount + 1 > maxLives)
-        {
-            SessionDb.DB.currency.Add(CurrencyType.Lives, 0);
-        }
-        else
-        {
-            SessionDb.DB.currency.Add(CurrencyType.Lives, 1);
-        }
+        checkLivesOnLoad();
     }
 
     /// <summary>

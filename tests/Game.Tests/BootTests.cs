@@ -134,6 +134,20 @@ public class BootTests
 		}
 	}
 
+	[Fact]
+	public void Lives_earned_in_the_background_all_come_back_on_resume()
+	{
+		using (GameRun run = GameRun.ToMainMenu())
+		{
+			// The lives of three battles spent, as a play spends them.
+			SessionDb.DB.currency.Deduct(CurrencyType.Lives, 3, "battle");
+			run.Wait(1);
+			foreach (string command in new[] { "pause", "wait 86400", "resume", "wait 1" }) run.Cmd(command);
+			int most = GameDb.DB.livesValues.GetLevelLivesData(0).maxLives;
+			Assert.Equal(most + "/" + most, Hud.LivesText.text);
+		}
+	}
+
 	/// <summary>Lives earned while the game was closed: one at the deadline, one per reset time after it, up to the
 	/// most; the next life is due a whole reset time after the last one earned (times in reset times from now).</summary>
 	[Theory]
