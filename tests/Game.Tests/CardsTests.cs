@@ -50,31 +50,42 @@ public class CardsTests
 		}
 	}
 
-	[Fact]
-	public void The_heal_lesson_comes_to_a_hero_of_mend_and_its_end_shows_the_auto_and_speed_buttons()
+	/// <summary>The hero's ability card dragged by the player onto the fighter, once the lesson's hint asks for it.</summary>
+	static void Lesson(GameRun run, string text, string hero, string ability, System.Func<WizardController, bool> target)
 	{
-		// The sage, as the chest of the episode's first battle gives it (the test above).
+		string lesson = LocalizationManager.Instance.GetText(text);
+		TutorialTests.Fight(run, () => Find<HintPopUp>() != null && Find<HintPopUp>().descriptionText.text == lesson);
+		TrickItemUI card = Find<ArenaManager>().ArenaGameUI.abilities.First(c => c.draggableWizard != null && c.draggableWizard.id == hero && c.trickData.id == ability);
+		run.Cmd("drag " + GameRun.PathOf(card) + " " + GameRun.PathOf(WizardController.FindAll(Team.Left).First(target)));
+	}
+
+	[Fact]
+	public void The_taunt_and_heal_lessons_come_to_the_gizmo_and_sage_of_the_chest_and_their_end_shows_the_auto_and_speed_buttons()
+	{
+		// The sage, as the chest of the episode's first battle gives it (the test above), and the gizmo, as a long play's
+		// daily loot dice bring its cards, fielded without the knight: the taunt lesson comes to the gizmo, as it comes to a
+		// pyro player's, who has no knight.
 		using (GameRun run = PastTheFirstEpisode(s =>
 		{
+			s.isTauntTutorialDone = false;
 			Utility.AddUpdateCompletedStoryModeBattle("o963", "o2011", 3, 0);
 			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2106"));
+			Utility.UnlockCharacter(GameDb.DB.GetCharacterById("o2105"));
+			s.GetCharacterById("o2105").Level = 5;
 		}))
 		{
 			run.Press(TutorialTests.OpenStoryMap(run, 1)[1], "NewLevelItem.OnClick");
 			CharacterSelectionNewV2 squad = null;
 			run.Until(() => (squad = Find<CharacterSelectionNewV2>()) != null);
 			run.Wait(1f);
-			foreach (string hero in new[] { "o1276", "o2106", "o545" })
+			foreach (string hero in new[] { "o2105", "o2106", "o545" })
 				run.Press(squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == hero), "CSCharacterCell.OnCharacterCellClick");
 			run.Press(squad.BattleButton, "CharacterSelectionNewV2.BattleButtonClick", "False");
-			string lesson = LocalizationManager.Instance.GetText("heal_tutorial");
-			TutorialTests.Fight(run, () => Find<HintPopUp>() != null && Find<HintPopUp>().descriptionText.text == lesson);
-			ArenaManager arena = Find<ArenaManager>();
+			Lesson(run, "taunt_tutorial", "o2105", "o3006", w => w.id == "o2105");
+			run.Until(() => SessionDb.DB.isTauntTutorialDone);
 			Assert.StartsWith("ignored", run.Cmd("tap GameUI/autoGame"));
-			Assert.False(arena.animSpeedUpButton.gameObject.activeSelf);
-			WizardController friend = WizardController.FindAll(Team.Left).First(w => w.HealthPercentage <= 80);
-			TrickItemUI mend = arena.ArenaGameUI.abilities.First(c => c.draggableWizard != null && c.draggableWizard.id == "o2106" && c.trickData.id == "o3004");
-			run.Cmd("drag " + GameRun.PathOf(mend) + " " + GameRun.PathOf(friend));
+			Lesson(run, "heal_tutorial", "o2106", "o3004", w => w.HealthPercentage <= 80);
+			ArenaManager arena = Find<ArenaManager>();
 			run.Until(() => SessionDb.DB.isHealTutorialDone && arena.ArenaGameUI.autoGame.activeSelf);
 			Assert.True(arena.animSpeedUpButton.gameObject.activeSelf);
 			Assert.StartsWith("tapped", run.Cmd("tap GameUI/autoGame"));
