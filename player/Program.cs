@@ -164,7 +164,7 @@ namespace Player
 			GameObject target = go.GetComponentInParent<Canvas>() != null ? go : FirstHit(data);
 			Press(data.position, true);
 			Send<IPointerDownHandler>(target, h => h.OnPointerDown(data));
-			FrameLoop.RunFrames(Math.Max(1, Mathf.CeilToInt(hold / FrameLoop.FrameTime - 0.001f)));
+			FrameLoop.RunSeconds(Math.Max(hold, FrameLoop.FrameTime));
 			Press(data.position, false);
 			Send<IPointerUpHandler>(target, h => h.OnPointerUp(data));
 			Send<IPointerClickHandler>(target, h => h.OnPointerClick(data));

@@ -99,11 +99,12 @@ namespace UnityEngine
 		static void FixedSteps()
 		{
 			float frameDelta = Time.deltaTime;
+			MonoBehaviour[] all = null;
 			while (Time.fixedTimeAsDouble + Time.fixedDeltaTime <= Time.timeAsDouble + 1e-6)
 			{
 				Time.fixedTimeAsDouble += Time.fixedDeltaTime;
 				Time.deltaTime = Time.fixedDeltaTime;
-				foreach (MonoBehaviour mb in Behaviours()) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "FixedUpdate");
+				foreach (MonoBehaviour mb in all ?? (all = Behaviours())) if (mb.started && mb.isActiveAndEnabled) Lifecycle.Message(mb, "FixedUpdate");
 			}
 			Time.deltaTime = frameDelta;
 		}
