@@ -61,9 +61,11 @@ namespace Player
 		}
 
 		/// <summary>The hint pop-up's animator on its own object: each show clip starts with OnShowStart (the text is set
-		/// then), each hide clip ends with OnHideFinished.</summary>
+		/// then), each hide clip ends with OnHideFinished; its text stands in the panel that the hide switches off.</summary>
 		internal static void Animate(HintPopUp hint)
 		{
+			hint.animationPanel = (RectTransform)Child(hint.gameObject, "animationPanel", typeof(RectTransform)).transform;
+			hint.descriptionText = Child<UnityEngine.UI.Text>(hint.animationPanel.gameObject, "descriptionText");
 			RuntimeAnimatorController clips = new RuntimeAnimatorController();
 			foreach (string show in new[] { "TopLeftCorner_Show", "BottomCenter_Show", "BottomCentre_AboveAbility" }) clips.OnTrigger(show, Clip(0f, "OnShowStart", null));
 			foreach (string hide in new[] { "TopLeftCorner_Hide", "BottomCenter_Hide", "BottomCentre_AboveAbilityHide" }) clips.OnTrigger(hide, Clip(0.5f, "OnHideFinished", null));

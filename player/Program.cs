@@ -52,8 +52,8 @@ namespace Player
 		public static string Run(string line)
 		{
 			string[] parts = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
-			// A touch reaches the screen in the next frame, after the Start of what the last frame made.
-			if (parts[0] == "call" || parts[0] == "tap" || parts[0] == "hold" || parts[0] == "drag" || parts[0] == "set") FrameLoop.RunStarts();
+			// A touch reaches the screen in the next frame, after the Start of what the last frame made; show lists what it meets.
+			if (parts[0] == "call" || parts[0] == "tap" || parts[0] == "hold" || parts[0] == "drag" || parts[0] == "set" || parts[0] == "show") FrameLoop.RunStarts();
 			switch (parts[0])
 			{
 				case "wait":

@@ -59,6 +59,9 @@ namespace Player
 			// The auto button (wired in the editor to the arena's AutoPlay), which a battle shows once the heal lesson is done.
 			gameUI.autoGame = Child(hud, "autoGame", typeof(Button));
 			gameUI.autoGame.GetComponent<Button>().onClick.AddPersistentListener(manager, "AutoPlay");
+			// The speed button, hidden as the auto button until a battle shows them.
+			manager.animSpeedUpButton = Child(arena, "animSpeedUpButton", typeof(Button)).GetComponent<Button>();
+			manager.animSpeedUpButton.gameObject.SetActive(false);
 			gameUI.leftCharacterDetails = Child(hud, "LeftCharacterDetails", typeof(DisplayCharacterDetails));
 			gameUI.rightCharacterDetails = Child(hud, "RightCharacterDetails", typeof(DisplayCharacterDetails));
 			GameObject tricks = Child(hud, "Tricks", typeof(TrickManager));

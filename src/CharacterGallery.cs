@@ -757,10 +757,10 @@ public class CharacterGallery : MonoBehaviour
                     if (allUnlockCharacterCollection.IsCustomCharacter) continue;
 
                     var tokenCount = SessionDb.DB.GetTokenCount(allUnlockCharacterCollection.GetTokenID());
-                    // The first unlocked hero with enough tokens starts the upgrade tutorial and
-                    // forces the Level tab. This happens only once the main tutorial is done and
-                    // this one is not.
-                    if (allUnlockCharacterCollection.LevelTokenMaxCount > 0 && tokenCount >= allUnlockCharacterCollection.LevelTokenMaxCount)
+                    // The first unlocked hero that the Level tab lists (enough tokens, below the
+                    // player's level) starts the upgrade tutorial and forces that tab. This happens
+                    // only once the main tutorial is done and this one is not.
+                    if (allUnlockCharacterCollection.LevelTokenMaxCount > 0 && tokenCount >= allUnlockCharacterCollection.LevelTokenMaxCount && allUnlockCharacterCollection.Level < Utility.GetCustomCharacterLevel())
                     {
                         TutorialController.Instance.DynamicTutorialName = "CharacterUpgrade";
 

@@ -784,10 +784,12 @@ public class CharacterInformationNew : MonoBehaviour
         // Removal is delayed by 0.5 s so the SlideBack animation can play before the object is
         // destroyed. Invoke is looked up by name, so renaming Remove breaks this.
         Invoke("Remove", 0.5f);
-        // The token HUD is restored only when returning to the gallery panel.
+        // The token HUD, and the Back button that the normal HUD hid, are restored only when
+        // returning to the gallery panel.
         if (UIManager.Instance.CanvasInstance.transform.Find("CharacterGalleryNewPanel") != null)
         {
             UIManager.Instance.HudControllerInstance.ChangeHud(HudType.tokenHud);
+            UIManager.Instance.HudControllerInstance.SetHomeScreenHudButtons(false);
         }
 
         GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Tap_Close_Effect);

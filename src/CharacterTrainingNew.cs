@@ -817,10 +817,10 @@ public class CharacterTrainingNew : MonoBehaviour
         {
             var currencyType = "Coins"; 
 
-            // The shortfall shown is the coin requirement minus the hero's token count, while the
-            // currency alert below uses the actual balance.
+            // The shortfall shown is the coin requirement minus the balance, as in the currency
+            // alert below.
             string errString = LocalizationManager.Instance.GetText("youNeed") + " " +
-                               (requiredCoinsFortierUp - totalTokenCount) + " " +
+                               (requiredCoinsFortierUp - totalCoinsCount) + " " +
                                currencyType;
             levelUpAlert.transform.GetComponent<LevelUpAlertView>().InIt(coinsIcon, errString, false);
             levelUpAlert.SetActive(true);

@@ -106,6 +106,8 @@ namespace GameServer
 		public IList<string> GameInfoBuckets { get { lock (gate) return buckets.ToList(); } }
 		/// <summary>The push device tokens sent with start-session, by uid.</summary>
 		public IDictionary<string, string> DeviceTokens { get { lock (gate) return users.Where(u => u.deviceToken != null).ToDictionary(u => u.uid, u => u.deviceToken); } }
+		/// <summary>Called with the user's uid and token when a push device token arrives (the server program prints it).</summary>
+		public Action<string, string> OnDeviceToken;
 		/// <summary>The PvP names the users saved, by uid.</summary>
 		public IDictionary<string, string> Names { get { lock (gate) return users.Where(u => u.nameIds != null).ToDictionary(u => u.uid, u => u.name); } }
 		/// <summary>The stored session zips by uid.</summary>
@@ -335,6 +337,7 @@ namespace GameServer
 			User u = Find(c["username"]);
 			if (u == null) return Fail("unknown user");
 			u.deviceToken = c["deviceToken"];
+			OnDeviceToken?.Invoke(u.uid, u.deviceToken);
 			return Ok();
 		}
 

@@ -309,7 +309,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void The_victory_screen_takes_no_tap_in_the_frame_it_opens_as_its_start_waits_for_the_stars()
+	public void The_victory_screen_shows_and_takes_no_tap_in_the_frame_it_opens_as_its_start_waits_for_the_stars()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o1276"))
 		{
@@ -317,6 +317,8 @@ public class BattleTests
 			Auto(run);
 			BattleOver victory = null;
 			run.Until(() => (victory = Object.FindObjectOfType<BattleOver>()) != null, 150f);
+			// show lists it as a touch meets it: after its Start.
+			Assert.Contains(GameRun.PathOf(victory) + " [button, not interactable", run.Cmd("show"));
 			Assert.StartsWith("ignored", run.Cmd("call " + GameRun.PathOf(victory) + " BattleOver.OnClickBattleVictory"));
 		}
 	}
@@ -463,6 +465,8 @@ public class BattleTests
 		{
 			MeleeAttack strike = Fighters(Team.Left)[0].GetComponent<MeleeAttack>();
 			float speed = strike.velocity;
+			// The speed button shows once the start's countdown ends.
+			run.Until(() => Arena.animSpeedUpButton.gameObject.activeSelf);
 			run.Cmd("call ArenaManager.PauseGame");
 			PauseScreen pause = Object.FindObjectOfType<PauseScreen>();
 			float now = Time.time;
@@ -501,6 +505,7 @@ public class BattleTests
 			MeleeAttack strike = Fighters(Team.Left)[0].GetComponent<MeleeAttack>();
 			float speed = strike.velocity;
 			float[] steps = new float[3];
+			run.Until(() => Arena.animSpeedUpButton.gameObject.activeSelf);
 			for (int i = 0; i < steps.Length; i++)
 			{
 				Assert.StartsWith("called", run.Cmd("call BattleArena/animSpeedUpButton ArenaManager.IncreaseTimeScaleValue"));

@@ -88,6 +88,8 @@ public class CardsTests
 			ArenaManager arena = Find<ArenaManager>();
 			run.Until(() => SessionDb.DB.isHealTutorialDone && arena.ArenaGameUI.autoGame.activeSelf);
 			Assert.True(arena.animSpeedUpButton.gameObject.activeSelf);
+			// The lesson's text stands in the hint's panel, which a hide switches off.
+			Assert.Contains("HintPopUp/animationPanel/descriptionText: " + LocalizationManager.Instance.GetText("heal_tutorial"), run.Cmd("show"));
 			Assert.StartsWith("tapped", run.Cmd("tap GameUI/autoGame"));
 			Assert.True(arena.IsAutoPlayEnabled);
 		}

@@ -346,6 +346,32 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void A_level_1_player_whose_hero_has_the_tokens_to_train_opens_its_card_and_leaves_the_heroes_by_back()
+	{
+		// Where a new Knight player is at level 1: the tutorial's die and the Knight's free hero die gave 6 Might tokens,
+		// the upgrade lesson not yet had.
+		using (GameRun run = Returning(s =>
+		{
+			TutorialSession t = s.GetTutorialSession();
+			t.isCharacterGalleryTutorialCompleted = t.isCharacterUpgradeTutorialCompleted = false;
+			t.characterUpgradeTutorialCount = 0;
+			s.currency.Add(CurrencyType.Coins, 110);
+			s.AddToken(s.GetCharacterById("o1276").GetTokenID(), 6);
+		}))
+		{
+			CharacterInformationNew info = OpenHero(run, "Knight");
+			Assert.False(TutorialController.Instance.IsDynamicTutorialRunning);
+			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>().upgradeButton, "CharacterTrainingNew.RankUpButtonAction");
+			Assert.Equal(2, SessionDb.DB.GetCharacterById("o1276").rank);
+			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null && Object.FindObjectOfType<CharacterRankUpAnimation>() == null, 10f);
+			run.Press(info.transform.Find("CloseButton"), "CharacterInformationNew.DestroyScreen");
+			run.Wait(0.5f);
+			run.Press(UIManager.Instance.HudControllerInstance.BackButton.transform, "HudController.BackClick");
+			run.Until(() => Object.FindObjectOfType<CharacterGallery>() == null);
+		}
+	}
+
+	[Fact]
 	public void Tiering_a_hero_up_takes_the_cards_and_coins_of_the_next_tier()
 	{
 		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 2500); s.GetCharacterById("o545").collectedCardCount = 120; }))
@@ -355,6 +381,18 @@ public class HomeTests
 			Assert.Equal("oc71-o1013", mage.tier);
 			Assert.Equal(20, mage.collectedCardCount);
 			Assert.Equal(500, SessionDb.DB.currency.Get(CurrencyType.Coins));
+		}
+	}
+
+	[Fact]
+	public void A_tier_up_short_of_coins_names_the_coins_missing()
+	{
+		using (GameRun run = Returning(s => { s.currency.Add(CurrencyType.Coins, 1500); s.GetCharacterById("o545").collectedCardCount = 120; }))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			run.Press(training.tierUpButton, "CharacterTrainingNew.TierUpButtonAction");
+			Assert.Equal("oc71-o1012", SessionDb.DB.GetCharacterById("o545").tier);
+			Assert.Equal(LocalizationManager.Instance.GetText("youNeed") + " 500 Coins", training.levelUpAlert.GetComponent<LevelUpAlertView>().descriptionText.text);
 		}
 	}
 

@@ -47,17 +47,18 @@ public class ServicesTests
 	static string[] Records(GameRun run) { return run.Boot.Server.AnalyticsBatches.SelectMany(b => b).ToArray(); }
 
 	[Fact]
-	public void Opting_in_sends_the_first_push_token_to_the_server()
+	public void Opting_in_sends_the_device_push_token_to_the_server_and_keeps_the_first()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			WinFirstEpisode(run);
 			run.Press(OptInAlert(), "PushNotificationAlert.OnOkayButtonClicked");
-			FirebaseMessaging.TestSendToken("token-1");
+			// The service hands the device's token once the game registers.
 			run.Until(() => run.Boot.Server.DeviceTokens.ContainsKey(SKApiHandler.Instance.Username), 5f);
+			string token = run.Boot.Server.DeviceTokens[SKApiHandler.Instance.Username];
 			FirebaseMessaging.TestSendToken("token-2");
 			run.Wait(1f);
-			Assert.Equal("token-1", run.Boot.Server.DeviceTokens[SKApiHandler.Instance.Username]);
+			Assert.Equal(token, run.Boot.Server.DeviceTokens[SKApiHandler.Instance.Username]);
 			Assert.True(SessionDb.DB.isNotificationEnabled);
 		}
 	}

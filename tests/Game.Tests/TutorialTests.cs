@@ -272,6 +272,7 @@ public class TutorialTests
 			run.Until(() => (view = Find<DialogueView>()) != null, 30f);
 			Assert.Equal("Turn back! These woods belong to the dark.", view.descriptionText.text);
 			Assert.False(Arena.isBattleStarted);
+			Assert.DoesNotContain("animSpeedUpButton", run.Cmd("show"));
 			run.Press(view, "DialogueView.NextButtonClick");
 			DialogueView next = UIManager.Instance.DialogueControllerInstance.dialogueView;
 			Assert.NotEqual(view, next);

@@ -1,6 +1,9 @@
-// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): no token or message arrives unless a test sends one.
+// Stand-in for Firebase Cloud Messaging (Firebase.Messaging): a handler that subscribes to TokenReceived gets the
+// device's token on the next frame, as the service hands it after a registration (one token a data folder, as one an
+// install); no message arrives unless a test sends one.
 using System;
 using System.Collections.Generic;
+using System.IO;
 using UnityEngine;
 
 namespace Firebase.Messaging
@@ -24,14 +27,31 @@ namespace Firebase.Messaging
 
 	public static class FirebaseMessaging
 	{
-		static FirebaseMessaging() { FrameLoop.OnReset += () => { TokenReceived = null; MessageReceived = null; }; }
+		static FirebaseMessaging() { FrameLoop.OnReset += () => { tokenReceived = null; MessageReceived = null; }; }
 
-		public static event EventHandler<TokenReceivedEventArgs> TokenReceived;
+		static EventHandler<TokenReceivedEventArgs> tokenReceived;
+		public static event EventHandler<TokenReceivedEventArgs> TokenReceived
+		{
+			add
+			{
+				tokenReceived += value;
+				FrameLoop.pumps.Add(() => { value(null, new TokenReceivedEventArgs(DeviceToken())); return true; });
+			}
+			remove { tokenReceived -= value; }
+		}
 		public static event EventHandler<MessageReceivedEventArgs> MessageReceived;
 
 		/// <summary>Test hook: the device token arrives.</summary>
-		public static void TestSendToken(string token) { TokenReceived?.Invoke(null, new TokenReceivedEventArgs(token)); }
+		public static void TestSendToken(string token) { tokenReceived?.Invoke(null, new TokenReceivedEventArgs(token)); }
 		/// <summary>Test hook: a push message arrives with the given data.</summary>
 		public static void TestSendMessage(IDictionary<string, string> data) { MessageReceived?.Invoke(null, new MessageReceivedEventArgs(new FirebaseMessage { Data = data })); }
+
+		/// <summary>The token of this device, made at its first registration and kept in its data folder.</summary>
+		static string DeviceToken()
+		{
+			string file = Path.Combine(Application.DataDir, "push-token");
+			if (!File.Exists(file)) File.WriteAllText(file, Guid.NewGuid().ToString("N"));
+			return File.ReadAllText(file);
+		}
 	}
 }
