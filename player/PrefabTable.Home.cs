@@ -1,5 +1,6 @@
 // The home screens' prefabs: the story map (episode cards, battle nodes), squad selection, the hero gallery, hero
 // info and training with their pop-ups, artifacts and tricks, the profile, the rating prompt.
+using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -162,10 +163,10 @@ namespace Player
 				Child(go, "CloseButton", typeof(Button));
 			}));
 			Resources.RegisterPrefab("Prefabs/UI/Tutorial/LevelUpDialogueAlert", () => new GameObject("LevelUpDialogueAlert", typeof(LevelUpAlertView)));
-			Popup("Prefabs/UI/Characters/CharacterLevelUp", typeof(CharacterLevelUpAnimation));
-			Popup("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(CharacterLevelUpAnimation));
-			Popup("Prefabs/UI/Characters/CharacterRankUp", typeof(CharacterRankUpAnimation));
-			Popup("Prefabs/UI/Characters/CharacterTierUp", typeof(CharacterTierUpAnimation));
+			Popup("Prefabs/UI/Characters/CharacterLevelUp", typeof(CharacterLevelUpAnimation), "ChangeLevel", "ChangeStats");
+			Popup("Prefabs/UI/Characters/CharacterLevelUpWithOutRank", typeof(CharacterLevelUpAnimation), "ChangeLevel", "ChangeStats");
+			Popup("Prefabs/UI/Characters/CharacterRankUp", typeof(CharacterRankUpAnimation), "ChangeRank");
+			Popup("Prefabs/UI/Characters/CharacterTierUp", typeof(CharacterTierUpAnimation), "ChangeRank");
 			Resources.RegisterPrefab("Prefabs/UI/Characters/abilityLevelUp", () =>
 			{
 				GameObject root = new GameObject("abilityLevelUp", typeof(Animator), typeof(AbilityCellAnimation));
@@ -247,13 +248,15 @@ namespace Player
 			return wheel;
 		}
 
-		/// <summary>An upgrade pop-up: its clip plays on arrival and calls AnimationOver at its end.</summary>
-		static void Popup(string path, System.Type animation)
+		/// <summary>An upgrade pop-up: its clip plays on arrival, sends the events that write the values reached halfway and
+		/// calls AnimationOver at its end.</summary>
+		static void Popup(string path, System.Type animation, params string[] changes)
 		{
 			Resources.RegisterPrefab(path, () =>
 			{
 				GameObject root = new GameObject(System.IO.Path.GetFileName(path), typeof(AudioSource), typeof(Animator), animation);
-				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(2f, "AnimationOver", null));
+				root.GetComponent<Animator>().runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(changes.SelectMany(change => new object[] { 1f, change, null })
+					.Concat(new object[] { 2f, "AnimationOver", null }).ToArray()));
 				return root;
 			});
 		}

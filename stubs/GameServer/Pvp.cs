@@ -106,7 +106,7 @@ namespace GameServer
 		}
 
 		/// <summary>
-		/// A bot for a search: a PvP name of the name parts, the sender's level and event score (value), and a team of different
+		/// A bot for a search: a PvP name of the name parts that no user has, the sender's level and event score (value), and a team of different
 		/// heroes of the served game info (base type Hero only), as many as the hero count range sent allows (else heroesCount),
 		/// each at the highest level in the sender's team. It is kept by its name, so the battles reported against it are its own,
 		/// but it is no user: no search or leaderboard lists it.
@@ -120,7 +120,7 @@ namespace GameServer
 			IEnumerable<string> heroes = info.RootElement.GetProperty("characters").EnumerateArray()
 				.Where(h => h.GetProperty("baseCharacterTypes").EnumerateArray().All(t => t.GetString() == "Hero"))
 				.Select(h => h.GetProperty("id").GetString()).OrderBy(h => Random.Shared.Next()).Take(count);
-			User bot = new User { uid = "bot" + Guid.NewGuid().ToString("N")[..12], name = Compose(nameParts.Select(p => Random.Shared.Next(p.Length) + 1).ToArray()) };
+			User bot = new User { uid = "bot" + Guid.NewGuid().ToString("N")[..12], name = Compose(FreeNameIds()) };
 			byName[bot.uid] = bot;
 			bot.events[eventId] = new Entry { level = Int(c["playerLevel"]), score = Int(c["value"]), team = string.Join(",", heroes.Select(h => h + "|" + level)) };
 			return bot;

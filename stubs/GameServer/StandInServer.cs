@@ -367,15 +367,20 @@ namespace GameServer
 			return string.Join(" ", ids.Select((id, part) => id >= 1 && id <= nameParts[part].Length ? nameParts[part][id - 1] : "").Where(p => p != ""));
 		}
 
+		/// <summary>A random name-id triple whose name no user has (after 50 tries, any).</summary>
+		int[] FreeNameIds()
+		{
+			for (int tries = 0; ; tries++)
+			{
+				int[] pick = nameParts.Select(p => Random.Shared.Next(p.Length) + 1).ToArray();
+				if (tries > 50 || !NameTaken(Compose(pick), null)) return pick;
+			}
+		}
+
 		/// <summary>The user's saved name ids, or else a free random triple.</summary>
 		object UserNameIds(Call c)
 		{
-			int[] ids = Find(c["username"])?.nameIds;
-			for (int tries = 0; ids == null; tries++)
-			{
-				int[] pick = nameParts.Select(p => Random.Shared.Next(p.Length) + 1).ToArray();
-				if (tries > 50 || !NameTaken(Compose(pick), null)) ids = pick;
-			}
+			int[] ids = Find(c["username"])?.nameIds ?? FreeNameIds();
 			return Ok("pnId", ids[0].ToString(), "fnId", ids[1].ToString(), "lnId", ids[2].ToString());
 		}
 

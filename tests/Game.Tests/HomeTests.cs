@@ -297,9 +297,17 @@ public class HomeTests
 			Assert.Equal(tokens >= 5, training.trainButton.interactable);
 			if (training.trainButton.interactable) run.Press(training.trainButton, "CharacterTrainingNew.LevelUpButtonAction");
 			run.Wait(0.5f);
-			Assert.Equal(level, SessionDb.DB.GetCharacterById("o545").Level);
+			CharacterInfo mage = SessionDb.DB.GetCharacterById("o545");
+			Assert.Equal(level, mage.Level);
 			Assert.Equal(coinsLeft, SessionDb.DB.currency.Get(CurrencyType.Coins));
 			Assert.Equal(coins == 50, AlertText() == LocalizationManager.Instance.GetText("moreCoins"));
+			if (level == 2)
+			{
+				// Halfway through its clip, the pop-up turns to the level and health reached.
+				CharacterLevelUpAnimation popUp = Find<CharacterLevelUpAnimation>(run);
+				run.Wait(1f);
+				Assert.Equal(new[] { "2", mage.HealthForLevel(2).ToString() }, new[] { popUp.characterLevelText1.text, popUp.healthText.text });
+			}
 		}
 	}
 

@@ -52,7 +52,9 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			WinFirstEpisode(run);
-			run.Press(OptInAlert(), "PushNotificationAlert.OnOkayButtonClicked");
+			string alert = GameRun.PathOf(OptInAlert());
+			Assert.Contains(alert + "/OkayButton", run.Cmd("show"));
+			Assert.StartsWith("tapped", run.Cmd("tap " + alert + "/OkayButton"));
 			// The service hands the device's token once the game registers.
 			run.Until(() => run.Boot.Server.DeviceTokens.ContainsKey(SKApiHandler.Instance.Username), 5f);
 			string token = run.Boot.Server.DeviceTokens[SKApiHandler.Instance.Username];
@@ -79,7 +81,7 @@ public class ServicesTests
 		using (GameRun run = GameRun.ToMainMenu())
 		{
 			WinFirstEpisode(run);
-			run.Press(OptInAlert(), "PushNotificationAlert.OnAskMeLaterButtonClicked");
+			Assert.StartsWith("tapped", run.Cmd("tap " + GameRun.PathOf(OptInAlert()) + "/AskMeLaterButton"));
 			run.Wait(0.1f);
 			Assert.Equal(6, SessionDb.DB.notificationBarrier);
 			// The check the main screen makes when it opens again.
