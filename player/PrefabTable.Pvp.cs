@@ -110,6 +110,8 @@ namespace Player
 			GameObject root = new GameObject(name, typeof(T));
 			T screen = root.GetComponent<T>();
 			screen.BattleButton = Go(root, "BattleButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
+			// Off until a hero is in the squad, as in Squad<T>.
+			screen.BattleButton.interactable = false;
 			screen.cheatButton = Go(root, "cheatButton", typeof(Button), typeof(Animator)).GetComponent<Button>();
 			screen.AvailableCharacterCellCache = LiveHeroCell(Go(root, "Available"), "AvailableCharacterCellCache");
 			screen.SelectedHeroCellCache = LiveHeroCell(Go(root, "Squad"), "SelectedHeroCellCache");

@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Net.Http;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 /// <summary>
@@ -625,6 +626,29 @@ public class PvpTests
 			pvp.Run.Wait(2);
 			Assert.Equal(gems + 10, SessionDb.DB.currency.Get(CurrencyType.Gems));
 			Assert.True(Utility.IsLiveEventRewardCollected("o1701"));
+		}
+	}
+
+	[Fact]
+	public void An_empty_live_event_squad_saves_no_team_and_an_empty_stage_squad_starts_no_battle_and_takes_no_life()
+	{
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Run.Press(pvp.OpenLiveEvent("Trials").nextObject.transform, "LiveEventItemNew.OnCLickNext");
+			pvp.Run.Wait(1);
+			Button save = UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton;
+			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(save) + " CharacterSelectionLiveEventNew.OnNextButtonclick"));
+			foreach (string hero in new[] { "o545", "o2101" }) pvp.Pick(hero);
+			pvp.Run.Press(save, "CharacterSelectionLiveEventNew.OnNextButtonclick");
+			pvp.Run.Wait(1);
+			int lives = SessionDb.DB.currency.Get(CurrencyType.Lives);
+			pvp.Run.Press(UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).unlocked.transform, "BattleCell.OnClickSelectionScreen");
+			pvp.Run.Wait(1);
+			Button battle = UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButton;
+			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(battle) + " LiveCharacterSelectionNewV2.BattleButtonClick False"));
+			pvp.Run.Wait(2);
+			Assert.Null(UnityEngine.Object.FindObjectOfType<ArenaManager>());
+			Assert.Equal(lives, SessionDb.DB.currency.Get(CurrencyType.Lives));
 		}
 	}
 }
