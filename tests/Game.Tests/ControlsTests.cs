@@ -157,11 +157,7 @@ public class ControlsTests
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
-			pvp.Call(pvp.OpenLiveEvent("Trials"), "OnCLickNext");
-			pvp.Run.Wait(1);
-			pvp.Pick("o545");
-			pvp.Run.Press(Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
-			pvp.Run.Wait(1);
+			pvp.SaveSquad("Trials", "o545");
 			BattleCell[] stages = Object.FindObjectsOfType<BattleCell>();
 			Assert.Equal(new[] { "1", "2" }, stages.SelectMany(s => s.GetComponentsInChildren<Text>()).Select(t => t.text).OrderBy(t => t));
 			BattleCell open = stages.Single(s => s.unlocked.activeSelf), locked = stages.Single(s => s.locked.activeSelf);

@@ -130,23 +130,42 @@ public sealed class PvpRun : IDisposable
 		return UnityEngine.Object.FindObjectsOfType<LiveEventItemNew>().First(c => c.Title.text == name);
 	}
 
-	/// <summary>The squad of the event's card saved with those heroes, which opens the card's chapter.</summary>
-	public void SaveSquad(string name, params string[] squad)
+	/// <summary>The squad screen of the event's card, opened by its next button.</summary>
+	public CharacterSelectionLiveEventNew OpenEventSquad(string name)
 	{
 		Run.Press(OpenLiveEvent(name).nextObject.transform, "LiveEventItemNew.OnCLickNext");
 		Run.Wait(1);
+		return UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>();
+	}
+
+	/// <summary>The squad of the event's card saved with those heroes, which opens the card's chapter.</summary>
+	public void SaveSquad(string name, params string[] squad)
+	{
+		SaveSquad(OpenEventSquad(name), squad);
+	}
+
+	/// <summary>That squad screen's save with those heroes picked.</summary>
+	public void SaveSquad(CharacterSelectionLiveEventNew screen, params string[] squad)
+	{
 		foreach (string hero in squad) Pick(hero);
-		Run.Press(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
+		Run.Press(screen.BattleButton, "CharacterSelectionLiveEventNew.OnNextButtonclick");
 		Run.Wait(1);
+	}
+
+	/// <summary>The squad screen of the chapter's open stage.</summary>
+	public LiveCharacterSelectionNewV2 OpenStageSquad()
+	{
+		Run.Press(UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).unlocked.transform, "BattleCell.OnClickSelectionScreen");
+		Run.Wait(1);
+		return UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>();
 	}
 
 	/// <summary>From the event's chapter, the open stage with the given squad, fought to its result.</summary>
 	public BattleOver PlayStage(params string[] squad)
 	{
-		Run.Press(UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).unlocked.transform, "BattleCell.OnClickSelectionScreen");
-		Run.Wait(1);
+		LiveCharacterSelectionNewV2 screen = OpenStageSquad();
 		foreach (string hero in squad) Pick(hero);
-		Run.Press(UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButton, "LiveCharacterSelectionNewV2.BattleButtonClick", "False");
+		Run.Press(screen.BattleButton, "LiveCharacterSelectionNewV2.BattleButtonClick", "False");
 		ArenaManager arena = null;
 		Run.Until(() => (arena = UnityEngine.Object.FindObjectOfType<ArenaManager>()) != null && arena.isBattleStarted);
 		Fight(arena);
@@ -461,10 +480,9 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			pvp.Run.Press(pvp.OpenLiveEvent("Arena Cup").nextObject.transform, "LiveEventItemNew.OnCLickNext");
-			pvp.Run.Wait(1);
+			CharacterSelectionLiveEventNew squad = pvp.OpenEventSquad("Arena Cup");
 			pvp.Pick("o545");
-			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "SaveCharacters");
+			pvp.Call(squad, "SaveCharacters");
 			pvp.Run.Wait(1);
 			Assert.Equal("rival", GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
 			Assert.Contains("\"troop_string\":\"o545|1\"", pvp.Rival.Team("o1702", "o565|1"));
@@ -529,11 +547,10 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun("o1702"))
 		{
-			pvp.Run.Press(pvp.OpenLiveEvent("Arena Cup").nextObject.transform, "LiveEventItemNew.OnCLickNext");
-			pvp.Run.Wait(1);
+			CharacterSelectionLiveEventNew squad = pvp.OpenEventSquad("Arena Cup");
 			pvp.Pick("o545");
 			pvp.Server.Dispose();
-			pvp.Call(UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>(), "SaveCharacters");
+			pvp.Call(squad, "SaveCharacters");
 			pvp.Run.Wait(2);
 			Assert.Equal("No Internet", PvpRun.Alert.m_TextAlertTitle.text);
 			Assert.Null(GameManager.Instance.AsyncPVPControllerInstance.opponentUdid);
@@ -634,17 +651,11 @@ public class PvpTests
 	{
 		using (PvpRun pvp = new PvpRun())
 		{
-			pvp.Run.Press(pvp.OpenLiveEvent("Trials").nextObject.transform, "LiveEventItemNew.OnCLickNext");
-			pvp.Run.Wait(1);
-			Button save = UnityEngine.Object.FindObjectOfType<CharacterSelectionLiveEventNew>().BattleButton;
-			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(save) + " CharacterSelectionLiveEventNew.OnNextButtonclick"));
-			foreach (string hero in new[] { "o545", "o2101" }) pvp.Pick(hero);
-			pvp.Run.Press(save, "CharacterSelectionLiveEventNew.OnNextButtonclick");
-			pvp.Run.Wait(1);
+			CharacterSelectionLiveEventNew squad = pvp.OpenEventSquad("Trials");
+			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(squad.BattleButton) + " CharacterSelectionLiveEventNew.OnNextButtonclick"));
+			pvp.SaveSquad(squad, "o545", "o2101");
 			int lives = SessionDb.DB.currency.Get(CurrencyType.Lives);
-			pvp.Run.Press(UnityEngine.Object.FindObjectsOfType<BattleCell>().First(b => b.unlocked.activeSelf).unlocked.transform, "BattleCell.OnClickSelectionScreen");
-			pvp.Run.Wait(1);
-			Button battle = UnityEngine.Object.FindObjectOfType<LiveCharacterSelectionNewV2>().BattleButton;
+			Button battle = pvp.OpenStageSquad().BattleButton;
 			Assert.StartsWith("ignored", pvp.Run.Cmd("call " + GameRun.PathOf(battle) + " LiveCharacterSelectionNewV2.BattleButtonClick False"));
 			pvp.Run.Wait(2);
 			Assert.Null(UnityEngine.Object.FindObjectOfType<ArenaManager>());
