@@ -209,7 +209,9 @@ namespace Player
 			GameObject root = new GameObject("SpinWheelPanel", typeof(SpinWheel), typeof(Animator));
 			SpinWheel w = root.GetComponent<SpinWheel>();
 			w.spinAnimator = root.GetComponent<Animator>();
-			w.spinAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnTrigger("Back", Clip(0.5f, "Remove", null));
+			// Its opening sounds, then shows the close and lifts the HUD blocker (the spin lesson's hand the first time).
+			w.spinAnimator.runtimeAnimatorController = new RuntimeAnimatorController().OnEnter(Clip(0f, "WheelOpen", null, 0.5f, "LaunchCompleted", null))
+				.OnTrigger("Back", Clip(0.5f, "Remove", null));
 			GameObject wheel = Child(root, "Wheel");
 			w.sectorParent = Child(wheel, "Sectors", typeof(WheelBase)).transform;
 			w.sectorParent.GetComponent<WheelBase>().wheel = w;

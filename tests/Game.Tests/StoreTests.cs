@@ -326,6 +326,14 @@ public class StoreTests
 		return (won[0], after[won[0]] - before[won[0]]);
 	}
 
+	/// <summary>The rewards page's spin button, and the wheel it opens.</summary>
+	static SpinWheel OpenWheel(GameRun run)
+	{
+		run.Press(Object.FindObjectOfType<MainPanelRewards>().spinButton, "MainPanelRewards.OnClickSpin", "False");
+		run.Wait(1);
+		return Object.FindObjectOfType<SpinWheel>();
+	}
+
 	[Fact]
 	public void The_daily_wheel_gives_the_prize_it_stops_on_for_the_free_spin_then_for_gems()
 	{
@@ -333,9 +341,7 @@ public class StoreTests
 		{
 			// What a play has earned.
 			SessionDb.DB.currency.Set(CurrencyType.Gems, 10);
-			run.Press(Object.FindObjectOfType<MainPanelRewards>().spinButton, "MainPanelRewards.OnClickSpin", "False");
-			run.Wait(1);
-			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			SpinWheel wheel = OpenWheel(run);
 			int[] counts = { 200, 80, 8, 4 };
 			(int prize, int count) = Spin(run, wheel);
 			Assert.Equal(counts[prize], count);
@@ -350,15 +356,29 @@ public class StoreTests
 		}
 	}
 
+	/// <summary>The wheel's opening clip ends in LaunchCompleted, which shows its close, spins left or not.</summary>
+	[Fact]
+	public void A_wheel_opened_again_with_no_spin_left_shows_its_close_once_open_and_the_close_removes_it()
+	{
+		using (GameRun run = ReturningPlayer())
+		{
+			SpinWheel wheel = OpenWheel(run);
+			Spin(run, wheel);
+			run.Press(wheel.closeButton, "SpinWheel.CloseAction");
+			run.Wait(1);
+			run.Press(OpenWheel(run).closeButton, "SpinWheel.CloseAction");
+			run.Wait(1);
+			Assert.Null(Object.FindObjectOfType<SpinWheel>());
+		}
+	}
+
 	[Fact]
 	public void A_spin_counts_for_the_daily_quest_whose_reward_is_then_collected()
 	{
 		using (GameRun run = ReturningPlayer())
 		{
 			MainPanelRewards rewards = Object.FindObjectOfType<MainPanelRewards>();
-			run.Press(rewards.spinButton, "MainPanelRewards.OnClickSpin", "False");
-			run.Wait(1);
-			Spin(run, Object.FindObjectOfType<SpinWheel>());
+			Spin(run, OpenWheel(run));
 			DailyQuestActivity quest = SessionDb.DB.GetDailyQuestInfo().questActivityList.Single(q => q.questActivity == QuestActivity.Spin);
 			Assert.True(quest.isCompleted);
 			run.Press(rewards.dailyQuestButton, "MainPanelRewards.OnClickDailyQuest", "False");
@@ -406,9 +426,7 @@ public class StoreTests
 	{
 		using (GameRun run = ReturningPlayer())
 		{
-			run.Press(Object.FindObjectOfType<MainPanelRewards>().spinButton, "MainPanelRewards.OnClickSpin", "False");
-			run.Wait(1);
-			SpinWheel wheel = Object.FindObjectOfType<SpinWheel>();
+			SpinWheel wheel = OpenWheel(run);
 			Spin(run, wheel);
 			Assert.True(wheel.spinAdRewards.activeSelf);
 			run.Press(wheel.spinAdRewards.transform.Find("AdButton"), "SpinWheel.FreeWheelAdButton");
