@@ -345,10 +345,13 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
             effect.StartEffect();
         }
 
-        // Opponents are gathered around the shared critical AOE position rather than around the
-        // tapped target.
-        opponents = WizardController.OpponentsInRadius(effectRadius, wizard
-            .team, Globals.Instance.criticalAOEFXPos, wizard);
+        // Opponents are gathered around the point where the effect lands.
+        if (criticalFxType == Constants.CriticalFxType.AOEType)
+            opponents = WizardController.OpponentsInRadius(effectRadius, wizard
+                .team, Globals.Instance.criticalAOEFXPos, wizard);
+        else
+            opponents = WizardController.OpponentsInRadius(effectRadius, wizard
+                .team, attackTarget, wizard);
 
         // Stays zero when nobody is in range, which is fine because the loop below then never runs
         // a division.
@@ -501,6 +504,9 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
 
             animator.SetTrigger(triggerName);
             attackActive = true;
+
+            // Subscribed once when the attack starts; EndAttack removes it.
+            wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
         }
 
         // target is deferred until real impact time comes
@@ -510,10 +516,6 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
             // effect actually launches or hits.
             attackTarget = position;
         }
-
-        // Subscribed on every call, while EndAttack removes it only once, so repeated calls leave
-        // extra handlers.
-        wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
     }
 
 /// <summary>
