@@ -173,10 +173,9 @@ public class ATSoundManager
         else
         {
             audioSource.PlayDelayed(delay);
-            // In this branch the temporary object is destroyed after length + delay even when
-            // looping. A delayed looped effect therefore dies after one pass, and its list entries
-            // become null and are pruned later.
-            if (go != null)
+            // In this branch a temporary one-shot object is destroyed after length + delay. Looped
+            // ones stay until stopped and destroyed elsewhere.
+            if (go != null && !audioSource.loop)
                 GameObject.Destroy(go, audioClip.length + delay);
         }
         return audioSource;
@@ -197,13 +196,13 @@ public class ATSoundManager
             else {
                 clip = Resources.Load<AudioClip>(Path + key);
             }
-            // The fourth argument of the clip overload is the delay, so soundVol is passed as a
-            // delay in seconds. With the default 0.9, this call waits 0.9 s before playing.
-            PlaySound(audioSource, clip, isLoop, this.soundVol);
+            // The fourth argument of the clip overload is the delay, so no delay is passed and the
+            // sound plays at once.
+            PlaySound(audioSource, clip, isLoop);
         }
         else
         {
-            PlaySound(audioSource, tempData.Value, isLoop, this.soundVol);
+            PlaySound(audioSource, tempData.Value, isLoop);
         }
     }
 
@@ -420,7 +419,7 @@ public class ATSoundManager
         aggrigatedAudioSource.RemoveAll((AudioSource pSource) => pSource == null);
 
         // Find returns null when no tracked source has that clip name, and Pause(AudioSource) then
-        // throws. A tracked source with no clip also throws inside the lambda.
+        // does nothing. A tracked source with no clip still throws inside the lambda.
         Pause(aggrigatedAudioSource.Find((AudioSource pdata) => pdata.clip.name == clipName));
     }
     public void Pause(AudioClip clip)
@@ -433,7 +432,9 @@ public class ATSoundManager
 
     public void Pause(AudioSource source)
     {
-        source.Pause();
+        if (source != null) {
+            source.Pause();
+        }
     }
 
     public void PauseAllSound()
