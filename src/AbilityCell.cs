@@ -222,7 +222,7 @@ public class AbilityCell : MonoBehaviour
             }
             else if (i >= 3 && i < 6)
             {
-                float val = ((i - 4) * 150);
+                float val = ((i - 3) * 150);
                 float xVal = (val + staticObj.transform.localPosition.x);
                 float yVal = staticObj.transform.localPosition.y - 105.0f;
                 g.transform.localPosition = new Vector3(xVal, yVal, staticObj.transform.localPosition.z); 
