@@ -99,6 +99,8 @@ public class AbilityCellAnimation : MonoBehaviour
         {
             attackIcon1.sprite = Utility.GetImageFromPath("Images/UI/Ability/" + imageName + "_3");
             attackIcon2.sprite = Utility.GetImageFromPath("Images/UI/Ability/" + imageName + "_2");
+            attackIcon1.gameObject.SetActive(true);
+            attackIcon2.gameObject.SetActive(true);
         }
         else
         {
@@ -228,6 +230,10 @@ public class AbilityCellAnimation : MonoBehaviour
         {
             countText.transform.parent.gameObject.SetActive(false);
         }
+        else
+        {
+            countText.transform.parent.gameObject.SetActive(true);
+        }
 
         switch (attackInfo.triggerType)
         {
@@ -299,8 +305,10 @@ public class AbilityCellAnimation : MonoBehaviour
         string path = "UI/AbilityPanelIcons/action/";
         attackIcon1.sprite = Resources.Load<Sprite>(path + attackInfo.Damages[0].damageType.ToString());
         attackIcon1.SetNativeSize();
+        attackIcon1.gameObject.SetActive(true);
         path = "UI/AbilityPanelIcons/ability/";
         attackIcon2.sprite = Resources.Load<Sprite>(path + attackInfo.Damages[0].damageType.ToString());
+        attackIcon2.gameObject.SetActive(true);
 
         switch (attackInfo.triggerType)
         {
