@@ -159,9 +159,11 @@ public class AbilityLevelUpAnimation : MonoBehaviour {
         string path = "UI/AbilityPanelIcons/action/";
         attackIcon1.sprite = Resources.Load<Sprite>(path + attackInfo.Damages[0].damageType.ToString());
         attackIcon1.SetNativeSize();
+        attackIcon1.gameObject.SetActive(true);
 
         path = "UI/AbilityPanelIcons/ability/";
         attackIcon2.sprite = Resources.Load<Sprite>(path + attackInfo.Damages[0].damageType.ToString());
+        attackIcon2.gameObject.SetActive(true);
         activeAbilitybg.gameObject.SetActive(true);
 
         // Abilities aimed at enemies or an area get the red background; self, ally, center and any
