@@ -158,6 +158,7 @@ public class AchievementItem : MonoBehaviour
             }
             else
             {
+                reward2.SetActive(true);
                 reward1Count.text = arrRewardCount[0];
                 reward2Count.text = arrRewardCount[1];
 
@@ -271,6 +272,7 @@ public class AchievementItem : MonoBehaviour
             }
             else
             {
+                reward2.SetActive(true);
                 reward1Count.text = arrRewardCount[0];
                 reward2Count.text = arrRewardCount[1];
 
