@@ -533,13 +533,14 @@ public partial class ArenaManager : MonoBehaviour
                     }
                     else
                     {
-                        // The bundle loads asynchronously, so the dictionary stored below holds
-                        // whatever localDict was when the coroutine started, usually empty; the
-                        // callback only updates the local variable.
+                        // The bundle loads asynchronously, after the fighters are spawned, so
+                        // nothing is stored for it here; once it has loaded, its assets are given
+                        // to the spawned fighters of this id.
                         StartCoroutine(Assets.Instance.LoadBundle(bundlecode, () =>
                         {
-                            localDict = GetAssets(assetNames, bundlecode);
+                            SetLateBundleAssets(bundlecode, GetAssets(assetNames, bundlecode));
                         }));
+                        continue;
                     }
                 }
                 else
@@ -552,8 +553,9 @@ public partial class ArenaManager : MonoBehaviour
                     {
                         StartCoroutine(Assets.Instance.LoadBundle(bundlecode, () =>
                         {
-                            localDict = GetAssets(assetNames, bundlecode);
+                            SetLateBundleAssets(bundlecode, GetAssets(assetNames, bundlecode));
                         }));
+                        continue;
                     }
                 }
 
@@ -565,6 +567,25 @@ public partial class ArenaManager : MonoBehaviour
             }
         }
         return wizardControllersAssets;
+    }
+
+    /// <summary>
+    /// Gives a bundle that finished loading after spawning to the fighters already spawned from
+    /// it, as SpawnCharacters does for a bundle that was loaded in time.
+    /// </summary>
+    void SetLateBundleAssets(string bundlecode, Dictionary<string, UnityEngine.Object> assets)
+    {
+        if (assets == null)
+            return;
+        foreach (WizardController fighter in GetComponentsInChildren<WizardController>(true))
+        {
+            string id = fighter.id == "o1348" ? "o961" : fighter.id;
+            if (id == bundlecode && !fighter.IsTreasureChest)
+            {
+                setDataToCharacter(fighter, assets);
+                fighter.skAnimator.Initialize(true);
+            }
+        }
     }
 
     /// <summary>
