@@ -326,9 +326,9 @@ public partial class
 		if (characterInfo == null)
 			return;
 
-		// The name label is created only when replacedCharacterName is null or empty, and then
-		// gets that empty text.
-		if (string.IsNullOrEmpty(characterInfo.replacedCharacterName))
+		// The name label is created only when replacedCharacterName is set, and then shows that
+		// text.
+		if (!string.IsNullOrEmpty(characterInfo.replacedCharacterName))
 		{
 			GameObject characterNameText = Instantiate(characterNameCache);
 		
@@ -507,7 +507,7 @@ public partial class
 		for (int i = 0; i < activeAbilites.Count; i++) {
 			// Tricks are matched to active abilities by index. Any trick past the active count is
 			// never created here.
-			if (characterInfo.tricks != null && i < characterInfo.tricks.Length && characterInfo.tricks [i] != null && !String.IsNullOrEmpty (characterInfo.tricks [i].id)) { 
+			if (!GameManager.Instance.isFirstScene && characterInfo.tricks != null && i < characterInfo.tricks.Length && characterInfo.tricks [i] != null && !String.IsNullOrEmpty (characterInfo.tricks [i].id)) { 
 				
 				GameObject trickGO = UnityEngine.Object.Instantiate (Resources.Load ("Prefabs/GamePlay/Tricks/" + characterInfo.tricks [i].id)) as GameObject;
 
