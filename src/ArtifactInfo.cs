@@ -47,6 +47,8 @@ public class ArtifactInfo : AbilitiesModel
         result.artifactDamages = this.artifactDamages.ToList().ToArray();
         result.artifactTriggerType = this.artifactTriggerType;
         result.baseBonus = this.baseBonus;
+        result.chance = this.chance;
+        result.count = this.count;
         result.id = this.id;
         // Taken from the current localization rather than the source, so the copy's tag follows
         // the active language.
