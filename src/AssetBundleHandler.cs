@@ -148,7 +148,7 @@ public class AssetBundleHandler : MonoBehaviour
 		//Removing day old items from user saved list
 		savedBundlesList.list.ToList().ForEach(savedItem => 
 		{
-			if(savedItem.forceDownload && !savedItem.assetDownloaded)
+			if(savedItem.forceDownload)
 			{
 				mandateroyAssetsCount++;
 			}
@@ -294,8 +294,8 @@ public class AssetBundleHandler : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A details failure reruns the whole fetch. A bundle failure moves bundleIndex past the failed
-	/// bundle and continues with the next.
+	/// A details failure reruns the whole fetch. A bundle failure downloads the failed bundle again
+	/// and continues from there.
 	/// </summary>
 	void RetryForTheFailedRequest()
 	{
@@ -306,7 +306,6 @@ public class AssetBundleHandler : MonoBehaviour
 			break;
 
 			case BundleStatus.BUNDLE_DOWNLOAD_FAILED:
-				bundleIndex++;
 				DownloadPendingBundles ();
 			break;
 		}
@@ -546,6 +545,7 @@ public class AssetBundleHandler : MonoBehaviour
 			{
 				gameAssets.Dispose();
 				gameAssets = null;
+				currentLoadingBundles.Remove(bundleModel.bundleName);
 				Debug.LogError("BUNDLE ASSETS DOWNLOAD TIMEOUT** FAILED**<<" + bundleModel.bundleName + ">>");
 				currentlyFailedRequest = BundleStatus.BUNDLE_DOWNLOAD_FAILED;
 				SKStatusCallback (BundleStatus.BUNDLE_DOWNLOAD_FAILED);
@@ -672,6 +672,14 @@ public class AssetBundleHandler : MonoBehaviour
 
 				Debug.Log ("BUNDLE LOADED TO CACHE -->  << " + bundleName + ">>");
 			}
+			else
+			{
+				if(callBack != null)
+				{
+					callBack.Invoke(null);
+				}
+				currentLoadingBundles.Remove(bundleName);
+			}
 
 		} 
 		else 
@@ -735,6 +743,14 @@ public class AssetBundleHandler : MonoBehaviour
 					callBack.Invoke(bundleName);
 				}
 
+				currentLoadingBundles.Remove(bundleName);
+			}
+			else
+			{
+				if(callBack != null)
+				{
+					callBack.Invoke(null);
+				}
 				currentLoadingBundles.Remove(bundleName);
 			}
 		} 
