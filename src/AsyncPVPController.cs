@@ -61,6 +61,10 @@ public class AsyncPVPController : MonoBehaviour
     /// </summary>
     [SerializeField]
     private GameObject cell = null;
+    /// <summary>
+    /// Row copies currently shown in the list.
+    /// </summary>
+    private List<GameObject> cells = new List<GameObject>();
 
     public void OnPVPUserDetailsAction()
     {
@@ -155,9 +159,11 @@ public class AsyncPVPController : MonoBehaviour
                 responseObj.SetActive(false);
                 backButton.SetActive(true);
 
+                ClearCells();
                 Array.ForEach(battles, (battle) =>
                 {
                     GameObject obj = Instantiate(cell);
+                    cells.Add(obj);
                     obj.SetActive(true);
                     // Each copy is placed beside the template under the same parent, so it shows
                     // up in the same list layout.
@@ -187,9 +193,11 @@ public class AsyncPVPController : MonoBehaviour
                 responseObj.SetActive(false);
                 backButton.SetActive(true);
 
+                ClearCells();
                 Array.ForEach(users, (user) =>
                 {
                     GameObject obj = GameObject.Instantiate(cell);
+                    cells.Add(obj);
                     obj.SetActive(true);
                     obj.transform.parent = cell.transform.parent;
                     obj.transform.Find("Text").GetComponent<Text>().text = "udid: " + user.udid + "\nname: "
@@ -198,6 +206,18 @@ public class AsyncPVPController : MonoBehaviour
                 });
             }
         }));
+    }
+
+    private void ClearCells()
+    {
+        foreach (GameObject row in cells)
+        {
+            if (row != null)
+            {
+                Destroy(row);
+            }
+        }
+        cells.Clear();
     }
 
     /// <summary>
