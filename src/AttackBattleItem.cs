@@ -223,9 +223,9 @@ public class AttackBattleItem : MonoBehaviour {
 				// OpenNow unsubscribes itself from the alert before acting, so each alert triggers
 				// at most one purchase.
 				alert.AlertDismissAction += OpenNow;
-			} else {
-				// DiceCharInfo is still dereferenced here when it is null, because that case also
-				// falls into this branch.
+			} else if (DiceCharInfo != null) {
+				// This branch is reached only when a dice character exists and the gems held are
+				// fewer than the price.
 				GameManager.Instance.alertController.ShowCurrencyAlert (LocalizationManager.Instance.GetText ("alertTitle"), string.Empty, LocalizationManager.Instance.GetText ("moreGems"), AlertType.NotEnough, CurrencyType.Gems, (Utility.GetGemsForTimeInSecs (remainingTime, DiceCharInfo.speedUpFactor) - SessionDb.DB.currency.Get (CurrencyType.Gems)),0);
 			}
 
