@@ -75,6 +75,7 @@ public class AttackTrigger : MonoBehaviour
 	private Dictionary<WizardController, GameObject> enemyCircles = new Dictionary<WizardController, GameObject>();
 	private ArenaManager arenaManager;
 	private List<WizardController> meleeWizards = new List<WizardController>();
+	private bool? aoeColorInside;
 	public bool IsNonGestureAbility { get => isNonGestureAbility; set => isNonGestureAbility = value; }
 
 	private void Awake()
@@ -207,14 +208,24 @@ public class AttackTrigger : MonoBehaviour
 	}
 
     /// <summary>
-    /// This only resets when melee targets were collected. If meleeWizards is empty, the attack's
-    /// beam lines and totalWizardCount stay as they are.
+    /// This resets when melee targets were collected or a beam drag is active. Otherwise the
+    /// attack's beam lines and totalWizardCount stay as they are.
     /// </summary>
     private void OnGestureEndAbruptly()
     {
-        if (meleeWizards.Count > 0)
+        if (meleeWizards.Count > 0 || touchDragActive)
         {
 			meleeWizards.Clear();
+			if (touchDragActive)
+			{
+				touchDragActive = false;
+				beamCount = 1;
+				beamEnemy.Clear();
+				DestroyBeamTrail();
+				DestroyEnemyCircles();
+				dragCircle.SetActive(false);
+				gestureRecognizer.OnGamePaused(false);
+			}
 			if(attack is MeleeAttack)
             {
 				(attack as MeleeAttack).ResetBeamLines();
@@ -317,13 +328,17 @@ public class AttackTrigger : MonoBehaviour
 		if (touchDragAOEActive)
 		{
 			circle.GetComponent<SpriteRenderer>().sprite = (insideArea ? greenCircle : redCircle);
-			if (insideArea)
+			if (aoeColorInside != insideArea)
 			{
-				ChangeColor(GestureColor.Green);
-			}
-			else
-			{
-				ChangeColor(GestureColor.Red);
+				aoeColorInside = insideArea;
+				if (insideArea)
+				{
+					ChangeColor(GestureColor.Green);
+				}
+				else
+				{
+					ChangeColor(GestureColor.Red);
+				}
 			}
 		}
 	}
@@ -648,6 +663,7 @@ public class AttackTrigger : MonoBehaviour
 				if (triggerType == TriggerType.Enemy)
 				{
 					touchDragAOEActive = true;
+					aoeColorInside = null;
 				}
 				else
 				{
