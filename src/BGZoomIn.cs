@@ -164,8 +164,8 @@ public class BGZoomIn : MonoBehaviour {
 			tex2dList.Add (tex2d);
 		}
 		if (arenaManager != null) {
-			// Indexed by the current wave, so with no per-wave list only wave 0 finds an entry.
-			setBackground (tex2dList [arenaManager.currentWaveID]);
+			// Indexed by the current wave; with no per-wave list the single entry is used.
+			setBackground (tex2dList [Mathf.Min (arenaManager.currentWaveID, tex2dList.Count - 1)]);
 		}
 		// After the game ends, every per-wave bundle is unloaded once the current background has
 		// been applied.
@@ -297,7 +297,7 @@ public class BGZoomIn : MonoBehaviour {
 			// Between waves, a background other than the current one is drawn at random; with none
 			// left, the background stays as it is.
 			arenaManager.NewWaveCreated ();
-			string[] bgList = System.Array.FindAll<string> (arenaManager.combatInfo.backgroundCodes, (string bg) => {
+			string[] bgList = System.Array.FindAll<string> (arenaManager.combatInfo.backgroundCodes ?? new string[0], (string bg) => {
 				return bg != backgroundBundleName;
 			});
 			if (bgList != null && bgList.Length > 0) {
@@ -308,7 +308,7 @@ public class BGZoomIn : MonoBehaviour {
 	}
 
 	string GetAllBGsforBattle () {
-		string[] bgList = System.Array.FindAll<string> (arenaManager.combatInfo.backgroundCodes, (string bg) => {
+		string[] bgList = System.Array.FindAll<string> (arenaManager.combatInfo.backgroundCodes ?? new string[0], (string bg) => {
 			return bg != backgroundBundleName;
 		});
 		if (bgList != null && bgList.Length > 0) {
