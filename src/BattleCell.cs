@@ -66,7 +66,7 @@ public class BattleCell : MonoBehaviour
 		}
 		// Completed overrides the unlocked view but never the locked one, because a locked cell
 		// with stars still passes through here.
-		if (_completed)
+		if (_completed && !isLocked)
 		{
 			unlocked.SetActive(false);
 			locked.SetActive(false);
