@@ -210,6 +210,7 @@ public class BattleOver : MonoBehaviour
 					// Auto-wins skip all progress storage, show 3 stars and only check for an
 					// episode unlock.
 					SetStars(3);
+					isAlreadyOver = Utility.IsStoryModeBattleCompleted(RewardsHandler.Instance.episodeCode, RewardsHandler.Instance.battleCode);
 					SetNextEpisodeCode ();
 				}
 			} else {
@@ -996,7 +997,7 @@ public class BattleOver : MonoBehaviour
 			case "oc71":
 				CombatReward characterReward = GetCharacterReward (rewardInfo);
 				if (characterReward != null) {
-					CharacterInfo charID = SessionDb.DB.GetCharacterById (rewardInfo.id);
+					CharacterInfo charID = SessionDb.DB.GetCharacterById (characterReward.id);
 					if (charID == null) {
 						charID = SessionDb.DB.GetLockedCharacterById (characterReward.id);
 						if (charID == null) {
@@ -1245,7 +1246,7 @@ public class BattleOver : MonoBehaviour
 				if(tmp.IsCustomCharacter)
 					continue;
 				CharacterInfo charInfo = SessionDb.DB.GetCharacterById (id);
-				if ((charInfo == null) || (charInfo.tresureChest.Count == 0))
+				if ((charInfo != null) && (charInfo.tresureChest.Count == 0))
 				{
 					eligibleCharacters.Add (id);
 				}
