@@ -245,6 +245,9 @@ public class BattleRewards : MonoBehaviour{
                 case "oc24":
                     ac_RewardReveal = Resources.Load("Sounds/UI/ui_battle rewards_hero unlock") as AudioClip;
                     ac_RewardClaim = Resources.Load("Sounds/UI/dice_collect to inventory") as AudioClip;
+                    // The card animations show this reward's count.
+                    _rewardCode = reward.id;
+                    _rewardCount = reward.rewardCount;
 
                     CharacterInfo info = SessionDb.DB.GetCharacterById(reward.id);
                     if (info != null)
@@ -298,12 +301,12 @@ public class BattleRewards : MonoBehaviour{
                                         info = SessionDb.DB.GetCharacterById(reward.id);
                                         info.collectedCardCount = info.collectedCardCount - tierCardReq;
                                         isAdded = true;
-                                        isCardUnlockAnimation = true;
+                                        ShowCharacterUnlockAnimation(info);
                                     }
                                     else
                                     {
                                         reward.id = info.id;
-                                        isCardRankAnimation = true;
+                                        ShowCharacterRankAnimation(info);
                                         isAdded = false;
                                     }
                                 }
@@ -322,12 +325,13 @@ public class BattleRewards : MonoBehaviour{
                     ac_RewardReveal = Resources.Load("Sounds/UI/ui_battle rewards_hero unlock") as AudioClip;
                     ac_RewardClaim = Resources.Load("Sounds/UI/dice_collect to inventory") as AudioClip;
                     // GetCharacterReward returns a new reward whose id is the rolled character.
-                    // The character lookup just below still uses reward.id, the tier code, so in
-                    // practice the locked-character path is the one taken.
+                    // The character lookup just below uses that rolled id.
                     CombatReward rewardReference = GetCharacterReward(reward);
                     if (rewardReference != null)
                     {
-                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(reward.id);
+                        _rewardCode = rewardReference.id;
+                        _rewardCount = rewardReference.rewardCount;
+                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(rewardReference.id);
                         if (charInfo == null)
                         {
                             charInfo = SessionDb.DB.GetLockedCharacterById(rewardReference.id);
@@ -356,13 +360,14 @@ public class BattleRewards : MonoBehaviour{
                                                       charTier.tiersRequirements.Count <= 0 ? -1 : charTier.tiersRequirements[0].cardCount;
                                     if (tierCardReq > 0)
                                     {
-                                        Utility.AddCardToCharacter(charInfo, reward.rewardCount, "Battle");
+                                        Utility.AddCardToCharacter(charInfo, rewardReference.rewardCount, "Battle");
                                         if (charInfo.collectedCardCount >= tierCardReq)
                                         {
                                             Utility.UnlockCharacter(charInfo);
                                             charInfo = SessionDb.DB.GetCharacterById(rewardReference.id);
                                             charInfo.collectedCardCount = charInfo.collectedCardCount - tierCardReq;
                                             isAdded = true;
+                                            ShowCharacterUnlockAnimation(charInfo);
                                         }
                                         else
                                         {
@@ -381,7 +386,7 @@ public class BattleRewards : MonoBehaviour{
                         else
                         {
                             rewardReference.id = charInfo.id;
-                            Utility.AddCardToCharacter(charInfo, reward.rewardCount, "Battle");
+                            Utility.AddCardToCharacter(charInfo, rewardReference.rewardCount, "Battle");
                             ShowCharacterRankAnimation(charInfo);
                         }
                     }
@@ -515,7 +520,7 @@ public class BattleRewards : MonoBehaviour{
 	{
         GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Button_Tap_Effect);
         CancelInvoke("TapAction");
-        // After Skip, taps do nothing. The rewards were already credited, and CancleButtonClic
+        // After Skip, taps do nothing. CancleButtonClic credits the rewards not yet started and
         // leads to the chest.
         if (isSkipButtonClick)
         {
@@ -1579,7 +1584,7 @@ public class BattleRewards : MonoBehaviour{
                     CombatReward rewardReference = GetCharacterReward(reward);
                     if (rewardReference != null)
                     {
-                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(reward.id);
+                        CharacterInfo charInfo = SessionDb.DB.GetCharacterById(rewardReference.id);
                         if (charInfo == null)
                         {
                             charInfo = SessionDb.DB.GetLockedCharacterById(rewardReference.id);
@@ -1608,7 +1613,7 @@ public class BattleRewards : MonoBehaviour{
                                                       charTier.tiersRequirements.Count <= 0 ? -1 : charTier.tiersRequirements[0].cardCount;
                                     if (tierCardReq > 0)
                                     {
-                                        Utility.AddCardToCharacter(charInfo, reward.rewardCount, "Battle");
+                                        Utility.AddCardToCharacter(charInfo, rewardReference.rewardCount, "Battle");
                                         if (charInfo.collectedCardCount >= tierCardReq)
                                         {
                                             Utility.UnlockCharacter(charInfo);
@@ -1633,7 +1638,7 @@ public class BattleRewards : MonoBehaviour{
                         else
                         {
                             rewardReference.id = charInfo.id;
-                            Utility.AddCardToCharacter(charInfo, reward.rewardCount, "Battle");
+                            Utility.AddCardToCharacter(charInfo, rewardReference.rewardCount, "Battle");
                             ShowCharacterRankAnimation(charInfo);
                         }
                     }
@@ -1665,6 +1670,11 @@ public class BattleRewards : MonoBehaviour{
 
     public void CancleButtonClic()
     {
+        if (tempInstantRewards.Count > 0)
+        {
+            GiveInstantRewards();
+            tempInstantRewards.Clear();
+        }
         LaunchChest();
     }
 }
