@@ -432,7 +432,7 @@ public partial class BeamAOEAttack : MonoBehaviour, IAttack
     {
         // The single hit comes half a second after the beam's loop begins.
         yield return new WaitForSeconds(0.5f);
-        if (opponents.Length > 0)
+        if (opponent == null && opponents.Length > 0)
         {
             opponent = opponents[0];
         }
@@ -477,10 +477,9 @@ public partial class BeamAOEAttack : MonoBehaviour, IAttack
             {
                 wizard.arenaManager.strategyHintHandler.ShowStrategyHelp(wizard, StrategyHintHandler.StrategyHintType.DontWasteOnMovedOpponent);
             }
-            // ForceEndAttack runs only when there is a target. With no opponent the attack is left
-            // active until something else ends it.
-            ForceEndAttack();
         }
+        // ForceEndAttack runs whether or not there is a target, so the attack always ends.
+        ForceEndAttack();
     }
 
     public bool LateExecute
@@ -556,7 +555,9 @@ public partial class BeamAOEAttack : MonoBehaviour, IAttack
                 attackTarget = (Vector2)opponent.CurrentBasePosition + new Vector2(pos.x, pos.y) - new Vector2(opponent.transform.position.x, opponent.transform.position.y);
             }
         }
-        ActuallyAttackAtPosition(attackTarget);
+        // The chosen target is passed on, so it stays the target even where the aim point (a
+        // shield's edge) has no fighter under it.
+        ActuallyAttackAtPosition(attackTarget, opponent);
 
 
     }
