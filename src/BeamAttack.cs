@@ -288,8 +288,8 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 			tapToBlockEffectPrefab =  Resources.Load("Prefabs/GamePlay/TapToBlock") as GameObject;
 		}
 
-		// The speed-up methods divide this stored value. Example: an original duration of 4
-		// becomes 1 under double speed and 0.5 under triple speed.
+		// The speed-up methods divide this stored value. Example: an original duration of 6
+		// becomes 3 under double speed and 2 under triple speed.
 		defaultAttackDuration = attackDuration;
 	}
 
@@ -1105,11 +1105,11 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 
     public void DoubleSpeedUpAnimation()
     {
-        attackDuration = defaultAttackDuration / defaultAttackDuration;
+        attackDuration = defaultAttackDuration / 2f;
     }
 
     public void TrippleSpeedUpAnimation()
     {
-        attackDuration = defaultAttackDuration / (defaultAttackDuration * 2);
+        attackDuration = defaultAttackDuration / 3f;
     }
 }
