@@ -45,10 +45,10 @@ public class Bezier
     {
         // Tweens a value from 0 to 1 with linear ease, so curve parameter t tracks elapsed time
         // evenly.
-        myTween = DOTween.To(() => 0, t =>
+        myTween = DOTween.To(() => 0f, t =>
         {
             targetTransform.localPosition = GetBezierPointAtTime(t);
-        }, 1, time).SetEase(Ease.Linear);
+        }, 1f, time).SetEase(Ease.Linear);
 
         myTween.OnStart(() => OnStart?.Invoke());
         // Reports 0..1 progress of the tween, not distance travelled along the curve.
