@@ -25,17 +25,23 @@ public partial class BezierMovement
     private Vector2 controlPoint1, controlPoint2, controlPoint3, controlPoint4;
     private Vector2 destPosition;
     private float deltaTime;
+    private float stepTime;
+    private bool isHalfDoneCalled;
     public void Update()
     {
         if (!isTargetReached)
         {
+            stepTime = Time.deltaTime;
             MoveObjectAlongTheCurve();
         }
     }
     public IEnumerator UpdateWithFrameRate(float frameRate)
     {
+        float lastStepTime = Time.time;
         while (!isTargetReached && isRunning)
         {
+            stepTime = Time.time - lastStepTime;
+            lastStepTime = Time.time;
             MoveObjectAlongTheCurve();
             yield return new WaitForSeconds(frameRate);
         }
@@ -65,6 +71,7 @@ public partial class BezierMovement
         dotCount = 0;
         currentDotPosition = dots[dotCount];
         isTargetReached = false;
+        isHalfDoneCalled = false;
         // Estimates flight time from horizontal distance only: a gap of 18 at speed 9 gives 2
         // seconds.
         totalTimeTaken=Mathf.Abs(destPosition.x - objectTransform.position.x) / moveSpeed;
@@ -104,7 +111,7 @@ public partial class BezierMovement
     {
         if (targetTransform != null)
         {
-            targetTransform.transform.position = Vector3.MoveTowards(targetTransform.transform.position, currentDotPosition, moveSpeed * Time.deltaTime);
+            targetTransform.transform.position = Vector3.MoveTowards(targetTransform.transform.position, currentDotPosition, moveSpeed * stepTime);
             if (targetTransform.transform.position == currentDotPosition && dotCount < dots.Count)
             {
                 currentDotPosition = dots[dotCount++];
@@ -113,11 +120,12 @@ public partial class BezierMovement
             {
                 currentDotPosition = destPosition;
             }
-            deltaTime += Time.deltaTime;
-            // Fires on every frame once elapsed time is within 0.08 s of a third of
-            // totalTimeTaken, so the callback can run many times.
-            if ((totalTimeTaken / 3) - deltaTime < 0.08f && halfDoneCallBack != null)
+            deltaTime += stepTime;
+            // Fires once, when elapsed time first comes within 0.08 s of a third of
+            // totalTimeTaken.
+            if (!isHalfDoneCalled && (totalTimeTaken / 3) - deltaTime < 0.08f && halfDoneCallBack != null)
             {
+               isHalfDoneCalled = true;
                halfDoneCallBack();
             }
             // Finishing uses a 0.1 tolerance because exact equality with destPosition may never
