@@ -79,8 +79,8 @@ public class BonusRewardItem : MonoBehaviour {
 
                 string icon = "UI/Icons/" + m_Code + "_" + levelValue;
                 m_Icon.sprite = Resources.Load<Sprite>(icon);
-                // Throws if level is null, even though the parse above allows it.
-                if (level.CompareTo("0") == 0)
+                // Only a level of exactly "0" hides the star; a null level is allowed here too.
+                if (string.Equals(level, "0"))
                 {
                     go_XpStar.SetActive(false);
                 }
