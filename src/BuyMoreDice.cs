@@ -75,9 +75,9 @@ public class BuyMoreDice : MonoBehaviour
                 offerIcon.sprite = Utility.GetIconsImage("o1398_1");
             }
             offerIcon.SetNativeSize();
+            inappController = GameManager.Instance.GetComponent<InappController>();
             if (storeInfo.costUsd > 0)
             {
-                inappController = GameManager.Instance.GetComponent<InappController>();
                 // Subscribes only for paid offers; OnDestroy and a successful purchase remove this
                 // handler.
                 inappController.InAppPurchaseAction += onInappResult;
@@ -326,6 +326,7 @@ public class BuyMoreDice : MonoBehaviour
         }
         else
         {
+            offerInfo = null;
             leftTime = (int) TimeCalculation.GetTotalRemainingSeconds(timeForEvent);
         }
 
