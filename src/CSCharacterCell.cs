@@ -376,7 +376,7 @@ public class CSCharacterCell : MonoBehaviour, IPointerUpHandler, IPointerDownHan
         {
             rankText.text = count.ToString();
         }
-        if (rankUpgradeObject.activeSelf)
+        if (characterData != null && rankUpgradeObject.activeSelf)
         {
             int tokenCount = SessionDb.DB.GetTokenCount(characterData.GetTokenID());
             if (characterData.collectedCardCount >= characterData.RankCardMaxCount && characterData.Rank < characterData.maxrank)
