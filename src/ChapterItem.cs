@@ -46,11 +46,13 @@ public class ChapterItem : MonoBehaviour
             }
             else
             {
-                // The callback runs after the coroutine finishes, but the sprite line below runs
-                // at once, with asset still null.
+                // The callback runs after the coroutine finishes, so the sprite is created there.
                 StartCoroutine(Assets.Instance.LoadBundle(episodeCode, () => {
                     asset = Assets.Instance.GetAssetFromBundle(episodeCode, episodeCode + i + "_" + _chapterNo) as Texture2D;
+                    icon.sprite = Sprite.Create(asset, new Rect(0, 0, asset.width, asset.height), Vector2.one * .5f, 100);
+                    icon.SetNativeSize();
                 }));
+                return;
             }
             icon.sprite = Sprite.Create(asset, new Rect(0, 0, asset.width, asset.height), Vector2.one * .5f, 100);
         }
