@@ -241,9 +241,9 @@ public class CharacterItem : MonoBehaviour
 		setRaceUI ();
 		ShowHand ();
 
-		// The tier is split here before any null check on it; only the session record itself is
-		// checked for null.
-		if(unlockedCharacterSessionData != null && !string.IsNullOrEmpty(unlockedCharacterSessionData.tier.Split('-')[1]) && unlockedCharacterSessionData.Level > 0)
+		// The tier must be present and contain a '-' before its code part is read; the session
+		// record itself is checked for null first.
+		if(unlockedCharacterSessionData != null && !string.IsNullOrEmpty(unlockedCharacterSessionData.tier) && unlockedCharacterSessionData.tier.Contains("-") && !string.IsNullOrEmpty(unlockedCharacterSessionData.tier.Split('-')[1]) && unlockedCharacterSessionData.Level > 0)
 		{
 			tierInfo = GameDb.DB.GetTierById (unlockedCharacterSessionData.tier.Split ('-') [1]);
 			if(tierInfo != null)
