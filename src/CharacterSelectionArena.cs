@@ -352,7 +352,13 @@ public class CharacterSelectionArena : CharacterSelectionNewV2
         {
             if (newHeroCell.sCharacterType == WizardController.CharacterType.Any || newHeroCell.sCharacterType == data.characterType)
             {
+                string previousCode = newHeroCell.CharacterCode;
                 newHeroCell.InIt(characterCode, data, this, true, false);
+                newHeroCell.slotFilled = true;
+                availableCharactersInfo.Remove(data);
+                CharacterInfo previousInfo = allCharacterInfo.Find(c => c.id == previousCode);
+                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
+                    availableCharactersInfo.Add(previousInfo);
                 int characterIndex = newHeroCell.transform.GetSiblingIndex();
                 // Sibling index minus one becomes the squad slot, so the template cell must stay
                 // the first child of this parent; a cell at sibling index 0 would write to index
