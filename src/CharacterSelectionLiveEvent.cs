@@ -343,6 +343,18 @@ public class CharacterSelectionLiveEvent : CharacterSelectionNewV2
 		BattleButton.interactable = false;
 		BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Disabled");
 		enemiesAvgPower = 0.0f;
+		enemiesInfo.Clear();
+		if (EnemyCellCache != null)
+		{
+			foreach (Transform child in EnemyCellCache.transform.parent)
+			{
+				if (child.gameObject != EnemyCellCache)
+				{
+					Destroy(child.gameObject);
+				}
+			}
+			EnemyCellCache.SetActive(true);
+		}
 		PowerUpText.text = "0";
 
 		// Only the unlock handler is removed here. The LastDialogueRemoved handler stays attached
