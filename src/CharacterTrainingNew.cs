@@ -93,7 +93,8 @@ public class CharacterTrainingNew : MonoBehaviour
 
         // Tier ids have the form "prefix-id" and only the part after the dash is looked up. A
         // string with no dash throws IndexOutOfRangeException at [1].
-        if (string.IsNullOrEmpty(characterInfo.characterSessionInfo.tier.Split('-')[1]) == false
+        if (characterInfo.characterSessionInfo != null
+            && string.IsNullOrEmpty(characterInfo.characterSessionInfo.tier.Split('-')[1]) == false
             && characterInfo.characterCurrentLevel > 0)
         {
             tierInfo = GameDb.DB.GetTierById(characterInfo.characterSessionInfo.tier.Split('-')[1]);
@@ -128,7 +129,7 @@ public class CharacterTrainingNew : MonoBehaviour
         levelUpAlert.SetActive(false);
 
         // With no session info the hero is not owned, so only the background and the lock overlay
-        // stay visible. Note that the tier lookups above already dereference characterSessionInfo.
+        // stay visible. The tier lookups above skip characterSessionInfo when it is null.
         if (characterInfo.characterSessionInfo == null)
         {
             foreach (Transform item in transform)
@@ -206,7 +207,8 @@ public class CharacterTrainingNew : MonoBehaviour
 
     void SetTierData()
     {
-        if (string.IsNullOrEmpty(characterInfo.characterSessionInfo.tier.Split('-')[1]) == false
+        if (characterInfo.characterSessionInfo != null
+            && string.IsNullOrEmpty(characterInfo.characterSessionInfo.tier.Split('-')[1]) == false
             && characterInfo.characterCurrentLevel > 0)
         {
             // Tier-up costs come from the next tier's data, not the current tier's.
@@ -538,7 +540,7 @@ public class CharacterTrainingNew : MonoBehaviour
             AchievementsController.Instance.AddCountForType(Achievements_Type.AnyCharacter, Achievements_SubType.LevelUp, 1);
         }
 
-        StartCoroutine(SetProgress(characterInfo.characterCurrentLevel, characterMaxLevelsUp, barRect));
+        StartCoroutine(SetProgress(characterInfo.characterCurrentLevel + 1, characterMaxLevelsUp, barRect));
 
         GameObject upAnim = null;
         // Levels below the rank-up unlock level use the popup variant that has no rank section.
@@ -639,7 +641,7 @@ public class CharacterTrainingNew : MonoBehaviour
             // XP and the next cost are read from the pre-increment rank, so these lines must stay
             // above the increment further down.
             rankUpXP += tierInfo.RankRequirements(characterInfo.characterCurrentRank).xpValue;
-            StartCoroutine(SetProgress(characterInfo.characterCurrentRank, characterMaxRankUp, rankBarRect));
+            StartCoroutine(SetProgress(characterInfo.characterCurrentRank + 1, characterMaxRankUp, rankBarRect));
 
             UIManager.Instance.isCharacterUpgradeInProcess = true;
 
@@ -772,7 +774,7 @@ public class CharacterTrainingNew : MonoBehaviour
             tierUpXp += tierInfoNext.tiersRequirements != null && tierInfoNext.tiersRequirements.Count > 0
                 ? tierInfoNext.tiersRequirements[0].xpValue
                 : 0;
-            StartCoroutine(SetProgress(characterInfo.characterTier, characterMaxTierUp, tierBarRect));
+            StartCoroutine(SetProgress(characterInfo.characterTier + 1, characterMaxTierUp, tierBarRect));
 
             UIManager.Instance.isCharacterTierUpInProcess = true;
             tierUpAnim.transform.GetComponent<CharacterTierUpAnimation>()
@@ -935,6 +937,8 @@ public class CharacterTrainingNew : MonoBehaviour
                     ? CurrencyType.Coins
                     : CurrencyType.Gems,
                 levelUpCoins, "CharacterUpgrade");
+            totalGemsCount = SessionDb.DB.currency.Get(CurrencyType.Gems);
+            totalCoinsCount = SessionDb.DB.currency.Get(CurrencyType.Coins);
             characterInfo.characterCurrentLevel += 1;
             // Tokens are removed by adding a negative amount for this hero's token id.
             SessionDb.DB.AddToken(characterInfo.characterSKInfo.GetTokenID(), -levelUpTockens);
@@ -997,6 +1001,8 @@ public class CharacterTrainingNew : MonoBehaviour
         }
     }
 
+    Dictionary<RectTransform, float> barLengths = new Dictionary<RectTransform, float>();
+
     IEnumerator SetProgress(int count, int totalCount, RectTransform progress)
     {
         // Fraction of the bar to fill, capped at 1. With count 3 and totalCount 7, percent is
@@ -1008,11 +1014,19 @@ public class CharacterTrainingNew : MonoBehaviour
             percent = 1.0f;
         }
 
-        // Target local x is -m + m*percent, where m is the bar's current anchored offset length.
+        // Target local x is -m + m*percent, where m is the bar's anchored offset length as first
+        // measured for this bar.
         // With m = 200 and percent 0.5 the bar moves to x = -100, and at percent 1 it moves to 0.
         // Despite its name, the value is a position, not a time.
-        float duration = -progress.anchoredPosition.magnitude +
-                         progress.anchoredPosition.magnitude * percent;
+        float length;
+        if (!barLengths.TryGetValue(progress, out length))
+        {
+            length = progress.anchoredPosition.magnitude;
+            barLengths[progress] = length;
+        }
+
+        float duration = -length +
+                         length * percent;
         // The move waits 1.2 seconds so it starts after the upgrade popup has begun.
         yield return new WaitForSeconds(1.2f);
         iTween.MoveTo(progress.gameObject,
