@@ -86,8 +86,8 @@ public partial class CombatAI: MonoBehaviour {
 	public virtual void HandleAttack () {
 		var didAttack = ActuallyHandleAttack ();
 		if (!didAttack) {
-			// A failed attack is retried on the next frame via Invoke.
-			Invoke("HandleAttack", 0.0f);
+			// A failed attack is retried after a 0.8 to 2.0 s delay via the timer.
+			attackDelay.StartTimer(0.8f + UnityEngine.Random.value*1.2f);
 		}
 	}
 	public virtual WizardController[] GetSomeOpponents (WizardController.Team triggerTeam) {
