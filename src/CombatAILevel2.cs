@@ -133,10 +133,9 @@ public class CombatAILevel2 : CombatAI
                                                     // the earlier sort.
                                                     var opponent = opponents[0];
                                                     // The primary target's whole team is fetched again,
-                                                    // dead members included. Dead or null entries are
-                                                    // filtered out later at the FindAll on
-                                                    // finalOpponents.
+                                                    // keeping only living, non-null members.
                                                     opponents = WizardController.FindAll(opponent.team);
+                                                    opponents = Array.FindAll(opponents, obj => obj != null && !obj.IsDead);
 
                                                     var opponentDictionary = new Dictionary<WizardController, float>();
                                                     foreach (var o in opponents)
@@ -147,7 +146,7 @@ public class CombatAILevel2 : CombatAI
                                                             opponentDictionary.Add(o, distance);
                                                         }
                                                     }
-                                                        opponentDictionary.OrderBy(arg1 => arg1.Value);
+                                                        var sortedOpponents = opponentDictionary.OrderBy(arg1 => arg1.Value);
                                                     // The fixed size of 5 leaves unused slots as null.
                                                     // The FindAll below strips them, along with any dead
                                                     // wizards.
@@ -156,7 +155,7 @@ public class CombatAILevel2 : CombatAI
                                                     maxCombo--;
                                                     var index = 1;
 
-                                                    foreach (var o in opponentDictionary)
+                                                    foreach (var o in sortedOpponents)
                                                     {
                                                         if (maxCombo == 0)
                                                             break;
@@ -409,7 +408,7 @@ public class CombatAILevel2 : CombatAI
         if (opponents == null || opponents.Length == 0)
             return new WizardController[0];
 
-        return opponents.Select(o => UnityEngine.Random.Range(0, 1) < 0.5f ? o : null).ToArray();
+        return opponents.Select(o => UnityEngine.Random.value < 0.5f ? o : null).ToArray();
     }
     
     public override bool ActuallyHandleAttack()
