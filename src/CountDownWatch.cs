@@ -112,6 +112,7 @@ public class CountDownWatch : MonoBehaviour
         if (IsWatchRunning)
         {
             IsWatchRunning = false;
+            isTimerRunning = false;
         }
     }
 
