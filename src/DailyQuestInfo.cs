@@ -86,7 +86,7 @@ public class DailyQuestInfo : ATBaseModel
     }
 
     /// <summary>
-    /// Saves only the id and per-activity state; every list entry must be non-null here.
+    /// Saves only the id and per-activity state; a null entry is saved as an empty object.
     /// </summary>
     public override JSONObject ToJsonObject()
     {
@@ -99,7 +99,7 @@ public class DailyQuestInfo : ATBaseModel
             for (int i = 0; i < questActivityList.Count; i++)
             {
                 DailyQuestActivity activity = questActivityList[i];
-                JSONObject jsonActivity = activity.ToJsonObject();
+                JSONObject jsonActivity = activity != null ? activity.ToJsonObject() : new JSONObject(JSONObject.Type.OBJECT);
                 jsonActivities.Add(jsonActivity);
             }
             jsonObj.AddField("activities", jsonActivities);
