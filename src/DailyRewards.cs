@@ -403,9 +403,9 @@ public class DailyRewards : MonoBehaviour
             }
             int showOfferLevel = (int)db.showOfferLevel;
             int showEpisodeIndex = (int)db.showEpisodeIndex;
-            // If the list is empty, Range returns 0 and the index into storeInfoList throws.
+            // If the list is empty, Range returns 0 and no offer is picked from storeInfoList.
             int index1 = UnityEngine.Random.Range(0, storeInfoList.Count);
-            StoreInfo storeInfo = storeInfoList[index1];
+            StoreInfo storeInfo = storeInfoList.Count > 0 ? storeInfoList[index1] : null;
             // The very first offer shown is always "o1920", never a random pick.
             if (!db.isPackOfferShown)
             {
@@ -421,7 +421,7 @@ public class DailyRewards : MonoBehaviour
             }
             // Shown once per session flag (isQuitPackOfferShown), and only once the level or
             // episode threshold is reached.
-            if (!Utility.IsParentShowing(storeInfo) && Utility.IsValid(storeInfo) && !db.isQuitPackOfferShown && (currentEpisodeIndex >= 1 && num >= showOfferLevel || currentEpisodeIndex > 1 || num > 4))
+            if (storeInfo != null && !Utility.IsParentShowing(storeInfo) && Utility.IsValid(storeInfo) && !db.isQuitPackOfferShown && (currentEpisodeIndex >= 1 && num >= showOfferLevel || currentEpisodeIndex > 1 || num > 4))
             {
                 GameObject starterPack = null;
                 Dictionary<string, UnityEngine.Texture2D[]> offerBannerAssets = LoadOfferPackAssetFromBundle.Instance.GetOfferBannerAssets();
