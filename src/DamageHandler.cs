@@ -40,7 +40,7 @@ public class DamageHandler : MonoBehaviour
     }
 
     private void Wizard_OnDeath(WizardController wizard) {
-        runningEffects.ForEach(delegate(IEffect effect) {
+        new List<IEffect>(runningEffects).ForEach(delegate(IEffect effect) {
             if (effect != null)
             {
                 runningEffects.Remove(effect);
@@ -130,9 +130,8 @@ public class DamageHandler : MonoBehaviour
         if (opponent != null)
         {
             DamageHandler opponentDamageHandler = opponent.GetComponent<DamageHandler>();
-            // This sets the critical flag on the opponent's handler, while IsCriticalAvailable
-            // below reads this handler, which CheckIfCriticalAvailable has just reset to false.
-            CheckIfCriticalAvailable(opponentDamageHandler);
+            // This rolls the critical flag on this handler, which IsCriticalAvailable below reads.
+            CheckIfCriticalAvailable(this);
             if (IsCriticalAvailable)
             {
                 // The critical bonus is the type-advantage bonus applied to characterDamage, not
