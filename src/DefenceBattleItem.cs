@@ -236,6 +236,12 @@ public class DefenceBattleItem : MonoBehaviour
 	/// </summary>
 	public void OnClickClaim() {
 
+        if (claimStarted)
+        {
+            return;
+        }
+        claimStarted = true;
+        CancelInvoke("updateLiveEventTimerText");
         string[] charArray = null;
         ArenaInfo arenaInfo = SessionDb.DB.GetArenaById(battleInfo.arenaId);
         if (arenaInfo != null && arenaInfo.liveEventCharList != null)
@@ -358,6 +364,7 @@ public class DefenceBattleItem : MonoBehaviour
 
 	 Image[] rewardImages;
 	CombatReward[] combatRewards;
+	bool claimStarted;
 
 	/// <summary>
 	/// Object codes not listed here are ignored without granting anything.
