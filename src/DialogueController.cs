@@ -40,7 +40,7 @@ public class DialogueController
     }
 
     /// <summary>
-    /// Unlike the single-item overload, null entries inside the list are queued.
+    /// Like the single-item overload, null entries inside the list are skipped.
     /// </summary>
     public void AddDialougedata(List<DialogueData> data)
     {
@@ -48,7 +48,10 @@ public class DialogueController
         {
             for (int i = 0; i < data.Count; i++)
             {
-                _dialogueDataQueue.Enqueue(data[i]);
+                if (data[i] != null)
+                {
+                    _dialogueDataQueue.Enqueue(data[i]);
+                }
             }
         }
     }
