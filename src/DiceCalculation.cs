@@ -107,21 +107,24 @@ public class DiceCalculation
             if (rankupRewardList.Count > 0)
             {
                 // This is added before the loop, so it counts toward the 3 to 4 total.
-                newRewards.Add(GetRankUpReward());
+                CombatReward rankupReward = GetRankUpReward();
+                if (rankupReward != null)
+                {
+                    newRewards.Add(rankupReward);
+                }
             }
 
             //Random special reward from all characters
-            while (newRewards.Count < randomRewardCount)
+            while (newRewards.Count < randomRewardCount && secondReward.Count > 0)
             {
-                // When the pool runs out, count is 0, Random.Range returns 0, and the index below
-                // throws. The loop relies on the pool holding enough distinct ids.
+                // The loop stops early when the pool runs out of distinct rewards.
                 int count = secondReward.Count;
                 int randomNum = UnityEngine.Random.Range(0, count);
                 CombatReward dict = secondReward[randomNum];
                 newRewards.Add(dict);
 
                 //remove dict type reward from list
-                secondReward.RemoveAll(child => child.id == dict.id);
+                secondReward.RemoveAll(child => child.id == dict.id && child.categoryCode == dict.categoryCode);
             }
         return newRewards;
     }
@@ -135,11 +138,15 @@ public class DiceCalculation
     {
         List<CombatReward> orderedList = new List<CombatReward>();
         // Keeps only candidates whose tier has a treasure character in the session. If none
-        // remain, the index below fails on an empty list.
+        // remain, no reward is returned.
         orderedList = rankupRewardList.FindAll(r =>
         {
             return SessionDb.DB.GetTreasureCharacterInfoByTier("oc71-"+r.id).Count > 0;
         });
+        if (orderedList.Count == 0)
+        {
+            return null;
+        }
         float totalPer = 0f;
         orderedList.ForEach((r) => { totalPer += r.distributionPercentage; });
         foreach(CombatReward combatReward in orderedList)
@@ -404,14 +411,17 @@ public class DiceCalculation
                     charactersCount = SessionDb.DB.GetAllCharacters().ToList().Count - 1;   //-1 To remove Youngji from count.
                 }
 
-                // Clamped to the number of characters actually available. If that number is 0, the
-                // division below throws.
+                // Clamped to the number of characters actually available. If that number is 0, no
+                // copies are added.
                 if (charactersCount < combatReward.characterCount)
                 {
                     combatReward.characterCount = charactersCount;
                 }
 
-                combatReward.rewardCount = combatReward.rewardCount / combatReward.characterCount;
+                if (combatReward.characterCount > 0)
+                {
+                    combatReward.rewardCount = combatReward.rewardCount / combatReward.characterCount;
+                }
                 for (int j = 0; j < combatReward.characterCount; j++)
                 {
                     chosenList.Add(combatReward);
