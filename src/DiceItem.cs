@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -329,12 +330,12 @@ public class DiceItem : MonoBehaviour
                 tutorialHand.transform.SetAsLastSibling();
 
                 TutorialStep step = TutorialController.Instance.GetDynamicStepForName("DiceReward");
-                // Expects the position as "x,y". float.Parse uses the current culture, so a comma
-                // decimal separator would break this parsing.
+                // Expects the position as "x,y". The values are parsed with the invariant culture,
+                // so the device locale does not affect this parsing.
                 string posX = step.position.Split(',')[0];
                 string posY = step.position.Split(',')[1];
-                float positionX = float.Parse(posX);
-                float positionY = float.Parse(posY);
+                float positionX = float.Parse(posX, CultureInfo.InvariantCulture);
+                float positionY = float.Parse(posY, CultureInfo.InvariantCulture);
                 Vector2 pos = new Vector2(positionX, positionY);
                 tutorialHand.transform.GetComponent<RectTransform>().anchoredPosition = pos;
                 tutorialHand.transform.Find("Parent").GetComponent<Animator>().SetTrigger("Tap");
