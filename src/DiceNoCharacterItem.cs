@@ -212,15 +212,16 @@ public class DiceNoCharacterItem : MonoBehaviour
 			AnalyticsManager.FireAnalyticsEvent("Tap_Dice_Speedup", (Dictionary<string, object>)openNowClickDict);
 
 			UIManager.Instance.HudControllerInstance.UpdateDiceText();
-			// The object is destroyed before the Invoke. AddDiceList runs one second later to
-			// rebuild the panel's list.
-			Destroy(gameObject);
+			// The object is hidden before the Invoke. AddDiceList runs one second later to
+			// destroy it and rebuild the panel's list.
+			gameObject.SetActive(false);
 			Invoke("AddDiceList", 1.0f);
 		}
 	}
 
 	void AddDiceList()
 	{
+		Destroy(gameObject);
 		_dicePanel.SetTreasureDiceContent();
 	}
 
