@@ -526,7 +526,7 @@ public class DicePanel : MonoBehaviour
             ShowOfferPack(true);
         }
 
-        if (SessionDb.DB.isBattleDefeatTutorial && UIManager.Instance.HudControllerInstance.BackButton.transform.gameObject.activeInHierarchy && CanShowCharacterGalleryTutorial())
+        if (SessionDb.DB.isBattleDefeatTutorial && (UIManager.Instance.HudControllerInstance == null || UIManager.Instance.HudControllerInstance.BackButton.transform.gameObject.activeInHierarchy) && CanShowCharacterGalleryTutorial())
         {
             GameObject obj = Globals.Instance.tutorialHandObject;
             if (obj == null)
@@ -1042,7 +1042,7 @@ public class DicePanel : MonoBehaviour
             int episodeLevel = (int)sessionDb.showEpisodeIndex;
 
             int randomIndex = UnityEngine.Random.Range(0, activeOffers.Count);
-            StoreInfo offerInfo = activeOffers[randomIndex];
+            StoreInfo offerInfo = activeOffers.Count > 0 ? activeOffers[randomIndex] : null;
             
             // The first time, the fixed offer replaces the random pick, and the flag makes sure
             // that happens only once.
@@ -1060,7 +1060,7 @@ public class DicePanel : MonoBehaviour
                 sessionDb.showEpisodeIndex = episodeIndex;
             }
 
-            if (!Utility.IsParentShowing(offerInfo) && Utility.IsValid(offerInfo) && !sessionDb.isQuitPackOfferShown)
+            if (offerInfo != null && !Utility.IsParentShowing(offerInfo) && Utility.IsValid(offerInfo) && !sessionDb.isQuitPackOfferShown)
             {
                 if ((episodeIndex >= 1 && levelIndex >= offerLevel) || (episodeIndex > 1 || levelIndex > 4))
                 {
