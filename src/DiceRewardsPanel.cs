@@ -1324,6 +1324,24 @@ public class DiceRewardsPanel : MonoBehaviour
 			{
 				Dictionary<string, System.Object> diceInfo = _dicesList[0] as Dictionary<string, System.Object>;
 				_rewardsList = diceInfo["Rewards"] as List<CombatReward>;
+				DiceCalculation diceCalculation = new DiceCalculation();
+				_rewardsList = diceCalculation.GetFinalRewardList(_rewardsList);
+				if (diceInfo.ContainsKey("TreasureDiceInfo"))
+				{
+					diceCode = (diceInfo["TreasureDiceInfo"] as TreasureDiceInfo).tresureCode;
+					if (!SessionDb.DB.isMightTokenCollected && diceCode == Constants.LootDice)
+					{
+						_rewardsList = CreateLootDiceReward();
+					}
+					else if (!SessionDb.DB.isSimpleLootDiceTutorial && diceCode == Constants.SimpleLootDice)
+					{
+						_rewardsList = CreateSimpleLootDiceReward();
+					}
+				}
+				if (_rewardsList != null)
+				{
+					SortRewardList();
+				}
 				isDraggingAllowed = true;
 				if (diceInfo.ContainsKey("CharacterCode"))
 				{
@@ -1898,9 +1916,10 @@ public class DiceRewardsPanel : MonoBehaviour
 
             // Every reward not yet shown is rolled, resolved and granted here, the same way the
             // animated path does it.
-            for (int i = 0; i < _rewardsDupList.Count; i++)
+            List<CombatReward> pendingRewards = new List<CombatReward>(_rewardsDupList);
+            for (int i = 0; i < pendingRewards.Count; i++)
 			{
-				CombatReward reward = _rewardsDupList[i];
+				CombatReward reward = pendingRewards[i];
 				string catCode = reward.categoryCode;
 				string objCode = reward.id;
 
@@ -2135,11 +2154,12 @@ public class DiceRewardsPanel : MonoBehaviour
                         {
                             consolidatedReward.id = charInfo.id;
                         }
-                        // Card rewards are fully handled above, so the currency and token switch
-                        // is skipped for them.
-                        continue;
                     }
-                    switch (objCode)
+                    // Card, unlock and dice rewards are fully handled above, so the currency and
+                    // token switch is skipped for them.
+                    continue;
+                }
+                switch (objCode)
                     {
                         case Constants.CoinsCode:
                             SessionDb.DB.currency.Add(CurrencyType.Coins, reward.rewardCount);
@@ -2239,7 +2259,6 @@ public class DiceRewardsPanel : MonoBehaviour
 					}
                 
 				}
-			}
 		}
 	}
 
