@@ -67,7 +67,8 @@ public class EffectManager : MonoBehaviour
 
     public List<IEffect> GetAllImpactEffect()
     {
-        // effectList is never cleared, so repeated calls append the same effects again.
+        // effectList is rebuilt on each call from the effects still tracked.
+        effectList.Clear();
         foreach(GameObject item in effectGoList)
         {
             effectList.Add(item.GetComponent<IEffect>());
