@@ -133,7 +133,7 @@ public class EnemyInfoUI : MonoBehaviour
         int i = 0;
         for (int j = 0; j < abilities.Length; j++)
         {
-            AttackInfo ability = abilities[i];
+            AttackInfo ability = abilities[j];
             if (ability != null && i < abilities.Length)
             {
                 EnemyAbilityCell enemyAbility = Instantiate(EnemyAbilityCell).GetComponent<EnemyAbilityCell>();
