@@ -6,7 +6,7 @@ using System.Linq;
 [Serializable]
 public class EpisodeInfo : ATBaseModel
 {
-    public CombatStat[] battles;
+    public CombatStat[] battles = new CombatStat[0];
     public string parentCode;
     public int uiOrder;
     public List<ChapterStat> chapterStatsList = new List<ChapterStat>();
@@ -62,7 +62,7 @@ public class EpisodeInfo : ATBaseModel
     public override JSONObject ToJsonObject()
     {
         JSONObject obj = base.ToJsonObject();
-        // Throws if battles is null. With no battles the "stars" key is left out entirely.
+        // With no battles the "stars" key is left out entirely.
         if (battles.Length > 0)
         {
             JSONObject starsJson = new JSONObject(JSONObject.Type.ARRAY);
