@@ -336,10 +336,14 @@ public partial class EpisodeItem:MonoBehaviour
             }
             else
             {
-                // The loaded texture is assigned to asset only inside the callback. The null check
-                // below runs before that, so on this path the image stays unchanged.
+                // The loaded texture is assigned to asset only inside the callback, so the image
+                // is applied there once the bundle has loaded.
                 StartCoroutine(Assets.Instance.LoadBundle(_episodeCode,()=> { 
                     asset = Assets.Instance.GetAssetFromBundle(_episodeCode, _episodeCode + "_1") as Texture2D; 
+                    if (asset != null)
+                    {
+                        episodeImage.sprite = Sprite.Create(asset, new Rect(0f, 0f, asset.width, asset.height), Vector2.one * 0.5f, 100f);
+                    }
                 }));
             }
         }
