@@ -26,6 +26,10 @@ public class EpisodesContent : MonoBehaviour
     /// </summary>
     private IEnumerator Initialize()
     {
+        foreach (Transform oldItem in transform)
+        {
+            Destroy(oldItem.gameObject);
+        }
         int count = 1;
         bool isLocked = false;
         List<EpisodeInfo> episodesDict = GameDb.DB.GetAllEpisodes().ToList();
