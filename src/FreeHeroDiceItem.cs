@@ -213,13 +213,13 @@ public class FreeHeroDiceItem : MonoBehaviour
 			if (UIManager.Instance.HudControllerInstance != null) {
 				UIManager.Instance.HudControllerInstance.UpdateDiceText ();
 			}
-			StartCoroutine (AddDiceList ());
+			_dicePanel.StartCoroutine (AddDiceList ());
 		}
 	}
 
 	/// <summary>
-	/// Destroy takes effect at the end of the frame, and the coroutine stops with the object, so
-	/// the code after the wait may never run.
+	/// Destroy takes effect at the end of the frame; the coroutine runs on the dice panel, so
+	/// the code after the wait still runs.
 	/// </summary>
 	IEnumerator AddDiceList ()
 	{
@@ -243,7 +243,7 @@ public class FreeHeroDiceItem : MonoBehaviour
 				RewardsSession.Instance.AddTreasureDiceCount (1, "FreeHeroDice");
 				sessionDb.isHeroDiceClaim = true;
 				CancelInvoke ("UpdateTimer");
-				StartCoroutine (AddDiceList ());
+				_dicePanel.StartCoroutine (AddDiceList ());
 				SetUI ();
 				if (alert != null) {
 					alert.AlertDismissAction -= OpenNow;
