@@ -496,8 +496,8 @@ public class GameUI : MonoBehaviour
         artifacto669GameObjects.SetActive(false);
         artifacto671GameObjects.SetActive(false);
 
-        // artifacts is used here without the null check above, so a null array throws.
-        for (int i = 0; i < artifacts.Length; i++)
+        // A null artifacts array leaves every artifact object hidden.
+        for (int i = 0; artifacts != null && i < artifacts.Length; i++)
         {
             if (artifacts[i] != null)
             {
@@ -616,7 +616,7 @@ public class GameUI : MonoBehaviour
 
         wavePanelAnimator.gameObject.SetActive(true);
         // waveNumber equal to the toggle count still passes this test. It falls into the last
-        // branch and indexes past the end.
+        // branch, which marks the last toggle completed.
         if (waveToggles != null && waveToggles.Length > 0 && waveNumber <= waveToggles.Length)
         {
             if (waveNumber == 0)
@@ -650,15 +650,15 @@ public class GameUI : MonoBehaviour
             }
             else
             {
-                Image i = (Image)waveToggles[waveNumber].graphic;
+                Image i = (Image)waveToggles[waveNumber - 1].graphic;
                 if (i != null && waveCompletedSprite != null)
                 {
                     i.overrideSprite = waveCompletedSprite;
-                    waveToggles[waveNumber].isOn = true;
+                    waveToggles[waveNumber - 1].isOn = true;
 
                     if (waveBackground != null && waveBackground.Length > 0)
                     {
-                        waveBackground[waveNumber].GetComponent<RectTransform>().sizeDelta = new Vector2(75, 75);
+                        waveBackground[waveNumber - 1].GetComponent<RectTransform>().sizeDelta = new Vector2(75, 75);
                     }
                 }
             }
@@ -774,10 +774,15 @@ public class GameUI : MonoBehaviour
                             upcomingWizard = leftWizards[1];
                         }
 
+                        if (upcomingWizard == null)
+                        {
+                            return;
+                        }
+
                         StartCoroutine(ShowCharacterAnimation());
 
-                        // This throws if upcomingWizard is still null, which happens when the only
-                        // candidate is a treasure chest.
+                        // upcomingWizard is set here, as the case where the only candidate is a
+                        // treasure chest returns above.
                         if (!upcomingWizard.AttackReady)
                         {
                             OnCharacterDeSelected();
@@ -1117,9 +1122,9 @@ public class GameUI : MonoBehaviour
                 else
                 {
                     // A Damage ability followed by a Shield damage uses the DamageAOE icon.
-                    // Otherwise the file is named after the first damage type. This line expects
-                    // at least one damage entry.
-                    iconSprite = Resources.Load<Sprite>("UI/AbilityPanelIcons/action/" + (isAoe == false ? info.Damages[0].damageType.ToString() : "DamageAOE"));
+                    // Otherwise the file is named after the first damage type. An ability with no
+                    // damage entry gets no icon.
+                    iconSprite = info.Damages.Length == 0 ? null : Resources.Load<Sprite>("UI/AbilityPanelIcons/action/" + (isAoe == false ? info.Damages[0].damageType.ToString() : "DamageAOE"));
                 }
 
                 // A basic Damage gesture ability gets the BasicDamage icon, overriding the
@@ -1434,8 +1439,8 @@ public class GameUI : MonoBehaviour
                     AbilityTurnData ability = abilityTurn;
                     // The incoming entry's turn count is added to the stored one, and the incoming
                     // entry replaces it. Example: stored 2, incoming 1, stored result 3. If no
-                    // entry for this ability exists, Find returns null and the next line throws.
-                    ability.turnCount = ability.turnCount + abilityTurnData.turnCount;
+                    // entry for this ability exists, the incoming entry is added as it is.
+                    ability.turnCount = ability.turnCount + (abilityTurnData != null ? abilityTurnData.turnCount : 0);
                     abilityTurns.Remove(abilityTurnData);
                     abilityTurns.Add(ability);
 
