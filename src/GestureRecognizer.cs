@@ -435,7 +435,7 @@ public partial class GestureRecognizer : MonoBehaviour
 
       Vector2 normalized = (gesturePositionList[index2] - meanPositon).normalized;
       Vector2 normalized2 = (gesturePositionList[previousIndex2] - meanPositon).normalized;
-      float dot = Vector2.Dot(normalized, normalized2);
+      float dot = Mathf.Clamp(Vector2.Dot(normalized, normalized2), -1f, 1f);
       totalAngle += Mathf.Acos(dot);
     }
     totalAngle = Mathf.Abs(totalAngle);
