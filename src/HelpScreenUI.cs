@@ -351,8 +351,8 @@ public class HelpScreenUI : MonoBehaviour
         tutorialArrow.transform.localPosition = (displayPoint);
     }
     /// <summary>
-    /// Only when arrowEnable is true is the overlay itself activated; the enable argument is not
-    /// read, so EnableArrow(true) hides the arrow.
+    /// Only when arrowEnable is true is the overlay itself activated; otherwise the arrow follows
+    /// the enable argument.
     /// </summary>
     public void EnableArrow(bool enable, bool arrowEnable = false)
     {
@@ -363,7 +363,7 @@ public class HelpScreenUI : MonoBehaviour
         }
         else
         {
-            tutorialArrow.gameObject.SetActive(arrowEnable);
+            tutorialArrow.gameObject.SetActive(enable);
         }
     }
 
