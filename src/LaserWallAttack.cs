@@ -318,12 +318,12 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
 
             attackTarget = targetPos;
             this.opponents = opponents;
-        }
 
-        // Runs even when the attack did not start, so it copies whatever opponents the last
-        // started attack stored, and it subscribes to tap-to-block on every call.
-        wizardsBehaviour = this.opponents;
-        wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+            // Runs only when the attack starts, so it copies the opponents just stored and
+            // subscribes to tap-to-block once per attack.
+            wizardsBehaviour = this.opponents;
+            wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+        }
     }
 
 	void OnActivateTapToBlock(TapToBlockType type)
@@ -398,9 +398,9 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
                     continue;
                 }
 
-                // The hit test compares x only in the increasing direction, so it matches the
-                // rightward sweep of the Left team.
-                if (pos.x >= opponent.transform.position.x)
+                // The hit test compares x along the sweep direction given by teamsign, so it
+                // matches the sweep of either team.
+                if (pos.x * teamsign >= opponent.transform.position.x * teamsign)
                 {
                     hashSet.Add(opponent);
                     DamageOpponent(opponent);
