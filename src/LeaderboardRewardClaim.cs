@@ -12,7 +12,7 @@ public class LeaderboardRewardClaim : MonoBehaviour
     public Text UserRankText;
     public GameObject ClaimButton;
     /// <summary>
-    /// These defaults of rank 15 out of 50 apply whenever ownData is null. totalUser is never
+    /// userRank is only used when ownData is set; with no ownData no rewards apply. totalUser is never
     /// updated from data.
     /// </summary>
     private int userRank = 15;
@@ -28,11 +28,19 @@ public class LeaderboardRewardClaim : MonoBehaviour
         {
             userRank = ownData.pvpRank;
         }
+        else
+        {
+            isRewardClaimed = true;
+        }
         // Keeps only rewards whose type list contains the player's reward category, which is
         // derived from rank and total users.
-        typeRewards = info.arenaRewards.Where(entity => entity.allType.Contains(Utility.GetUserRewardCategory(info, userRank, totalUser))).ToList();
+        typeRewards = ownData == null ? new List<ArenaRewards>() : info.arenaRewards.Where(entity => entity.allType.Contains(Utility.GetUserRewardCategory(info, userRank, totalUser))).ToList();
         liveEventInfo = info;
         setUI(isRewardClaimed);
+        if(ownData == null)
+        {
+            UserRankText.text = string.Empty;
+        }
     }
 
     void setUI(bool isRewardClaimed)
