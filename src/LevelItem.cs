@@ -304,8 +304,8 @@ public class LevelItem : MonoBehaviour
                 // episode; the episode index is one-based, so 1 is subtracted.
                 int currentLevelId = db.GetFinishedLevelsInEpisode(currentEpisodeId - 1) + 1;
                 // Ads apply once the player is past the start episode or has reached the start
-                // level, and only when ads are enabled.
-                showAdPanel = ((currentEpisodeId > episodeForAds) || (currentLevelId >= levelForAds)) && SessionDb.DB.isAdsEnabled;
+                // level within the start episode, and only when ads are enabled.
+                showAdPanel = ((currentEpisodeId > episodeForAds) || (currentEpisodeId == episodeForAds && currentLevelId >= levelForAds)) && SessionDb.DB.isAdsEnabled;
             }
             // If lives are below the battle cost, the ad refill panel opens instead of the battle.
             if (showAdPanel && SessionDb.DB.currency.Get(CurrencyType.Lives) < battleInfo.cost && !SessionDb.DB.isLivesOfferPurchased)
