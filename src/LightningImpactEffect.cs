@@ -111,9 +111,9 @@ public class LightningImpactEffect : MonoBehaviour, IEffect {
 				tLoop = Time.time;
 			}
 			t += Time.deltaTime;
-			// With loop set and a duration above 0.01 the burst stops on its own; otherwise it
+			// With a duration above 0.01 the burst stops on its own; otherwise it
 			// runs until EndEffect or deactivation.
-			if(loop && duration > 0.01f && t > duration) {
+			if(duration > 0.01f && t > duration) {
 				break;
 			}
 
@@ -145,12 +145,12 @@ public class LightningImpactEffect : MonoBehaviour, IEffect {
 	}
 
     /// <summary>
-    /// Only a looping burst with no usable duration can be ended here; timed bursts end by
+    /// Only a burst with no usable duration can be ended here; timed bursts end by
     /// themselves.
     /// </summary>
     public void EndEffect()
     {
-        if (!effectActive || !loop || duration > 0.01f)
+        if (!effectActive || duration > 0.01f)
         {
             return;
         }
