@@ -716,8 +716,11 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 			BattleButton.interactable = true;
 			BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 
-			cheatButton.interactable = true;
-			cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			if (cheatButton != null)
+			{
+				cheatButton.interactable = true;
+				cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			}
 		}
 
 		calculateDifficultyPercentage();
@@ -1092,9 +1095,9 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 
 	public void TutorialStepOver()
 	{
-		// Starts at 1, skipping the first child of the available-hero parent; every other child
+		// Skips the template kept as the last child of the available-hero parent; every other child
 		// must carry a LiveEventCSCharacterCell or GetComponent returns null here.
-		for (int index = 1; index < AvailableCharacterCellCache.transform.parent.childCount; index++)
+		for (int index = 0; index < AvailableCharacterCellCache.transform.parent.childCount - 1; index++)
 		{
 			AvailableCharacterCellCache.transform.parent.GetChild(index).GetComponent<LiveEventCSCharacterCell>().EnableDrag();
 		}
