@@ -274,8 +274,12 @@ public class LiveEventChapters : MonoBehaviour
 			isExpired = true;
 		}
 
-		// Only leftTime counts down here; leftTime1 stays at the value read in setTimerNew.
+		// Both counters count down; once the start is reached the end countdown is shown.
 		leftTime--;
+		leftTime1--;
+		if (isStart && leftTime1 <= 0) {
+			isStart = false;
+		}
 		if (isExpired) {
 			#region Expired
 			if (Utility.IsLiveEventCompleted(info.id)) {
