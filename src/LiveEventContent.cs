@@ -84,7 +84,7 @@ public class LiveEventContent : MonoBehaviour
 		ArenaLiveEventInitilize ();
 		// The numbering carries on from the event entries, so regular arenas keep going down the
 		// same column.
-		int count = liveEventCount;
+		int count = liveEventCount + 1;
 		bool Lockarena = false;
 		List<ArenaInfo> allArenaData = new List<ArenaInfo> ();
 		allArenaData = GameDb.DB.GetAllArenaInfo().FindAll(obj => obj.arenaType !="o1038");
@@ -110,10 +110,10 @@ public class LiveEventContent : MonoBehaviour
 			if ((int)Utility.AspectRatio == 0)
 				xYPos = -1180;
 			int posxy = xYPos - (count - 1) * 702;
-			// This compares the running count, which begins after the event entries, with the
-			// number of regular arenas only. So the half-step shift lands on whichever entry
-			// reaches that number, not always the last one.
-			if (count == allArenaData.Count)
+			// The running count begins after the event entries, so the last regular arena is
+			// reached at the event count plus the number of regular arenas, and gets the
+			// half-step shift.
+			if (count == liveEventCount + allArenaData.Count)
 				posxy = posxy + 351;
 			ArenaInfo checkLoadedArena = SessionDb.DB.GetArenaById (id);
 			if (checkLoadedArena != null) {
