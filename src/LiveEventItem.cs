@@ -166,10 +166,9 @@ public class LiveEventItem : MonoBehaviour
             time = hour + ":" + min + ":" + sec;
         }
 
-        // TimeSpan components are negative only once leftTime has gone below zero, and parsing the
-        // padded strings still yields the sign, so this marks the first tick after the countdown
-        // ran out. A value like -0.5 seconds gives zero hours and minutes and is not caught here.
-        if (tempDays < 0 || int.Parse(hour) < 0 || int.Parse(min) < 0)
+        // Marks the countdown as finished once less than one second remains, which also covers
+        // an event that ran out shortly before this card was loaded.
+        if (leftTime < 1)
         {
             _isCompleted = true;
         }
