@@ -304,6 +304,13 @@ public class LiveEventItemNew : MonoBehaviour
     {
         TimeSpan timeSpan;
 
+        if (isStart && leftTime1 <= 0)
+        {
+            isStart = false;
+            battleText.gameObject.SetActive(true);
+            locked.SetActive(false);
+        }
+
         if (isStart)
         {
             timeSpan = TimeSpan.FromSeconds(leftTime1);
@@ -367,9 +374,10 @@ public class LiveEventItemNew : MonoBehaviour
         {
             isExpired = true;
         }
-        // Only leftTime is decremented, so while isStart is true the start countdown text stays
-        // fixed and the tick only consumes end time.
+        // Both counts are decremented each tick, so the end time keeps running during the start
+        // countdown.
         leftTime-- ;
+        leftTime1--;
         if (isExpired)
         {
             timerText.text = LocalizationManager.Instance.GetText("expired");
