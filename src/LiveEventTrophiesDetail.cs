@@ -108,9 +108,9 @@ public class LiveEventTrophiesDetail : MonoBehaviour
 		}
 
 		// Logs are filtered from whatever GameManager holds now; if those arrays are still null at
-		// this point, the later fetch fills GameManager only and these fields are not refreshed.
-		defenceBattleInfo = Array.FindAll(GameManager.Instance.defenceBattleInfo, dl => dl.eventId == cData.id);
-		attackBattleInfo = Array.FindAll(GameManager.Instance.attackBattleInfo, al => al.eventId == cData.id);
+		// this point, these fields stay null until the later fetch fills them.
+		defenceBattleInfo = GameManager.Instance.defenceBattleInfo == null ? null : Array.FindAll(GameManager.Instance.defenceBattleInfo, dl => dl.eventId == cData.id);
+		attackBattleInfo = GameManager.Instance.attackBattleInfo == null ? null : Array.FindAll(GameManager.Instance.attackBattleInfo, al => al.eventId == cData.id);
 		LevelCode = levelCode;
 
 		_episodeItem = item;
@@ -242,6 +242,7 @@ public class LiveEventTrophiesDetail : MonoBehaviour
 			gM.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 2, (PVPBattleInfo[] dBattlesInfo) =>
 			{
 				gM.defenceBattleInfo = dBattlesInfo;
+				defenceBattleInfo = Array.FindAll(dBattlesInfo, dl => dl.eventId == liveEventInfo.id);
 
 				SetDefenceLogData();
 			}));
@@ -256,6 +257,7 @@ public class LiveEventTrophiesDetail : MonoBehaviour
 			gM.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 1, (PVPBattleInfo[] aBattlesInfo) =>
 			{
 				gM.attackBattleInfo = aBattlesInfo;
+				attackBattleInfo = Array.FindAll(aBattlesInfo, al => al.eventId == liveEventInfo.id);
 
 				SetAttackLogData();
 			}));
