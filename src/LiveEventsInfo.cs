@@ -313,8 +313,8 @@ public class LiveEventsInfo : ATBaseModel
         {
             tresureChestCode = jsonObj["tresureChestCode"].str;
             diceEndTime = jsonObj["diceEndTime"].str;
-            // Reads "SpeedUpFactor" with a capital S, but ToJsonObject writes "speedUpFactor".
-            speedUpFactor = (float)(Utility.GetJSONObjectFloat(jsonObj["SpeedUpFactor"], 1.0f));
+            // Reads "speedUpFactor" as ToJsonObject writes it.
+            speedUpFactor = (float)(Utility.GetJSONObjectFloat(jsonObj["speedUpFactor"], 1.0f));
         }
 
         if (jsonObj["rewardClaimedTime"] != null)
