@@ -47,6 +47,10 @@ public class LocalNotification : MonoBehaviour
 			// Game is coming from background, so remove all notifications.
 			CancelAllNotifications();
 		}
+		else
+		{
+			OnApplicationQuit();
+		}
 	}
 
 	/// <summary>
@@ -60,6 +64,7 @@ public class LocalNotification : MonoBehaviour
 		}
 		else
 		{
+			CancelAllNotifications();
 			RegisterNotification();
 		}
 	}
@@ -159,9 +164,8 @@ public class LocalNotification : MonoBehaviour
 		int currentLivesCount = SessionDb.DB.currency.Get(CurrencyType.Lives);
 		int maxLifeCount = GameDb.DB.livesValues.GetLevelLivesData(0).maxLives;
 		int livesToAdd = maxLifeCount - currentLivesCount;
-		// The time left is multiplied by the number of missing lives, for example 600 seconds
-		// times 3 lives gives 1800.
-		int notificationTime = (remainingLivesTime * livesToAdd);
+		// The time left until the next life, plus one reset time for each further missing life.
+		int notificationTime = remainingLivesTime + (livesToAdd - 1) * GameDb.DB.livesValues.GetLevelLivesData(0).resetTime;
 
 		if (livesToAdd > 0)//schedule notification only when lives are not max
 		{
