@@ -89,6 +89,7 @@ public class MainScreen_LiveEventItem : MonoBehaviour
                     isStart = false;
                     updateTimerText();
                     // The first update runs at once, then every second.
+                    CancelInvoke("updateTimerText");
                     InvokeRepeating("updateTimerText", 1.0f, 1.0f);
                 }
             }
@@ -119,6 +120,7 @@ public class MainScreen_LiveEventItem : MonoBehaviour
         }
         leftTime = TimeCalculation.GetTotalRemainingSeconds(timeForEndEvent);
         updateTimerText();
+        CancelInvoke("updateTimerText");
         InvokeRepeating("updateTimerText", 1.0f, 1.0f);
 
     }
@@ -127,12 +129,13 @@ public class MainScreen_LiveEventItem : MonoBehaviour
     {
         if (timeDeff < installTime)
         {
-            leftTime = endTime;
+            endTime = leftTime;
         }
         TimeSpan t;
+        isStart = isStart && leftTime1 > 0;
         if (isStart)
         {
-            t = TimeSpan.FromSeconds(leftTime1);
+            t = TimeSpan.FromSeconds(leftTime1--);
         }
         else
         {
@@ -261,7 +264,8 @@ public class MainScreen_LiveEventItem : MonoBehaviour
             traceClass.Path = "LiveEvents/NewLiveEvent/LiveEventsPanelNew";
             traceClass.IsLoadFromResources = true;
             UIManager.Instance.NavigationControllerInstance.LoadScreen(traceClass, true, true);
-            LiveEventAnalytics();
+            if (liveEvents != null)
+                LiveEventAnalytics();
         }
         else
         {
