@@ -22,6 +22,8 @@ namespace Player
 			home.panel.anchoredPosition = new Vector2(-4720, 0);
 			home.diceItems = Child(home.panel.gameObject, "Dice", typeof(MainScreen_Dice)).GetComponent<MainScreen_Dice>();
 			home.spinWheelItems = Child(home.panel.gameObject, "SpinWheel", typeof(MainScreen_SpinWheel)).GetComponent<MainScreen_SpinWheel>();
+			// The spin count sits on a badge of its own, which StartTimer and StopTimer hide and show.
+			home.spinWheelItems.spinCountText = Child(Child(home.spinWheelItems.gameObject, "SpinCountBadge"), "spinCountText", typeof(Text)).GetComponent<Text>();
 			home._mainPanelRewards = Child(home.panel.gameObject, "Rewards", typeof(MainPanelRewards)).GetComponent<MainPanelRewards>();
 			home._mainPanelRewards.mainPanel = home;
 			// The two faces of the Story/Arena card (buttons wired in the editor to OnClickStory and OnClickArena).

@@ -8,7 +8,7 @@ public class MainScreen_SpinWheel : MonoBehaviour
     public GameObject timerBG;
 
     /// <summary>
-    /// Hides the whole button and the spin-count badge whatever the level, then starts the timer.
+    /// Hides the spin-count badge, shows the button only at or above the unlock level, shows the timer, then starts it.
     /// </summary>
     public void StartTimer(bool isSet)
     {
@@ -17,7 +17,12 @@ public class MainScreen_SpinWheel : MonoBehaviour
         {
             this.gameObject.SetActive(false);
         }
-        this.gameObject.SetActive(false);
+        else
+        {
+            this.gameObject.SetActive(true);
+        }
+        this.timerText.gameObject.SetActive(true);
+        this.timerBG.SetActive(true);
         this.spinCountText.transform.parent.gameObject.SetActive(false);
 
         updateSpinWheelTimer();
