@@ -222,23 +222,27 @@ public partial class MeleeAOEAttack : MonoBehaviour, IAttack {
     }
 
     public void AttackAtPosition(Vector2 position) {
+        bool started = false;
         if (!attackActive && wizard.AttackReady) {
             wizard.Attack(true);
             animator.SetTrigger(startTriggerName);
             attackActive = true;
+            started = true;
         }
         if (attackActive) {
             // The target is stored only while an attack is active, so a call made when the wizard
             // is not ready keeps the previous target.
             attackTarget = position;
         }
-        // This saves the facing before any flip. OnAttackEnd restores it, and ExecuteAttack and
-        // EndAttack derive their scales from it.
-        wizardScale = transform.localScale;
-        StartCoroutine(StartAttackCoroutine(startMovementDelay));
-        // This subscribes on every call, even when the attack was already active or the wizard was
-        // not ready. EndAttack only unsubscribes while attackActive is true.
-        wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+        if (started) {
+            // This saves the facing before any flip. OnAttackEnd restores it, and ExecuteAttack and
+            // EndAttack derive their scales from it.
+            wizardScale = transform.localScale;
+            StartCoroutine(StartAttackCoroutine(startMovementDelay));
+            // This subscribes only when a new attack starts. EndAttack only unsubscribes while
+            // attackActive is true.
+            wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+        }
     }
 
     void OnActivateTapToBlock(TapToBlockType type) {
@@ -400,6 +404,7 @@ public partial class MeleeAOEAttack : MonoBehaviour, IAttack {
         // also halts the mover. No return jump is started.
         if (wizard.IsDead && attackActive) {
             animator.SetTrigger("AttackEnd");
+            wizard.arenaManager.OnActivateTapToBlock -= OnActivateTapToBlock;
             attackActive = false;
         }
     }
