@@ -548,6 +548,7 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 	private void HalfMovementDoneCallBack()
 	{
         GameObject varObject = null;
+        WizardController blockOpponent = opponent;
 		Vector2 screenPos = Vector2.zero;
 		if (opponent != null && opponent.InBase)
 		{
@@ -575,10 +576,10 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
             // The prompt may already be gone because RemoveTapToBlock ran first. The Contains
             // check stops the tutorial from being stopped twice and the prompt from being
             // destroyed twice.
-            if (opponent.tapToBlockGos.Contains(varObject))
+            if (blockOpponent.tapToBlockGos.Contains(varObject))
             {
                 wizard.arenaManager.StopTapToBlockTutorial();
-                opponent.tapToBlockGos.Remove(varObject);
+                blockOpponent.tapToBlockGos.Remove(varObject);
                 Destroy(varObject);
                 varObject = null;
             }
