@@ -171,29 +171,29 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
                 {
                     isResistance = true;
                 }
-                else if (damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest)
+                else if (damage.damageType == AttackDamage.DamageType.Stun && currentTarget != null && !currentTarget.IsTreasureChest)
                 { //check here for Shield
-                    if(opponent.GetComponent<Shield>() == null)
+                    if(currentTarget.GetComponent<Shield>() == null)
                     {
                         opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, true);
                     }
                     else
                     {
-                        if (!opponent.GetComponent<Shield>().attackActive)
+                        if (!currentTarget.GetComponent<Shield>().attackActive)
                         {
                             opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, true);
                         }
                     }
                     
                     string msg = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
-                    opponent.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
+                    currentTarget.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
                     opponentDamageHandler.EndDamage(msg);
                 }
                 else
                 {
                     // Only the plain Damage type is scaled through the attacker's total-damage
                     // calculation. Every other type applies its configured value as is.
-                    value = damage.damageType == AttackDamage.DamageType.Damage ? attackerDamageHandler.GetTotalDamage(damage.damage, opponent) : damage.damage;
+                    value = damage.damageType == AttackDamage.DamageType.Damage ? attackerDamageHandler.GetTotalDamage(damage.damage, currentTarget) : damage.damage;
                     string msg = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
                     currentTarget.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
                     opponentDamageHandler.EndDamage(msg);
@@ -323,9 +323,12 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
 
     void DoReactEnd()
     {
-        if (opponent != null)
+        foreach (WizardController target in wizardsBehaviour)
         {
-            opponent.ReactEnd();
+            if (target != null)
+            {
+                target.ReactEnd();
+            }
         }
     }
 
