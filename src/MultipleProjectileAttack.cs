@@ -315,20 +315,23 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
                 {
                     isResistance = true;
                 }
-                else if (damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest)
+                else if (damage.damageType == AttackDamage.DamageType.Stun && target != null && !target.IsTreasureChest)
                 {
-                    if (opponent.GetComponent<Shield>() == null)
+                    string damageEvent = null;
+                    if (target.GetComponent<Shield>() == null)
                     {
-                        opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this);
+                        damageEvent = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
                     }
                     else
                     {
-                        if (!opponent.GetComponent<Shield>().attackActive)
-                            opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this);
+                        if (!target.GetComponent<Shield>().attackActive)
+                            damageEvent = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
                     }
-                    string damageEvent = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
-                    opponent.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
-                    opponentDamageHandler.EndDamage(damageEvent);
+                    if (damageEvent != null)
+                    {
+                        target.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
+                        opponentDamageHandler.EndDamage(damageEvent);
+                    }
                 }
                 else
                 {
@@ -336,14 +339,14 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
                     // every other damage type uses the configured value unchanged.
                     if (damage.damageType == AttackDamage.DamageType.Damage)
                     {
-                        value = attackerDamageHandler.GetTotalDamage(damage.damage, opponent);
+                        value = attackerDamageHandler.GetTotalDamage(damage.damage, target);
                     }
                     else
                     {
                         value = damage.damage;
                     }
                     string damageEvent = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
-                    opponent.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
+                    target.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
                     opponentDamageHandler.EndDamage(damageEvent);
                 }
             });
@@ -405,7 +408,7 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
 
         animator.SetTrigger(triggerName);
 
-        // Unsubscribed in EndAttack, but only when attackActive is true there, so a subscription
+        // Unsubscribed once no opponents remain, in EndAttack only when attackActive is true there, so a subscription
         // made here stays until a target has been picked.
         wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
     }
@@ -539,8 +542,6 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
             return;
         }
 
-        wizard.arenaManager.OnActivateTapToBlock -= OnActivateTapToBlock;
-
         animator.SetTrigger("AttackEnd");
 
         for (int i = 0; i < attackEffects.Length; i++)
@@ -556,6 +557,7 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
         opponent = null;
         if (opponents.Length == 0)
         {
+            wizard.arenaManager.OnActivateTapToBlock -= OnActivateTapToBlock;
             wizard.EndAttack();
         }
 
@@ -636,6 +638,21 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
         if (opponents.Length == 0)
         {
             EndAttack();
+            return;
+        }
+
+        opponents = Array.FindAll(opponents, opp => opp != null);
+        if (opponents.Length == 0)
+        {
+            if (attackActive)
+            {
+                EndAttack();
+            }
+            else
+            {
+                wizard.arenaManager.OnActivateTapToBlock -= OnActivateTapToBlock;
+                wizard.EndAttack();
+            }
             return;
         }
 
