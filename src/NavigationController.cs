@@ -55,7 +55,8 @@ public class NavigationController {
         // Scene-resident screens are only hidden so they can be reused. Resource screens are
         // destroyed.
         if (PreviousScreenInfo != null && !PreviousScreenInfo.IsLoadFromResources) {
-            CurrentScreenObject.SetActive(false);
+            if (CurrentScreenObject != null)
+                CurrentScreenObject.SetActive(false);
         } else {
             DestroyScreen(ref CurrentScreenObject);
         }
