@@ -21,6 +21,8 @@ public class ProfileNameAlert : MonoBehaviour
 	public Sprite Green,  Gray;
 
 	private bool isSuccess;
+	private string savedProfileName;
+	private bool nameSaved;
 	public GameObject _selectAvatarObject;
 	public Transform _content;
 	public Text _selectAvatar;
@@ -29,8 +31,9 @@ public class ProfileNameAlert : MonoBehaviour
 	{
 		// Resetting Profile Name to display a default name when alert dispalyed 
 		string presetName = SessionDb.DB.profileName;
+		savedProfileName = presetName;
 		// The stored name is reset to the default while the alert is open and only replaced after
-		// the server accepts a new name.
+		// the server accepts a new name; otherwise the previous name is put back when the alert closes.
 		SessionDb.DB.profileName = SessionDb.DB.DefaultProfileName;
 
 		if(!string.IsNullOrEmpty(presetName)){ //To use for alert displayed if profile not created
@@ -96,6 +99,13 @@ public class ProfileNameAlert : MonoBehaviour
 
 	}
 
+	void OnDestroy()
+	{
+		if (!nameSaved && !string.IsNullOrEmpty (savedProfileName)) {
+			SessionDb.DB.profileName = savedProfileName;
+		}
+	}
+
 	private IEnumerator CallEditProfileName()
 	{
 		string ProfileName = userName.text;
@@ -110,6 +120,7 @@ public class ProfileNameAlert : MonoBehaviour
 				infoText.color = new Color (0f,1f,0f,1f);;
 				// The name is saved locally only after the server accepts it.
 				SessionDb.DB.profileName = ProfileName;
+				nameSaved = true;
 				_ButtonObject.SetActive (false);
 			} else {
 				infoText.text = "Name already exists. Use a different name";
