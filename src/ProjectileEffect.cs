@@ -465,8 +465,8 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 					Vector2 vector = normalized * endOffset;
 					endPos += vector;
 				}
-				// This changes the field itself, not a local copy, each time the callback runs.
-				velocityRotation *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
+				// This scales a local copy of the field, so the stored value stays as set.
+				float velocityRotation = this.velocityRotation * ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
 				GameObject effect = UnityEngine.Object.Instantiate<GameObject>(projectileEffect).gameObject;
 				effect.transform.position = startPos;
 				if (scalingTime != 0f)
