@@ -30,6 +30,11 @@ public class PushNotificationController : MonoBehaviour
 		mObj.Init();
 
 		mObj.ClearAllNotification();
+
+		if (isPaused)
+		{
+			setPushNotification();
+		}
 	}
 
 	void setPushNotification()
