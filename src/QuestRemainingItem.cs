@@ -94,7 +94,8 @@ public class QuestRemainingItem : MonoBehaviour
 
 	/// <summary>
 	/// Each reward above zero is granted with its own fly-to animation. The quest is then marked
-	/// collected and removed from the session, and the row destroys itself after one second.
+	/// collected and removed from the session, and the row hides itself after one second and is
+	/// destroyed once any pending HUD hiding has run.
 	/// </summary>
 	public void ClaimButtonAction(){
 
@@ -139,6 +140,11 @@ public class QuestRemainingItem : MonoBehaviour
 
 	private void Remove(){
 		
+		if (IsInvoking ("RemoveHUD")) {
+			gameObject.SetActive (false);
+			return;
+		}
+
 		Destroy (this.gameObject);
 	}
 
@@ -219,6 +225,9 @@ public class QuestRemainingItem : MonoBehaviour
 			
 			bottom.HideRewardTopHUD();
 		}
+
+		if (!gameObject.activeSelf && !IsInvoking ("RemoveHUD"))
+			Destroy (this.gameObject);
 
 	}
 }
