@@ -120,16 +120,18 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 					isResistance = true;
 				}
 	            else if (damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest) {
+					string damageGuid = null;
 					if(opponent.GetComponent<Shield>()!= null) {
                        	if(!opponent.GetComponent<Shield>().attackActive) {
-							opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, true);
+							damageGuid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, true);
                        	}
 					} else {
-						opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, true);
+						damageGuid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, true);
 					}
-					string damageGuid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this);
-					opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
-					opponentDamageHandler.EndDamage(damageGuid);
+					if (damageGuid != null) {
+						opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
+						opponentDamageHandler.EndDamage(damageGuid);
+					}
 				} else {
 					if (attackDuration > 0) {
 						// Damage over time is spread across the rain: 30 damage with an
@@ -212,7 +214,9 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 		if (attackType == AttackType.Single || attackType == AttackType.Self) {
 			StartDamage(opponents);
 		} else {
-			StartDamage(WizardController.OpponentsInRadius(effectRadius, wizard.team, attackTarget, wizard));	
+			this.opponents = WizardController.OpponentsInRadius(effectRadius, wizard.team, attackTarget, wizard);
+			wizardsBehaviour = this.opponents;
+			StartDamage(this.opponents);
 		}
 
 		// The loop stops early if the caster dies. EndAttack runs either way.
@@ -349,11 +353,11 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 	}
 
 	public void DoubleSpeedUpAnimation() {
-		attackDuration = defaultAttackDuration / defaultAttackDuration;
+		attackDuration = defaultAttackDuration / 2;
 	}
 
 	public void TrippleSpeedUpAnimation() {
-		attackDuration = defaultAttackDuration / (defaultAttackDuration *2);
+		attackDuration = defaultAttackDuration / 3;
 	}
 	#endregion
 }
