@@ -193,6 +193,7 @@ public class SKAnalytics {
 				+sessionStartTimestamp+"&lat=&longi=&countryName="+location+"]]></url>";
 
 		totalEventsData += xmlData;
+		File.Delete (sessionDetailsPath);
 
 		sendEventDetailsToServer ();
 
@@ -266,7 +267,7 @@ public class SKAnalytics {
 	/// </summary>
 	private void sendEventDetailsToServer()
 	{
-		if(string.IsNullOrEmpty(totalEventsData))
+		if(string.IsNullOrEmpty(totalEventsData) || !string.IsNullOrEmpty(tempEventsData))
 			return;
 
 		// The batch moves to tempEventsData before sending. Events logged during the upload
@@ -314,7 +315,7 @@ public class SKAnalytics {
 			if (www != null) {
 				www.Dispose();
 				www = null;
-				AnalyticsDataUploadStatusCallBack(SERVER_REQUEST_RESPONSE.Success);
+				AnalyticsDataUploadStatusCallBack(SERVER_REQUEST_RESPONSE.Failed);
 			}
 
 			return;
