@@ -31,6 +31,7 @@ public class SKApiHandler : MonoBehaviour
 
     AlertView alert;
     APIStatus currentlyFailedRequest;
+    System.Action pendingSupportMail;
 
     public static SKApiHandler m_sharedInstance;
     public static SKApiHandler Instance
@@ -261,7 +262,7 @@ public class SKApiHandler : MonoBehaviour
                     ,LocalizationManager.Instance.GetText("resetAccept"), AlertType.ResetGame);
                 AlertView view = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
                 view.AlertDismissAction += QuitandLaunch;
-            } }));
+            } else { currentlyFailedRequest = APIStatus.USER_DETAILS_FAILED; SKStatusCallback(APIStatus.NO_INTERNET); } }));
     }
     void QuitandLaunch(bool isQuit)
     {
@@ -338,17 +339,17 @@ public class SKApiHandler : MonoBehaviour
         yield return www;
         if (www != null)
         {
-            Dictionary<string, object> addUserResponse = Json.Deserialize(www.text) as Dictionary<string, object>;
-            Dictionary<string, object> userData = addUserResponse["userDet"] as Dictionary<string, object>;
-            SessionDb.DB.DefaultProfileName = userData["name"] as string;
-            SessionDb.DB.userInfo.udid = userData["uid"] as string;
-            SessionDb.DB.userInfo.skUDID = userData["skUDID"] as string;
-            SessionDb.DB.userInfo.bucketName = userData["bucketName"] as string;
-            SessionDb.DB.userInfo.bucketCode = userData["bucketCode"] as string;
-            addUserResponse = null;
-
             if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
             {
+                Dictionary<string, object> addUserResponse = Json.Deserialize(www.text) as Dictionary<string, object>;
+                Dictionary<string, object> userData = addUserResponse["userDet"] as Dictionary<string, object>;
+                SessionDb.DB.DefaultProfileName = userData["name"] as string;
+                SessionDb.DB.userInfo.udid = userData["uid"] as string;
+                SessionDb.DB.userInfo.skUDID = userData["skUDID"] as string;
+                SessionDb.DB.userInfo.bucketName = userData["bucketName"] as string;
+                SessionDb.DB.userInfo.bucketCode = userData["bucketCode"] as string;
+                addUserResponse = null;
+
                 StopCoroutine(timeOutCoroutine);
                 if (www != null)
                 {
@@ -909,7 +910,7 @@ public class SKApiHandler : MonoBehaviour
                     www = null;
                     if (callBack != null)
                     {
-                        callBack.Invoke(true);
+                        callBack.Invoke(false);
                     }
                     else
                     {
@@ -931,7 +932,7 @@ public class SKApiHandler : MonoBehaviour
                 www = null;
                 if (callBack != null)
                 {
-                    callBack.Invoke(true);
+                    callBack.Invoke(false);
                 }
                 else
                 {
@@ -1179,6 +1180,12 @@ public class SKApiHandler : MonoBehaviour
             case APIStatus.DOWNLOAD_SESSION_FAILED:
                 DownloadUserSession();
                 break;
+            case APIStatus.SEND_SUPPORT_MAIL_FAILED:
+                if (pendingSupportMail != null)
+                {
+                    pendingSupportMail.Invoke();
+                }
+                break;
         }
     }
     #endregion
@@ -1387,7 +1394,8 @@ public class SKApiHandler : MonoBehaviour
         }
         else
         {
-            currentlyFailedRequest = APIStatus.DOWNLOAD_SESSION_FAILED;
+            pendingSupportMail = () => SendSupportMail(emailId, subject, description, complainType, callBack);
+            currentlyFailedRequest = APIStatus.SEND_SUPPORT_MAIL_FAILED;
             SKStatusCallback(APIStatus.NO_INTERNET);
         }
     }
