@@ -76,6 +76,10 @@ public class SelectAvatar : MonoBehaviour
 		while (panel.anchoredPosition.x < desiredPosition)
 		{
 			float top = Mathf.Lerp(panel.anchoredPosition.x, desiredPosition, Time.deltaTime * 10);
+			if (top <= panel.anchoredPosition.x)
+			{
+				break;
+			}
 
 			Vector2 pos = new Vector2(top, panel.anchoredPosition.y);
 			panel.anchoredPosition = pos;
