@@ -543,24 +543,14 @@ public class SessionSyncHandler : MonoBehaviour
                 AlertView alert = GameManager.Instance.alertController.CurrentAlert.GetComponent<AlertView>();
                 alert.AlertDismissAction += QuitandLaunch;
             }
+            else if (this.callBackOnSyncProcessCompletion != null)
+            {
+                this.callBackOnSyncProcessCompletion(false);
+            }
         }));
     }
     private System.Collections.IEnumerator DeleteUserandData(string userID, Action<bool> callback)
     {
-
-        Directory.Delete(Application.persistentDataPath, true);
-        PlayerPrefs.DeleteAll();
-
-        if (Directory.Exists(Utility.DataPathWithDirectory("ServerDB")))
-        {
-            Directory.Delete(Utility.DataPathWithDirectory("ServerDB"), true);
-            File.Delete(Utility.DataPathWithDirectory("LocalDB") + "/UserBasicInfo" + SKConstants.FILE_FORMAT_TALSAREL_ME);
-        }
-
-        if (File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME))
-        {
-            File.Delete(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME);
-        }
 
         string url = null;
 
@@ -572,6 +562,20 @@ public class SessionSyncHandler : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
         {
+            Directory.Delete(Application.persistentDataPath, true);
+            PlayerPrefs.DeleteAll();
+
+            if (Directory.Exists(Utility.DataPathWithDirectory("ServerDB")))
+            {
+                Directory.Delete(Utility.DataPathWithDirectory("ServerDB"), true);
+                File.Delete(Utility.DataPathWithDirectory("LocalDB") + "/UserBasicInfo" + SKConstants.FILE_FORMAT_TALSAREL_ME);
+            }
+
+            if (File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME))
+            {
+                File.Delete(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME);
+            }
+
             if (callback != null)
             {
                 callback(true);
