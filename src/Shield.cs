@@ -168,6 +168,7 @@ public class Shield : MonoBehaviour, IAttack {
 			genericShield.damages = damages;
 			genericShield.cooldownTime = 0;
 			genericShield.attackDuration = attackDuration;
+			genericShield.noOfTurns = noOfTurns;
 			genericShield.shieldEffect = Resources.Load<GameObject>("Effects/CommonShield/CommonShield");
 			genericShield.attackRadius = 1f;
 			genericShield.StartAttack(new WizardController[] { ally });
@@ -290,6 +291,10 @@ public class Shield : MonoBehaviour, IAttack {
 		// that many turns. Zero adds neither a timer nor turns.
 		if (noOfTurns == -1) {
 			// The Timer calls EndAttack on timeout.
+			if (shieldTimer != null) {
+				shieldTimer.OnTimeout -= EndAttack;
+				Destroy(shieldTimer);
+			}
 			shieldTimer = (gameObject.AddComponent(typeof(Timer)) as Timer);
 			shieldTimer.OnTimeout += EndAttack;
 			shieldTimer.StartTimer(attackDuration);
