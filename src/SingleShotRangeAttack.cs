@@ -280,11 +280,12 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
 		float additionalDamage = attackerDamageHandler.GetAttackAtifactBonus(this.wizard, ArtifactInfo.ArtifactTriggerType.OnHit);
 		if(additionalDamage > 0)
 		{
-			// The on-hit artifact bonus is split evenly across the current opponents, so a bonus
+			// The on-hit artifact bonus is split evenly across the attack's targets, so a bonus
 			// of 30 against 3 opponents adds 10 per hit.
-			if(this.opponents.Length > 0)
+			int targetCount = (this.AttackType == AttackType.Multi && this.noOfOpponents != null) ? this.noOfOpponents.Length : 1;
+			if(targetCount > 0)
 			{
-				additionalDamage /= this.opponents.Length;
+				additionalDamage /= targetCount;
 			}
 			string attackSkillDamageId = opponentDamageHandler.StartArtifactDamage(AttackDamage.DamageType.Damage,additionalDamage,this.wizard,damageOverTime: false);
 			opponentDamageHandler.EndDamage(attackSkillDamageId);
