@@ -394,10 +394,13 @@ public class SpinWheel : MonoBehaviour
 		timerPanel.SetActive(false);
 		textPanel.SetActive(true);
 		replayXPReward = new List<CombatReward>();
-		// If no o1068 entry exists, Find returns null and a null entry is stored. CloseAction then
-		// still sees a count above zero.
+		// If no o1068 entry exists, Find returns null and nothing is stored. CloseAction then
+		// sees an empty list and returns to the map.
 		CombatReward combatReward = spinArray.Find((CombatReward obj) => obj.id == "o1068");
-		replayXPReward.Add(combatReward);
+		if (combatReward != null)
+		{
+			replayXPReward.Add(combatReward);
+		}
 		if (isFromDailySpin)
 		{
 			spinCountPanel.SetActive(true);
