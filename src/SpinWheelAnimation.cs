@@ -89,8 +89,9 @@ public class SpinWheelAnimation : MonoBehaviour
 	{
 		switch (_dest)
 		{
+		case Destination.Inventory:
 		case Destination.Rewards:
-			// Only Rewards spawns a RewardsBottom HUD; Inventory gets no trigger and no HUD here.
+			// Inventory and Rewards spawn a RewardsBottom HUD.
 			GetComponent<Animator> ().SetTrigger ("TopHold");		
 			GameObject obj = (GameObject)Instantiate (Resources.Load ("Prefabs/UI/RewardHUD/RewardsBottom"));
 			if (UIManager.Instance.CanvasInstance.transform.childCount > 0) 
