@@ -371,15 +371,15 @@ public class StarterPack : MonoBehaviour
                 discountText.text = storeInfo.offerString;
             }
             // Discounted packs show the crossed-out original price from the dummy product next to
-            // the real price, and the price labels are shifted to make room. This calls
-            // inappController directly, so it assumes the pack subscribed above.
+            // the real price, and the price labels are shifted to make room. When the pack did not
+            // subscribe above, the controller is looked up here only to read the price.
             if(storeInfo.discountPercentage > 0)
             {
                 cost.transform.localPosition = new Vector3(-10f , 0 , 0);
                 discountPriceText.transform.gameObject.SetActive(true);
                 discountPriceText.transform.localPosition = new Vector3(-335 , 15, 0);
 
-                string localizedPrice = inappController.getLocalisedPrice(storeInfo.dummyProductIdentifier);
+                string localizedPrice = (inappController != null ? inappController : GameManager.Instance.GetComponent<InappController>()).getLocalisedPrice(storeInfo.dummyProductIdentifier);
                 if (!string.IsNullOrEmpty(localizedPrice))
                 {
                     discountPriceText.text = localizedPrice;
