@@ -801,7 +801,7 @@ public class StoreScreen : MonoBehaviour
 			if (!Utility.IsValid (stores [i]))
 				continue;
 			// This selection differs from SetData. It has no showOnlyInOffer rule, and a window is
-			// kept when end minus start is non-negative.
+			// kept when its start time has passed and its end time has not.
 			if (stores [i].offerBasedOnInstall) {
 				if (!string.IsNullOrEmpty (stores [i].timeForOffer) && stores [i].timeForOffer != "0") {
 					storeOfferInfo.Add (stores [i]);
@@ -810,7 +810,7 @@ public class StoreScreen : MonoBehaviour
 				if (!string.IsNullOrEmpty (stores [i].offerStartTime) && !string.IsNullOrEmpty (stores [i].offerEndTime) && stores [i].purchaseCounter > 0) {
 					double startTime = TimeCalculation.GetTotalRemainingSeconds (stores [i].offerStartTime);
 					double endTime = TimeCalculation.GetTotalRemainingSeconds (stores [i].offerEndTime);
-					if (endTime - startTime >= 0) {
+					if (startTime <= 0 && endTime >= 0) {
 						storeOfferInfo.Add (stores [i]);
 					}
 				} else {
