@@ -252,7 +252,7 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
             // assigned.
             if (voChance < 0.4f && voEffects.Length > 0)
                 soundEffect.PlaySound(voEffects[UnityEngine.Random.Range(0, voEffects.Length)]);
-        } else if(lateExecute && attackActive && !isDefense) {
+        } else if(lateExecute && attackActive && !isDefense && summonWizard != null) {
             opponents = wizards;
             if (summonWizard.AttackReady) {
                 StartSummonAttack();
@@ -276,7 +276,7 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
             float voChance = UnityEngine.Random.Range(0f, 1f);
             if (voChance < 0.4f && voEffects.Length > 0)
                 soundEffect.PlaySound(voEffects[UnityEngine.Random.Range(0, voEffects.Length)]);
-        } else if (lateExecute && attackActive && !isDefense) {
+        } else if (lateExecute && attackActive && !isDefense && summonWizard != null) {
             opponents = null;
             attackTarget = pos;
             if (summonWizard.AttackReady) {
@@ -425,13 +425,18 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
         }
 
         summonWizard.transform.SetParent(transform.parent, false);
+        wizard.OnLateDeathUpdate -= OnParentWizardDeath;
         wizard.OnLateDeathUpdate += OnParentWizardDeath;
+        summonWizard.OnTakeDamage -= OnTakeDamage;
         summonWizard.OnTakeDamage += OnTakeDamage;
+        summonWizard.OnAttackEnd -= OnAttackEnd;
         summonWizard.OnAttackEnd += OnAttackEnd;
+        summonWizard.OnDeathFadeOut -= OnDeathAnimationComplete;
         summonWizard.OnDeathFadeOut += OnDeathAnimationComplete;
         // Unless the summon attacks late or defends, it attacks on its own as soon as it becomes
         // ready.
         if (!lateExecute && !isDefense) {
+            summonWizard.OnAttackReady -= StartSummonAttack;
             summonWizard.OnAttackReady += StartSummonAttack;
         }
         summonWizard.GetComponent<SelectionTrigger>().enabled = false;
