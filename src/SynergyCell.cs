@@ -97,9 +97,8 @@ public class SynergyCell : MonoBehaviour
 			effectValueText.text= synInfo.EffectValue + " %";
 			float per = 0;
 			if (synInfo.currentXP != 0) {
-				// The fill ratio uses synergyInfo.NextLevelXP even in the session branch, so both
-				// branches share the same divisor.
-				per = (float)synInfo.currentXP/ (float)synergyInfo.NextLevelXP;
+				// The fill ratio uses the session's NextLevelXP, matching the shown XP text.
+				per = (float)synInfo.currentXP/ (float)synInfo.NextLevelXP;
 			}
 			float x = 0;
 			if(per >= 1){
@@ -108,7 +107,7 @@ public class SynergyCell : MonoBehaviour
 			else{
 				// The bar slides over 425 units: 0 XP gives -425, and half of NextLevelXP gives
 				// -212.5. A full bar stays at 0, so a ratio of 1 or more never moves past the end.
-				x = -425 + 425 * ((float)synInfo.currentXP/ (float)synergyInfo.NextLevelXP);
+				x = -425 + 425 * ((float)synInfo.currentXP/ (float)synInfo.NextLevelXP);
 			}
 			barRect.localPosition = new Vector3 (x, 0, 0);
 		} else {
