@@ -394,6 +394,7 @@ public class TauntAttack : MonoBehaviour, IAttack
             }
 
             shield.attackRadius = 1.0f;
+            shield.TauntAttackers = TauntAttackers;
             // Starts the shield with only the ally in the list, which sends it down its own
             // desperado branch.
             shield.StartAttack(new WizardController[] { opponent });
@@ -555,27 +556,27 @@ public class TauntAttack : MonoBehaviour, IAttack
             }
             else if (damage.damageType == AttackDamage.DamageType.Stun && damageOn != null && !damageOn.IsTreasureChest)
             {
-                // Stun is applied at once only when the target has no Shield or its shield is
-                // inactive. A second StartDamage call still runs unconditionally, and its id is
-                // used to end that call.
+                // Stun is applied only when the target has no Shield or its shield is
+                // inactive, and its id is used to end that call.
+                string damageOnId = null;
                 if (damageOn.GetComponent<Shield>() == null)
                 {
-                    opponentDamageHandler.StartDamage(damage.damageType,currentDamage,
-                                                      wizard, this, false, this);
+                    damageOnId = opponentDamageHandler.StartDamage(damage.damageType, currentDamage,
+                                                                   wizard, this, false, false);
                 }
                 else if (!damageOn.GetComponent<Shield>().attackActive)
                 {
-                    opponentDamageHandler.StartDamage(damage.damageType, currentDamage,
-                                                      wizard, this, false, this);
+                    damageOnId = opponentDamageHandler.StartDamage(damage.damageType, currentDamage,
+                                                                   wizard, this, false, false);
                 }
 
-                string damageOnId = opponentDamageHandler.StartDamage(damage.damageType, currentDamage,
-                                                                      wizard, this, false, false);
+                if (damageOnId != null)
+                {
+                    // Registers the stun for noOfTurns turns on the target.
+                    damageOn.AddTurn(wizard, damage.damageType, currentDamage, noOfTurns,AttackCode);
 
-                // Registers the stun for noOfTurns turns on the target.
-                damageOn.AddTurn(wizard, damage.damageType, currentDamage, noOfTurns,AttackCode);
-
-                opponentDamageHandler.EndDamage(damageOnId);
+                    opponentDamageHandler.EndDamage(damageOnId);
+                }
             }
             else if (damage.damageType == AttackDamage.DamageType.Taunt)
             {
