@@ -51,9 +51,8 @@ public class TouchController : MonoBehaviour,IPointerUpHandler,IPointerDownHandl
         EventSystem.current.RaycastAll(eventData, results);
         WizardController wizard = null;
 
-        // The last raycast result decides. If that object has no WizardController, wizard is null
-        // even when an earlier hit had one.
-        for (int i = 0; i < results.Count; i++)
+        // The first raycast result that has a WizardController decides.
+        for (int i = 0; i < results.Count && wizard == null; i++)
         {
             wizard = results[i].gameObject.GetComponent<WizardController>();
         }
