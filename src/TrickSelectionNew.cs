@@ -213,7 +213,7 @@ public class TrickSelectionNew : MonoBehaviour {
 
 	void ClearTricks(){
 		if (selectedTrickdata != null) {
-			for (int i = 0; i < selectedTrickdata.Length - 1; i++) {
+			for (int i = 0; i < selectedTrickdata.Length; i++) {
 				if (selectedTrickdata [i] != null) {
 					selectedTrickdata [i].count = 1;
 				}
@@ -469,7 +469,7 @@ public class TrickSelectionNew : MonoBehaviour {
 		} else {
 
 			// This is the shortfall shown to the player: a cost of 50 with 30 coins asks for 20.
-			int coinQty = liveEventInfo.cost - SessionDb.DB.currency.Get (CurrencyType.Coins);
+			int coinQty = liveEventInfo != null ? liveEventInfo.cost - SessionDb.DB.currency.Get (CurrencyType.Coins) : 0;
 
 			GameManager.Instance.alertController.ShowCurrencyAlert ("Alert!", string.Empty, "Need more coins for battle.", AlertType.NotEnough, CurrencyType.Coins, coinQty);
 
