@@ -768,6 +768,16 @@ public sealed class TutorialController{
 			return false;
 		}		
 
+        if (arenaManager == null)
+        {
+            arenaManager = UnityEngine.Object.FindObjectOfType<ArenaManager>();
+        }
+
+        if (arenaManager == null)
+        {
+            return false;
+        }
+
         List<AttackInfo> activeAbilites = new List<AttackInfo>();
 
         foreach (TrickItemUI item in arenaManager.ArenaGameUI.activeAbilities)
