@@ -283,7 +283,7 @@ public partial class TutorialManager : MonoBehaviour
             friendsWizards = new WizardController[] { Array.Find(friends, f => f != null) };
         }
         enemyWizards = Array.FindAll(enemyWizards, e => e != null);
-        friendsWizards = Array.FindAll(friendsWizards, f => f != null);
+        friendsWizards = friendsWizards != null ? Array.FindAll(friendsWizards, f => f != null) : new WizardController[0];
         // Here the hand starts 15 units below the target, then rises onto it.
         transform.position = GetEndPos(thisgesture) - new Vector3(0, 15, 0);
         startPos = this.transform.position;
@@ -555,7 +555,7 @@ public partial class TutorialManager : MonoBehaviour
 
         //first item always has to be the most important target
         bool enemiesPresent = enemyWizards.Length > 0;
-        bool friendsPresent = friendsWizards.Length > 0;
+        bool friendsPresent = friendsWizards != null && friendsWizards.Length > 0;
         if (enemiesPresent || friendsPresent)
         {
             // Dead enemies are removed before any branch indexes the array. This list is narrowed
@@ -580,7 +580,8 @@ public partial class TutorialManager : MonoBehaviour
                 }
 
                 // The AOE drop point is half a unit left of the first enemy's base.
-                endPos = enemyWizards[0].CurrentBasePosition - new Vector2(0.5f, 0.0f);
+                if (enemyWizards.Length > 0)
+                    endPos = enemyWizards[0].CurrentBasePosition - new Vector2(0.5f, 0.0f);
                 return startPos1;
             }
 
@@ -636,7 +637,7 @@ public partial class TutorialManager : MonoBehaviour
             {
                 // The first friend is used only if it has active abilities. Otherwise the beam
                 // targets the selected character.
-                if (friendsWizards[0] != null && friendsWizards[0].activeAbilites != null)
+                if (friendsWizards.Length > 0 && friendsWizards[0] != null && friendsWizards[0].activeAbilites != null)
                     endPos = friendsWizards[0].CurrentBasePosition;
                 else
                     endPos = currentSelectedWizard.CurrentBasePosition;
