@@ -351,12 +351,12 @@ public class TutorialSession
 
 	/// <summary>
 	/// Returns true when no matching record exists. Hard mode looks for records with
-	/// isNormalModeTutorialEnabled true, and normal mode for records with it false.
-	/// isHardModeTutorialEnable is never consulted.
+	/// isHardModeTutorialEnable true, and normal mode for records with isNormalModeTutorialEnabled true.
+	/// isHardModeTutorialEnable is consulted only in hard mode.
 	/// </summary>
 	public bool IsDiceTutorialEnabled(int episodeNo, int battleNo, bool isHardMode) {
 		if (isHardMode) {
-			DiceTutorialLevel dl = diceTutorialList.Find (a => a.episodeNo == episodeNo && a.battleNo == battleNo && a.isNormalModeTutorialEnabled == isHardMode);
+			DiceTutorialLevel dl = diceTutorialList.Find (a => a.episodeNo == episodeNo && a.battleNo == battleNo && a.isHardModeTutorialEnable == isHardMode);
 			if (dl == null) {
 				return true;
 			}
