@@ -213,11 +213,12 @@ public class UIManager : MonoBehaviour
         if(GameManager.Instance.sceneController.CurrentScene == Scenes.Combat)
         {
             GameObject storeWithHud = Instantiate(Resources.Load("Prefabs/UI/Store/StoreScreenWithHud")) as GameObject;
-            // Any child left here is the "Level" object, because all others were destroyed earlier
-            // in this method; if Find returns null, the next line throws.
-            if(Instance.CanvasInstance.transform.childCount > 0)
+            // The store goes under the kept "Level" object when the canvas has one, and under the
+            // canvas itself otherwise.
+            Transform levelTransform = Instance.CanvasInstance.transform.Find("Level");
+            if(levelTransform != null)
             {
-                GameObject level = Instance.CanvasInstance.transform.Find("Level").gameObject;
+                GameObject level = levelTransform.gameObject;
                 storeWithHud.transform.SetParent(level.transform, false);
                 level.transform.SetAsLastSibling();
             }
