@@ -887,8 +887,8 @@ public class DicePanel : MonoBehaviour
 
                 TutorialStep stepInfo = TutorialController.Instance.GetDynamicStepForName("DiceReward");
 
-                float xPos = float.Parse(stepInfo.position.Split(',')[0]);
-                float yPos = float.Parse(stepInfo.position.Split(',')[1]);
+                float xPos = float.Parse(stepInfo.position.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+                float yPos = float.Parse(stepInfo.position.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
 
                 Vector2 posOffset = new Vector2(xPos, yPos);
                 // When a target card was recorded, the hand is moved next to that card's

@@ -86,11 +86,11 @@ public class TutorialDialogueView : MonoBehaviour
 		}
 
 		// position must be "x,y" with at least two numeric parts. A missing comma throws
-		// IndexOutOfRange and a bad number throws FormatException. float.Parse uses the current
-		// culture, so the decimal separator depends on device locale.
+		// IndexOutOfRange and a bad number throws FormatException. The numbers are parsed with the
+		// invariant culture, so the device locale does not affect them.
 		Vector2 pos = new Vector2 ();
-		pos.x = float.Parse (step.position.Split (',')[0]);
-		pos.y = float.Parse (step.position.Split (',')[1]);
+		pos.x = float.Parse (step.position.Split (',')[0], System.Globalization.CultureInfo.InvariantCulture);
+		pos.y = float.Parse (step.position.Split (',')[1], System.Globalization.CultureInfo.InvariantCulture);
 		// On iPad aspect the box is shifted 156 units left. For example "400,200" lands at
 		// (244,200).
 		if (Utility.AspectRatio == EAspectRatio.IPad) {

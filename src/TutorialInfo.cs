@@ -40,7 +40,7 @@ public class TutorialStep
 		get
 		{
 			string[] split = position.Split(new char[] {','});
-			return new Vector2(float.Parse(split[0]), float.Parse(split[1]));
+			return new Vector2(float.Parse(split[0], System.Globalization.CultureInfo.InvariantCulture), float.Parse(split[1], System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 }
