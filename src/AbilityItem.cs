@@ -22,7 +22,7 @@ public class AbilityItem : MonoBehaviour
 		}
 		abilityName.text = Utility.CheckGestureNameBasedOnGestureType(info.gestureType);
 		// Abilities without a gesture are named and drawn after their first effect.
-		if (info.isNonGestureAbility > 0)
+		if (info.isNonGestureAbility > 0 && info.Damages.Length > 0)
 		{
 			abilityName.text = Utility.GetLocalizedDamageType(info.Damages[0].damageType);
 			attackIcon.sprite = Resources.Load<Sprite>("UI/AbilityPanelIcons/action/" + info.Damages[0].damageType);
