@@ -119,12 +119,12 @@ public class CharacterTierUpAnimation : MonoBehaviour
     
     public void WhiteBarProgress()
     {
-        StartCoroutine(SetProgress(infoNew.Level, infoNew.level, whiteBar));
+        StartCoroutine(SetProgress(tokens, maxTokens, whiteBar));
     }
 
     public void FlashBarProgress()
     {
-        StartCoroutine(SetProgress(infoNew.Level, infoNew.level, flashBar));
+        StartCoroutine(SetProgress(tokens, maxTokens, flashBar));
     }
 
     /// <summary>
