@@ -636,6 +636,16 @@ public sealed class TutorialController{
     }
 	public void CheckAndShowAutoGesturedAttackTutorial(WizardController wizard)
     {
+        if (arenaManager == null)
+        {
+            arenaManager = UnityEngine.Object.FindObjectOfType<ArenaManager>();
+        }
+
+        if (arenaManager == null)
+        {
+            return;
+        }
+
 		if(arenaManager.isAutoGesturedAttackTutorialAvailable())
         {
 			var sequence = DOTween.Sequence();
