@@ -243,7 +243,7 @@ public partial class TutorialManager : MonoBehaviour
              friendsWizards = new WizardController[] { Array.Find(friends, f => f != null) };
         }
         enemyWizards = Array.FindAll(enemyWizards, e => e != null);
-        friendsWizards = Array.FindAll(friendsWizards, f => f != null);
+        friendsWizards = friendsWizards != null ? Array.FindAll(friendsWizards, f => f != null) : new WizardController[0];
 
         transform.position = GetEndPos(thisgesture);
         // startPos1 was just written by GetEndPos in the line above, so the hand starts from the
@@ -685,6 +685,10 @@ public partial class TutorialManager : MonoBehaviour
             else if (gesture.Key == GestureRecognizer.GestureType.Circle && gesture.Value == AttackTrigger.TriggerType.Enemy)
             {
                 gestureImage.sprite = helpUI.gameUIInstacnce.defenceGestureIcon;
+                if (enemyWizards.Length == 0)
+                {
+                    return currentSelectedWizard.transform.position + new Vector3(handOffset.x, handOffset.y, 0);
+                }
                 return enemyWizards[UnityEngine.Random.Range(0, enemyWizards.Length)].transform.position + new Vector3(handOffset.x, handOffset.y, 0);
 
             }
@@ -744,7 +748,7 @@ public partial class TutorialManager : MonoBehaviour
             }
             else if (gesture.Key == GestureRecognizer.GestureType.TouchAndHold|| gesture.Key == GestureRecognizer.GestureType.DoubleTap)
             {
-                if (gesture.Value == AttackTrigger.TriggerType.Enemy)
+                if (gesture.Value == AttackTrigger.TriggerType.Enemy && enemyWizards.Length > 0)
                 {
                     gestureImage.sprite = helpUI.gameUIInstacnce.projectileGestureIcon;
                     GestureText.text = LocalizationManager.Instance.GetText("hold");
