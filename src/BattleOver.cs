@@ -992,8 +992,8 @@ public class BattleOver : MonoBehaviour
 					}
 				}
 				break;
-			// Picks a concrete character from the reward's tier through GetCharacterReward. Its
-			// cards are credited on top of rewardInfo.rewardCount, not on the rolled count.
+			// Picks a concrete character from the reward's tier through GetCharacterReward and
+			// credits it the rolled card count.
 			case "oc71":
 				CombatReward characterReward = GetCharacterReward (rewardInfo);
 				if (characterReward != null) {
@@ -1018,7 +1018,7 @@ public class BattleOver : MonoBehaviour
 							if (tierInfo != null) {
 								int unlockCardReq = tierInfo.tiersRequirements == null ? -1 : (tierInfo.tiersRequirements.Count > 0 ? tierInfo.tiersRequirements [0].cardCount : -1);
 								if (unlockCardReq > 0) {
-									Utility.AddCardToCharacter(charID, rewardInfo.rewardCount, "Dice");
+									Utility.AddCardToCharacter(charID, characterReward.rewardCount, "Dice");
 									if (charID.collectedCardCount >= unlockCardReq) {
 										Utility.UnlockCharacter (charID);
 										charID = SessionDb.DB.GetCharacterById (characterReward.id);
@@ -1037,7 +1037,7 @@ public class BattleOver : MonoBehaviour
 						}
 					} else {
 						characterReward.id = charID.id;
-						Utility.AddCardToCharacter(charID, rewardInfo.rewardCount, "Dice");
+						Utility.AddCardToCharacter(charID, characterReward.rewardCount, "Dice");
 					}
 				}
 				break;
@@ -1076,7 +1076,7 @@ public class BattleOver : MonoBehaviour
 	{
 		CombatReward newReward = new CombatReward ();
 		// Random.Range on ints leaves out maxAmount, so min 1 and max 3 give 1 or 2. The result is
-		// stored on newReward but not read by the caller.
+		// stored on newReward as the card count the caller credits.
 		int rewardCount = (int)Random.Range (reward.minAmount, reward.maxAmount);
 		int unlockStyle = reward.UnlockStyle;
 		// Making this entire logic in the client to avoid RunBattleRewards server API discrepencies

@@ -777,9 +777,8 @@ public class BattleRewards : MonoBehaviour{
                     continue;
 
                 CharacterInfo charInfo = SessionDb.DB.GetCharacterById(hero);
-				// Only heroes with no chest in progress can receive one. A hero not yet in the
-				// session also counts as available.
-				if(charInfo == null || charInfo.tresureChest.Count == 0)
+				// Only heroes in the session with no chest in progress can receive one.
+				if(charInfo != null && charInfo.tresureChest.Count == 0)
 				{
 					availableHeroForDiceReward.Add (hero);
 				}
@@ -1396,7 +1395,7 @@ public class BattleRewards : MonoBehaviour{
                     continue;
 
                 CharacterInfo charInfo = SessionDb.DB.GetCharacterById(hero);
-                if (charInfo == null || charInfo.tresureChest.Count == 0)
+                if (charInfo != null && charInfo.tresureChest.Count == 0)
                 {
                     availableHeroForDiceReward.Add(hero);
                 }

@@ -482,7 +482,7 @@ public class DialogueView : MonoBehaviour
                                     int cardSlab = charTier.tiersRequirements == null ? -1 : charTier.tiersRequirements.Count > 0 ? charTier.tiersRequirements[0].cardCount : -1;
                                     if (cardSlab > 0)
                                     {
-                                        Utility.AddCardToCharacter(charInfo, rewardItem.rewardCount, "DialogueView");
+                                        Utility.AddCardToCharacter(charInfo, characterReward.rewardCount, "DialogueView");
                                         if (charInfo.collectedCardCount >= cardSlab)
                                         {
                                             Utility.UnlockCharacter(charInfo);
@@ -506,7 +506,7 @@ public class DialogueView : MonoBehaviour
                         else
                         {
                             characterReward.id = charInfo.id;
-                            Utility.AddCardToCharacter(charInfo, rewardItem.rewardCount, "DialogueView");
+                            Utility.AddCardToCharacter(charInfo, characterReward.rewardCount, "DialogueView");
                         }
                     }
                     break;
@@ -760,9 +760,8 @@ public class DialogueView : MonoBehaviour
                 if (!charInfoDb.IsCustomCharacter)
                 {
                     var charInfo = SessionDb.DB.GetCharacterById(heroCode);
-                    // A hero with no session entry still counts as eligible. In that case
-                    // charInfos below is null, and setting battleId throws.
-                    if (charInfo == null || charInfo.tresureChest.Count == 0)
+                    // Only heroes with a session entry and no chest in progress are eligible.
+                    if (charInfo != null && charInfo.tresureChest.Count == 0)
                     {
                         selectedHeroList.Add(heroCode);
                     }
