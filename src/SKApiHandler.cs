@@ -273,17 +273,6 @@ public class SKApiHandler : MonoBehaviour
     }
     IEnumerator DeleteUserandData(System.Action<bool> callback)
     {
-        PlayerPrefs.DeleteAll();
-
-        if (Directory.Exists(Utility.DataPathWithDirectory("ServerDB")))
-        {
-            Directory.Delete(Utility.DataPathWithDirectory("ServerDB"), true);
-            File.Delete(Utility.DataPathWithDirectory("LocalDB") + "/UserBasicInfo" + SKConstants.FILE_FORMAT_TALSAREL_ME);
-        }
-        if (File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME))
-        {
-            File.Delete(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME);
-        }
         string url = null;
         url = SKConstants.UrlPrefix + "/users/delete." + SKConstants.FILE_FORMAT + "?username=" + Username + "&skUDID=" + SessionDb.DB.userInfo.skUDID;
         WWW www = new WWW(url);
@@ -291,6 +280,18 @@ public class SKApiHandler : MonoBehaviour
 
         if (string.IsNullOrEmpty(www.error) && IsSuccess(www.text))
         {
+            PlayerPrefs.DeleteAll();
+
+            if (Directory.Exists(Utility.DataPathWithDirectory("ServerDB")))
+            {
+                Directory.Delete(Utility.DataPathWithDirectory("ServerDB"), true);
+                File.Delete(Utility.DataPathWithDirectory("LocalDB") + "/UserBasicInfo" + SKConstants.FILE_FORMAT_TALSAREL_ME);
+            }
+            if (File.Exists(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME))
+            {
+                File.Delete(Utility.DataPathWithDirectory("ServerDB") + "/SessionDb" + SKConstants.FILE_FORMAT_TALSAREL_ME);
+            }
+
             if (callback != null)
             {
                 callback.Invoke(true);
