@@ -426,23 +426,23 @@ public partial class AOEProjectileAttack : MonoBehaviour, IAttack
                             opponent != null && !opponent.IsTreasureChest)
                         {
                             // Without a shield, or with one that is not active, the stun is
-                            // started with its effect; a shielded target gets only the recorded
-                            // turn below.
+                            // started and recorded as a turn; an active shield stops both.
+                            string turnId = null;
                             if (opponent.GetComponent<Shield>() == null)
                             {
-                                opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this);
+                                turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
                             }
                             else if (!opponent.GetComponent<Shield>().attackActive)
                             {
-                                opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this);
+                                turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
                             }
-                            // This second start, together with AddTurn and EndDamage, records the
-                            // stun as a turn whether or not the visible stun above was played.
-                            var turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
-                            // Turn count comes from the attack's own NoOfTurns, not from the
-                            // noOfTurns on the damage entry.
-                            opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
-                            opponentDamageHandler.EndDamage(turnId);
+                            if (turnId != null)
+                            {
+                                // Turn count comes from the attack's own NoOfTurns, not from the
+                                // noOfTurns on the damage entry.
+                                opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
+                                opponentDamageHandler.EndDamage(turnId);
+                            }
                         }
                         else
                         {

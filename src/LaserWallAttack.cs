@@ -219,29 +219,28 @@ public partial class LaserWallAttack : MonoBehaviour, IAttack
                 if (damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest)
                 #endregion
                 {
+                    string messageStr = null;
                     if (opponent.GetComponent<Shield>() == null)
                     {
                         #region Critical System
-                        opponentDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, this);
+                        messageStr = opponentDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, false);
                         #endregion
                     }
                     else
                     {
                         #region Critical System
                         if (!opponent.GetComponent<Shield>().attackActive)
-                            opponentDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, this);
+                            messageStr = opponentDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, false);
                         #endregion
                     }
-                    #region Critical System
-                    // This call runs for stuns whatever the shield check above decided, so a
-                    // shielded or unshielded target both get this message-producing pass plus the
-                    // turn entry below.
-                    string messageStr = opponentDamageHandler.StartDamage(damage.damageType, divide, wizard, this, false, false);
-                    #endregion
-                    opponent.AddTurn(wizard, damage.damageType, divide, noOfTurns, AttackCode);
-                    #region Critical System
-                    opponentDamageHandler.EndDamage(messageStr);
-                    #endregion
+                    // The stun is recorded as a turn only when no active shield stopped it.
+                    if (messageStr != null)
+                    {
+                        opponent.AddTurn(wizard, damage.damageType, divide, noOfTurns, AttackCode);
+                        #region Critical System
+                        opponentDamageHandler.EndDamage(messageStr);
+                        #endregion
+                    }
                 }
                 else
                 {

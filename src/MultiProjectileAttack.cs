@@ -173,21 +173,24 @@ public partial class MultiProjectileAttack : MonoBehaviour, IAttack {
                 }
                 else if (damage.damageType == AttackDamage.DamageType.Stun && currentTarget != null && !currentTarget.IsTreasureChest)
                 { //check here for Shield
+                    string msg = null;
                     if(currentTarget.GetComponent<Shield>() == null)
                     {
-                        opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, true);
+                        msg = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
                     }
                     else
                     {
                         if (!currentTarget.GetComponent<Shield>().attackActive)
                         {
-                            opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, true);
+                            msg = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
                         }
                     }
                     
-                    string msg = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, false);
-                    currentTarget.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
-                    opponentDamageHandler.EndDamage(msg);
+                    if (msg != null)
+                    {
+                        currentTarget.AddTurn(wizard, damage.damageType, value, noOfTurns, AttackCode);
+                        opponentDamageHandler.EndDamage(msg);
+                    }
                 }
                 else
                 {

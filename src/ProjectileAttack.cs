@@ -358,25 +358,28 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
                 }
                 else if(damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest)
                 {
-                    // Stun is applied again when the opponent has no shield or its shield is not
-                    // active, and it is always applied once more below with a turn record.
+                    // Stun is applied, with a turn record, only when the opponent has no shield
+                    // or its shield is not active.
+                    string idStun = null;
                     if (opponent.GetComponent<Shield>() == null)
                     {
-                        opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this ? true : false);
+                        idStun = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this);
                     }
                     else
                     {
                         if (!opponent.GetComponent<Shield>().attackActive)
                         {
-                            opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this, false, this ? true : false);
+                            idStun = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this);
                         }
                     }
 
-                    string idStun = opponentDamageHandler.StartDamage(damage.damageType, value, wizard, this);
-                    // The turn record makes the effect last noOfTurns turns beyond this immediate
-                    // hit.
-                    opponent.AddTurn(wizard, damage.damageType, value, noOfTurns, this.AttackCode);
-                    opponentDamageHandler.EndDamage(idStun);
+                    if (idStun != null)
+                    {
+                        // The turn record makes the effect last noOfTurns turns beyond this immediate
+                        // hit.
+                        opponent.AddTurn(wizard, damage.damageType, value, noOfTurns, this.AttackCode);
+                        opponentDamageHandler.EndDamage(idStun);
+                    }
                 }
                 else
                 {

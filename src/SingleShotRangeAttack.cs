@@ -252,18 +252,15 @@ public partial class SingleShotRangeAttack : MonoBehaviour, IAttack
             } else if (damage.damageType == AttackDamage.DamageType.Resistance) {
                 this.isResistance = true;
             } else if (damage.damageType == AttackDamage.DamageType.Stun && this.opponent!=null && !this.opponent.IsTreasureChest) {
-				if (this.opponent.GetComponent<Shield>() == null) {
-					opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this != false);
-				} else {
-					if (!this.opponent.GetComponent<Shield> ().attackActive) {
-						opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this != false);
-					}
+				string guid = null;
+				if (this.opponent.GetComponent<Shield>() == null || !this.opponent.GetComponent<Shield> ().attackActive) {
+					guid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false);
 				}
-				// Stun is always started and registered as a turn, in addition to the
-				// shield-dependent call above.
-				string guid = opponentDamageHandler.StartDamage(damage.damageType, damageValue,  wizard, this, false);
-				this.opponent.AddTurn(wizard,damage.damageType, damageValue, noOfTurns, this.AttackCode);
-				opponentDamageHandler.EndDamage(guid);
+				// Stun is started and registered as a turn only when no active shield stops it.
+				if (guid != null) {
+					this.opponent.AddTurn(wizard,damage.damageType, damageValue, noOfTurns, this.AttackCode);
+					opponentDamageHandler.EndDamage(guid);
+				}
 			} else {
 				// Only plain Damage entries are scaled by the attacker's total-damage calculation;
 				// every non-stun entry is then divided by rate.
