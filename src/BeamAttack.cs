@@ -320,6 +320,7 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 	private void BlockEffect()
 	{
 		GameObject varObject = null;
+		WizardController blockOpponent = opponent;
 		Vector2 blockPosition = Vector2.zero;
 		
 		if(opponent != null && opponent.InBase)
@@ -350,10 +351,10 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 		// Contains check skips the second removal.
 		StartCoroutine(DestroyTapToBlock(() =>
 		{
-			if(opponent != null && opponent.tapToBlockGos.Contains(varObject))
+			if(blockOpponent != null && blockOpponent.tapToBlockGos.Contains(varObject))
 			{
 				wizard.arenaManager.StopTapToBlockTutorial();
-				opponent.tapToBlockGos.Remove(varObject);
+				blockOpponent.tapToBlockGos.Remove(varObject);
 				Destroy(varObject);
 				varObject = null;
 			}
@@ -488,20 +489,22 @@ public partial class BeamAttack : MonoBehaviour, IAttack
 						    }
 						    else if (damage.damageType == AttackDamage.DamageType.Stun && opponent != null && !opponent.IsTreasureChest)
 						    {
+							    // Stun is started and ended at once, as a single hit, unless an active
+							    // shield stops it. Its duration comes from the turns added through AddTurn.
+							    string guid = null;
 							    if (opponent.GetComponent<Shield>() == null)
 							    {
-								    opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, (bool) this);
+								    guid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this);
 							    }
 							    else if (!opponent.GetComponent<Shield>().attackActive)
 							    {
-								    opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, (bool) this);
+								    guid = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this);
 							    }
-							    // Stun is started and ended at once, as a single hit. Its duration
-							    // comes from the turns added through AddTurn.
-							    var guid = opponentDamageHandler.StartDamage(damage.damageType, damageValue,
-								    wizard, this);
-							    opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
-							    opponentDamageHandler.EndDamage(guid);
+							    if (guid != null)
+							    {
+								    opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
+								    opponentDamageHandler.EndDamage(guid);
+							    }
 						    }
 						    else
 						    {

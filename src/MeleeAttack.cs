@@ -589,10 +589,13 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 	public void RemoveTapToBlock(GameObject varObject)
     {
 		varObject.transform.GetComponent<TapToBlock>().OnRemove -= RemoveTapToBlock;
-        if (opponent.tapToBlockGos.Contains (varObject)) 
+        // The tap may come after a multi attack has moved on, so the target holding this prompt
+        // is looked up among the attack's targets rather than taken from opponent.
+        WizardController blockOpponent = Array.Find(wizardsBehaviour, w => w != null && w.tapToBlockGos.Contains(varObject));
+        if (blockOpponent != null) 
         {
             wizard.arenaManager.StopTapToBlockTutorial();
-            opponent.tapToBlockGos.Remove (varObject);
+            blockOpponent.tapToBlockGos.Remove (varObject);
 			Destroy (varObject);
 			varObject = null;
 		}
@@ -913,25 +916,28 @@ public partial class MeleeAttack : MonoBehaviour, IAttack {
 				{
 					if (!opponent.IsTreasureChest) 
 					{
+						string turnId = null;
 						if (opponent.GetComponent<Shield>() == null) 
 						{
 							// No shield available simply apply stun
-							opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this);
+							turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
 						}
 						else 
 						{
 							// Shield is not in defence mode, apply stun
 							if (opponent.GetComponent<Shield>().attackActive == false) 
 							{
-								opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, this);
+								turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
 							}
 						}
 
-						// This runs whether or not the shield blocked the stun above. It records
-						// the stun turn and ends the damage turn.
-						string turnId = opponentDamageHandler.StartDamage(damage.damageType, damageValue, wizard, this, false, false);
-						opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
-						opponentDamageHandler.EndDamage(turnId);  
+						// Only a stun the shield did not block records the stun turn and ends
+						// the damage turn.
+						if (turnId != null)
+						{
+							opponent.AddTurn(wizard, damage.damageType, damageValue, noOfTurns, AttackCode);
+							opponentDamageHandler.EndDamage(turnId);  
+						}
 					}
 				}
 			});
