@@ -173,6 +173,7 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 		Debug.Log("Rain Attack");
 		// Only single and self attacks store targets and aim at the first one. Area attacks pick
 		// their targets by radius when the rain starts.
+		bool wasActive = attackActive;
 		if (attackType == AttackType.Single || attackType == AttackType.Self) {
 			if (opponents.Length > 0) {
 				this.opponents = opponents;
@@ -181,9 +182,10 @@ public partial class RainAttack : MonoBehaviour, IAttack {
 		}
 		// These targets receive the negative buffs in ComboAttacksOnDamageEnd.
 		wizardsBehaviour = this.opponents;
-		// EndAttack removes this subscription. EndAttack returns early when the attack is not
-		// active, so the subscription stays in that case.
-		wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+		// Subscribed only when this call started the attack, so EndAttack removes it once.
+		if (!wasActive && attackActive) {
+			wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
+		}
 	}
 
 	void OnActivateTapToBlock(TapToBlockType type)
