@@ -525,9 +525,12 @@ public partial class MultipleProjectileAttack : MonoBehaviour, IAttack
 
     void DoReactEnd()
     {
-        if (opponent != null)
+        foreach (WizardController target in wizardsBehaviour)
         {
-            opponent.ReactEnd();
+            if (target != null)
+            {
+                target.ReactEnd();
+            }
         }
     }
 
