@@ -259,6 +259,7 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
             } else {
                 // If the summon is not ready yet, the attack waits for its OnAttackReady event.
                 // StartSummonAttack removes this handler first, so each wait fires at most once.
+                summonWizard.OnAttackReady -= StartSummonAttack;
                 summonWizard.OnAttackReady += StartSummonAttack;
             }
         }
@@ -282,6 +283,7 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
             if (summonWizard.AttackReady) {
                 StartSummonAttack();
             } else {
+                summonWizard.OnAttackReady -= StartSummonAttack;
                 summonWizard.OnAttackReady += StartSummonAttack;
             }
         }
