@@ -380,9 +380,10 @@ public class TauntAttack : MonoBehaviour, IAttack
 
             shield.attackId = "GenericShield";
             shield.damages = damages;
-            // The ally inherits this taunt's damages and duration but no cooldown.
+            // The ally inherits this taunt's damages, duration and turns but no cooldown.
             shield.cooldownTime = 0;
             shield.attackDuration = attackDuration;
+            shield.noOfTurns = noOfTurns;
 
             if (genericImpactEffect == null)
             {
@@ -504,10 +505,15 @@ public class TauntAttack : MonoBehaviour, IAttack
             iEffect.StartEffect();
         }
 
-        // Timed mode. The timer calls EndAttack after attackDuration seconds; a component is added
-        // on each execute.
+        // Timed mode. The timer calls EndAttack after attackDuration seconds; a timer left from an
+        // earlier execute is unhooked and removed first.
         if (noOfTurns == -1)
         {
+            if (tauntTimer != null)
+            {
+                tauntTimer.OnTimeout -= EndAttack;
+                Destroy(tauntTimer);
+            }
             tauntTimer = gameObject.AddComponent<Timer>();
             tauntTimer.OnTimeout += EndAttack;
             tauntTimer.StartTimer(attackDuration);
