@@ -94,8 +94,8 @@ public partial class CombatAI: MonoBehaviour {
 		var allOpponents = GetAllOpponents (triggerTeam);
 		if (allOpponents == null || allOpponents.Length == 0)
 			return new WizardController[0];
-		// Random.Range(0, 1) with ints always returns 0, so every opponent is kept.
-		return Functional.Select (allOpponents, (WizardController o) => UnityEngine.Random.Range (0, 1) < .5f ? o : null);
+		// Each opponent is kept with a one-in-two chance.
+		return Functional.Select (allOpponents, (WizardController o) => UnityEngine.Random.value < .5f ? o : null);
 	}
   /// Returns false if we haven't found any opponents and couldn't attack.
 	public virtual bool ActuallyHandleAttack () {
