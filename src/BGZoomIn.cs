@@ -167,11 +167,15 @@ public class BGZoomIn : MonoBehaviour {
 			// Indexed by the current wave; with no per-wave list the single entry is used.
 			setBackground (tex2dList [Mathf.Min (arenaManager.currentWaveID, tex2dList.Count - 1)]);
 		}
-		// After the game ends, every per-wave bundle is unloaded once the current background has
-		// been applied.
+		// After the game ends, every per-wave bundle, or the single bundle when there is no
+		// per-wave list, is unloaded once the current background has been applied.
 		if (arenaManager.isGameOver) {
-			for (int i = 0; i < tex2dList.Count; i++) {
-				Assets.Instance.UnloadBundle (BattleBgList [i]);
+			if (BattleBgList != null && BattleBgList.Count > 0) {
+				for (int i = 0; i < BattleBgList.Count; i++) {
+					Assets.Instance.UnloadBundle (BattleBgList [i]);
+				}
+			} else {
+				Assets.Instance.UnloadBundle (bgCode);
 			}
 		}
 	}
