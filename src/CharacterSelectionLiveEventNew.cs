@@ -411,7 +411,13 @@ public class CharacterSelectionLiveEventNew : LiveCharacterSelectionNewV2
         {
             if (cell.sCharacterType == WizardController.CharacterType.Any || cell.sCharacterType == data.characterType)
             {
+                string previousCode = cell.CharacterCode;
                 cell.InIt(characterCode, data, this, true);
+                cell.slotFilled = true;
+                availableCharactersInfo.Remove(data);
+                CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
+                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
+                    availableCharactersInfo.Add(previousInfo);
 
                 int selectedHeroIndex = cell.transform.GetSiblingIndex();
                 // The selected-hero cells are cloned after the inactive SelectedHeroCellCache

@@ -312,7 +312,13 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
             if (squadCell.sCharacterType == WizardController.CharacterType.Any
                 || squadCell.sCharacterType == data.characterType)
             {
+                string previousCode = squadCell.CharacterCode;
                 squadCell.InIt(characterCode, data, this, true, false);
+                squadCell.slotFilled = true;
+                availableCharactersInfo.Remove(data);
+                CharacterInfo previousInfo = allCharacterInfo.Find(c => c.id == previousCode);
+                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
+                    availableCharactersInfo.Add(previousInfo);
                 int index = squadCell.transform.GetSiblingIndex();
                 // Sibling index minus one turns the cell position into the slot index. For
                 // example, the first squad cell sits at sibling 1 and writes to slot 0.

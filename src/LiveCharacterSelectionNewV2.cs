@@ -680,7 +680,13 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 		{
 			if (cell.sCharacterType == WizardController.CharacterType.Any || cell.sCharacterType == data.characterType)
 			{
+				string previousCode = cell.CharacterCode;
 				cell.InIt(characterCode, data, this, true);
+				cell.slotFilled = true;
+				availableCharactersInfo.Remove(data);
+				CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
+				if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
+					availableCharactersInfo.Add(previousInfo);
 				int siblingIndex = cell.transform.GetSiblingIndex();
 				// Squad cells sit after one leading sibling under their parent, so sibling index
 				// minus one is the slot in selectedHeroesCodes; e.g. the first squad cell at
