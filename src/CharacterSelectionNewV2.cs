@@ -1142,8 +1142,11 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             BattleButton.interactable = true;
             BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
-            cheatButton.interactable = true;
-            cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+            if (cheatButton != null)
+            {
+                cheatButton.interactable = true;
+                cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+            }
             if (CheckCharacterSelectionTutorial() == false)
             {
                 handPointerOnCharacterCell = false;
@@ -1164,8 +1167,13 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             if (detectedCC.sCharacterType == CharacterType.Any || detectedCC.sCharacterType == data.characterType)
             {
+                string previousCode = detectedCC.CharacterCode;
                 detectedCC.InIt(characterCode, data, this, true);
                 detectedCC.slotFilled = true;
+                availableCharactersInfo.Remove(data);
+                CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
+                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
+                    availableCharactersInfo.Add(previousInfo);
                 int val = detectedCC.transform.GetSiblingIndex();
                 selectedHeroesCodes[val - 1] = characterCode;
           
@@ -1193,8 +1201,11 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             BattleButton.interactable = true;
             BattleButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
-            cheatButton.interactable = true;
-            cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+            if (cheatButton != null)
+            {
+                cheatButton.interactable = true;
+                cheatButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
+            }
         }
 
         calculateDifficultyPercentage();
@@ -1373,7 +1384,7 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
                 // currentEpisodeIndex - 1 suggests the index is 1-based here. The +1 counts the
                 // level now being started.
                 int finishedLevel = SessionDb.DB.GetFinishedLevelsInEpisode(currentEpisodeIndex - 1) + 1;
-                showAds = ((currentEpisodeIndex > adsStartEpisode) || (finishedLevel >= adsStartLevel)) && SessionDb.DB.isAdsEnabled;
+                showAds = ((currentEpisodeIndex > adsStartEpisode) || (currentEpisodeIndex == adsStartEpisode && finishedLevel >= adsStartLevel)) && SessionDb.DB.isAdsEnabled;
             }
 
             if (showAds)
@@ -1706,9 +1717,8 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
 
     public void TutorialStepOver()
     {
-        for (int i = 1; i < AvailableCharacterCellCache.transform.parent.childCount; i++)
+        for (int i = 0; i < AvailableCharacterCellCache.transform.parent.childCount - 1; i++)
         {
-            // Starts at 1, so the first child under the parent is skipped.
             AvailableCharacterCellCache.transform.parent.GetChild(i).GetComponent<CSCharacterCell>().EnableDrag();
         }
     }
