@@ -395,7 +395,7 @@ public class LiveEventCSCharacterCell : MonoBehaviour, IPointerUpHandler, IPoint
 				rankText.text = count.ToString ();
 			
 		}
-		if (rankUpgradeObject.activeSelf) {
+		if (characterData != null && rankUpgradeObject.activeSelf) {
 			int availableTokens = SessionDb.DB.GetTokenCount (characterData.GetTokenID ());
 			if (characterData.RankTokenMaxCount > 0 && availableTokens >= characterData.RankTokenMaxCount
 				&& characterData.collectedCardCount >= characterData.RankCardMaxCount) {
