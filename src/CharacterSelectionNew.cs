@@ -321,9 +321,10 @@ public class CharacterSelectionNew : MonoBehaviour
     {
         CombatInfo levelInfo = GameDb.DB.GetCombatById(_levelCode);
 
-        // The extra 1, and the minimum of twice the reward count, make sure the loop runs long
-        // enough to place every enemy and reward in the alternating layout.
-        int avgCount = Mathf.Max(enemiesInfo.Count + levelInfo.rewards.Length + 1, 2 * levelInfo.rewards.Length);
+        // The extra 1, and the minimums of twice the reward count and twice the enemy count less
+        // one, make sure the loop runs long enough to place every enemy and reward in the
+        // alternating layout.
+        int avgCount = Mathf.Max(enemiesInfo.Count + levelInfo.rewards.Length + 1, Mathf.Max(2 * levelInfo.rewards.Length, 2 * enemiesInfo.Count - 1));
         int eCount = 0;
         int rCount = 0;
         // Enemies go on even indices and rewards on odd ones, with blank cells padding whichever
