@@ -962,7 +962,7 @@ public partial class EpisodeItem:MonoBehaviour
             int FinishedLevelMapInEpisode = sdb.GetFinishedLevelsInEpisode(currentEPisodeNumber - 1) + 1;
             // Ads show past the start episode, or in the start episode from the start level on
             // when the session allows them. Either way, a watched ad turns them off.
-            aBool = ((currentEPisodeNumber > adsStartEpisode) || ((FinishedLevelMapInEpisode >= adsStartLevel) && sdb.isAdsEnabled)) && !sdb.isAdwatch;
+            aBool = ((currentEPisodeNumber > adsStartEpisode) || (currentEPisodeNumber == adsStartEpisode && (FinishedLevelMapInEpisode >= adsStartLevel) && sdb.isAdsEnabled)) && !sdb.isAdwatch;
             return aBool;
         }
         return aBool;

@@ -381,8 +381,8 @@ public class SpinWheel : MonoBehaviour
 			int num = dB.GetFinishedLevelsInEpisode(currentEpisodeIndex - 1) + 1;
 			// Ads are offered only on the daily wheel, only when ads are enabled and only when no
 			// ad spin was already used. The player must also be past the start episode or have
-			// reached the start level in the current one.
-			canAdsShow = (currentEpisodeIndex > adsStartEpisode || num >= adsStartLevel) && SessionDb.DB.isAdsEnabled && isFromDailySpin && !dB.isAdsSpin;
+			// reached the start level within the start episode.
+			canAdsShow = (currentEpisodeIndex > adsStartEpisode || (currentEpisodeIndex == adsStartEpisode && num >= adsStartLevel)) && SessionDb.DB.isAdsEnabled && isFromDailySpin && !dB.isAdsSpin;
 		}
 		spinAdRewards.SetActive(canAdsShow);
 		// This is set after the ad panel's visibility was applied, so the panel stays hidden now.
@@ -576,8 +576,8 @@ public class SpinWheel : MonoBehaviour
 			gameObject.transform.SetAsLastSibling();
 			TutorialStep dynamicStepForName = TutorialController.Instance.GetDynamicStepForName("SpinWheel");
 			// The tutorial position is stored as "x,y".
-			float num = float.Parse(dynamicStepForName.position.Split(',')[0]);
-			float num2 = float.Parse(dynamicStepForName.position.Split(',')[1]);
+			float num = float.Parse(dynamicStepForName.position.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+			float num2 = float.Parse(dynamicStepForName.position.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
 			Vector2 anchoredPosition = new Vector2(num, num2);
 			gameObject.transform.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
 			gameObject.transform.Find("Parent").GetComponent<Animator>().SetTrigger("Slide");
