@@ -23,7 +23,7 @@ public class LiveEventRewardDetails : MonoBehaviour
     private bool isAlreadyPlayed = true;
 
     /// <summary>
-    /// Used when no own PVP data is passed in; totalUser is never changed here.
+    /// Only used when own PVP data is passed in; totalUser is never changed here.
     /// </summary>
     private int userRank = 15;
     private int totalUser = 50;
@@ -52,9 +52,10 @@ public class LiveEventRewardDetails : MonoBehaviour
                 allCategoryRewards.Add(type, rewards);
             }
         }
-        isAlreadyPlayed = Utility.IsLiveEventCompleted(info.id);
-        // The player's tier is only set after the event is completed; otherwise it keeps the
-        // enum's default value, and the isAlreadyPlayed check stops a false match.
+        isAlreadyPlayed = Utility.IsLiveEventCompleted(info.id) && ownData != null;
+        // The player's tier is only set after the event is completed and own rank data exists;
+        // otherwise it keeps the enum's default value, and the isAlreadyPlayed check stops a
+        // false match.
         if (isAlreadyPlayed)
         {
             userLeaderBoardCategoryType = Utility.GetUserRewardCategory(liveEventInfo, userRank, totalUser);
