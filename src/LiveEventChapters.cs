@@ -269,8 +269,8 @@ public class LiveEventChapters : MonoBehaviour
 		{
 			timerString =  hours + ":" + minutes + ":" + seconds;
 		}
-		// A negative time span gives negative parts, which marks the event as expired.
-		if (day < 0 || int.Parse(hours) < 0 || int.Parse(minutes) < 0) {
+		// Less than one second left on the end countdown marks the event as expired.
+		if (leftTime < 1) {
 			isExpired = true;
 		}
 
