@@ -261,6 +261,10 @@ public class ArenaItemLiveEvent : MonoBehaviour {
             return;
 
         TimeSpan timestpan;
+        if (isStart && leftTime1 <= 0)
+        {
+            isStart = false;
+        }
         if (isStart)
         {
             timestpan = TimeSpan.FromSeconds(leftTime1);
