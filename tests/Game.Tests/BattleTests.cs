@@ -459,6 +459,19 @@ public class BattleTests
 	}
 
 	[Fact]
+	public void A_trick_a_hero_carries_is_dealt_once_in_a_story_battle()
+	{
+		// The Mage carries a Fireball with two uses, the bag empty: what a trick dropped on a hero in a battle leaves, as a
+		// long play reaches it.
+		GameRun run = PastTheLessons(s => s.AddTrickToCharacter("o545", "o3101", 1, 2, 0));
+		using (run = FromTheMap(run, 0, "o2101", "o545"))
+		{
+			Assert.Empty(SessionDb.DB.GetAllTricks());
+			Assert.Single(Arena.ArenaGameUI.trickManager.tricks, t => t.trickModel.id == "o3101");
+		}
+	}
+
+	[Fact]
 	public void Pause_stops_the_battle_and_its_speed_button_until_resumed()
 	{
 		using (GameRun run = Battle("o962", "o2001", "o1251"))
@@ -610,6 +623,26 @@ public class BattleTests
 			else run.Cmd("drag " + GameRun.PathOf(enemies[0]) + " " + GameRun.PathOf(enemies[1]));
 			run.Until(() => Enumerable.Range(0, enemies.Length).All(i => enemies[i].health < before[i]));
 			Assert.Empty(FrameLoop.Errors);
+		}
+	}
+
+	/// <summary>Auto play casts Comet's Meteor where the enemies stand: each enemy under it takes its share.</summary>
+	[Fact]
+	public void An_aoe_projectile_cast_on_auto_play_hits_each_enemy_where_it_lands()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o2113"))
+		{
+			WizardController hero = Fighters(Team.Left)[0];
+			WizardController[] enemies = Fighters(Team.Right);
+			float[] before = enemies.Select(e => e.health).ToArray();
+			Assert.True(TurnOf(run, hero));
+			Auto(run);
+			run.Until(() => hero.attacking);
+			run.Until(() => !hero.attacking);
+			AttackInfo meteor = hero.abilitesInfo.First(a => a.id == "o3015");
+			float each = meteor.Damages[0].damage * hero.characterDamage / enemies.Length;
+			for (int i = 0; i < enemies.Length; i++)
+				Assert.Equal(before[i] - each, enemies[i].health, 3);
 		}
 	}
 

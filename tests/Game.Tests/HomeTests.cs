@@ -226,6 +226,30 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void Auto_win_of_a_battle_of_a_finished_episode_does_not_count_the_episode_again()
+	{
+		// A player who won the first episode's battles with three stars, its achievement counted, as a long play reaches it.
+		using (GameRun run = Returning(s =>
+		{
+			foreach (CombatStat battle in GameDb.DB.GetEpisodeById("o962").battles) Utility.AddUpdateCompletedStoryModeBattle("o962", battle.id, 3, 0);
+			s.GetAchievementById("o3502").itemCount = s.GetAchievementById("o3502").starCollected = 1;
+		}))
+		{
+			// The battle's squad screen visited and left by back, which tells the game the battle the auto-win then takes.
+			OpenSquad(run, Expand(run, OpenStory(run)[0])[0]);
+			run.Press(UIManager.Instance.HudControllerInstance.BackButton.transform, "HudController.BackClick");
+			run.Wait(2f);
+			NewLevelItem node = Expand(run, Object.FindObjectsOfType<EpisodeItem>()[0])[0];
+			run.Press(node.autoWinTickMark.transform.parent, "NewLevelItem.ToggleAutoWin");
+			run.Press(node.ClickButton, "NewLevelItem.OnClick");
+			Find<BattleOver>(run);
+			run.Wait(2f);
+			Assert.True(GameManager.Instance.isAutoWin);
+			Assert.Equal(1, SessionDb.DB.GetAchievementById("o3502").itemCount);
+		}
+	}
+
+	[Fact]
 	public void A_battle_without_the_lives_it_costs_asks_for_more_and_opens_no_squad()
 	{
 		using (GameRun run = Returning(s => s.currency.Set(CurrencyType.Lives, 0)))
@@ -350,6 +374,26 @@ public class HomeTests
 			run.Until(() => Object.FindObjectOfType<AbilityCellAnimation>() == null, 10f);
 			Assert.True(info.AbilityPanel.activeSelf);
 			Assert.Equal(new[] { "Level 2", "Level 1" }, info.AbiltyCellCache.transform.parent.GetComponentsInChildren<AbilityCell>().Select(c => c.UnlockLevelText.text));
+		}
+	}
+
+	[Fact]
+	public void Ranking_a_hero_up_from_the_squad_screen_keeps_the_rank_and_the_coins_spent_after_a_restart()
+	{
+		// A Mage of rank 2 with the coins of the next rank, the first battle won, as a long play reaches it.
+		using (GameRun run = Returning(s => { Utility.AddUpdateCompletedStoryModeBattle("o962", "o2001", 2, 0); s.currency.Add(CurrencyType.Coins, 100); s.GetCharacterById("o545").rank = 2; }))
+		{
+			CharacterSelectionNewV2 squad = OpenSquad(run, Expand(run, OpenStory(run)[0])[1]);
+			CSCharacterCell mage = squad.AvailableCharacterCellCache.transform.parent.GetComponentsInChildren<CSCharacterCell>().First(c => c.CharacterCode == "o545");
+			Assert.StartsWith("held", run.Cmd("hold " + GameRun.PathOf(mage) + " 1"));
+			CharacterInformationNew info = Find<CharacterInformationNew>(run);
+			run.Wait(0.5f);
+			run.Press(info.StatsPanel.GetComponent<CharacterTrainingNew>().upgradeButton, "CharacterTrainingNew.RankUpButtonAction");
+			Assert.Empty(FrameLoop.Errors);
+			Assert.Equal((3, 90), (SessionDb.DB.GetCharacterById("o545").rank, SessionDb.DB.currency.Get(CurrencyType.Coins)));
+			run.Restart();
+			run.UntilMainMenu();
+			Assert.Equal((3, 90), (SessionDb.DB.GetCharacterById("o545").rank, SessionDb.DB.currency.Get(CurrencyType.Coins)));
 		}
 	}
 
@@ -545,6 +589,27 @@ public class HomeTests
 			Assert.Equal(new[] { "1/1 Claim" }, Quests().Where(q => !q.StartsWith("0/")));
 			Day();
 			Assert.All(Quests(), q => Assert.StartsWith("0/", q));
+		}
+	}
+
+	[Fact]
+	public void With_the_days_free_spin_spent_the_home_spin_button_counts_down_to_the_next()
+	{
+		// A player of the spin wheel's level, which rank-ups after the tutorial reach.
+		using (GameRun run = Returning(db => db.GetCharacterById("o615").Level = 4))
+		{
+			run.Press(Find<MainPanelRewards>(run).spinButton, "MainPanelRewards.OnClickSpin", "False");
+			SpinWheel wheel = Find<SpinWheel>(run);
+			run.Wait(1);
+			run.Press(wheel.spinButton, "SpinWheel.SpinButtonAction");
+			run.Until(() => !wheel.isSpinning);
+			run.Press(wheel.closeButton, "SpinWheel.CloseAction");
+			run.Wait(2);
+			MainScreen_SpinWheel spin = Home.spinWheelItems;
+			Assert.True(spin.gameObject.activeInHierarchy);
+			Assert.True(spin.timerText.gameObject.activeInHierarchy);
+			Assert.Equal(TimeCalculation.ConvertSecToString(SessionDb.DB.GetDailySpinInfo().spinRemainingTime), spin.timerText.text);
+			Assert.Matches("[1-9]", spin.timerText.text);
 		}
 	}
 

@@ -119,6 +119,24 @@ public class ServicesTests
 		}
 	}
 
+	[Fact]
+	public void Pausing_schedules_the_reminders_with_the_lives_full_one_after_each_missing_life_and_resuming_clears_them()
+	{
+		// A player who opted in and has spent three of the five lives, as a play reaches it.
+		using (GameRun run = HomeTests.Returning(s => { s.isNotificationEnabled = true; s.currency.Set(CurrencyType.Lives, 2); }))
+		{
+			run.Wait(100f);
+			run.Cmd("pause");
+			int reset = GameDb.DB.livesValues.GetLevelLivesData(0).resetTime;
+			int nextLife = SessionDb.DB.currency.LivesEndTime - ServerTimer.Instance.ServerTimeStamp;
+			Assert.InRange(nextLife, 1, reset - 90);
+			Assert.Contains(EtceteraAndroid.Scheduled.Values, n => n.subtitle == LocalizationManager.Instance.GetText("energy_full") && n.secondsFromNow == nextLife + 2 * reset);
+			Assert.Contains(EtceteraAndroid.Scheduled.Values, n => n.secondsFromNow == 86400 && n.subtitle == LocalizationManager.Instance.GetText("notification24"));
+			run.Cmd("resume");
+			Assert.Empty(EtceteraAndroid.Scheduled);
+		}
+	}
+
 	[Theory]
 	[InlineData(false, true)]
 	[InlineData(true, false)]
