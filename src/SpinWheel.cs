@@ -99,7 +99,7 @@ public class SpinWheel : MonoBehaviour
 
 	private void Awake()
 	{
-		((Component)(object)closeButton).gameObject.SetActive(false);
+		closeButton.gameObject.SetActive(false);
 		SpinCount = 0;
 		sectorItem = Resources.Load<GameObject>("Prefabs/UI/SpinWheel/Sector-Trigger");
 		GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Pop_Up_Effect);
@@ -163,9 +163,9 @@ public class SpinWheel : MonoBehaviour
 				{
 					parent = UIManager.Instance.HudControllerInstance.transform.parent;
 				}
-				GameObject obj = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
-				obj.transform.SetParent(parent, false);
-				obj.GetComponent<CCLevelUp>().next = GoOnAfterBattle;
+				GameObject levelUp = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
+				levelUp.transform.SetParent(parent, false);
+				levelUp.GetComponent<CCLevelUp>().next = GoOnAfterBattle;
 			}
 			else
 			{
@@ -174,17 +174,17 @@ public class SpinWheel : MonoBehaviour
 		}
 		else if (SessionDb.DB.isCCleveledUp)
 		{
-			Transform parent2 = null;
+			Transform parent = null;
 			if (UIManager.Instance.HudControllerInstance == null)
 			{
-				parent2 = MainCanvas.MainCanvasInstance.transform;
+				parent = MainCanvas.MainCanvasInstance.transform;
 			}
 			else
 			{
-				parent2 = UIManager.Instance.HudControllerInstance.transform.parent;
+				parent = UIManager.Instance.HudControllerInstance.transform.parent;
 			}
-			GameObject obj3 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
-			obj3.transform.SetParent(parent2, false);
+			GameObject levelUp = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/StoryModes/CCLevelUp")) as GameObject;
+			levelUp.transform.SetParent(parent, false);
 		}
 	}
 
@@ -197,22 +197,22 @@ public class SpinWheel : MonoBehaviour
 		if (replayXPReward != null && replayXPReward.Count > 0)
 		{
 			RewardsHandler.Instance.BattleReward = replayXPReward;
-			GameObject obj2 = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/BattleOver/BattleVictoryRewards")) as GameObject;
+			GameObject rewardsScreen = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/BattleOver/BattleVictoryRewards")) as GameObject;
 			// The "Level" child is used as parent only when the canvas has children, and
 			// it is then moved on top.
 			if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
 			{
-				GameObject gameObject = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-				obj2.transform.SetParent(gameObject.transform, false);
-				gameObject.transform.SetAsLastSibling();
+				GameObject levelLayer = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
+				rewardsScreen.transform.SetParent(levelLayer.transform, false);
+				levelLayer.transform.SetAsLastSibling();
 			}
 			else
 			{
-				obj2.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+				rewardsScreen.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
 			}
-			obj2.transform.localScale = Vector3.one;
-			obj2.transform.localPosition = Vector3.zero;
-			obj2.transform.GetComponent<BattleRewards>().SetData(false);
+			rewardsScreen.transform.localScale = Vector3.one;
+			rewardsScreen.transform.localPosition = Vector3.zero;
+			rewardsScreen.transform.GetComponent<BattleRewards>().SetData(false);
 		}
 		else
 		{
@@ -355,7 +355,7 @@ public class SpinWheel : MonoBehaviour
 		{
 			spinButtonObject.SetActive(true);
 			spinAdRewards.SetActive(false);
-			((Component)(object)spinButton).gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			spinButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 		}
 		else
 		{
@@ -490,7 +490,7 @@ public class SpinWheel : MonoBehaviour
 		{
 			spinButtonObject.SetActive(true);
 			spinAdRewards.SetActive(false);
-			((Component)(object)spinButton).gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			spinButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 		}
 		else
 		{
@@ -519,8 +519,8 @@ public class SpinWheel : MonoBehaviour
 					list.Add(combatReward);
 					continue;
 				}
-				int num = (int)Mathf.Abs(combatReward.distributionPercentage / 12.5f);
-				for (int j = 0; j < num; j++)
+				int sectorCount = (int)Mathf.Abs(combatReward.distributionPercentage / 12.5f);
+				for (int j = 0; j < sectorCount; j++)
 				{
 					list.Add(combatReward);
 				}
@@ -529,8 +529,8 @@ public class SpinWheel : MonoBehaviour
 			{
 				// If the earlier entries already produced eight or more sectors, this is zero or
 				// negative and the last reward gets no sector at all.
-				int num2 = 8 - list.Count;
-				for (int k = 0; k < num2; k++)
+				int remainingSectors = 8 - list.Count;
+				for (int k = 0; k < remainingSectors; k++)
 				{
 					list.Add(combatReward);
 				}
@@ -559,34 +559,34 @@ public class SpinWheel : MonoBehaviour
 	/// </summary>
 	public void LaunchCompleted()
 	{
-		((Component)(object)closeButton).gameObject.SetActive(true);
+		closeButton.gameObject.SetActive(true);
 		if (UIManager.Instance.HudControllerInstance != null)
 		{
 			UIManager.Instance.HudControllerInstance._hudBloker.SetActive(false);
 		}
 		if (!TutorialController.Instance.sessionInfo.isSpinWheelTutorialCompleted)
 		{
-			GameObject gameObject = Globals.Instance.tutorialHandObject;
-			if (gameObject == null)
+			GameObject tutorialHand = Globals.Instance.tutorialHandObject;
+			if (tutorialHand == null)
 			{
-				gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Tutorial/TutorialHand")) as GameObject;
+				tutorialHand = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/Tutorial/TutorialHand")) as GameObject;
 			}
-			gameObject.SetActive(true);
-			gameObject.transform.SetParent(base.transform, false);
-			gameObject.transform.SetAsLastSibling();
+			tutorialHand.SetActive(true);
+			tutorialHand.transform.SetParent(base.transform, false);
+			tutorialHand.transform.SetAsLastSibling();
 			TutorialStep dynamicStepForName = TutorialController.Instance.GetDynamicStepForName("SpinWheel");
 			// The tutorial position is stored as "x,y".
-			float num = float.Parse(dynamicStepForName.position.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
-			float num2 = float.Parse(dynamicStepForName.position.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
-			Vector2 anchoredPosition = new Vector2(num, num2);
-			gameObject.transform.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
-			gameObject.transform.Find("Parent").GetComponent<Animator>().SetTrigger("Slide");
-			((Component)(object)closeButton).gameObject.SetActive(false);
+			float handX = float.Parse(dynamicStepForName.position.Split(',')[0], System.Globalization.CultureInfo.InvariantCulture);
+			float handY = float.Parse(dynamicStepForName.position.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
+			Vector2 anchoredPosition = new Vector2(handX, handY);
+			tutorialHand.transform.GetComponent<RectTransform>().anchoredPosition = anchoredPosition;
+			tutorialHand.transform.Find("Parent").GetComponent<Animator>().SetTrigger("Slide");
+			closeButton.gameObject.SetActive(false);
 			TutorialController.Instance.DynamicTutorialName = "SpinWheel";
 			TutorialController.Instance.IsDynamicTutorialRunning = true;
 		}
 		spinButton.interactable = true;
-		((Component)(object)spinButton).gameObject.GetComponent<Animator>().SetTrigger("Normal");
+		spinButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 	}
 
 	/// <summary>
@@ -608,42 +608,42 @@ public class SpinWheel : MonoBehaviour
 		}
 		sectorsGameobjectList = new List<GameObject>();
 		int count = sectorsList.Count;
-		float num = 0f;
-		float num2 = 0f;
+		float previousAngle = 0f;
+		float previousPercent = 0f;
 		for (int i = 0; i < count; i++)
 		{
-			GameObject gameObject = UnityEngine.Object.Instantiate(sectorItem);
-			gameObject.transform.SetParent(sectorParent);
-			gameObject.transform.localScale = Vector3.one;
-			gameObject.transform.localPosition = Vector3.zero;
+			GameObject sector = UnityEngine.Object.Instantiate(sectorItem);
+			sector.transform.SetParent(sectorParent);
+			sector.transform.localScale = Vector3.one;
+			sector.transform.localPosition = Vector3.zero;
 			CombatReward combatReward = sectorsList[i];
 			// 12.5 percent of a full turn is 45 degrees; both the fill amount and the angle steps
 			// below derive from this value.
-			float num3 = 12.5f;
-			int num4 = i;
+			float sectorPercent = 12.5f;
+			int colorIndex = i;
 			// Only eight colours exist, so sectors past the eighth reuse the first colour.
 			if (i > 7)
 			{
-				num4 = 0;
+				colorIndex = 0;
 			}
-			((Graphic)(object)gameObject.GetComponent<Image>()).color = colors[num4];
-			gameObject.GetComponent<Image>().fillAmount = num3 / 100f;
+			sector.GetComponent<Image>().color = colors[colorIndex];
+			sector.GetComponent<Image>().fillAmount = sectorPercent / 100f;
 			// Each sector starts where the previous one ended: previous start + 12.5 / 10 * 36 =
 			// previous start + 45 degrees. Sector i therefore sits at 78 + 45 * i degrees, with
 			// the first forced to 0.
-			float num5 = num + num2 / 10f * 36f;
+			float sectorAngle = previousAngle + previousPercent / 10f * 36f;
 			if (i == 0)
 			{
-				num5 = 0f;
+				sectorAngle = 0f;
 			}
-			gameObject.transform.localEulerAngles = new Vector3(0f, 0f, 78f + num5);
-			num = num5;
-			num2 = num3;
-			gameObject.GetComponent<WheelSector>().SetContent(num3, combatReward);
-			sectorsGameobjectList.Add(gameObject);
+			sector.transform.localEulerAngles = new Vector3(0f, 0f, 78f + sectorAngle);
+			previousAngle = sectorAngle;
+			previousPercent = sectorPercent;
+			sector.GetComponent<WheelSector>().SetContent(sectorPercent, combatReward);
+			sectorsGameobjectList.Add(sector);
 			// Moves the recorded angle to the sector's middle: 12.5 / 20 * 36 = 22.5 degrees past
 			// its start, so the wheel stops mid-sector.
-			num5 += num3 / 20f * 36f;
+			sectorAngle += sectorPercent / 20f * 36f;
 			// Adds one table row per whole percentage point of the reward, so a reward at 30
 			// percent gets 30 rows in each of its sectors. A reward split over several sectors is
 			// weighted once per sector.
@@ -651,13 +651,13 @@ public class SpinWheel : MonoBehaviour
 			{
 				Dictionary<string, object> dictionary = new Dictionary<string, object>();
 				dictionary.Add("SectorIndex", i.ToString());
-				dictionary.Add("SectorAngle", num5.ToString());
+				dictionary.Add("SectorAngle", sectorAngle.ToString());
 				angleProbList.Add(dictionary);
 			}
 		}
-		int count2 = angleProbList.Count;
+		int rowCount = angleProbList.Count;
 		// Random.Range with int arguments excludes the upper bound.
-		randomValue = UnityEngine.Random.Range(0, count2);
+		randomValue = UnityEngine.Random.Range(0, rowCount);
 		// 3240 degrees is nine full turns added before the target angle, giving the spin its
 		// length; the table stores angles as strings, hence the parse.
 		itemAngle = 3240f + float.Parse(angleProbList[randomValue]["SectorAngle"].ToString());
@@ -690,7 +690,7 @@ public class SpinWheel : MonoBehaviour
 		{
 			spinButtonObject.SetActive(true);
 			spinAdRewards.SetActive(false);
-			((Component)(object)spinButton).gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			spinButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 		}
 		spinCountText.text = string.Empty + (MaxSpinCount - SpinCount);
 		ATSoundManager.Instance.MusicVol = 1f;
@@ -710,8 +710,8 @@ public class SpinWheel : MonoBehaviour
 	{
 		for (int i = 0; i < sectorParent.childCount; i++)
 		{
-			GameObject gameObject = sectorParent.GetChild(i).gameObject;
-			WheelSector component = gameObject.GetComponent<WheelSector>();
+			GameObject sector = sectorParent.GetChild(i).gameObject;
+			WheelSector component = sector.GetComponent<WheelSector>();
 			if (component != null)
 			{
 				component.EnableCollider();
@@ -729,8 +729,8 @@ public class SpinWheel : MonoBehaviour
 		CombatReward data = component.GetData();
 		for (int i = 0; i < sectorParent.childCount; i++)
 		{
-			GameObject gameObject = sectorParent.GetChild(i).gameObject;
-			WheelSector component2 = gameObject.GetComponent<WheelSector>();
+			GameObject sector = sectorParent.GetChild(i).gameObject;
+			WheelSector component2 = sector.GetComponent<WheelSector>();
 			if (component2 != null)
 			{
 				component2.DisableColliders();
@@ -868,7 +868,7 @@ public class SpinWheel : MonoBehaviour
 	{
 		wheelRewardPanel.SetActive(false);
 		textPanel.SetActive(true);
-		((Component)(object)closeButton).gameObject.SetActive(true);
+		closeButton.gameObject.SetActive(true);
 		isSpinning = false;
 		if (UIManager.Instance.HudControllerInstance != null)
 		{
@@ -877,7 +877,7 @@ public class SpinWheel : MonoBehaviour
 		if (SpinCount < MaxSpinCount)
 		{
 			spinButtonObject.SetActive(true);
-			((Component)(object)spinButton).gameObject.GetComponent<Animator>().SetTrigger("Normal");
+			spinButton.gameObject.GetComponent<Animator>().SetTrigger("Normal");
 		}
 		else
 		{
@@ -913,8 +913,8 @@ public class SpinWheel : MonoBehaviour
 		float distributionPercentage = 0f;
 		for (int i = 0; i < sectorsGameobjectList.Count; i++)
 		{
-			GameObject gameObject = sectorsGameobjectList[i];
-			CombatReward data = gameObject.GetComponent<WheelSector>().GetData();
+			GameObject sector = sectorsGameobjectList[i];
+			CombatReward data = sector.GetComponent<WheelSector>().GetData();
 			if (i != index)
 			{
 				list.Add(data);
@@ -1064,32 +1064,32 @@ public class SpinWheel : MonoBehaviour
 
 	private void ShowAnimation(Destination destination, int count)
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/DailyReward/MovableReward")) as GameObject;
-		gameObject.transform.SetParent(base.transform, false);
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.GetComponent<MoveRewardsOnCurve>().Init(rewardImage.sprite, ((Component)rewardImage).gameObject, destination, count);
+		GameObject movableReward = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/DailyReward/MovableReward")) as GameObject;
+		movableReward.transform.SetParent(base.transform, false);
+		movableReward.transform.localScale = Vector3.one;
+		movableReward.transform.localPosition = Vector3.zero;
+		movableReward.GetComponent<MoveRewardsOnCurve>().Init(rewardImage.sprite, ((Component)rewardImage).gameObject, destination, count);
 		Invoke("RemoveHUD", 2f);
 	}
 
 	private void ShowCardAnimation(CharacterInfo info)
 	{
 		StartCoroutine(CreateObjects(info));
-		GameObject gameObject = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardsBottom")) as GameObject;
+		GameObject rewardsBottom = UnityEngine.Object.Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardsBottom")) as GameObject;
 		if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
 		{
-			GameObject gameObject2 = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-			gameObject.transform.SetParent(gameObject2.transform, false);
-			gameObject2.transform.SetAsLastSibling();
+			GameObject levelLayer = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
+			rewardsBottom.transform.SetParent(levelLayer.transform, false);
+			levelLayer.transform.SetAsLastSibling();
 		}
 		else
 		{
-			gameObject.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+			rewardsBottom.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
 		}
-		gameObject.transform.localScale = Vector3.one;
-		gameObject.transform.localPosition = Vector3.zero;
-		gameObject.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 150f);
-		gameObject.GetComponent<RewardsBottom>().SetRewardBottomHUDImages(Destination.Characters);
+		rewardsBottom.transform.localScale = Vector3.one;
+		rewardsBottom.transform.localPosition = Vector3.zero;
+		rewardsBottom.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f, 150f);
+		rewardsBottom.GetComponent<RewardsBottom>().SetRewardBottomHUDImages(Destination.Characters);
 		Invoke("RemoveHUD", 2f);
 	}
 
