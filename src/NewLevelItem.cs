@@ -220,14 +220,11 @@ public class NewLevelItem : MonoBehaviour
 			{
 				continue;
 			}
-			GameObject gameObject = UnityEngine.Object.Instantiate(EnemyCellCache);
-			CSEnemyCell component = gameObject.GetComponent<CSEnemyCell>();
-			component.transform.SetParent(EnemyCellCache.transform.parent, false);
-			component.Init(enemiesInfo[i]);
-			Dictionary<CSEnemyCell, int> dictionary = enemiesObjects;
-			CSEnemyCell key = component;
-			CombatCharacterInfo combatCharacterInfo = enemiesInfo[i];
-			dictionary.Add(key, combatCharacterInfo.waveNumber);
+			GameObject cellObject = UnityEngine.Object.Instantiate(EnemyCellCache);
+			CSEnemyCell enemyCell = cellObject.GetComponent<CSEnemyCell>();
+			enemyCell.transform.SetParent(EnemyCellCache.transform.parent, false);
+			enemyCell.Init(enemiesInfo[i]);
+			enemiesObjects.Add(enemyCell, enemiesInfo[i].waveNumber);
 		}
 		// Wave 1 is selected at the start so that only its enemies and its power are shown. If the
 		// battle has no waves, no tab is selected.
@@ -239,14 +236,14 @@ public class NewLevelItem : MonoBehaviour
 		}
 		// Normal first-clear rewards have both flags at zero. Hard first-clear rewards have
 		// hardModeReward set to 1 and replayReward at zero.
-		CombatReward[] array = Array.FindAll(combatById.rewards, (CombatReward it) => (it.hardModeReward == 0) && (it.replayReward == 0));
-		CombatReward[] array2 = Array.FindAll(combatById.rewards, (CombatReward it) => (it.hardModeReward == 1) && (it.replayReward == 0));
+		CombatReward[] normalRewards = Array.FindAll(combatById.rewards, (CombatReward it) => (it.hardModeReward == 0) && (it.replayReward == 0));
+		CombatReward[] hardRewards = Array.FindAll(combatById.rewards, (CombatReward it) => (it.hardModeReward == 1) && (it.replayReward == 0));
 		// Chance-based rewards. They are shown in replay mode and kept as the hidden
 		// "replayReward" cells in hard mode, whatever their hardModeReward or replayReward flags
 		// are.
-		CombatReward[] array3 = Array.FindAll(combatById.rewards, (CombatReward it) => it.distributionPercentage > 0f);
-		bool flag = Utility.IsStoryModeBattleCompleted(_episodeCode, _battleCode);
-		bool flag2 = Utility.IsStoryModeBattleHardModeCompleted(_episodeCode, _battleCode);
+		CombatReward[] chanceRewards = Array.FindAll(combatById.rewards, (CombatReward it) => it.distributionPercentage > 0f);
+		bool isCompleted = Utility.IsStoryModeBattleCompleted(_episodeCode, _battleCode);
+		bool isHardCompleted = Utility.IsStoryModeBattleHardModeCompleted(_episodeCode, _battleCode);
 		bool chestGivenInBattle = SessionDb.DB.GetChestGivenInBattle(_episodeCode, _battleCode);
 		bool hardChestGivenInBattle = SessionDb.DB.GetHardChestGivenInBattle(_episodeCode, _battleCode);
 		// A battle that is locked but playable always counts as normal, even when its star count
@@ -296,88 +293,88 @@ public class NewLevelItem : MonoBehaviour
 		GameManager.Instance.isReplayMode = isReplayMode = false;
 		// Once the chest for the current difficulty has been given, the card turns into replay
 		// mode and shows the chance-based rewards in place of the first-clear ones.
-		if ((GameManager.Instance.combatDifficulty == CombatDifficulty.Normal && flag && chestGivenInBattle) || (GameManager.Instance.combatDifficulty == CombatDifficulty.Hard && flag2 && hardChestGivenInBattle))
+		if ((GameManager.Instance.combatDifficulty == CombatDifficulty.Normal && isCompleted && chestGivenInBattle) || (GameManager.Instance.combatDifficulty == CombatDifficulty.Hard && isHardCompleted && hardChestGivenInBattle))
 		{
 			RewardsText.text = LocalizationManager.Instance.GetText("possible_rewards");
 			GameManager.Instance.isReplayMode = isReplayMode = true;
-			for (int l = 0; l < array3.Length; l++)
+			for (int l = 0; l < chanceRewards.Length; l++)
 			{
 				// Items in this category show the token already awarded for this battle, if one is
 				// stored. This changes the shared reward entry from GameDb itself, not a copy.
-				if (array3[l].categoryCode == "oc88")
+				if (chanceRewards[l].categoryCode == "oc88")
 				{
 					string tokenGivenInBattle = SessionDb.DB.GetTokenGivenInBattle(_episodeCode, _battleCode);
 					if (tokenGivenInBattle != string.Empty)
 					{
-						array3[l].id = tokenGivenInBattle;
+						chanceRewards[l].id = tokenGivenInBattle;
 					}
 				}
 				// Only rewards whose chestindex is zero get a cell on the card, but battleRewards
 				// still holds every entry, including the chest ones.
-				if (array3[l].chestindex != 0)
+				if (chanceRewards[l].chestindex != 0)
 				{
 					continue;
 				}
-				TSRewardCell component2 = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
-				component2.transform.SetParent(RewardCellCache.transform.parent, false);
-				component2.Init(array3[l], false, false, false);
+				TSRewardCell rewardCell = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
+				rewardCell.transform.SetParent(RewardCellCache.transform.parent, false);
+				rewardCell.Init(chanceRewards[l], false, false, false);
 			}
-			battleRewards = array3.ToList();
+			battleRewards = chanceRewards.ToList();
 		}
 		else if (GameManager.Instance.combatDifficulty == CombatDifficulty.Normal)
 		{
-			for (int m = 0; m < array.Length; m++)
+			for (int m = 0; m < normalRewards.Length; m++)
 			{
-				if (array[m].chestindex != 0)
+				if (normalRewards[m].chestindex != 0)
 				{
 					continue;
 				}
-				TSRewardCell component3 = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
-				component3.transform.SetParent(RewardCellCache.transform.parent, false);
-				component3.Init(array[m], false, false, false);
+				TSRewardCell rewardCell = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
+				rewardCell.transform.SetParent(RewardCellCache.transform.parent, false);
+				rewardCell.Init(normalRewards[m], false, false, false);
 			}
-			battleRewards = array.ToList();
+			battleRewards = normalRewards.ToList();
 		}
 		else if (GameManager.Instance.combatDifficulty == CombatDifficulty.Hard)
 		{
-			for (int n = 0; n < array2.Length; n++)
+			for (int n = 0; n < hardRewards.Length; n++)
 			{
-				if (array2[n].chestindex != 0)
+				if (hardRewards[n].chestindex != 0)
 				{
 					continue;
 				}
-				TSRewardCell component4 = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
-				component4.transform.SetParent(RewardCellCache.transform.parent, false);
-				component4.Init(array2[n], false, false, false);
+				TSRewardCell rewardCell = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
+				rewardCell.transform.SetParent(RewardCellCache.transform.parent, false);
+				rewardCell.Init(hardRewards[n], false, false, false);
 				// These names are how ToggleAutoWin finds and swaps the two reward sets.
-				component4.name = "hardModeReward";
+				rewardCell.name = "hardModeReward";
 			}
-			for (int num = 0; num < array3.Length; num++)
+			for (int n = 0; n < chanceRewards.Length; n++)
 			{
-				if (array3[num].categoryCode == "oc88")
+				if (chanceRewards[n].categoryCode == "oc88")
 				{
-					string tokenGivenInBattle2 = SessionDb.DB.GetTokenGivenInBattle(_episodeCode, _battleCode);
-					if (tokenGivenInBattle2 != string.Empty)
+					string tokenGivenInBattle = SessionDb.DB.GetTokenGivenInBattle(_episodeCode, _battleCode);
+					if (tokenGivenInBattle != string.Empty)
 					{
-						array3[num].id = tokenGivenInBattle2;
+						chanceRewards[n].id = tokenGivenInBattle;
 					}
 				}
-				if (array3[num].chestindex != 0)
+				if (chanceRewards[n].chestindex != 0)
 				{
 					continue;
 				}
-				TSRewardCell component5 = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
-				component5.transform.SetParent(RewardCellCache.transform.parent, false);
-				component5.Init(array3[num], false, false, false);
-				component5.name = "replayReward";
+				TSRewardCell rewardCell = UnityEngine.Object.Instantiate(RewardCellCache).GetComponent<TSRewardCell>();
+				rewardCell.transform.SetParent(RewardCellCache.transform.parent, false);
+				rewardCell.Init(chanceRewards[n], false, false, false);
+				rewardCell.name = "replayReward";
 				// Replay rewards start hidden. ToggleAutoWin shows them, and hides the
 				// "hardModeReward" cells, when auto-win is switched on for an unplayed hard
 				// battle.
-				component5.gameObject.SetActive(false);
+				rewardCell.gameObject.SetActive(false);
 			}
 			// In hard mode a normal start pays out only the hard first-clear rewards. The replay
 			// cells are for display only.
-			battleRewards = array2.ToList();
+			battleRewards = hardRewards.ToList();
 		}
 		EnemyCellCache.SetActive(false);
 		RewardCellCache.SetActive(false);
@@ -393,10 +390,10 @@ public class NewLevelItem : MonoBehaviour
 		{
 			return;
 		}
-		int num = int.Parse(toggle.gameObject.name);
+		int waveNumber = int.Parse(toggle.gameObject.name);
 		foreach (KeyValuePair<CSEnemyCell, int> enemiesObject in enemiesObjects)
 		{
-			if (enemiesObject.Value == num)
+			if (enemiesObject.Value == waveNumber)
 			{
 				enemiesObject.Key.gameObject.SetActive(true);
 			}
@@ -406,7 +403,7 @@ public class NewLevelItem : MonoBehaviour
 			}
 		}
 		// The tab name starts at 1, while the enemies array starts at 0.
-		CalculatePowerOfEnemyWave(num - 1);
+		CalculatePowerOfEnemyWave(waveNumber - 1);
 	}
 
 	/// <summary>
@@ -415,7 +412,7 @@ public class NewLevelItem : MonoBehaviour
 	/// </summary>
 	private void CalculatePowerOfEnemyWave(int waveNumber)
 	{
-		float num = 0f;
+		float totalPower = 0f;
 		for (int i = 0; i < battleInfo.enemies[waveNumber].characters.Length; i++)
 		{
 			if (battleInfo.enemies[waveNumber].characters[i].isDirect)
@@ -423,11 +420,9 @@ public class NewLevelItem : MonoBehaviour
 				continue;
 			}
 			CharacterInfo characterById = GameDb.DB.GetCharacterById(battleInfo.enemies[waveNumber].characters[i].id);
-			num += characterById.Power;
+			totalPower += characterById.Power;
 		}
-		int num2 = 0;
-		num2 = (int)num;
-		enemyPowerValue.text = num2.ToString();
+		enemyPowerValue.text = ((int)totalPower).ToString();
 	}
 
 	/// <summary>
@@ -454,7 +449,7 @@ public class NewLevelItem : MonoBehaviour
 			return;
 		}
 		GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Green_Button_Effect);
-		int num;
+		int livesShort;
         CombatReward[] array;
         if (!_isAutoWinEnabled)
 		{
@@ -472,8 +467,8 @@ public class NewLevelItem : MonoBehaviour
 			}
 			else
 			{
-				num = battleInfo.cost - SessionDb.DB.currency.Get(CurrencyType.Lives);
-				GameManager.Instance.alertController.ShowCurrencyAlert(LocalizationManager.Instance.GetText("alertTitle"), string.Empty, LocalizationManager.Instance.GetText("moreEnergy"), AlertType.NotEnough, CurrencyType.Lives, num);
+				livesShort = battleInfo.cost - SessionDb.DB.currency.Get(CurrencyType.Lives);
+				GameManager.Instance.alertController.ShowCurrencyAlert(LocalizationManager.Instance.GetText("alertTitle"), string.Empty, LocalizationManager.Instance.GetText("moreEnergy"), AlertType.NotEnough, CurrencyType.Lives, livesShort);
 			}
 		}
 		else
@@ -512,8 +507,8 @@ public class NewLevelItem : MonoBehaviour
 					dictionary.Add("episodeNode", battleCode);
 				}
 				dictionary.Add("currentPlayerLevel", Utility.GetCharacterLevel("o615", true));
-				int num2 = PlayerPrefs.GetInt("Unique_Auto_Win");
-				if (num2.Equals(0))
+				int autoWinLogged = PlayerPrefs.GetInt("Unique_Auto_Win");
+				if (autoWinLogged.Equals(0))
 				{
 					AnalyticsManager.FireAnalyticsEvent("Unique_Auto_Win", dictionary);
 					PlayerPrefs.SetInt("Unique_Auto_Win", 1);
@@ -535,21 +530,21 @@ public class NewLevelItem : MonoBehaviour
 
 	private void loadBattleVictoryScreenFromResources()
 	{
-		GameObject gameObject;
-		Transform transform = MainCanvas.MainCanvasInstance.transform;
+		GameObject victoryScreen;
+		Transform canvas = MainCanvas.MainCanvasInstance.transform;
 		string path = "Prefabs/UI/StoryModes/BattleVictory";
-		gameObject = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
-		gameObject.transform.SetParent(transform, false);
+		victoryScreen = (GameObject)UnityEngine.Object.Instantiate(Resources.Load(path));
+		victoryScreen.transform.SetParent(canvas, false);
 		// Removes Unity's "(Clone)" suffix so the screen can be found by its prefab name.
-		gameObject.name = gameObject.name.Split(new string[1] { "(Clone)" }, StringSplitOptions.None)[0];
+		victoryScreen.name = victoryScreen.name.Split(new string[1] { "(Clone)" }, StringSplitOptions.None)[0];
 		// Sets the victory screen just below the last child of the canvas, so the top-most child
 		// stays on top. With one child or none, the index is limited to 0.
-		int num = transform.childCount - 2;
-		if (num < 0)
+		int siblingIndex = canvas.childCount - 2;
+		if (siblingIndex < 0)
 		{
-			num = 0;
+			siblingIndex = 0;
 		}
-		gameObject.transform.SetSiblingIndex(num);
+		victoryScreen.transform.SetSiblingIndex(siblingIndex);
 	}
 
 	private void ShowCharacterSelection()
@@ -582,14 +577,14 @@ public class NewLevelItem : MonoBehaviour
 	/// </summary>
 	private void CheckForAutoWin()
 	{
-		int num = SessionDb.DB.GetCurrentEpisodeIndex();
-		int num2 = SessionDb.DB.GetFinishedLevelsInEpisode(num - 1) + 1;
-		bool flag = false;
-		if (num > 1 || (num == 1 && num2 > 3))
+		int episodeIndex = SessionDb.DB.GetCurrentEpisodeIndex();
+		int currentLevel = SessionDb.DB.GetFinishedLevelsInEpisode(episodeIndex - 1) + 1;
+		bool isAutoWinUnlocked = false;
+		if (episodeIndex > 1 || (episodeIndex == 1 && currentLevel > 3))
 		{
-			flag = true;
+			isAutoWinUnlocked = true;
 		}
-		if (!flag)
+		if (!isAutoWinUnlocked)
 		{
 			AutoWinPanel.SetActive(false);
 		}
@@ -642,14 +637,14 @@ public class NewLevelItem : MonoBehaviour
 	/// </summary>
 	public void ToggleAutoWin()
 	{
-		int num = SessionDb.DB.GetCurrentEpisodeIndex();
-		int num2 = SessionDb.DB.GetFinishedLevelsInEpisode(num - 1) + 1;
-		bool flag = false;
-		if (num > 1 || (num == 1 && num2 > 3))
+		int episodeIndex = SessionDb.DB.GetCurrentEpisodeIndex();
+		int currentLevel = SessionDb.DB.GetFinishedLevelsInEpisode(episodeIndex - 1) + 1;
+		bool isAutoWinUnlocked = false;
+		if (episodeIndex > 1 || (episodeIndex == 1 && currentLevel > 3))
 		{
-			flag = true;
+			isAutoWinUnlocked = true;
 		}
-		if (flag && _numberOfStars >= 3)
+		if (isAutoWinUnlocked && _numberOfStars >= 3)
 		{
 			if (_isLocked && _canPlay)
 			{
