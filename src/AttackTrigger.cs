@@ -310,11 +310,10 @@ public class AttackTrigger : MonoBehaviour
 			WizardController[] current = WizardController.OpponentsInRadius(attack.EffectRadius, wizard.team, position2, wizard);
 			if (current.Length > 0)
 			{
-				WizardController[] array = current;
 				// The preview turns green only if every opponent in the radius is InBase. One
 				// opponent out of base makes it red. With no opponents in range it stays red,
 				// because insideArea was reset above.
-				foreach (WizardController wizardController in array)
+				foreach (WizardController wizardController in current)
 				{
 					if (!wizardController.InBase)
 					{
@@ -895,26 +894,25 @@ public void ChangeColor(GestureRecognizer.GestureColor gestureColor)
 	public void DrawBeamLine(float offset = 0f)
 	{
 		beamLineRenderer.enabled = true;
-		Vector3 vector = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		float num = 0f;
-		num = Vector2.Distance(beamStartPos, vector);
+		Vector3 pointer = Camera.main.ScreenToWorldPoint(Input.mousePosition);
+		float beamLength = Vector2.Distance(beamStartPos, pointer);
 		// This unit vector points from the pointer back toward the beam start. Scaling it by
 		// offset pulls the beam end back to the drag circle's edge.
-		Vector2 normalized = (beamStartPos - new Vector2(vector.x, vector.y)).normalized;
+		Vector2 normalized = (beamStartPos - new Vector2(pointer.x, pointer.y)).normalized;
 		normalized = offset * normalized;
-		dragCircle.transform.position = new Vector2(vector.x, vector.y);
-		beamLineRenderer.SetPosition(1, new Vector3(vector.x + normalized.x, vector.y + normalized.y, 10f));
+		dragCircle.transform.position = new Vector2(pointer.x, pointer.y);
+		beamLineRenderer.SetPosition(1, new Vector3(pointer.x + normalized.x, pointer.y + normalized.y, 10f));
 		beamLineRenderer.enabled = true;
-		int x = ((normalized.x > 0f) ? (-1) : 1);
-		if (num < 1f)
+		int vFlip = ((normalized.x > 0f) ? (-1) : 1);
+		if (beamLength < 1f)
 		{
 			// Both branches set the same texture scale. The U tiling is 4 per world unit of beam
 			// length, and V flips when the beam points left.
-			beamLineRenderer.material.mainTextureScale = new Vector2(num * 4f, x);
+			beamLineRenderer.material.mainTextureScale = new Vector2(beamLength * 4f, vFlip);
 		}
 		else
 		{
-			beamLineRenderer.material.mainTextureScale = new Vector2(num * 4f, x);
+			beamLineRenderer.material.mainTextureScale = new Vector2(beamLength * 4f, vFlip);
 		}
 	}
 
@@ -986,11 +984,11 @@ public void ChangeColor(GestureRecognizer.GestureColor gestureColor)
 				// enemyCircleOffset.
 				if (lineRenderers.Count == 1)
 				{
-					float num;
+					float circleOffset;
 					Bounds bounds = transform.Find("WizardUI/BottomPanel/BottomCircle").GetComponent<SpriteRenderer>().bounds;
 					Vector3 size = bounds.size;
-					num = size.x / 3.2f;
-					beamLineRenderer.SetPosition(0, new Vector2(base.transform.position.x - normalized.x * num, base.transform.position.y - normalized.y * num));
+					circleOffset = size.x / 3.2f;
+					beamLineRenderer.SetPosition(0, new Vector2(base.transform.position.x - normalized.x * circleOffset, base.transform.position.y - normalized.y * circleOffset));
 				}
 				else if (lineRenderers.Count > 1)
 				{
@@ -1064,24 +1062,23 @@ public void ChangeColor(GestureRecognizer.GestureColor gestureColor)
 	public void IsAnyWizardInArea()
 	{
 		WizardController[] all = WizardController.FindAll(WizardController.Team.Both);
-		WizardController[] array = Array.FindAll(all, (WizardController w) => w.team != wizard.team);
+		WizardController[] opponents = Array.FindAll(all, (WizardController w) => w.team != wizard.team);
 		Vector3 position = Camera.main.ScreenToWorldPoint(Input.mousePosition);
-		Vector2 vector = new Vector2(position.x, position.y);
-		float num = 1f;
-		int num2 = 0;
-		WizardController[] array2 = array;
-		foreach (WizardController wizardController in array2)
+		Vector2 pointer = new Vector2(position.x, position.y);
+		float maxSqrDistance = 1f;
+		int missedCount = 0;
+		foreach (WizardController wizardController in opponents)
 		{
-			float num3 = (wizardController.CurrentBasePosition - vector).sqrMagnitude;
-			num2++;
-			if (num3 < num)
+			float sqrDistance = (wizardController.CurrentBasePosition - pointer).sqrMagnitude;
+			missedCount++;
+			if (sqrDistance < maxSqrDistance)
 			{
-				num2--;
+				missedCount--;
 				AddEnemyToList(wizardController);
 				break;
 			}
 		}
-		if (num2 < array.Length)
+		if (missedCount < opponents.Length)
 		{
 			canPerform = false;
 		}
@@ -1155,8 +1152,7 @@ public void ChangeColor(GestureRecognizer.GestureColor gestureColor)
 		bool result = false;
 		if (opponents.Length > 0)
 		{
-			WizardController[] array = opponents;
-			foreach (WizardController wizardController in array)
+			foreach (WizardController wizardController in opponents)
 			{
 				if (!wizardController.InBase)
 				{

@@ -481,37 +481,35 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 				}
 				else if (flippingPolicy == ProjectileEffect.FlippingPolicy.Child)
 				{
-					ParticleSystem[] componentsInChildren = effect.GetComponentsInChildren<ParticleSystem>();
-					if (componentsInChildren != null)
+					ParticleSystem[] particleSystems = effect.GetComponentsInChildren<ParticleSystem>();
+					if (particleSystems != null)
 					{
-						ParticleSystem[] array = componentsInChildren;
-						foreach (ParticleSystem particleSystem in array)
+						foreach (ParticleSystem particleSystem in particleSystems)
 						{
 							if (particleSystem != null)
 							{
-								Vector3 localScale2 = particleSystem.transform.localScale;
-								localScale2.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
-								particleSystem.transform.localScale = localScale2;
+								Vector3 localScale = particleSystem.transform.localScale;
+								localScale.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
+								particleSystem.transform.localScale = localScale;
 							}
 						}
 					}
 				}
 				else if (flippingPolicy == ProjectileEffect.FlippingPolicy.ParentWithChild)
 				{
-					Vector3 localScale3 = effect.transform.localScale;
-					localScale3.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
-					effect.transform.localScale = localScale3;
-					ParticleSystem[] componentsInChildren2 = effect.GetComponentsInChildren<ParticleSystem>();
-					if (componentsInChildren2 != null)
+					Vector3 localScale = effect.transform.localScale;
+					localScale.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
+					effect.transform.localScale = localScale;
+					ParticleSystem[] particleSystems = effect.GetComponentsInChildren<ParticleSystem>();
+					if (particleSystems != null)
 					{
-						ParticleSystem[] array2 = componentsInChildren2;
-						foreach (ParticleSystem particleSystem2 in array2)
+						foreach (ParticleSystem particleSystem in particleSystems)
 						{
-							if (particleSystem2 != null)
+							if (particleSystem != null)
 							{
-								localScale3 = particleSystem2.transform.localScale;
-								localScale3.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
-								particleSystem2.transform.localScale = localScale3;
+								localScale = particleSystem.transform.localScale;
+								localScale.x *= ((wizard.team != WizardController.Team.Left) ? (-1f) : 1f);
+								particleSystem.transform.localScale = localScale;
 							}
 						}
 					}
@@ -561,25 +559,24 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 					{
 						if (dontKillChildrens)
 						{
-							ParticleSystem[] componentsInChildren5 = effect.GetComponentsInChildren<ParticleSystem>();
-							if (componentsInChildren5 != null)
+							ParticleSystem[] particleSystems = effect.GetComponentsInChildren<ParticleSystem>();
+							if (particleSystems != null)
 							{
-								ParticleSystem[] array3 = componentsInChildren5;
-								foreach (ParticleSystem particleSystem3 in array3)
+								foreach (ParticleSystem particleSystem in particleSystems)
 								{
-									if (particleSystem3 != null)
+									if (particleSystem != null)
 									{
 										// Emission stops and each system is unparented, so live
 										// particles finish instead of vanishing with the parent.
 										// Each one is destroyed after its duration.
-										particleSystem3.enableEmission = false;
-										Vector3 localScale5 = particleSystem3.transform.localScale;
-										particleSystem3.transform.SetParent(null);
+										particleSystem.enableEmission = false;
+										Vector3 localScale = particleSystem.transform.localScale;
+										particleSystem.transform.SetParent(null);
 										// Reapplies the previous local scale after unparenting, so
 										// the detached system keeps its numeric scale, including
 										// any x flip.
-										particleSystem3.transform.localScale = localScale5;
-										UnityEngine.Object.Destroy(particleSystem3.gameObject, particleSystem3.duration);
+										particleSystem.transform.localScale = localScale;
+										UnityEngine.Object.Destroy(particleSystem.gameObject, particleSystem.duration);
 									}
 								}
 							}
@@ -635,19 +632,18 @@ public partial class ProjectileEffect : MonoBehaviour, IEffect
 					{
 						if (dontKillChildrens)
 						{
-							ParticleSystem[] componentsInChildren6 = effect.GetComponentsInChildren<ParticleSystem>();
-							if (componentsInChildren6 != null)
+							ParticleSystem[] particleSystems = effect.GetComponentsInChildren<ParticleSystem>();
+							if (particleSystems != null)
 							{
-								ParticleSystem[] array4 = componentsInChildren6;
-								foreach (ParticleSystem particleSystem4 in array4)
+								foreach (ParticleSystem particleSystem in particleSystems)
 								{
-									if (particleSystem4 != null)
+									if (particleSystem != null)
 									{
-										particleSystem4.enableEmission = false;
-										Vector3 localScale6 = particleSystem4.transform.localScale;
-										particleSystem4.transform.SetParent(null);
-										particleSystem4.transform.localScale = localScale6;
-										UnityEngine.Object.Destroy(particleSystem4.gameObject, particleSystem4.duration);
+										particleSystem.enableEmission = false;
+										Vector3 localScale = particleSystem.transform.localScale;
+										particleSystem.transform.SetParent(null);
+										particleSystem.transform.localScale = localScale;
+										UnityEngine.Object.Destroy(particleSystem.gameObject, particleSystem.duration);
 									}
 								}
 							}
