@@ -23,10 +23,10 @@ public class AchievementAlert : MonoBehaviour {
 		}
 		// Star counts below 2 are raised to 1, so a count of 0 still reads the first reward. The
 		// list needs at least as many entries as the star count, e.g. three for 3 stars.
-		AchievementReward aR = rewardlist[star - 1];
+		AchievementReward reward = rewardlist[star - 1];
 		// Each run of characters other than letters, digits and spaces becomes the milestone
 		// value, e.g. "Win # games" with 10 gives "Win 10 games".
-		RewardText.text = Regex.Replace(Achievementinfo.name, "[^0-9a-zA-Z  ]+", aR.achievementMilestones.ToString());
+		RewardText.text = Regex.Replace(Achievementinfo.name, "[^0-9a-zA-Z  ]+", reward.achievementMilestones.ToString());
 		switch (star)
 		{
 			case 0:

@@ -196,29 +196,29 @@ public class AchievementItem : MonoBehaviour
             // The milestone is reached only when stars collected exceed its index.
             if (starCollected >= unCollectedIndex + 1)
             {
-                float i = 2;
-                float j = 2;
-                // The y value i runs 2, 4.5, … 57. The button grows on both axes until 34.5, then
+                float posY = 2;
+                float scaleStep = 2;
+                // The y value posY runs 2, 4.5, … 57. The button grows on both axes until 34.5, then
                 // the width alone steps from 37 to 42. It ends at scale (0.7, 0.6). Each step
                 // waits at least one frame.
-                while (i < 60)
+                while (posY < 60)
                 {
                     rewardPanelObj.SetActive(true);
                     float x = rewardPanelObj.transform.GetComponent<RectTransform>().anchoredPosition.x;
-                    rewardPanelObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, i);
+                    rewardPanelObj.transform.GetComponent<RectTransform>().anchoredPosition = new Vector2(x, posY);
                     claimButton.interactable = true;
-                    if (j < 36)
+                    if (scaleStep < 36)
                     {
-                        claimButton.transform.localScale = new Vector3(i / 60f, j / 60f, 1);
+                        claimButton.transform.localScale = new Vector3(posY / 60f, scaleStep / 60f, 1);
                     }
-                    else if (i <= 42 && i >= 36)
+                    else if (posY <= 42 && posY >= 36)
                     {
-                        claimButton.transform.localScale = new Vector3(i / 60f, 0.6f, 1);
+                        claimButton.transform.localScale = new Vector3(posY / 60f, 0.6f, 1);
                     }
                     claimButtonObj.SetActive(true);
                     yield return new WaitForSeconds(0.001f);
-                    i = i + 2.5f;
-                    j = j + 2.5f;
+                    posY = posY + 2.5f;
+                    scaleStep = scaleStep + 2.5f;
                 }
             }
             else

@@ -646,32 +646,32 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         {
             if (i < selectedHeroCount)
             {
-                CSCharacterCell cC = Instantiate(SelectedHeroCellCache).GetComponent<CSCharacterCell>();
-                cC.transform.SetParent(SelectedHeroCellCache.transform.parent, false);
+                CSCharacterCell squadCell = Instantiate(SelectedHeroCellCache).GetComponent<CSCharacterCell>();
+                squadCell.transform.SetParent(SelectedHeroCellCache.transform.parent, false);
 
                 if (i < heroSquadCells.Length)
                 {
-                    heroSquadCells[i] = cC;
+                    heroSquadCells[i] = squadCell;
                 }
 
                 // Five cells are drawn smaller so they fit the squad row.
                 if (selectedHeroCount == 5)
                 {
-                    cC.GetComponent<RectTransform>().localScale = new Vector3(0.7f, 0.7f, 1f);
+                    squadCell.GetComponent<RectTransform>().localScale = new Vector3(0.7f, 0.7f, 1f);
                 }
             
-                cC.sCharacterType = levelInfo.heroesRequirements[i];
-                cC.characterType = levelInfo.heroesRequirements[i];
-                cC.slotFilled = false;
-                cC.GetComponent<Button>().interactable = false;
+                squadCell.sCharacterType = levelInfo.heroesRequirements[i];
+                squadCell.characterType = levelInfo.heroesRequirements[i];
+                squadCell.slotFilled = false;
+                squadCell.GetComponent<Button>().interactable = false;
             
-                if(cC.sCharacterType != CharacterType.Any)
+                if(squadCell.sCharacterType != CharacterType.Any)
                 {
-                    if (cC.bgCard != null)
-                        cC.bgCard.sprite = Resources.Load<Sprite>("Images/NewCharacterSelectionUi/MyHeros/EnabledCell_" + ((int)cC.sCharacterType));
+                    if (squadCell.bgCard != null)
+                        squadCell.bgCard.sprite = Resources.Load<Sprite>("Images/NewCharacterSelectionUi/MyHeros/EnabledCell_" + ((int)squadCell.sCharacterType));
                 }
             
-                cC.HeroSquadCell = true;
+                squadCell.HeroSquadCell = true;
             }
         }
 
@@ -1461,21 +1461,21 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
                 GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Energy_Used);
                 for (int i = 0; i < count; i++)
                 {
-                    GameObject l = Instantiate(live);
-                    if (l != null)
+                    GameObject lifeIcon = Instantiate(live);
+                    if (lifeIcon != null)
                     {
-                        l.transform.SetParent(canvas, false);
-                        l.transform.SetAsLastSibling();
-                        l.transform.position = start.position;
-                        l.transform.rotation = start.rotation;
-                        l.transform.localScale = start.localScale;
-                        l.SetActive(false);
+                        lifeIcon.transform.SetParent(canvas, false);
+                        lifeIcon.transform.SetAsLastSibling();
+                        lifeIcon.transform.position = start.position;
+                        lifeIcon.transform.rotation = start.rotation;
+                        lifeIcon.transform.localScale = start.localScale;
+                        lifeIcon.SetActive(false);
                         Sequence s = DOTween.Sequence();
-                        s.Join(l.transform.DOJump(end.position, -25, 1, 0.75f));
-                        s.Join(l.transform.DORotateQuaternion(end.rotation, 0.75f));
-                        s.Join(l.transform.DOScale(end.localScale, 0.75f));
-                        s.OnStart(() => { l.SetActive(true); });
-                        s.OnComplete(() => { if (l != null) Destroy(l); });
+                        s.Join(lifeIcon.transform.DOJump(end.position, -25, 1, 0.75f));
+                        s.Join(lifeIcon.transform.DORotateQuaternion(end.rotation, 0.75f));
+                        s.Join(lifeIcon.transform.DOScale(end.localScale, 0.75f));
+                        s.OnStart(() => { lifeIcon.SetActive(true); });
+                        s.OnComplete(() => { if (lifeIcon != null) Destroy(lifeIcon); });
                         // Every coin tween is joined at the same start time, so all coins fly
                         // together; the 0.125 s delay and linear ease apply to the whole sequence.
                         coinsBounceSequence.Join(s).SetEase(Ease.Linear).SetDelay(0.125f);

@@ -762,18 +762,18 @@ public class DamageHandler : MonoBehaviour
         });
         float oldCooldown = 0;
         foreach(KeyValuePair<string, WizardController.CharacterType> pair in advantages) {
-            float y = WizardController.FavoriteBonus(wizardController.characterType, pair.Value, 0);
-            if (y != 0) {
-                oldCooldown += GetFavoriteBoost(wizardController, wizardController.GetFavoriteDamageValue(y, 1));
+            float favoriteBonus = WizardController.FavoriteBonus(wizardController.characterType, pair.Value, 0);
+            if (favoriteBonus != 0) {
+                oldCooldown += GetFavoriteBoost(wizardController, wizardController.GetFavoriteDamageValue(favoriteBonus, 1));
             }
         }
         // Both dictionaries are cleared so that the next favorite attack starts with no recorded
         // opponents.
         advantages.Clear();
         foreach (KeyValuePair<string, WizardController.CharacterType> pair in disadvantages) {
-            float y = WizardController.FavoriteBonus (wizardController.characterType, pair.Value, 0);
-            if (y != 0) {
-                oldCooldown += GetFavoriteBoost(wizardController, wizardController.GetFavoriteDamageValue(y, 1));
+            float favoriteBonus = WizardController.FavoriteBonus (wizardController.characterType, pair.Value, 0);
+            if (favoriteBonus != 0) {
+                oldCooldown += GetFavoriteBoost(wizardController, wizardController.GetFavoriteDamageValue(favoriteBonus, 1));
             }
         }
         disadvantages.Clear();

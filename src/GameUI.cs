@@ -621,25 +621,25 @@ public class GameUI : MonoBehaviour
         {
             if (waveNumber == 0)
             {
-                Image i = (Image)waveToggles[waveNumber].graphic;
-                if (i != null && waveProgressSprite != null)
+                Image waveImage = (Image)waveToggles[waveNumber].graphic;
+                if (waveImage != null && waveProgressSprite != null)
                 {
-                    i.overrideSprite = waveProgressSprite;
+                    waveImage.overrideSprite = waveProgressSprite;
                     waveToggles[waveNumber].isOn = true;
                 }
             }
             else if (waveNumber > 0 && waveNumber < waveToggles.Length)
             {
-                Image i = (Image)waveToggles[waveNumber].graphic;
-                Image i1 = (Image)waveToggles[waveNumber - 1].graphic;
-                if (i != null && waveProgressSprite != null)
+                Image waveImage = (Image)waveToggles[waveNumber].graphic;
+                Image previousWaveImage = (Image)waveToggles[waveNumber - 1].graphic;
+                if (waveImage != null && waveProgressSprite != null)
                 {
-                    i.overrideSprite = waveProgressSprite;
+                    waveImage.overrideSprite = waveProgressSprite;
                     waveToggles[waveNumber].isOn = true;
                 }
-                if (i1 != null && waveCompletedSprite != null)
+                if (previousWaveImage != null && waveCompletedSprite != null)
                 {
-                    i1.overrideSprite = waveCompletedSprite;
+                    previousWaveImage.overrideSprite = waveCompletedSprite;
                     waveToggles[waveNumber - 1].isOn = true;
 
                     if(waveBackground != null && waveBackground.Length > 0)
@@ -650,10 +650,10 @@ public class GameUI : MonoBehaviour
             }
             else
             {
-                Image i = (Image)waveToggles[waveNumber - 1].graphic;
-                if (i != null && waveCompletedSprite != null)
+                Image waveImage = (Image)waveToggles[waveNumber - 1].graphic;
+                if (waveImage != null && waveCompletedSprite != null)
                 {
-                    i.overrideSprite = waveCompletedSprite;
+                    waveImage.overrideSprite = waveCompletedSprite;
                     waveToggles[waveNumber - 1].isOn = true;
 
                     if (waveBackground != null && waveBackground.Length > 0)
@@ -1487,19 +1487,19 @@ public class GameUI : MonoBehaviour
         // selected right-team wizard as well.
         if (ownedSelectedWiz != null && ownedSelectedWiz.team == WizardController.Team.Left)
         {
-            CharacterDetails CD = new CharacterDetails();
-            UpdateCharacterDetails(ownedSelectedWiz, ref CD);
+            CharacterDetails heroDetails = new CharacterDetails();
+            UpdateCharacterDetails(ownedSelectedWiz, ref heroDetails);
 
-            leftCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(CD);
+            leftCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(heroDetails);
             leftCharacterDetails.SetActive(true);
 
             // Update enemy character details if any
             if (enemySelectedWiz != null && enemySelectedWiz.team == WizardController.Team.Right)
             {
-                CharacterDetails CDE = new CharacterDetails();
-                UpdateCharacterDetails(enemySelectedWiz, ref CDE);
+                CharacterDetails enemyDetails = new CharacterDetails();
+                UpdateCharacterDetails(enemySelectedWiz, ref enemyDetails);
 
-                rightCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(CDE);
+                rightCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(enemyDetails);
                 rightCharacterDetails.SetActive(true);
             }
 
@@ -1540,10 +1540,10 @@ public class GameUI : MonoBehaviour
         // Update enemy character details if any
         if (enemySelectedWiz != null && enemySelectedWiz.team == WizardController.Team.Right)
         {
-            CharacterDetails CDE = new CharacterDetails();
-            UpdateCharacterDetails(enemySelectedWiz, ref CDE);
+            CharacterDetails enemyDetails = new CharacterDetails();
+            UpdateCharacterDetails(enemySelectedWiz, ref enemyDetails);
 
-            rightCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(CDE);
+            rightCharacterDetails.GetComponent<DisplayCharacterDetails>().Init(enemyDetails);
             rightCharacterDetails.SetActive(true);
         }
     }

@@ -231,17 +231,17 @@ public class LiveEventTrophiesDetail : MonoBehaviour
 
 	void GetAttackAndDefenceBattleInfo()
 	{
-		var gM = GameManager.Instance;
+		var gameManager = GameManager.Instance;
 
 		AsyncPVPController aPVPController = GameManager.Instance.GetComponent<AsyncPVPController>();
 
-		if (gM.defenceBattleInfo == null)
+		if (gameManager.defenceBattleInfo == null)
 		{
 			// Fetches the last two days of logs (172800 s = 48 h); type 2 is defence and type 1 is
 			// attack.
-			gM.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 2, (PVPBattleInfo[] dBattlesInfo) =>
+			gameManager.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 2, (PVPBattleInfo[] dBattlesInfo) =>
 			{
-				gM.defenceBattleInfo = dBattlesInfo;
+				gameManager.defenceBattleInfo = dBattlesInfo;
 				defenceBattleInfo = Array.FindAll(dBattlesInfo, dl => dl.eventId == liveEventInfo.id);
 
 				SetDefenceLogData();
@@ -252,11 +252,11 @@ public class LiveEventTrophiesDetail : MonoBehaviour
 			SetDefenceLogData();
 		}
 
-		if (gM.attackBattleInfo == null)
+		if (gameManager.attackBattleInfo == null)
 		{
-			gM.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 1, (PVPBattleInfo[] aBattlesInfo) =>
+			gameManager.StartCoroutine(aPVPController.GetPvPUserLogs(SKApiHandler.Instance.Username, null, null, 0, ServerTimer.Instance.ServerTimeStamp - 172800, 1, (PVPBattleInfo[] aBattlesInfo) =>
 			{
-				gM.attackBattleInfo = aBattlesInfo;
+				gameManager.attackBattleInfo = aBattlesInfo;
 				attackBattleInfo = Array.FindAll(aBattlesInfo, al => al.eventId == liveEventInfo.id);
 
 				SetAttackLogData();

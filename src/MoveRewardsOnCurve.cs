@@ -88,10 +88,10 @@ public class MoveRewardsOnCurve : MonoBehaviour
 			case Destination.Rewards:
 				// Inventory, Characters and Rewards build a temporary bottom HUD and aim at its
 				// target. _isDown is forced true so the jump arcs the other way.
-				var arpT = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardsBottom")) as GameObject;
+				var rewardsBottom = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardsBottom")) as GameObject;
 				if (UIManager.Instance.HudControllerInstance != null)
 				{
-					arpT.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
+					rewardsBottom.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
 				}
 				else
 				{
@@ -100,72 +100,72 @@ public class MoveRewardsOnCurve : MonoBehaviour
 						// Without a HUD the canvas must hold a child named "Level" whenever it has
 						// any children, or Find returns null and this line throws.
 						var flowScreenObj = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-						arpT.transform.SetParent(flowScreenObj.transform, false);
+						rewardsBottom.transform.SetParent(flowScreenObj.transform, false);
 						flowScreenObj.transform.SetAsLastSibling();
 					}
 					else
-						arpT.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+						rewardsBottom.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
 				}
-				arpT.transform.localScale = Vector3.one;
-				arpT.transform.localPosition = Vector3.zero;
+				rewardsBottom.transform.localScale = Vector3.one;
+				rewardsBottom.transform.localPosition = Vector3.zero;
 				// The bottom reward HUD sits 150 units above the anchor, while the centre variants
 				// below use 220.
-				arpT.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,150f);
-				arpT.GetComponent<RewardsBottom>().SetRewardBottomHUDImages(destination);
-				dest = arpT.GetComponent<RewardsBottom>().target;
+				rewardsBottom.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,150f);
+				rewardsBottom.GetComponent<RewardsBottom>().SetRewardBottomHUDImages(destination);
+				dest = rewardsBottom.GetComponent<RewardsBottom>().target;
 				_isDown = true;
 				break;
 			case Destination.CoinsCenter:
 			case Destination.GemsCenter:
 			case Destination.LivesCenter:
-				var arpT1 = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardTop")) as GameObject;
+				var rewardTop = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardTop")) as GameObject;
 				if (UIManager.Instance.HudControllerInstance != null)
 				{
-					arpT1.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
+					rewardTop.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
 				}
 				else
 				{
 					if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
 					{
 						var flowScreenObj = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-						arpT1.transform.SetParent(flowScreenObj.transform, false);
+						rewardTop.transform.SetParent(flowScreenObj.transform, false);
 						flowScreenObj.transform.SetAsLastSibling();
 					}
 					else
-						arpT1.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+						rewardTop.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
 				}
-				arpT1.transform.localScale = Vector3.one;
-				arpT1.transform.localPosition = Vector3.zero;
-				arpT1.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,220f);
-				arpT1.GetComponent<RewardTop>().SetRewardTopHUDImages(destination,count);
-				dest = arpT1.GetComponent<RewardTop>().target;
+				rewardTop.transform.localScale = Vector3.one;
+				rewardTop.transform.localPosition = Vector3.zero;
+				rewardTop.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,220f);
+				rewardTop.GetComponent<RewardTop>().SetRewardTopHUDImages(destination,count);
+				dest = rewardTop.GetComponent<RewardTop>().target;
 				var pos = dest.GetComponent<RectTransform>().anchoredPosition;
 				// The target moves down by the same 220 the panel moved up, so it lands back at
 				// the panel's anchor line. For example, a target at y=40 ends at y=-180.
 				dest.GetComponent<RectTransform>().anchoredPosition = new Vector3(pos.x,pos.y-220f);
 				break;
 			case Destination.XpCenter:
-				var arpT2 = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardTopXp")) as GameObject;
+				var rewardTopXp = Instantiate(Resources.Load("Prefabs/UI/RewardHUD/RewardTopXp")) as GameObject;
 				if (UIManager.Instance.HudControllerInstance != null)
 				{
-					arpT2.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
+					rewardTopXp.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);
 				}
 				else
 				{
 					if (UIManager.Instance.CanvasInstance.transform.childCount > 0)
 					{
 						var flowScreenObj = UIManager.Instance.CanvasInstance.transform.Find("Level").gameObject;
-						arpT2.transform.SetParent(flowScreenObj.transform, false);
+						rewardTopXp.transform.SetParent(flowScreenObj.transform, false);
 						flowScreenObj.transform.SetAsLastSibling();
 					}
 					else
-						arpT2.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
+						rewardTopXp.transform.SetParent(UIManager.Instance.CanvasInstance.transform, false);
 				}
-				arpT2.transform.localScale = Vector3.one;
-				arpT2.transform.localPosition = Vector3.zero;
-				arpT2.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,220f);
-				arpT2.GetComponent<RewardTopXp>().EnableRewardTopXpHUD();
-				dest = arpT2.GetComponent<RewardTopXp>().target;
+				rewardTopXp.transform.localScale = Vector3.one;
+				rewardTopXp.transform.localPosition = Vector3.zero;
+				rewardTopXp.GetComponent<RectTransform>().anchoredPosition = new Vector2(0f,220f);
+				rewardTopXp.GetComponent<RewardTopXp>().EnableRewardTopXpHUD();
+				dest = rewardTopXp.GetComponent<RewardTopXp>().target;
 				var pos2 = dest.GetComponent<RectTransform>().anchoredPosition;
 				dest.GetComponent<RectTransform>().anchoredPosition = new Vector3(pos2.x,pos2.y-220f);
 				break;

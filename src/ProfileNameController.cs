@@ -238,12 +238,12 @@ public class ProfileNameController : MonoBehaviour {
 	void CreateAvatars() {
 		List<CharacterInfo> characterInfo = new List<CharacterInfo>() ;
 
-		var voyagers = GameDb.DB.GetAllCharacters().ToList();
-		for (int i = 0; i < voyagers.Count; i++) {
-			var voyager = voyagers [i];
+		var characters = GameDb.DB.GetAllCharacters().ToList();
+		for (int i = 0; i < characters.Count; i++) {
+			var character = characters [i];
 			// Custom characters, summons and treasure chests are never offered as avatars.
-			if (!voyager.IsCustomCharacter && !voyager.IsSummon () && !voyager.IsTreasureChest()) {
-				characterInfo.Add (voyager);
+			if (!character.IsCustomCharacter && !character.IsSummon () && !character.IsTreasureChest()) {
+				characterInfo.Add (character);
 
 			}
 		}

@@ -179,9 +179,9 @@ public class TutorialSession
 			List<JSONObject> gestureObjs = diceTutorialList.list;
 			for (int i = 0; i < gestureObjs.Count; i++) {
 				JSONObject objs = gestureObjs [i];
-				DiceTutorialLevel gti = new DiceTutorialLevel ();
-				gti.FromJsonObject (objs);
-				this.diceTutorialList.Add (gti);
+				DiceTutorialLevel diceLevel = new DiceTutorialLevel ();
+				diceLevel.FromJsonObject (objs);
+				this.diceTutorialList.Add (diceLevel);
 			}
 		}
 	}
@@ -228,9 +228,9 @@ public class TutorialSession
 
 
 		JSONObject diceArray = new JSONObject (JSONObject.Type.ARRAY);
-		foreach (DiceTutorialLevel gti in diceTutorialList) {
-			if (gti != null)
-				diceArray.Add (gti.ToJsonObject ());
+		foreach (DiceTutorialLevel diceLevel in diceTutorialList) {
+			if (diceLevel != null)
+				diceArray.Add (diceLevel.ToJsonObject ());
 		}
 		jo.AddField ("diceTutorialList", diceArray);
 
@@ -376,15 +376,15 @@ public class TutorialSession
 	/// </summary>
 	public void IncreaseCountForDice (int episodeNo, int battleNo, bool isHardMode, bool isNormalMode ) {
 		if (diceTutorialList != null && diceTutorialList.Count > 0) {
-			DiceTutorialLevel gti = diceTutorialList.Find (a => a.episodeNo == episodeNo && a.battleNo == battleNo);
-			if (gti != null) {
+			DiceTutorialLevel diceLevel = diceTutorialList.Find (a => a.episodeNo == episodeNo && a.battleNo == battleNo);
+			if (diceLevel != null) {
 				if (isHardMode) {
-					gti.isHardModeTutorialEnable = isHardMode;
+					diceLevel.isHardModeTutorialEnable = isHardMode;
 
 				} 
 			} else {
-				gti = new DiceTutorialLevel (episodeNo, battleNo, isHardMode, isNormalMode);
-				diceTutorialList.Add (gti);
+				diceLevel = new DiceTutorialLevel (episodeNo, battleNo, isHardMode, isNormalMode);
+				diceTutorialList.Add (diceLevel);
 			}
 		}
 	}
