@@ -1017,7 +1017,6 @@ public class CharacterTrainingNew : MonoBehaviour
         // Target local x is -m + m*percent, where m is the bar's anchored offset length as first
         // measured for this bar.
         // With m = 200 and percent 0.5 the bar moves to x = -100, and at percent 1 it moves to 0.
-        // Despite its name, the value is a position, not a time.
         float length;
         if (!barLengths.TryGetValue(progress, out length))
         {
@@ -1025,12 +1024,12 @@ public class CharacterTrainingNew : MonoBehaviour
             barLengths[progress] = length;
         }
 
-        float duration = -length +
+        float targetX = -length +
                          length * percent;
         // The move waits 1.2 seconds so it starts after the upgrade popup has begun.
         yield return new WaitForSeconds(1.2f);
         iTween.MoveTo(progress.gameObject,
-            iTween.Hash("time", 0.5f, "islocal", true, "x", duration, "easetype",
+            iTween.Hash("time", 0.5f, "islocal", true, "x", targetX, "easetype",
                 iTween.EaseType.linear));
     }
 }

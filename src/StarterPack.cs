@@ -196,7 +196,7 @@ public class StarterPack : MonoBehaviour
                 // reward gets its own tile.
                 if (diceInfo != null && rewardList!=null)
                 {
-                    bool coinFlag = false;
+                    bool cardTileAdded = false;
                     bool gemFlag = false;
                     bool tricksFlag = false;
                     bool tokenFlag = false;
@@ -220,10 +220,9 @@ public class StarterPack : MonoBehaviour
                         {
                             if (rewardList[j].UnlockStyle == 1)
                             {
-                                // coinFlag guards the merged card tile, despite its name.
-                                if (!coinFlag)
+                                if (!cardTileAdded)
                                 {
-                                    coinFlag = true;
+                                    cardTileAdded = true;
                                     InstantiateRewardItems(j);
                                 }
                                 continue;
