@@ -395,15 +395,13 @@ public partial class ArenaManager : MonoBehaviour
 						} else if (j < 0 && k > 0) {
 							diff = k + j;
 							if (diff >= 0 && diff <= .65) {
-								float posJ = j;
-								wizardC2 [i].transform.position = new Vector3 (wizardC2 [i].CurrentBasePosition.x, posJ, wizardC2 [i].transform.position.z);
+								wizardC2 [i].transform.position = new Vector3 (wizardC2 [i].CurrentBasePosition.x, j, wizardC2 [i].transform.position.z);
 								
 							}
 						} else if (j > 0 && k < 0) {
 							diff = j + k;
 							if (diff >= 0 && diff <= .65) {
-								float kmpY = k;
-								wizardC1 [i].transform.position = new Vector3 (wizardC1 [i].CurrentBasePosition.x, kmpY, wizardC1 [i].transform.position.z);
+								wizardC1 [i].transform.position = new Vector3 (wizardC1 [i].CurrentBasePosition.x, k, wizardC1 [i].transform.position.z);
 							}
 						} else if (j < 0 && k < 0) {
 							//both heroes and enemies are down positioned

@@ -584,8 +584,8 @@ public partial class ArenaManager : MonoBehaviour
         {
             for (int j = 0; j < playerWizards[i].turns.Count; j++)
             {
-                TurnObject tuO = playerWizards[i].turns[j];
-                if (tuO.damageType == AttackDamage.DamageType.Taunt)
+                TurnObject turn = playerWizards[i].turns[j];
+                if (turn.damageType == AttackDamage.DamageType.Taunt)
                 {
                     tauntingWizards.Add(playerWizards[i]);
                 }

@@ -751,12 +751,12 @@ public partial class ArenaManager : MonoBehaviour
         else if (attack.ReactTriggerName == "KnockDown")
         {
             reactname = attack.ReactTriggerName;
-            List<AttackDamage> lstdmg = attack.Damages.ToList();
-            AttackDamage _temp = new AttackDamage();
-            _temp.damageType = AttackDamage.DamageType.Stun;
-            _temp.damage = 1.5f;
-            lstdmg.Add(_temp);
-            attack.Damages = lstdmg.ToArray();
+            List<AttackDamage> damageList = attack.Damages.ToList();
+            AttackDamage stun = new AttackDamage();
+            stun.damageType = AttackDamage.DamageType.Stun;
+            stun.damage = 1.5f;
+            damageList.Add(stun);
+            attack.Damages = damageList.ToArray();
         }
         return reactname;
     }

@@ -229,9 +229,7 @@ public partial class ArenaManager : MonoBehaviour
     /// </summary>
     private static bool IsRepeatable(CombatCharacterInfo c)
     {
-        bool val = true;
-
-        return c.isRepetable == val;
+        return c.isRepetable;
     }
 
     private static bool IsAlive(WizardController obj)

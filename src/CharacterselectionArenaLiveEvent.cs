@@ -700,8 +700,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 		{
             if(!heroSquadCells[i].isDisabled && !heroSquadCells[i].slotFilled && heroSquadCells[i].sCharacterType == info.characterType)
             {
-				CharacterInfo infp = info;
-				heroSquadCells[i].InIt(infp.id, infp, this, true, false);
+				heroSquadCells[i].InIt(info.id, info, this, true, false);
 				heroSquadCells[i].slotFilled = true;
 				heroSquadCells[i].GetComponent<Button>().interactable = true;
                 availableCharactersInfo.Remove(info);
@@ -714,9 +713,9 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 
                 int index = heroSquadCells[i].transform.GetSiblingIndex();
                 // This uses the same sibling-index-minus-one mapping as SetSelectedHero.
-                selectedHeroesCodes[index - 1] = infp.id;
+                selectedHeroesCodes[index - 1] = info.id;
                 string selectedCustomCharactercode = Utility.GetActiveCustomCharacter();
-                LoadAvailableCharacters(selectedCustomCharactercode, infp.id);
+                LoadAvailableCharacters(selectedCustomCharactercode, info.id);
                 cellfound = true;
                 break;
             }
@@ -731,8 +730,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
             {
                 if (!heroSquadCells[i].isDisabled && !heroSquadCells[i].slotFilled && heroSquadCells[i].sCharacterType == WizardController.CharacterType.Any)
                 {
-                    CharacterInfo infp = info;
-                    heroSquadCells[i].InIt(infp.id, infp, this, true, false);
+                    heroSquadCells[i].InIt(info.id, info, this, true, false);
                     heroSquadCells[i].slotFilled = true;
                     heroSquadCells[i].GetComponent<Button>().interactable = true;
                     availableCharactersInfo.Remove(info);
@@ -742,9 +740,9 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
                     }
 
                     int index = heroSquadCells[i].transform.GetSiblingIndex();
-                    selectedHeroesCodes[index - 1] = infp.id;
+                    selectedHeroesCodes[index - 1] = info.id;
                     string selectedCustomCharactercode = Utility.GetActiveCustomCharacter();
-                    LoadAvailableCharacters(selectedCustomCharactercode, infp.id);
+                    LoadAvailableCharacters(selectedCustomCharactercode, info.id);
                     break;
                 }
             }

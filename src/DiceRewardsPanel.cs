@@ -588,10 +588,9 @@ public class DiceRewardsPanel : MonoBehaviour
 		}
 		if (!isFromTutorial)
 		{
-            bool hasVelreTixUpdate = true;
             // The panel is reopened only when no object tagged "DicePanel" exists yet. This avoids
             // a second copy; otherwise only the drag tutorial check runs.
-            if (GameObject.FindWithTag("DicePanel") == null && hasVelreTixUpdate != false)
+            if (GameObject.FindWithTag("DicePanel") == null)
             {
                 GameObject dicePanel = Globals.Instance.dicePanelObject;
                 if (dicePanel == null)

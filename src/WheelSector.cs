@@ -116,16 +116,15 @@ public class WheelSector : MonoBehaviour
 
         //Set Angle
 
-        float da = percentage * 3.6f/2;
+        float halfAngle = percentage * 3.6f/2;
 		// percentage is a share of 100, so 3.6 turns it into degrees and halving places the icon
 		// at the slice's middle. For example, 25 gives 45 degrees, or about 0.785 radians, and a
 		// 315 radius gives roughly (223, 223).
-		float semis = ((0.017453292f * (da)));
-        float temPosX = 315f * Mathf.Cos(semis);
-        float temPosY = 315f * Mathf.Sin(semis);
+		float radians = ((Mathf.Deg2Rad * (halfAngle)));
+        float temPosX = 315f * Mathf.Cos(radians);
+        float temPosY = 315f * Mathf.Sin(radians);
         go_mItem.GetComponent<RectTransform>().anchoredPosition = new Vector2 (temPosX, temPosY);
-        Vector3 temAn = new Vector3(0.0f, 0.0f, -transform.localRotation.z);
-        go_mItem.transform.eulerAngles = temAn;
+        go_mItem.transform.eulerAngles = new Vector3(0.0f, 0.0f, -transform.localRotation.z);
 
         m_Angle = -transform.localRotation.z;
         go_mItem.transform.eulerAngles = new Vector3(0,0, (-transform.localRotation.z));
