@@ -121,7 +121,7 @@ public class CSCharacterCell : MonoBehaviour, IPointerUpHandler, IPointerDownHan
     {
         if (characterData != null)
         {
-            // step 1: charactyer icon               
+            // character icon               
             CharacterIcon.sprite = Utility.GetImageFromPath("UI/Icons/" + CharacterCode + "_1");
 
             levelText.text = Utility.GetCharacterLevel(CharacterCode, false).ToString();

@@ -23,7 +23,7 @@ public partial class CSEnemyCell : MonoBehaviour
 
     void setUI()
     {
-        //step 1: charactyer icon               
+        //character icon               
 
         CharacterIcon.sprite = Utility.GetImageFromPath("UI/Icons/" + enemyInfo.id + "_1");
         characterLevelIcon.sprite = Resources.Load<Sprite>("Images/Characters Gallary/levelbedge_" + (int)GameDb.DB.GetCharacterById(enemyInfo.id).characterType);

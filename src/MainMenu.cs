@@ -322,7 +322,7 @@ public class MainMenu : MonoBehaviour
 
     private void DownloadPvPNameInfo()
     {
-        //Bug-102-we found an issue where PvP names not matching with the server.
+        //we found an issue where PvP names not matching with the server.
         //so always force to update only when difference occurs in timestamp
         if (SessionDb.DB.playerNameTs != GameDb.DB.masterValues.playerNameTs)
         {
