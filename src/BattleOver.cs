@@ -297,7 +297,7 @@ public class BattleOver : MonoBehaviour
 		// Saved once for every outcome, after all the progress changes above.
 		GameManager.Instance.SaveGame (GameSavingStates.BattleFinish);
 
-		// Unable to win a Quest/Battle - Live Ops #397
+		// Unable to win a Quest/Battle
 		int playerLives = SessionDb.DB.currency.Get(CurrencyType.Lives);
 		// Zero or fewer lives left after the battle is logged as Energy_Empty.
 		if (playerLives <= 0) {
@@ -901,7 +901,7 @@ public class BattleOver : MonoBehaviour
 						if (type == 0) {
 							chestRewardsList.Add (reward);
 						} else {
-							// This is required as a workaround for a bug - "Logout sequence flow changes", explained in Jira #577
+							// This is required as a workaround for a bug - "Logout sequence flow changes"
 							if(reward.categoryCode == "oc88" && string.IsNullOrEmpty(reward.id)){
 								// generate new id.
 								reward.id = Utility.GetRandomTokenCode();
@@ -1255,7 +1255,7 @@ public class BattleOver : MonoBehaviour
 		string eligibleId = string.Empty;
         if (eligibleCharacters.Count > 0)
         {
-			int selId = (int)Random.Range (0, eligibleCharacters.Count);
+			int selId = Random.Range (0, eligibleCharacters.Count);
 			eligibleId = eligibleCharacters [selId];
 		}
 		if (eligibleId != string.Empty && chestRewardsList.Count > 0) 

@@ -286,7 +286,7 @@ public class CharacterInformationNew : MonoBehaviour
             {
                 // Clones go under the template's parent. The template is then hidden so that only
                 // the clones show.
-                GameObject abilityGo = (GameObject)Instantiate(AbiltyCellCache);
+                GameObject abilityGo = Instantiate(AbiltyCellCache);
                 abilityGo.transform.SetParent(AbiltyCellCache.transform.parent, false);
                 abilityGo.GetComponent<AbilityCell>().Init(a.id, a, characterSessionInfo.rank, i, characterSKInfo, false);
             }
@@ -304,7 +304,7 @@ public class CharacterInformationNew : MonoBehaviour
             SynergyInfo a = GameDb.DB.GetSynergyById(characterSKInfo.synerGies[i]);
             if (a != null)
             {
-                GameObject abilityGo = (GameObject)Instantiate(SynergyCellCache);
+                GameObject abilityGo = Instantiate(SynergyCellCache);
                 abilityGo.transform.SetParent(SynergyCellCache.transform.parent, false);
                 abilityGo.GetComponent<SynergyCell>().Init(a, i);
             }

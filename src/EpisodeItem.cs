@@ -413,7 +413,7 @@ public partial class EpisodeItem:MonoBehaviour
                 else
                 {
                     adIcon.SetActive(false);
-                    earnedStars.text = ((object)earnStarsCount + "/" + totalStarsCount).ToString();
+                    earnedStars.text = earnStarsCount + "/" + totalStarsCount;
                     animator.Play("Episode_Close_Tap");
                     UILocalStatus.SetCurrentEpisode(string.Empty);
                     // Any popup left under this card is destroyed on close so that it cannot
@@ -903,7 +903,7 @@ public partial class EpisodeItem:MonoBehaviour
             earnStarsCount = 0;
         }
 
-        earnedStars.text = ((object)earnStarsCount + "/" + totalStarsCount).ToString();
+        earnedStars.text = earnStarsCount + "/" + totalStarsCount;
 
     }
     public void OnExpandAnimationCompleted()

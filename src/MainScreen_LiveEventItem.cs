@@ -270,7 +270,7 @@ public class MainScreen_LiveEventItem : MonoBehaviour
         else
         {
             GameManager.Instance.PlaySound.PlaySoundsForType(PlaySoundManager.Sound_Effect.Pop_Up_Effect);
-            GameObject popUp = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Alerts/LockedItem")) as GameObject;
+            GameObject popUp = (GameObject)Instantiate(Resources.Load("Prefabs/UI/Alerts/LockedItem"));
             // Passing false keeps the prefab's local layout under the HUD. SetAsLastSibling below
             // draws the popup on top.
             popUp.transform.SetParent(UIManager.Instance.HudControllerInstance.transform, false);

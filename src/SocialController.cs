@@ -98,7 +98,7 @@ public class SocialController : MonoBehaviour
 			// showing the 500-coin reward again.
 			if (!SessionDb.DB.isFBConnectedReward) {
 				GameObject normalAlert		= (GameObject)Resources.Load ("Prefabs/UI/Alerts/NormalAlertPanel");
-				normalAlert					= (GameObject)Instantiate (normalAlert);
+				normalAlert					= Instantiate (normalAlert);
 				normalAlert.transform.SetParent (UIManager.Instance.HudControllerInstance.transform,false);
 				normalAlert.transform.localScale		= Vector3.one;
 				normalAlert.transform.localPosition		= Vector3.zero;
@@ -157,7 +157,7 @@ public class SocialController : MonoBehaviour
 		// returns true and no cooldown is running; CheckTimer then starts the 60-second cooldown.
 		if(FacebookManager.Instance.isAppRequestSend(this) && CheckTimer()){
 			GameObject normalAlert		= (GameObject)Resources.Load ("Prefabs/UI/Alerts/NormalAlertPanel");
-			normalAlert					= (GameObject)Instantiate (normalAlert);
+			normalAlert					= Instantiate (normalAlert);
 			normalAlert.transform.SetParent (UIManager.Instance.HudControllerInstance.transform,false);
 			normalAlert.transform.localScale		= Vector3.one;
 			normalAlert.transform.localPosition		= Vector3.zero;

@@ -1355,7 +1355,7 @@ public partial class WizardController : MonoBehaviour
         // isTrick is set and cleared within the same frame, so Update's sorting skip never
         // actually happens here.
         isTrick = true;
-        GameObject selectionGO = (GameObject)Instantiate(selectionEffectPrefab);
+        GameObject selectionGO = Instantiate(selectionEffectPrefab);
         selectionGO.transform.GetComponent<ParticleEffect>().StartPos = transform.position + new Vector3(0,-0.5f,0);
         selectionGO.transform.GetComponent<ParticleEffect>().StartEffect();
         isTrick = false;

@@ -147,7 +147,7 @@ public class WizardsBarsUI : MonoBehaviour
 				// Copies are parented to the template's parent so they share its local space. The
 				// template is then hidden, so only the copies show, and each call to this method
 				// adds another set.
-				GameObject go = (GameObject)Instantiate(healthLines);
+				GameObject go = Instantiate(healthLines);
 				go.transform.SetParent(healthLines.transform.parent);
 				go.transform.localPosition = new Vector3(positionXPixelsCurrent, -3, 0);
 				go.transform.localRotation = Quaternion.Euler(Vector3.zero);
