@@ -1,5 +1,5 @@
 /// <summary>
-/// Undo scope of a battle in the live-tournament arena (ArenaManager.4). The session records no undo steps, so ending
+/// Undo scope of a battle in the live-tournament arena (ArenaManager.DeathsAndWaves). The session records no undo steps, so ending
 /// the scope rolls nothing back.
 /// </summary>
 public class UndoManager
