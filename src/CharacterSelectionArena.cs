@@ -355,10 +355,7 @@ public class CharacterSelectionArena : CharacterSelectionNewV2
                 string previousCode = newHeroCell.CharacterCode;
                 newHeroCell.InIt(characterCode, data, this, true, false);
                 newHeroCell.slotFilled = true;
-                availableCharactersInfo.Remove(data);
-                CharacterInfo previousInfo = allCharacterInfo.Find(c => c.id == previousCode);
-                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
-                    availableCharactersInfo.Add(previousInfo);
+                SwapDroppedHeroInAvailable(data, allCharacterInfo.Find(c => c.id == previousCode));
                 int characterIndex = newHeroCell.transform.GetSiblingIndex();
                 // Sibling index minus one becomes the squad slot, so the template cell must stay
                 // the first child of this parent; a cell at sibling index 0 would write to index

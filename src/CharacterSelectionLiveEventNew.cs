@@ -414,10 +414,7 @@ public class CharacterSelectionLiveEventNew : LiveCharacterSelectionNewV2
                 string previousCode = cell.CharacterCode;
                 cell.InIt(characterCode, data, this, true);
                 cell.slotFilled = true;
-                availableCharactersInfo.Remove(data);
-                CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
-                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
-                    availableCharactersInfo.Add(previousInfo);
+                SwapDroppedHeroInAvailable(data, SessionDb.DB.GetCharacterById(previousCode));
 
                 int selectedHeroIndex = cell.transform.GetSiblingIndex();
                 // The selected-hero cells are cloned after the inactive SelectedHeroCellCache

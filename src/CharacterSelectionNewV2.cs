@@ -1159,6 +1159,17 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
         }
     }
 
+    /// <summary>
+    /// A hero dropped on a squad slot leaves the available list, and the hero it replaces, if
+    /// any, returns to it.
+    /// </summary>
+    protected void SwapDroppedHeroInAvailable(CharacterInfo dropped, CharacterInfo replaced)
+    {
+        availableCharactersInfo.Remove(dropped);
+        if (replaced != null && replaced != dropped && !availableCharactersInfo.Contains(replaced))
+            availableCharactersInfo.Add(replaced);
+    }
+
     public virtual void SetSelectedHero(GameObject detectedObject, string characterCode, CharacterInfo data, CSCharacterCell newCharacterCell)
     {
         CSCharacterCell detectedCC = detectedObject.GetComponent<CSCharacterCell>();
@@ -1170,10 +1181,7 @@ public partial class CharacterSelectionNewV2 : MonoBehaviour
                 string previousCode = detectedCC.CharacterCode;
                 detectedCC.InIt(characterCode, data, this, true);
                 detectedCC.slotFilled = true;
-                availableCharactersInfo.Remove(data);
-                CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
-                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
-                    availableCharactersInfo.Add(previousInfo);
+                SwapDroppedHeroInAvailable(data, SessionDb.DB.GetCharacterById(previousCode));
                 int val = detectedCC.transform.GetSiblingIndex();
                 selectedHeroesCodes[val - 1] = characterCode;
           

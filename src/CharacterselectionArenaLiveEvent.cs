@@ -315,10 +315,7 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
                 string previousCode = squadCell.CharacterCode;
                 squadCell.InIt(characterCode, data, this, true, false);
                 squadCell.slotFilled = true;
-                availableCharactersInfo.Remove(data);
-                CharacterInfo previousInfo = allCharacterInfo.Find(c => c.id == previousCode);
-                if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
-                    availableCharactersInfo.Add(previousInfo);
+                SwapDroppedHeroInAvailable(data, allCharacterInfo.Find(c => c.id == previousCode));
                 int index = squadCell.transform.GetSiblingIndex();
                 // Sibling index minus one turns the cell position into the slot index. For
                 // example, the first squad cell sits at sibling 1 and writes to slot 0.

@@ -671,6 +671,17 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// A hero dropped on a squad slot leaves the available list, and the hero it replaces, if
+	/// any, returns to it.
+	/// </summary>
+	protected void SwapDroppedHeroInAvailable(CharacterInfo dropped, CharacterInfo replaced)
+	{
+		availableCharactersInfo.Remove(dropped);
+		if (replaced != null && replaced != dropped && !availableCharactersInfo.Contains(replaced))
+			availableCharactersInfo.Add(replaced);
+	}
+
 	public virtual void SetSelectedHero(GameObject detectedObject, string characterCode, CharacterInfo data, LiveEventCSCharacterCell newCharacterCell)
 	{
 		LiveEventCSCharacterCell cell = detectedObject.GetComponent<LiveEventCSCharacterCell>();
@@ -683,10 +694,7 @@ public class LiveCharacterSelectionNewV2 : MonoBehaviour
 				string previousCode = cell.CharacterCode;
 				cell.InIt(characterCode, data, this, true);
 				cell.slotFilled = true;
-				availableCharactersInfo.Remove(data);
-				CharacterInfo previousInfo = SessionDb.DB.GetCharacterById(previousCode);
-				if (previousInfo != null && previousInfo != data && !availableCharactersInfo.Contains(previousInfo))
-					availableCharactersInfo.Add(previousInfo);
+				SwapDroppedHeroInAvailable(data, SessionDb.DB.GetCharacterById(previousCode));
 				int siblingIndex = cell.transform.GetSiblingIndex();
 				// Squad cells sit after one leading sibling under their parent, so sibling index
 				// minus one is the slot in selectedHeroesCodes; e.g. the first squad cell at
