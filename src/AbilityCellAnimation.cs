@@ -85,10 +85,10 @@ public class AbilityCellAnimation : MonoBehaviour
             OnamimationDone = OnAnimationComplete;
         }
         _info = info;
-        // Both fields point at the same object, so the cooldown, damage and turn checks in
-        // SetAnimation always compare equal.
+        // The previous info is a copy, so it keeps the previous level's cooldown, damage and
+        // turns for SetAnimation to compare against.
         attackInfo = _info[count];
-        previousAttackInfo = _info[count];
+        previousAttackInfo = (AttackInfo)_info[count].Duplicate();
         characterSKInfo = charSkInfo;
         abilityLevel = charSkInfo.GetAbilityLevel(attackInfo.id, characterRank);
 
