@@ -287,10 +287,11 @@ public class HudController : MonoBehaviour
             }
             int currentLives = SessionDb.DB.currency.Get(CurrencyType.Lives);
             int maxLives = GameDb.DB.livesValues.GetLevelLivesData(0).maxLives;
-            // The total is capped so lives never go above the level-0 maximum.
+            // The total is capped so lives earned never go above the level-0 maximum; lives
+            // already above it are kept.
             if(addLives + currentLives > maxLives)
             {
-                SessionDb.DB.currency.Add(CurrencyType.Lives, maxLives - currentLives);
+                SessionDb.DB.currency.Add(CurrencyType.Lives, System.Math.Max(0, maxLives - currentLives));
             }
             else
             {
