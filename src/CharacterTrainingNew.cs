@@ -295,9 +295,9 @@ public class CharacterTrainingNew : MonoBehaviour
         tokenImage.sprite = Utility.GetIconsImage(RankUpCurrencyType + "_1");
         levelCoinsImage.sprite = Utility.GetIconsImage(LevelUpCurrencyType + "_1");
 
-        // Training tokens are compared with the global token total, while the rank section
-        // displays the per-hero token count.
-        if (levelUpTockens > SessionDb.DB.totalTokens)
+        // Training tokens are compared with this hero's own token count, as the rank section
+        // displays it.
+        if (levelUpTockens > totalTokenCount)
         {
             tokenForLevel.color = new Color(1, 0, 0, 1);
             trainButton.interactable = false;
@@ -312,7 +312,7 @@ public class CharacterTrainingNew : MonoBehaviour
         if (levelUpTockens > 0)
         {
             NextLevelCardText.text = "/" + levelUpTockens.ToString();
-            tokenForLevel.text = SessionDb.DB.totalTokens.ToString();
+            tokenForLevel.text = totalTokenCount.ToString();
             CoinsText.text = levelUpCoins.ToString();
         }
         else
@@ -338,7 +338,7 @@ public class CharacterTrainingNew : MonoBehaviour
         // The interactable states set above are provisional. This flag decides the final state of
         // the train button at the end of setUI.
         var enableTrainngBtn = false;
-        if (SessionDb.DB.totalTokens >= levelUpTockens)
+        if (totalTokenCount >= levelUpTockens)
         {
             enableTrainngBtn = true;
         }
@@ -396,7 +396,7 @@ public class CharacterTrainingNew : MonoBehaviour
 
         // The coin label turns red only when tokens are sufficient and the currency is short, so
         // the player sees which resource is missing.
-        if (SessionDb.DB.totalTokens >= levelUpTockens && levelUpCoins > 0 &&
+        if (totalTokenCount >= levelUpTockens && levelUpCoins > 0 &&
             !SessionDb.DB.currency.Contains(
                 LevelUpCurrencyType == "o1070"
                     ? CurrencyType.Coins
@@ -926,7 +926,7 @@ public class CharacterTrainingNew : MonoBehaviour
                     ? CurrencyType.Coins
                     : CurrencyType.Gems,
                 levelUpCoins) &&
-            SessionDb.DB.totalTokens >= levelUpTockens)
+            SessionDb.DB.GetTokenCount(characterInfo.characterSKInfo.GetTokenID()) >= levelUpTockens)
         {
             // XP is read at the pre-increment level, and the popup is built before the level
             // changes.
@@ -967,11 +967,11 @@ public class CharacterTrainingNew : MonoBehaviour
         }
         else
         {
-            if (SessionDb.DB.totalTokens < levelUpTockens)
+            if (SessionDb.DB.GetTokenCount(characterInfo.characterSKInfo.GetTokenID()) < levelUpTockens)
             {
-                // The total token count is cast to int for the shortfall. With 3 needed and 1
-                // held, tokenLeft is 2 and the plural text is used.
-                int tokenLeft = levelUpTockens - (int)SessionDb.DB.totalTokens;
+                // The shortfall is in this hero's own tokens. With 3 needed and 1 held, tokenLeft
+                // is 2 and the plural text is used.
+                int tokenLeft = levelUpTockens - SessionDb.DB.GetTokenCount(characterInfo.characterSKInfo.GetTokenID());
                 string tokenText = tokenLeft <= 1
                     ? LocalizationManager.Instance.GetText("moreToken")
                     : LocalizationManager.Instance.GetText("moreTokens");

@@ -336,6 +336,24 @@ public class HomeTests
 	}
 
 	[Fact]
+	public void A_hero_does_not_train_on_the_tokens_of_another_kind()
+	{
+		using (GameRun run = Returning(s =>
+		{
+			s.GetCharacterById("o615").Level = 3;
+			s.currency.Add(CurrencyType.Coins, 1000);
+			s.AddToken(s.GetCharacterById("o1276").GetTokenID(), 10);
+		}))
+		{
+			CharacterTrainingNew training = OpenHero(run, "Mage").StatsPanel.GetComponent<CharacterTrainingNew>();
+			Assert.False(training.trainButton.interactable);
+			run.Cmd("call " + GameRun.PathOf(training.trainButton) + " CharacterTrainingNew.LevelUpButtonAction");
+			run.Wait(0.5f);
+			Assert.Equal((1, 1000), (SessionDb.DB.GetCharacterById("o545").Level, SessionDb.DB.currency.Get(CurrencyType.Coins)));
+		}
+	}
+
+	[Fact]
 	public void Quitting_with_the_screen_of_a_hero_just_trained_open_logs_no_error()
 	{
 		using (GameRun run = Returning(s =>
