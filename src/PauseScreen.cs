@@ -160,12 +160,12 @@ public class PauseScreen : MonoBehaviour
 		PlayerPrefs.SetFloat("MusicVol", musicSlider.value);
 		PlayerPrefs.SetFloat("SoundVol", soundSlider.value);
 		GameManager.Instance.PlaySound.PlaySoundsForType (PlaySoundManager.Sound_Effect.Tap_Close_Effect);
-		// The asynchronous PvP branch clears the battle and revenge ids before logging, so its
-		// event always reports "PvPAttack" as drivenType.
+		// The asynchronous PvP branch logs before it clears the battle and revenge ids, so its
+		// event reports a revenge as "PvPRevange".
 		if (GameManager.Instance.CombatType == CombatGamePlayType.AsynchronousPVP) {
+			LogArenaLiveEventAnlytics ();
 			UILocalStatus.SetBattleId (string.Empty);
 			UILocalStatus.SetRevengeId (string.Empty);
-			LogArenaLiveEventAnlytics ();
 		}
 		else if (GameManager.Instance.CombatType == CombatGamePlayType.LiveEventCombat) {
 			LogPVPAnalytics ();

@@ -424,6 +424,25 @@ public class PvpTests
 	}
 
 	[Fact]
+	public void A_revenge_quit_from_pause_is_reported_as_a_revenge()
+	{
+		System.Collections.Generic.List<string> logged = new System.Collections.Generic.List<string>();
+		Application.LogCallback log = (text, trace, type) => logged.Add(text);
+		using (PvpRun pvp = new PvpRun())
+		{
+			pvp.Rival.Attack(pvp.Player, "o1601", true);
+			pvp.Restart();
+			pvp.Revenge();
+			pvp.Run.Cmd("call ArenaManager.PauseGame");
+			pvp.Run.Wait(0.1f);
+			Application.logMessageReceived += log;
+			try { pvp.Run.Cmd("call " + GameRun.PathOf(UnityEngine.Object.FindObjectOfType<PauseScreen>()) + " PauseScreen.QuitAction"); }
+			finally { Application.logMessageReceived -= log; }
+			Assert.Contains(logged, l => l.StartsWith("Analytics PvP_Battle_Quit") && l.Contains("drivenType=PvPRevange"));
+		}
+	}
+
+	[Fact]
 	public void A_revenge_won_is_tallied_reported_paid_once_and_listed_at_the_next_start_as_a_won_defence_already_claimed()
 	{
 		using (PvpRun pvp = new PvpRun())
