@@ -150,13 +150,13 @@ public class BootTests
 
 	/// <summary>Lives earned while the game was closed: one at the deadline, one per reset time after it, up to the
 	/// most; the next life is due a whole reset time after the last one earned (times in reset times from now). Lives
-	/// held above the most (bought or won while a life was due) are kept.</summary>
+	/// held above the level-0 most (a life won at a level whose most is higher) are kept.</summary>
 	[Theory]
 	[InlineData(1, 0.5, 1, 0.5)]
 	[InlineData(1, -0.25, 2, 0.75)]
 	[InlineData(1, -2.0, 4, 1.0)]
 	[InlineData(4, -3.0, 5, 0.0)]
-	[InlineData(7, -1.0, 7, 0.0)]
+	[InlineData(6, -1.0, 6, 0.0)]
 	public void Lives_earned_while_away_are_credited_on_load(int livesBefore, double deadline, int livesAfter, double nextLife)
 	{
 		using (GameRun run = GameRun.ToMainMenu())
