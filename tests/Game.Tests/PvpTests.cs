@@ -576,6 +576,31 @@ public class PvpTests
 		}
 	}
 
+	[Fact]
+	public void An_arena_tiles_next_window_turns_from_its_start_countdown_to_its_end_countdown_and_opens()
+	{
+		// The Bronze window the player's tap scheduled two days ago, which ended a day ago less a minute (the device's
+		// calendar moved on, as a long play reaches it); the event repeats 24 hours after each end.
+		DateTime end = DateTime.Now.AddDays(-1).AddSeconds(60);
+		Func<DateTime, string> date = d => string.Join(",", d.Year, d.Month, d.Day, d.Hour, d.Minute, d.Second);
+		using (PvpRun pvp = new PvpRun(setup: db =>
+		{
+			db.UnlockArenaById("o1601");
+			db.GetArenaById("o1601").nextStartDate = date(end.AddDays(-1));
+			db.GetArenaById("o1601").nextEndDate = date(end);
+		}))
+		{
+			pvp.Call(UnityEngine.Object.FindObjectOfType<MainScreenScroll>(), "OnClickLiveEvent");
+			pvp.Run.Wait(0.5f);
+			ArenaItemLiveEvent bronze = UnityEngine.Object.FindObjectOfType<ArenaItemLiveEvent>();
+			Assert.StartsWith("Starts in", bronze.timerText.text);
+			Assert.False(bronze.toggleInteractable.interactable);
+			pvp.Run.Wait(70);
+			Assert.StartsWith("Ends in: 23h", bronze.timerText.text);
+			Assert.True(bronze.toggleInteractable.interactable);
+		}
+	}
+
 	[Theory]
 	[InlineData(4, false)]
 	[InlineData(5, true)]
