@@ -143,6 +143,7 @@ public class LiveEventHeroSelection :MonoBehaviour
             // Passing false keeps the template's local layout under the shared parent instead of
             // its world position.
             availableCharacterCell.transform.SetParent(AvailableCharacterCellCache.transform.parent, false);
+            availableCharacterCell.InIt(character.id, character, null);
         }
         //disable cache
         AvailableCharacterCellCache.SetActive(false);
