@@ -570,10 +570,11 @@ public class LiveEventItem : MonoBehaviour
     private void SetLevelPointsList(int count)
     {
         // The first and last pins are always at the same map points, and only the battles in
-        // between move with the count.
+        // between move with the count. A lone battle takes the first pin.
         levelPointsList = new List<Vector2>();
         switch (count)
         {
+            case 1:
             case 2:
                 {
                     levelPointsList.Add(new Vector2(-499, 157));
