@@ -571,9 +571,12 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
     private void DoReactEnd()
     {
-        if (opponent != null)
+        foreach (WizardController target in wizardsBehaviour)
         {
-            opponent.ReactEnd();
+            if (target != null)
+            {
+                target.ReactEnd();
+            }
         }
     }
 

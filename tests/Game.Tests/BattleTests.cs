@@ -226,6 +226,27 @@ public class BattleTests
 		}
 	}
 
+	/// <summary>A shot's target ends its hit reaction a moment after the shot, while another enemy takes the next turn.</summary>
+	[Fact]
+	public void A_shots_target_ends_its_hit_reaction_after_the_shot()
+	{
+		using (GameRun run = Battle("o962", "o2003", "o545"))
+		{
+			WizardController hero = Fighters(Team.Left)[0], enemy = Fighters(Team.Right)[1];
+			Animator body = enemy.GetComponent<Animator>();
+			Assert.True(TurnOf(run, hero));
+			// The stand-in's animator keeps a trigger that no transition used (set at the enemy's earlier turns): cleared,
+			// as Unity's animator would have used it, so that only this shot's end shows.
+			body.ResetTrigger("ReactEnd");
+			DoubleTap(run, enemy);
+			run.Until(() => hero.attacking);
+			run.Until(() => !hero.attacking);
+			run.Wait(0.5f);
+			Assert.False(enemy.AttackReady);
+			Assert.True(body.GetBool("ReactEnd"));
+		}
+	}
+
 	/// <summary>Every fighter of the shipped game info, five to a squad, fights a battle on auto play pressed during a
 	/// hero's turn (as a player presses it): each acts, and the battle runs to its end.</summary>
 	[Theory]
