@@ -144,16 +144,15 @@ public class GafEffect : MonoBehaviour, IEffect
 	{
         int flip = 1;  // Flip Is required With Respect To X axis.
 
-		// Position uses flip before it is worked out below, so it is always 1 here and the x
-		// offset is never mirrored.
-		transform.position = new Vector3(startPos.x + (effectOffset.x * flip), startPos.y + effectOffset.y, 0);
-
 		// Right-team fighters always face left; otherwise an effect on the left half of the world
 		// (x < 0) faces right and one on the right faces left.
 		if(wizard != null && wizard.team == WizardController.Team.Right)
             flip = -1;
         else
             flip = (startPos.x < 0) ? 1 : -1;
+
+		// The x offset is mirrored with the effect, so it points the way the effect faces.
+		transform.position = new Vector3(startPos.x + (effectOffset.x * flip), startPos.y + effectOffset.y, 0);
 
         float tempEffectScaleY;
 
