@@ -553,7 +553,7 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
 
         wizard.Attack();
 
-        if (opponent != null && damageAtStart && opponent.InBase)
+        if (opponent != null && damageAtStart)
         {
             opponent.React(reactTriggerName);
             DoDamage();
