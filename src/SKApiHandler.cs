@@ -647,7 +647,8 @@ public class SKApiHandler : MonoBehaviour
                 }
                 else
                 {
-                    SKStatusCallback(APIStatus.UPLOAD_SESSION_FAILED);
+                    currentlyFailedRequest = APIStatus.UPLOAD_SESSION_FAILED;
+                    SKStatusCallback(APIStatus.NO_INTERNET);
                 }
             });
         }
@@ -1129,6 +1130,8 @@ public class SKApiHandler : MonoBehaviour
                 }
                 www = null;
                 SKStatusCallback(APIStatus.UPLOAD_SESSION_FAILED);
+                if (action != null)
+                    action.Invoke(false);
             }
         }
     }
@@ -1180,6 +1183,9 @@ public class SKApiHandler : MonoBehaviour
                 break;
             case APIStatus.DOWNLOAD_SESSION_FAILED:
                 DownloadUserSession();
+                break;
+            case APIStatus.UPLOAD_SESSION_FAILED:
+                CheckAndDownloadSession();
                 break;
             case APIStatus.SEND_SUPPORT_MAIL_FAILED:
                 if (pendingSupportMail != null)

@@ -48,6 +48,23 @@ public class BootTests
 	}
 
 	[Fact]
+	public void A_new_player_whose_first_session_upload_fails_is_told_so_and_reconnects_to_the_main_menu()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// The connection drops once the game info is in, before the new player's session goes up.
+			run.Until(() => File.Exists(Utility.DataPathWithDirectory("GameInfo") + "/GameInfo" + SKConstants.FILE_FORMAT_TALSAREL_ME));
+			run.Online = false;
+			run.Until(() => CurrentAlert != null);
+			Assert.Equal("No Internet", CurrentAlert.m_TextAlertTitle.text);
+			run.Online = true;
+			PressAlert(run);
+			run.UntilMainMenu();
+			Assert.True(run.Boot.Server.Sessions.ContainsKey(SessionDb.DB.userInfo.udid));
+		}
+	}
+
+	[Fact]
 	public void Screens_opened_by_path_stack_up_and_back_returns_through_them_to_the_menu()
 	{
 		using (GameRun run = GameRun.ToMainMenu())
