@@ -45,8 +45,7 @@ public class TrickSelectionNew : MonoBehaviour {
 
 	/// <summary>
 	/// Loads the tricks and, for async PVP and live event combat, the live event matching the
-	/// episode code, which later supplies the entry cost. Ends by running the battle button
-	/// handler.
+	/// episode code, which later supplies the entry cost, and builds the cells.
 	/// </summary>
 	void setData(){
 
@@ -62,8 +61,6 @@ public class TrickSelectionNew : MonoBehaviour {
 		}
 
 		setUI();
-
-		BattleButtonClick();
 	
 	}
 
