@@ -174,7 +174,12 @@ public class NavigationController {
 
     public void GoToHomeScreen() {
         if (CurrentScreenObject != null) {
-            DestroyScreen(ref CurrentScreenObject);
+            // As in LoadScreen: a scene-resident screen is only hidden, so it can be loaded again.
+            if (CurrentScreenInfo != null && !CurrentScreenInfo.IsLoadFromResources)
+                CurrentScreenObject.SetActive(false);
+            else
+                DestroyScreen(ref CurrentScreenObject);
+            CurrentScreenObject = null;
         }
 
         if (UIManager.Instance.HudControllerInstance != null) {
