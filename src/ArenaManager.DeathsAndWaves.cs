@@ -726,9 +726,9 @@ public partial class ArenaManager : MonoBehaviour
 			
 			SetWizardBarPosition();
 
-            // Every entry is used without a null check here, unlike the loops above;
-            // CallJumpToBase already removed nulls from heroWizards before the wave starts.
-            heroWizards.ForEach(h => h.TurnTimer.StartTimer(h.initialReadyTime));
+            // Heroes destroyed since the last wave are skipped, as in the loops above; only
+            // CallJumpToBase removes them from heroWizards, and the parallax path does not call it.
+            heroWizards.ForEach(h => { if (h != null) h.TurnTimer.StartTimer(h.initialReadyTime); });
 			wizards.ForEach(w => 
 				{
 				         w.TurnTimer.StartTimer(w.initialReadyTime);

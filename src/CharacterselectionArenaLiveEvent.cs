@@ -255,7 +255,9 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
     private void AddUnlockedCharacter(string code)
     {
         CharacterInfo charInfo = SessionDb.DB.GetCharacterById(code);
-        if (charInfo != null && AvailableCharacterCellCache != null)
+        // The unlocked hero is listed only when it passes setData's race and rank filter.
+        if (charInfo != null && AvailableCharacterCellCache != null && (selectedRace == WizardController.CharacterType.None || charInfo.characterType == selectedRace)
+            && charInfo.rank >= rank_Min && charInfo.rank <= rank_Max)
         {
             availableCharactersInfo.Add(charInfo);
             availableCharactersInfo.Sort((x, y) => y.Power.CompareTo(x.Power));
@@ -381,7 +383,8 @@ public class CharacterselectionArenaLiveEvent : CharacterSelectionNewV2
 	{
 		if (arenaEventInfo != null && SessionDb.DB.currency.Get (CurrencyType.Coins) >= arenaEventInfo.entryCost) {
 
-			if (UILocalStatus.GetRevengeId() == RewardsHandler.Instance.episodeCode)
+			// Without a stored revenge user there is no opponent to select, so the normal search runs.
+			if (UILocalStatus.GetRevengeId() == RewardsHandler.Instance.episodeCode && GameManager.Instance.GetComponent<AsyncPVPController> ().revangeUser != null)
 			{
 				GameObject pvpSearch = (GameObject)Instantiate (Resources.Load ("Prefabs/UI/AsyncPVP/PVPOpponentSelect"));
 				pvpSearch.transform.SetParent (UIManager.Instance.HudControllerInstance.transform.parent, false);

@@ -431,10 +431,6 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
         actualAttackDelay = 0f;
 
         AttackNext();
-
-        // Subscribed once per StartAttack and removed again in EndAttack; EndAttack returns early
-        // when no shot is active.
-        wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
     }
 
     private void OnActivateTapToBlock(TapToBlockType type)
@@ -550,6 +546,9 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
         animator.SetTrigger(triggerName);
 
         attackActive = true;
+        // Subscribed for each shot and removed again in EndAttack, which AttackNext calls between
+        // targets, so every target of a Multi attack can block.
+        wizard.arenaManager.OnActivateTapToBlock += OnActivateTapToBlock;
 
         wizard.Attack();
 
@@ -639,11 +638,12 @@ public partial class ProjectileAttack : MonoBehaviour, IAttack
             {
                 if (damage.noOfTurns > 0)
                 {
-                    // A negative value is a debuff placed on every original target; a positive
-                    // value is a buff on the attacker. Zero, or zero turns, applies nothing.
+                    // A negative value is a debuff placed on every original target not yet
+                    // destroyed; a positive value is a buff on the attacker. Zero, or zero turns,
+                    // applies nothing.
                     if (damage.damage < 0)
                     {
-                        foreach (WizardController wizOpp in wizardsBehaviour)
+                        foreach (WizardController wizOpp in Array.FindAll(wizardsBehaviour, opp => opp != null))
                         {
                             DamageHandler oppDamageHandler = wizOpp.GetComponent<DamageHandler>();
                             wizOpp.AddTurn(wizOpp, damage.damageType, damage.damage, damage.noOfTurns, attackCode);

@@ -593,14 +593,14 @@ public partial class SummonAttack : MonoBehaviour, IAttack {
     }
 
     /// <summary>
-    /// The wizard parameter here shadows the caster field. The death reaction and the summonWizard
-    /// clearing apply to the wizard passed in by OnDeathFadeOut.
+    /// The wizard parameter here shadows the caster field. The death reaction applies to the
+    /// wizard passed in by OnDeathFadeOut; the summonWizard clearing applies to the caster.
     /// </summary>
     void OnDeathAnimationComplete(WizardController wizard) {
         wizard.React(deathReactTrigger);
         attackActive = false;
         if (isDefense) {
-            wizard.summonWizard = null;
+            this.wizard.summonWizard = null;
         }
     }
 
